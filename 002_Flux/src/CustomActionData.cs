@@ -1,0 +1,77 @@
+using UnityEngine;
+
+/// <summary>
+/// One component per action type. Several can sit on the same object, and all that match are run.
+/// </summary>
+public class CustomActionData : MonoBehaviour {
+
+
+    public enum ActionDataType { Death, Spawn, Jump, Land, Run, DamagedLight, DamagedHeavy, Attack1, Attack2, Attack3, Custom1, Custom2, Custom3, LastActionType };
+
+    public ActionDataType actionType;
+
+    public bool limitActionPlayback = false;
+    public float limitActionTime = 0;
+    float lastPlayTime = 0;
+
+    public ActionEffectData[] effects;
+
+    void Awake()
+    {
+        
+    }
+
+    static GameObject lastGameObject = null;
+    static CustomActionData[] lastActionData = null;
+
+    public static void CreateAllActionEffects(GameObject go, ActionDataType actionType, ActionEffectData.TriggerTime trigger, Transform t, 
+                                              Vector3 offset = new Vector3(), Vector3 rotation = new Vector3(), bool allowGoreEffects = true)
+    {
+        CustomActionData[] actionDatas = null;
+
+        // Caches the component lookup for the last object passed in, so repeated calls on the same
+        // object skip GetComponents.
+        if (go == lastGameObject)
+        {
+            actionDatas = lastActionData;
+        }
+        else
+        {
+            actionDatas = go.GetComponents<CustomActionData>();
+        }
+
+        lastGameObject = go;
+        lastActionData = actionDatas;
+
+        foreach (CustomActionData actionData in actionDatas)
+        {
+            if (actionData.actionType == actionType)
+            {
+                if (actionData.limitActionPlayback)
+                {
+                    // Uses Time.time, so the throttle follows scaled game time.
+                    float diff = Time.time - actionData.lastPlayTime;
+
+                    if (diff < actionData.limitActionTime)
+                    {
+                        // A throttled component returns from the whole method, so components after
+                        // it in the array are not run on this call either.
+                        return;
+                    }
+                    else
+                    {
+                        actionData.lastPlayTime = Time.time;
+                    }
+                }
+
+                foreach (ActionEffectData effect in actionData.effects)
+                {                    
+                    if (effect.trigger == trigger)
+                    {
+                        ActionEffect.CreateActionEffect(effect, t, offset, rotation, allowGoreEffects);
+                    }
+                }
+            }
+        }
+    }
+}

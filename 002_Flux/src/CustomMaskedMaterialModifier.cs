@@ -1,0 +1,46 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Copies keywords and properties from sourceMaterial onto the material the UI graphic renders
+/// with, in edit mode too.
+/// </summary>
+[ExecuteInEditMode]
+public class CustomMaskedMaterialModifier : MonoBehaviour, IMaterialModifier
+{
+    public Material   sourceMaterial     = null;
+    string[]          shaderKeywords     = null;
+
+    public Material GetModifiedMaterial(Material baseMaterial)
+    {
+        if (shaderKeywords == null)
+        {
+            if (sourceMaterial == null)
+            {
+                Debug.LogWarning("I need a material reference!", this);
+            }
+            else
+            {
+                shaderKeywords = sourceMaterial.shaderKeywords;
+            }
+        }
+
+        // If sourceMaterial is null, shaderKeywords stays null here and CopyPropertiesFromMaterial
+        // receives null.
+        baseMaterial.shaderKeywords = shaderKeywords;
+        baseMaterial.CopyPropertiesFromMaterial(sourceMaterial);
+
+        return baseMaterial;
+    }
+
+    void Update()
+    {
+        Graphic graphic = GetComponent<Graphic>();
+        if (graphic != null)
+        {
+            // Clears cached keywords every frame so edits to sourceMaterial show up immediately.
+            shaderKeywords = null;
+            graphic.SetMaterialDirty();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class FadeOnCameraDist : MonoBehaviour {
+
+	public CanvasGroup canvasGroup;
+
+	void OnWillRenderObject() {
+
+	}
+
+}

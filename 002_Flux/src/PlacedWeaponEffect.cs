@@ -1,0 +1,39 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using PathologicalGames;
+
+// Effect turns off particle systems and destroys itself if the source object despawns or is disabled
+public class PlacedWeaponEffect : MonoBehaviour
+{
+    public Weapon weapon;                       // This is the weapon the effect is attached to
+
+    public float destroyDelay = 1.0f;           // Effects may take a while to end, some may be immediate and not need a delay, but all prefabs should wait this long for the effect to destroy itself
+
+    private bool disabling;                     // This is true once the source object is disabled or destroyed and we know to disable this effect
+
+    // During update check for the source to be active, if it becomes disabled or destroyed disable and destroy this effect
+    void Update()
+    {
+        if (!disabling)
+        {
+            // Unlike the placed object effect, a weapon component that is only disabled also ends
+            // this effect.
+            if (weapon == null || !weapon.gameObject.activeSelf || !weapon.enabled)
+            {
+                disabling = true;
+                // Particles stop first so they can play out during destroyDelay.
+                ParticleUtils.SetParticlesActive(gameObject, false, 2.0f);
+                StartCoroutine(DelayedDestroy());
+            }
+        }
+    }
+
+    // Once the source is disabled or destroyed we set this disabling flag to true and wait for a delay before destroying this effect
+    private IEnumerator DelayedDestroy()
+    {
+        yield return new WaitForSeconds(destroyDelay);
+
+        Destroy(gameObject);
+    }
+}

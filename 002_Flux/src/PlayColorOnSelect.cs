@@ -1,0 +1,26 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DarkTonic.MasterAudio;
+using UnityEngine.EventSystems;
+
+public class PlayColorOnSelect : MonoBehaviour, ISelectHandler {
+	public Graphic source;
+	public Color from;
+	public Color to;
+	public float time;
+	public float delay;
+	public bool useDelay = true;
+
+	/// <summary>
+	/// useDelay is ignored here; delay always applies. Tweens on select are not cancelled, so fast
+	/// changes can overlap.
+	/// </summary>
+	public void OnSelect(BaseEventData eventData) {
+		Graphic graphic = (source == null) ? GetComponent<Graphic>() : source;
+		if (graphic != null) {
+            LeanTween.value(graphic.gameObject, (Color val) => {
+                graphic.color = val;
+            }, from, to, time).setDelay(delay).setIgnoreTimeScale(true);
+        }
+    } 
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class RotateToVelocity : MonoBehaviour
+{
+	private Quaternion	origRot = Quaternion.identity;
+	private Vector3		lastPos = Vector3.zero;
+	
+	private void Awake()
+	{
+		origRot = transform.rotation;
+		lastPos = transform.position;
+	}
+	
+	private void Update()
+	{
+		// Velocity is the displacement per frame. With no movement the normalized vector is zero
+		// and the look rotation is degenerate.
+		Vector3 vel = transform.position - lastPos;
+		lastPos = transform.position;
+		// Points the object's local up opposite to the motion, on top of the starting rotation.
+		transform.rotation = origRot * Quaternion.LookRotation(Vector3.forward, -vel.normalized);
+	}
+}
