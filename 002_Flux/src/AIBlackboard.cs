@@ -437,7 +437,7 @@ public class AIBlackboard
         // Each player beyond the first adds one attack slot, and Easy caps the total at the player
         // count. Two players give 3 slots, or 2 on Easy.
         int maxAttackingEnemies = maxAttackingPlayers + (players.Count - 1);
-        if (GlobalVariables.Difficulty == GameDifficulty.Easy)
+        if (GlobalVariables.Difficulty == GameOption.Low)
         {
             maxAttackingEnemies = Mathf.Min(maxAttackingEnemies, players.Count);
         }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using WellFired;
-using WaterfallUtility;
 using DarkTonic.MasterAudio;
 
 /// <summary>

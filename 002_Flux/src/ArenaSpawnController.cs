@@ -266,7 +266,7 @@ public class ArenaSpawnController : WaveSpawnController
             {
                 if (LevelController.Instance.players[i] != null)
                 {
-                    if (LevelController.Instance.players[i].playerCharacterType == PlayerCharacter.Default)
+                    if (LevelController.Instance.players[i].playerCharacterType == PlayerCharacter.Caradoc)
                         allyPrefabs[0] = null;
                     else if (LevelController.Instance.players[i].playerCharacterType == PlayerCharacter.Brennus)
                         allyPrefabs[1] = null;

@@ -271,7 +271,7 @@ public class ArthalBrain : EnemyBrain
             vitals.Health = vitals.maxHealth;
         }
 
-        if (GlobalVariables.Difficulty == Difficulty.Easy)
+        if (GlobalVariables.Difficulty == GameOption.Low)
         {
             vitals.maxHealth *= 0.75f;
             vitals.Health = vitals.maxHealth;
@@ -363,7 +363,7 @@ public class ArthalBrain : EnemyBrain
         // Daze lasts twice as long on Easy and 0.75 times as long on the last life; e.g.
         // dazeDuration 2 gives 4s, 1.5s or 2s. The same formula is used in SelectActions and both
         // must agree.
-        if (dazeTime >= (GlobalVariables.Difficulty == Difficulty.Easy ? dazeDuration * 2f : (vitals.Lives == 1 ? dazeDuration * 0.75f : dazeDuration)) && enemyAnimation.dazed)
+        if (dazeTime >= (GlobalVariables.Difficulty == GameOption.Low ? dazeDuration * 2f : (vitals.Lives == 1 ? dazeDuration * 0.75f : dazeDuration)) && enemyAnimation.dazed)
         {
             enemyAnimation.dazed = false;
         }
@@ -723,7 +723,7 @@ public class ArthalBrain : EnemyBrain
                 StopMoving(0.25f);
                 moveLockTime = 0.1f;
 
-                if (dazeTime >= (GlobalVariables.Difficulty == Difficulty.Easy ? dazeDuration * 2f : (vitals.Lives == 1 ? dazeDuration * 0.75f : dazeDuration)))
+                if (dazeTime >= (GlobalVariables.Difficulty == GameOption.Low ? dazeDuration * 2f : (vitals.Lives == 1 ? dazeDuration * 0.75f : dazeDuration)))
                 {
                     enemyAnimation.enabled = true;
                     enemyAnimation.TimeScale = 1f;
@@ -903,7 +903,7 @@ public class ArthalBrain : EnemyBrain
                 }
             }
 
-            if (GlobalVariables.Difficulty == Difficulty.Easy)
+            if (GlobalVariables.Difficulty == GameOption.Low)
             {
                 blockable = true;
             }

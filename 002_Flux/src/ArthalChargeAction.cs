@@ -155,7 +155,7 @@ public class ArthalChargeAction : QueuedAction
                     brain.CurrentAttackData = brain.ChargeActionData;
                     if(!string.IsNullOrEmpty(brain.chargeStartAnimName))
                         brain.enemyAnimation.PlayOnce(brain.chargeStartAnimName, 0.0f, 1.5f, 0.0f, 0);
-                    NamedActionData.CreateAllActionEffects(this.brain.gameObject, "chargeup", ActionEffectData.TriggerTime.OnAction, this.brain.animatedObject, false, new Vector3(), new Vector3(), true);
+                    NamedActionData.CreateAllActionEffects(this.brain.gameObject, "chargeup", ActionEffectData.TriggerTime.Start, this.brain.animatedObject, false, new Vector3(), new Vector3(), true);
                     if(!string.IsNullOrEmpty(brain.chargeRushSoundName))
                     {
                         rushSoundRslt = MasterAudio.PlaySound3DFollowTransform(brain.chargeRushSoundName, brain.transform);

@@ -344,7 +344,7 @@ public class AssassinLeaderBrain : EnemyBrain
 
                                     if(spinActionData.playCustomEffect)
                                     {
-                                        CustomActionData.CreateAllActionEffects(gameObject, spinActionData.effectType, ActionEffectData.TriggerTime.Normal, spinActionData.effectTarget, Vector3.zero, Vector3.zero, true);
+                                        CustomActionData.CreateAllActionEffects(gameObject, spinActionData.effectType, ActionEffectData.TriggerTime.Start, spinActionData.effectTarget, Vector3.zero, Vector3.zero, true);
                                     }
                                     
                                     spinHasHitPlayer = true;
@@ -494,7 +494,7 @@ public class AssassinLeaderBrain : EnemyBrain
         if(soldierState == SoldierState.Attack && HasAction("RushAttack") && skidTime >= 0.25f && enemyAnimation.IsPlaying(enemyAnimation.runAnimName))
         {
             skidTime = 0f;
-            NamedActionData.CreateAllActionEffects(gameObject, "rush", ActionEffectData.TriggerTime.Normal, animatedObject, false, Vector3.zero, Vector3.zero, true);
+            NamedActionData.CreateAllActionEffects(gameObject, "rush", ActionEffectData.TriggerTime.Start, animatedObject, false, Vector3.zero, Vector3.zero, true);
         }
 
         if(currentAttackData != null && currentAttackData != lastAttackAction)
@@ -569,7 +569,7 @@ public class AssassinLeaderBrain : EnemyBrain
 
             // Backs off briefly while the targeted hero is knocked down, unless spinning, dazed or
             // mid-attack.
-            if(targetBrain != null && targetBrain.CurrentState != Brain.State.Normal && currentAttackData == null && soldierState != SoldierState.Spinning && soldierState != SoldierState.Dazed && targetBrain.IsKnockedDown)
+            if(targetBrain != null && targetBrain.CurrentState != HeroBrain.ControlState.Normal && currentAttackData == null && soldierState != SoldierState.Spinning && soldierState != SoldierState.Dazed && targetBrain.IsKnockedDown)
             {
                 StopMoving();
                 soldierState = SoldierState.Resting;
@@ -857,7 +857,7 @@ public class AssassinLeaderBrain : EnemyBrain
                 if(!enemyAnimation.IsPlaying(dazeAnimName) && !enemyAnimation.IsPlaying(spinEndAnimName) && !enemyAnimation.IsPlaying(spinEndDazedAnimName) && !enemyAnimation.IsPlaying(damagedFrontAnimName))
                 {
                     // Easy difficulty doubles the daze length.
-                    if(dazeTime >= (GlobalVariables.Difficulty == GameDifficulty.Easy ? dazeDuration * 2f : dazeDuration))
+                    if(dazeTime >= (GlobalVariables.Difficulty == GameOption.Low ? dazeDuration * 2f : dazeDuration))
                     {
                         StopMoving();
                         isRunning = false;
@@ -1199,7 +1199,7 @@ public class AssassinLeaderBrain : EnemyBrain
                     MasterAudio.PlaySound3DAndForget(spinStartSoundName, transform, false, 1f, null, spinActionData.chargeDuration);
                 }
             }
-            else if(GlobalVariables.Difficulty != GameDifficulty.Easy || AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) > 10f)
+            else if(GlobalVariables.Difficulty != GameOption.Low || AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) > 10f)
             {
                 AIBlackboard.Instance.UpdateCooldown(AICooldownType.Pounce);
                 FaceTarget();

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DarkTonic.MasterAudio;
-using BerserkerData;
 
 /// <summary>
 /// Adds a bleeding effect and damage over time to unblocked hits.

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DarkTonic.MasterAudio;
 using UnityEngine;
-using Vectrosity;
 using PathologicalGames;
 
 /// <summary>
@@ -261,7 +260,7 @@ public class BombBarrel : MonoBehaviour {
                         hitDamageZones.Add(damageZone);
                         continue;
                     }
-                    else if ((damageData.damageEffectFlags & DamageEffectFlags.Burn) != DamageEffectFlags.None && damageZone.source.GetComponent<Destructible>() != null) {
+                    else if ((damageData.damageEffectFlags & (int)DamageEffectFlags.Burn) != 0 && damageZone.source.GetComponent<Destructible>() != null) {
                         hitDamageZones.Add(damageZone);
                         continue;
                     }

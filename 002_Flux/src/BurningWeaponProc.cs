@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using DarkTonic.MasterAudio;
-using BerserkerData;
 
 /// <summary>
 /// Adds fire damage over time, a following flame effect and optional fireballs to unblocked hits.

@@ -1,7 +1,5 @@
 using System;
-using Com.LuisPedroFonseca.ProCamera2D;
 using DarkTonic.MasterAudio;
-using InControl;
 using PathologicalGames;
 using Rewired;
 using UnityEngine;

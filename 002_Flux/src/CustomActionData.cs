@@ -6,7 +6,7 @@ using UnityEngine;
 public class CustomActionData : MonoBehaviour {
 
 
-    public enum ActionDataType { Death, Spawn, Jump, Land, Run, DamagedLight, DamagedHeavy, Attack1, Attack2, Attack3, Custom1, Custom2, Custom3, LastActionType };
+    public enum ActionDataType { Death, Spawn, Jump, Land, Run, DamagedLight, DamagedHeavy, Attack1, Attack2, Attack3, Custom1, Custom2, Custom3, PickupDeath, LastActionType };
 
     public ActionDataType actionType;
 

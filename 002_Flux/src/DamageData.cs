@@ -1,4 +1,3 @@
-using Prime31;
 using UnityEngine;
 
 /// <summary>
@@ -43,6 +42,7 @@ public class DamageData
 	public WeaponType weapon = WeaponType.LastWeaponType;
 	public EnemyType enemyType = EnemyType.LastEnemyType;
 	public string sourceAttackTag = string.Empty;
+	public GameObject source;			// the object that dealt the hit, when the sender sets it
 
 	//////////////////////////////////////////////////////////////////////////////////
 	//
@@ -74,13 +74,14 @@ public class DamageData
 		target.weapon = weapon;
 		target.enemyType = enemyType;
 		target.sourceAttackTag = sourceAttackTag;
+		target.source = source;
 	}
 
 
 	//////////////////////////////////////////////////////////////////////////////////
 	//
 	//replace the flags with the given flags
-	public void SetDamageEffectFlags( DamageEffectFlags[] flags )
+	public void SetDamageEffectFlags( params DamageEffectFlags[] flags )
 	{
 		// Clears all earlier flags first; an empty array leaves the mask at zero.
 		damageEffectFlags = 0;
@@ -93,7 +94,7 @@ public class DamageData
 	//////////////////////////////////////////////////////////////////////////////
 	//
 	//set whether an effect flag is set or not
-	public void SetDamageEffectFlag( DamageEffectFlags flag, bool enable )
+	public void SetDamageEffectFlag( DamageEffectFlags flag, bool enable = true )
 	{
 		if ( enable )
 			damageEffectFlags |= (int)flag;

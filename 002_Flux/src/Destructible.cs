@@ -216,7 +216,7 @@ public class Destructible : MonoBehaviour
 		{
 			// Uses chunkPrefabs, loaded in Awake only when the destroyed chunk type is not None.
 			SpawnChunks(6f, 10f, GlobalUtils.GetChunkCount(destroyedChunkType), chunkPrefabs);
-			if (GlobalVariables.environmentDetail != EnvironmentDetail.Low)
+			if (GlobalVariables.environmentDetail != GameOption.Low)
 				if (destroyedChunkType == ChunkType.WoodHeavy || destroyedChunkType == ChunkType.WoodMedium || destroyedChunkType == ChunkType.WoodLight)
 					SpawnChunks(6f, 10f, 8, presistChunkPrefabs);
 		}

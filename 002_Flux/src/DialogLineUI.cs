@@ -116,7 +116,7 @@ public class DialogLineUI : MonoBehaviour
 
         PhraseID phraseId = default(PhraseID);
         // Text that is not a PhraseID name is shown raw with a leading asterisk.
-        if (EnumHelpers<PhraseID>.TryConvert(translatedText, ref phraseId))
+        if (EnumHelpers<PhraseID>.TryConvert(translatedText, out phraseId))
         {
             translatedText = LanguageUtils.GetTranslation(phraseId);
         }

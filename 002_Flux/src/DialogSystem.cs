@@ -542,11 +542,11 @@ public class DialogSystem : SceneManagerResource<DialogSystem> {
 							// A preloaded clip plays at once. Otherwise the voice-over name, with
 							// tokens filled in, is loaded asynchronously.
 							if (_preloadedClips.TryGetValue(targetLine, out clip)) {
-								VoiceOverPlayer.Instance.Play(clip, channel, targetLine.voiceOverVolume, targetLine.duckType == DialogDefinition.AudioDuckType.SFXAndMusic || targetLine.duckType == DialogDefinition.AudioDuckType.MusicOnly,
-															 targetLine.duckType == DialogDefinition.AudioDuckType.SFXAndMusic || targetLine.duckType == DialogDefinition.AudioDuckType.SFXOnly, _currentTarget);
+								VoiceOverPlayer.Instance.Play(clip, channel, targetLine.voiceOverVolume, targetLine.duckType == DialogDefinition.AudioDuckType.Default || targetLine.duckType == DialogDefinition.AudioDuckType.MusicOnly,
+															 targetLine.duckType == DialogDefinition.AudioDuckType.Default || targetLine.duckType == DialogDefinition.AudioDuckType.SFXOnly, _currentTarget);
 							} else {
-								VoiceOverPlayer.Instance.StartCoroutine(VoiceOverPlayer.Instance.PlayAsync(dialogVoiceOver, channel, targetLine.voiceOverVolume, targetLine.duckType == DialogDefinition.AudioDuckType.SFXAndMusic || targetLine.duckType == DialogDefinition.AudioDuckType.MusicOnly,
-																							  targetLine.duckType == DialogDefinition.AudioDuckType.SFXAndMusic || targetLine.duckType == DialogDefinition.AudioDuckType.SFXOnly, _currentTarget));
+								VoiceOverPlayer.Instance.StartCoroutine(VoiceOverPlayer.Instance.PlayAsync(dialogVoiceOver, channel, targetLine.voiceOverVolume, targetLine.duckType == DialogDefinition.AudioDuckType.Default || targetLine.duckType == DialogDefinition.AudioDuckType.MusicOnly,
+																							  targetLine.duckType == DialogDefinition.AudioDuckType.Default || targetLine.duckType == DialogDefinition.AudioDuckType.SFXOnly, _currentTarget));
 							}
 						} else {
 							Debug.LogError("Tring to play voice over \"" + dialogVoiceOver + "\" but there are no free channels");
@@ -639,11 +639,11 @@ public class DialogSystem : SceneManagerResource<DialogSystem> {
 				if (channel != VoiceOverChannelType.LastChannelType) {
 					AudioClip clip = null;
 					if (_preloadedClips.TryGetValue(targetLine, out clip)) {
-						VoiceOverPlayer.Instance.Play(clip, channel, targetLine.voiceOverVolume, targetLine.duckType == DialogDefinition.AudioDuckType.SFXAndMusic || targetLine.duckType == DialogDefinition.AudioDuckType.MusicOnly,
-													  targetLine.duckType == DialogDefinition.AudioDuckType.SFXAndMusic || targetLine.duckType == DialogDefinition.AudioDuckType.SFXOnly, _currentTarget);
+						VoiceOverPlayer.Instance.Play(clip, channel, targetLine.voiceOverVolume, targetLine.duckType == DialogDefinition.AudioDuckType.Default || targetLine.duckType == DialogDefinition.AudioDuckType.MusicOnly,
+													  targetLine.duckType == DialogDefinition.AudioDuckType.Default || targetLine.duckType == DialogDefinition.AudioDuckType.SFXOnly, _currentTarget);
 					} else {
-						VoiceOverPlayer.Instance.StartCoroutine(VoiceOverPlayer.Instance.PlayAsync(dialogVoiceOver, channel, targetLine.voiceOverVolume, targetLine.duckType == DialogDefinition.AudioDuckType.SFXAndMusic || targetLine.duckType == DialogDefinition.AudioDuckType.MusicOnly,
-																						   targetLine.duckType == DialogDefinition.AudioDuckType.SFXAndMusic || targetLine.duckType == DialogDefinition.AudioDuckType.SFXOnly, _currentTarget));
+						VoiceOverPlayer.Instance.StartCoroutine(VoiceOverPlayer.Instance.PlayAsync(dialogVoiceOver, channel, targetLine.voiceOverVolume, targetLine.duckType == DialogDefinition.AudioDuckType.Default || targetLine.duckType == DialogDefinition.AudioDuckType.MusicOnly,
+																						   targetLine.duckType == DialogDefinition.AudioDuckType.Default || targetLine.duckType == DialogDefinition.AudioDuckType.SFXOnly, _currentTarget));
 					}
 				} else {
 					Debug.LogError("Tring to play voice over \"" + dialogVoiceOver + "\" but there are no free channels");

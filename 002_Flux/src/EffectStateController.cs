@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using PathologicalGames;
-using RootMotion.FinalIK;
 
 /// <summary>
 /// Holds one timed state per type; adding a type already present refreshes its cooldown instead of

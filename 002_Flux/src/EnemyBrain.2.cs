@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.AI;
 using Rewired;
 using DarkTonic.MasterAudio;
 using PathologicalGames;
@@ -612,7 +613,7 @@ public partial class EnemyBrain : MonoBehaviour {
 								
 								// The thrown body gets a 0.2 s hit stop. A body that hits a hero
 								// skips it when friendly fire is disabled.
-								if(!isFriendly || GlobalVariables.friendlyFire != FriendlyFireMode.Disabled) {
+								if(!isFriendly || GlobalVariables.friendlyFire != FriendlyFireOption.Off) {
 									pauseTime = Mathf.Max(pauseTime, 0.2f);
 								}
 							}
@@ -658,8 +659,8 @@ public partial class EnemyBrain : MonoBehaviour {
 							effectTarget.rotation = animatedObject.rotation;
 							effectTarget.position = animatedObject.position - Vector3.forward * 0.1f;
 
-							CustomActionData.CreateAllActionEffects(gameObject, CustomActionData.ActionDataType.CustomAction,
-								ActionEffectData.TriggerTime.OnActionBegin, effectTarget, new Vector3(), new Vector3());
+							CustomActionData.CreateAllActionEffects(gameObject, CustomActionData.ActionDataType.Land,
+								ActionEffectData.TriggerTime.Start, effectTarget, new Vector3(), new Vector3());
 
 							MasterAudio.PlaySound3DAtTransformAndForget("Ground_Fall", myTransform);
 
@@ -1032,8 +1033,8 @@ public partial class EnemyBrain : MonoBehaviour {
 						}
 					}
 
-					CustomActionData.CreateAllActionEffects(gameObject, CustomActionData.ActionDataType.CustomAction,
-						ActionEffectData.TriggerTime.OnActionBegin, animatedObject, new Vector3(), new Vector3());
+					CustomActionData.CreateAllActionEffects(gameObject, CustomActionData.ActionDataType.Land,
+						ActionEffectData.TriggerTime.Start, animatedObject, new Vector3(), new Vector3());
 					
 					fallTargetValid = false;
 					fallingVelocity = Vector3.zero;
@@ -1171,8 +1172,8 @@ public partial class EnemyBrain : MonoBehaviour {
 						effectTarget.rotation = animatedObject.rotation;
 						effectTarget.position = animatedObject.position - Vector3.forward * 0.1f;
 						
-						CustomActionData.CreateAllActionEffects(gameObject, CustomActionData.ActionDataType.CustomAction,
-							ActionEffectData.TriggerTime.OnActionBegin, effectTarget, new Vector3(), new Vector3());
+						CustomActionData.CreateAllActionEffects(gameObject, CustomActionData.ActionDataType.Land,
+							ActionEffectData.TriggerTime.Start, effectTarget, new Vector3(), new Vector3());
 							
 						MasterAudio.PlaySound3DAtTransformAndForget("Ground_Fall", myTransform);
 						

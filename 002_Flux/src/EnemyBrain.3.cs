@@ -715,7 +715,7 @@ public partial class EnemyBrain : MonoBehaviour
         get
         {
             // On Easy the cooldown is 1.5 times longer, for example 2s becomes 3s.
-            return (GlobalVariables.Difficulty != GameDifficulty.Easy) ? this.attackCooldown : (this.attackCooldown * 1.5f);
+            return (GlobalVariables.Difficulty != GameOption.Low) ? this.attackCooldown : (this.attackCooldown * 1.5f);
         }
     }
 

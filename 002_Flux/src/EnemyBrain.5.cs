@@ -286,7 +286,7 @@ public partial class EnemyBrain : MonoBehaviour
     public virtual bool NotifyStagger(GameObject source, Vector3 dir)
     {
         // Stagger only takes effect while moving. Returns whether it was applied.
-        if (currentStatus == ActionStatus.Moving)
+        if (currentStatus == ActionStatus.Navigating)
         {
             pauseTime = 0.0f;
 
@@ -394,7 +394,7 @@ public partial class EnemyBrain : MonoBehaviour
             Destroy(toRemove);
         }
 
-        if (hazardType == Hazard.HazardType.Fire)
+        if (hazardType == Hazard.HazardType.Burning)
         {
             SpineColorFlicker colorFlicker = obj.AddComponent<SpineColorFlicker>();
             colorFlicker.spineAnimation = enemyAnimation.GetComponent<SkeletonAnimation>();
@@ -411,7 +411,7 @@ public partial class EnemyBrain : MonoBehaviour
             throwDamage = 0.0f;
         }
 
-        if (hazardType == Hazard.HazardType.Fire && burningObject != null)
+        if (hazardType == Hazard.HazardType.Burning && burningObject != null)
         {
             NamedActionData.CreateAllActionEffects(gameObject, "FlamesStart", ActionEffectData.TriggerTime.Start, centerOfMass == null ? myTransform : centerOfMass.transform, false, default(Vector3), default(Vector3), true);
 

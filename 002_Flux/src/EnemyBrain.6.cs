@@ -110,7 +110,7 @@ public partial class EnemyBrain : MonoBehaviour
             }
 
             ShakeEffect.Shake(animatedObject.gameObject, Vector3.right * 0.3f, 12f, 0.3f, 0f, ShakeEffect.ShakeTarget.Position);
-            NamedActionData.CreateAllActionEffects(gameObject, "block", ActionEffectData.TriggerTime.OnStart, blockEffectTarget == null ? animatedObject : blockEffectTarget, false, new Vector3(), new Vector3());
+            NamedActionData.CreateAllActionEffects(gameObject, "block", ActionEffectData.TriggerTime.Start, blockEffectTarget == null ? animatedObject : blockEffectTarget, false, new Vector3(), new Vector3());
 
             if(source != null)
             {
@@ -526,7 +526,7 @@ public partial class EnemyBrain : MonoBehaviour
                         // Speed mode scales playback with launch height. Otherwise playback is
                         // timed so the animation's max-height moment lands at the apex, half the
                         // tween duration.
-                        if(knockdownData.animType == KnockdownAnimationData.AnimationType.Speed)
+                        if(knockdownData.animType == KnockdownAnimType.Speed)
                         {
                             StartCoroutine(DelayedPlayKnockdownAnimation(knockedDownDelay, animStartTime, (knockdownData.animBaseSpeed + (knockdownData.animSpeedPerHeight * finalKnockupHeight)), knockedDownAnimName));
                         }
@@ -867,7 +867,7 @@ public partial class EnemyBrain : MonoBehaviour
                 float knockedDownDelay = damageData.knockup * knockupDelayPerHeight * (damageData.useKnockupDelay ? 1f : 0f) + tweenDelay;
                 if(playJuggle && !string.IsNullOrEmpty(knockedDownAnimName))
                 {
-                    if(knockdownData.animType == KnockdownAnimationData.AnimationType.Speed)
+                    if(knockdownData.animType == KnockdownAnimType.Speed)
                     {
                         StartCoroutine(DelayedPlayKnockdownAnimation(knockedDownDelay, animStartTime, (knockdownData.animBaseSpeed + (knockdownData.animSpeedPerHeight * upHeight)), knockedDownAnimName));
                     }
@@ -958,7 +958,7 @@ public partial class EnemyBrain : MonoBehaviour
                         float knockedDownDelay = damageData.knockup * knockupDelayPerHeight * (damageData.useKnockupDelay ? 1f : 0f) + tweenDelay;
                         if(!string.IsNullOrEmpty(knockedDownAnimName))
                         {
-                            if(knockdownData.animType == KnockdownAnimationData.AnimationType.Speed)
+                            if(knockdownData.animType == KnockdownAnimType.Speed)
                             {
                                 StartCoroutine(DelayedPlayKnockdownAnimation(knockedDownDelay, animStartTime, (knockdownData.animBaseSpeed + (knockdownData.animSpeedPerHeight * upHeight)), knockedDownAnimName));
                             }
@@ -1135,7 +1135,7 @@ public partial class EnemyBrain : MonoBehaviour
         if(vitals.IsDead && wasAlive)
         {
             // Health drops: 10% on Normal difficulty, 5% otherwise, only on the killing hit.
-            if(UnityEngine.Random.value < (GlobalVariables.Difficulty == GlobalVariables.GameDifficulty.Normal ? 0.10f : 0.05f))
+            if(UnityEngine.Random.value < (GlobalVariables.Difficulty == GameOption.Medium ? 0.10f : 0.05f))
             {
                 GameObject healItem = GlobalVariables.healthChunkPrefabs[UnityEngine.Random.Range(0, GlobalVariables.healthChunkPrefabs.Length)];
                 if(healItem != null)

@@ -8,6 +8,113 @@ using UnityEngine.UI;
 
 public partial class EnemyBrain : MonoBehaviour
 {
+	/// <summary>
+	/// What an enemy is doing with its body; None (also called Normal, Ready and Idle by the
+	/// brains) means it is free to act.
+	/// </summary>
+	public enum ActionStatus
+	{
+		None,
+		Navigating,
+		Tweening,
+		Tweening2,
+		Falling,
+		Floored,
+		Kneeling,
+		Sliding,
+		Leaping,
+		Grappling,
+		GrapplingGround,
+		Executing,
+		Dying,
+		Dead,
+		Normal = None,
+		Ready = None,
+		Idle = None,
+	}
+
+	/// <summary>
+	/// How SelectTarget picks a target.
+	/// </summary>
+	public enum TargetingType
+	{
+		ClosestPlayer,
+		LastDamagingPlayer,
+		PreferAllyOnScreen,
+		PreferAllyAnywhere,
+		ClosestEnemy,
+		ClosestEnemyOnScreen,
+	}
+
+	/// <summary>
+	/// One attack of an enemy, found by name with FindAttackActionData; chargeTime, didAttackEvent
+	/// and inRecovery are set while the attack runs.
+	/// </summary>
+	[Serializable]
+	public class AttackActionData
+	{
+		public string name = string.Empty;
+		public string animName = string.Empty;
+		public float animStartTime;
+		public float attackSpeed = 1f;
+		public float maxAttackDistanceX;
+		public AttackZone attackZone;
+		public GameObject attackEffect;
+		public float damage;
+		public float knockback;
+		public float knockup;
+		public float stun;
+		public float hitStopDuration;
+		public bool shake;
+		public DamageEffectFlags[] damageEffectFlags = new DamageEffectFlags[0];
+		public bool knockdownWhenBlocked;
+		public bool stopMovement;
+		public bool checkCanPounce;
+		public float lungeDelay;
+		public float lungeDuration;
+		public float maxLungeDistance;
+		public bool forceFullLunge;
+		public bool charged;
+		public float chargeDuration;
+		[HideInInspector]
+		public float chargeTime = -1f;
+		[HideInInspector]
+		public bool didAttackEvent;
+		[HideInInspector]
+		public bool inRecovery;
+		public bool playCustomEffect;
+		public CustomActionData.ActionDataType effectType = CustomActionData.ActionDataType.Attack1;
+		public Transform effectTarget;
+		public SpriteEffectAnimation[] swipeAnims = new SpriteEffectAnimation[0];
+		public AudioEffect.AudioEffectType hitAudioEffect = AudioEffect.AudioEffectType.LastAudioEffectType;
+		public string hitSoundGroupName = string.Empty;
+		public string soundEffectGroupName = string.Empty;
+		public string voiceEffectGroupName = string.Empty;
+		public float voiceEffectPlayChance = 1f;
+
+		public bool CanHitFloored
+		{
+			get { return HasFlag(DamageEffectFlags.HitFloored); }
+		}
+
+		public bool IgnoreInvincible
+		{
+			get { return HasFlag(DamageEffectFlags.IgnoreInvincible); }
+		}
+
+		private bool HasFlag(DamageEffectFlags flag)
+		{
+			for (int i = 0; i < damageEffectFlags.Length; i++)
+			{
+				if (damageEffectFlags[i] == flag)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+	}
+
 	public bool breakOnAttack = true;
 
 	[HideInInspector]

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using EZCameraShake;
 using DarkTonic.MasterAudio;
 using UnityEngine.SceneManagement;
 using Steamworks;

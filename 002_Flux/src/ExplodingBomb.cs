@@ -1,5 +1,4 @@
 using UnityEngine;
-using Vectrosity;
 
 /// <summary>
 /// A thrown bomb that, when its projectile hits with no object, plays death effects and breaks into

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Vectrosity;
 
 /// <summary>
 /// A bomb that, on landing, enables its explosion hazard and drops a flame pool spreading away from

@@ -355,7 +355,7 @@ public class Formation : MonoBehaviour {
 			HeroBrain heroBrain = this.target.GetComponent<HeroBrain>();
 			// Any hero state other than Ready, Grappling or Blocking forces a short 0.1 s rest so
 			// the group holds off a recovering hero.
-			if (heroBrain!=null && heroBrain.CurrentState!=HeroBrain.ControlState.Ready && heroBrain.CurrentState!=HeroBrain.ControlState.Grappling && heroBrain.CurrentState!=HeroBrain.ControlState.Blocking) {
+			if (heroBrain!=null && heroBrain.CurrentState!=HeroBrain.ControlState.Normal && heroBrain.CurrentState!=HeroBrain.ControlState.Grappling && heroBrain.CurrentState!=HeroBrain.ControlState.Blocking) {
 				this.soldierState = SoldierState.Resting;
 				this.restTime = 0.1f;
 			}

@@ -218,9 +218,9 @@ public class GameOverPopup : SceneManagerResource<GameOverPopup>
 
         if (LevelController.Instance != null)
         {
-            // Only the main menu exit fades from black; the map load shows the loading screen
-            // right away.
-            SceneManagerResource<LoadingScreen>.Instance.LoadLevel(levelName, showLoadScreen ? LoadingScreen.Style.FadeFromBlack : LoadingScreen.Style.ShowImmediately);
+            // Only the main menu exit shows the loading screen; the map load only fades through
+            // black.
+            SceneManagerResource<LoadingScreen>.Instance.LoadLevel(levelName, showLoadScreen ? LoadingScreen.Style.FadeToLoadScreen : LoadingScreen.Style.OnlyFadeBlack);
         }
     }
 

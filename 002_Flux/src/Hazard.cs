@@ -409,10 +409,10 @@ public class Hazard : MonoBehaviour
                                     if (heroBrain != null || enemyBrain != null)
                                     {
                                         bool firstApplication;
-                                                // Burning hazards apply Burn and all others apply
-                                                // Steal; the burst sounds play only the first time a
+                                                // Burning hazards apply Fire and all others apply
+                                                // Poison; the burst sounds play only the first time a
                                                 // burn is applied.
-                                                DamageOverTime.AddDamageOverTime(damageZone.source.gameObject, overrideSource == null ? gameObject : overrideSource, hazardType == HazardType.Burning ? DamageOverTime.DamageType.Burn : DamageOverTime.DamageType.Steal, damageOverTimeTick, damageOverTimeDuration, damageOverTime, null, out firstApplication);
+                                                DamageOverTime.AddDamageOverTime(damageZone.source.gameObject, overrideSource == null ? gameObject : overrideSource, hazardType == HazardType.Burning ? DamageOverTime.DamageType.Fire : DamageOverTime.DamageType.Poison, damageOverTimeTick, damageOverTimeDuration, damageOverTime, null, out firstApplication);
                                                 if (hazardType == HazardType.Burning && firstApplication)
                                         {
                                             MasterAudio.PlaySound3DAndForget("FlameBurst", damageZone.source);

@@ -54,7 +54,7 @@ public class HazardSpawner : MonoBehaviour
             if (currentTime >= currentInterval)
             {
 				GameObject tar = null;
-                if(targetType == ProjectileSpawner.TargetType.Random)
+                if(targetType == ProjectileSpawner.TargetType.RandomPlayer)
                 {
                     if (AIBlackboard.Instance.Players.Count > 0)
                         tar = AIBlackboard.Instance.Players[UnityEngine.Random.Range(0, AIBlackboard.Instance.Players.Count)];

@@ -1,15 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Asset;
 using DarkTonic.MasterAudio;
 using Spine;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Asset.Database;
 using Rewired;
-using AnimalsCore;
-using TimeUtils = AnimalsCore.TimeUtils;
 using Time = UnityEngine.Time;
 
 public partial class HeroBrain : MonoBehaviour

@@ -59,6 +59,7 @@ public partial class HeroBrain : MonoBehaviour
 		EmergencyCharging,
 		EmergencyAttacking,
 		StrongSlamming,
+		Cutscene,
 	}
 
 	public enum SwingDirection

@@ -247,7 +247,7 @@ public partial class HeroBrain : MonoBehaviour
 
 	public void NotifyInteraction(InteractiveObject interactiveObject)
 	{
-		if (interactiveObject.triggeredInteractionAnimationType == InteractiveObject.InteractionAnimationType.Idle)
+		if (interactiveObject.triggeredInteractionAnimationType == InteractionAnimationType.Idle)
 		{
 			this.heroAnimation.ForceLooped();
 		}
@@ -257,7 +257,7 @@ public partial class HeroBrain : MonoBehaviour
 	{
 		// A tap or hold interaction cancelled while charging with a non-idle charge animation
 		// fades that animation out; any other cancel returns straight to the looped animation.
-		if ((interactiveObject.interactionType == InteractiveObject.InteractionType.Tap || interactiveObject.interactionType == InteractiveObject.InteractionType.Hold) && interactiveObject.CurrentState == InteractiveObject.InteractionState.Charging && interactiveObject.chargingInteractionAnimationType != InteractiveObject.InteractionAnimationType.Idle)
+		if ((interactiveObject.interactionType == InteractiveObject.InteractionType.Tap || interactiveObject.interactionType == InteractiveObject.InteractionType.Hold) && interactiveObject.CurrentState == InteractiveObject.InteractionState.Charging && interactiveObject.chargingInteractionAnimationType != InteractionAnimationType.Idle)
 		{
 			TrackEntry current = this.heroAnimation.spineAnimation.state.GetCurrent(0);
 			if (current != null)
@@ -282,7 +282,7 @@ public partial class HeroBrain : MonoBehaviour
 			// factor of 2 give a 0.5 second stun.
 			if (this.interactionAnimations[i].animationType == animationType && !this.interactionAnimations[i].chargeUp)
 			{
-				InteractionAnim interactionAnim = this.interactionAnimations[i];
+				InteractionAnimation interactionAnim = this.interactionAnimations[i];
 				Spine.Animation animation = this.heroAnimation.spineAnimation.Skeleton.Data.FindAnimation(interactionAnim.animName);
 				if (animation != null)
 				{

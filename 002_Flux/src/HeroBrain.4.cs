@@ -3,7 +3,6 @@ using Rewired;
 using UnityEngine;
 using UnityEngine.UI;
 using Spine;
-using ProBuilder2.MeshOperations;
 using DarkTonic.MasterAudio;
 using Event = Spine.Event;
 
@@ -76,18 +75,18 @@ public partial class HeroBrain : MonoBehaviour {
 				effectTarget.rotation = animatedObject.rotation;
 				// Effects spawn 0.1 toward the camera so they draw in front of the hero.
 				effectTarget.position = animatedObject.position - Vector3.forward * 0.1f;
-				CustomActionData.CreateAllActionEffects(base.gameObject, CustomActionData.ActionDataType.RunDust, ActionEffectData.TriggerTime.Immediate, effectTarget, new Vector3(), new Vector3(), true);
+				CustomActionData.CreateAllActionEffects(base.gameObject, CustomActionData.ActionDataType.Run, ActionEffectData.TriggerTime.Start, effectTarget, new Vector3(), new Vector3(), true);
 			}
 			
 		} else if (arg == "dustjump") {
 			effectTarget.rotation = animatedObject.rotation;
 			effectTarget.position = animatedObject.position - Vector3.forward * 0.1f;
-			CustomActionData.CreateAllActionEffects(base.gameObject, CustomActionData.ActionDataType.JumpDust, ActionEffectData.TriggerTime.Immediate, effectTarget, new Vector3(), new Vector3(), true);
+			CustomActionData.CreateAllActionEffects(base.gameObject, CustomActionData.ActionDataType.Jump, ActionEffectData.TriggerTime.Start, effectTarget, new Vector3(), new Vector3(), true);
 			
 		} else if (arg == "dustland") {
 			effectTarget.rotation = animatedObject.rotation;
 			effectTarget.position = animatedObject.position - Vector3.forward * 0.1f;
-			CustomActionData.CreateAllActionEffects(base.gameObject, CustomActionData.ActionDataType.LandDust, ActionEffectData.TriggerTime.Immediate, effectTarget, new Vector3(), new Vector3(), true);
+			CustomActionData.CreateAllActionEffects(base.gameObject, CustomActionData.ActionDataType.Land, ActionEffectData.TriggerTime.Start, effectTarget, new Vector3(), new Vector3(), true);
 			
 		} else if (arg == "resetspeed") {
 			// used for getting up with adjustible speed
@@ -124,7 +123,7 @@ public partial class HeroBrain : MonoBehaviour {
 			
 		} else if (arg == "attackeffect") {
 			if (playerCharacterType == PlayerCharacter.Guinevere && heroAnimation.IsPlaying(dashBashAnimName) && characterController.State == CharacterState.RUNNING) {
-				NamedActionData.CreateAllActionEffects(base.gameObject, "charge_puff", ActionEffectData.TriggerTime.Immediate, animatedObject, false, new Vector3(), new Vector3(), true);
+				NamedActionData.CreateAllActionEffects(base.gameObject, "charge_puff", ActionEffectData.TriggerTime.Start, animatedObject, false, new Vector3(), new Vector3(), true);
 			}
 			
 		} else if (arg == "heavyweapon_startswing") {
@@ -330,7 +329,7 @@ public partial class HeroBrain : MonoBehaviour {
 		} else if (arg == "heavyweapon_charge") {
 			if (heldWeapon != null && heldWeapon.chargeUp) {
 				if (heldWeapon.chargeEffectTarget != null && !string.IsNullOrEmpty(heldWeapon.chargeEffectName)) {
-					NamedActionData.CreateAllActionEffects(heldWeapon.gameObject, heldWeapon.chargeEffectName, ActionEffectData.TriggerTime.Immediate, heldWeapon.chargeEffectTarget, false, new Vector3(), new Vector3(), true);
+					NamedActionData.CreateAllActionEffects(heldWeapon.gameObject, heldWeapon.chargeEffectName, ActionEffectData.TriggerTime.Start, heldWeapon.chargeEffectTarget, false, new Vector3(), new Vector3(), true);
 				}
 				if (!string.IsNullOrEmpty(heldWeapon.chargeSoundName)) {
 					MasterAudio.PlaySound3DAndForget(heldWeapon.chargeSoundName, this.transform);
@@ -454,7 +453,7 @@ public partial class HeroBrain : MonoBehaviour {
 				// Effects are skipped when there are no names or no target.
 				if (effectNames.Length > 0 && effectTarget != null) {
 					for (int i = 0; i < effectNames.Length; i++) {
-						NamedActionData.CreateAllActionEffects(base.gameObject, effectNames[i], ActionEffectData.TriggerTime.Immediate, effectTarget, false, new Vector3(), new Vector3(), true);
+						NamedActionData.CreateAllActionEffects(base.gameObject, effectNames[i], ActionEffectData.TriggerTime.Start, effectTarget, false, new Vector3(), new Vector3(), true);
 					}
 				}
 			}
@@ -462,7 +461,7 @@ public partial class HeroBrain : MonoBehaviour {
 			if (currentFinisher != null && currentFinisher.currentTarget != null) {
 				Transform effectTarget = currentFinisher.bloodEffectTarget;
 				// Optional extra bloody death effect
-				NamedActionData.CreateAllActionEffects(base.gameObject, "execution_blood2", ActionEffectData.TriggerTime.Immediate, effectTarget, false, new Vector3(), new Vector3(), true);
+				NamedActionData.CreateAllActionEffects(base.gameObject, "execution_blood2", ActionEffectData.TriggerTime.Start, effectTarget, false, new Vector3(), new Vector3(), true);
 			}
 		} else if (arg == "execute_shake" || name == "ExecuteShake") {
 			if (currentFinisher != null && currentFinisher.currentTarget != null) {
@@ -640,7 +639,7 @@ public partial class HeroBrain : MonoBehaviour {
 				
 				// Create effects
 				for (int i = 0; i < currentAction.effectNames.Length; i++) {
-					NamedActionData.CreateAllActionEffects(base.gameObject, currentAction.effectNames[i], ActionEffectData.TriggerTime.Immediate, currentAction.effectTarget, false, new Vector3(), new Vector3(), true);
+					NamedActionData.CreateAllActionEffects(base.gameObject, currentAction.effectNames[i], ActionEffectData.TriggerTime.Start, currentAction.effectTarget, false, new Vector3(), new Vector3(), true);
 				}
 				
 				// Create sounds

@@ -535,7 +535,7 @@ public partial class HeroBrain : MonoBehaviour {
 		// Any running flicker is removed first, so a new hit never stacks a second flicker. A
 		// non-fire hazard just clears it.
 		if(flicker != null) Destroy(flicker);
-		if(hazardType == Hazard.HazardType.Fire) {
+		if(hazardType == Hazard.HazardType.Burning) {
 			SpineColorFlicker colorFlicker = heroSpineObj.AddComponent<SpineColorFlicker>();
 			colorFlicker.spineAnimation = heroAnimation.GetComponent<SkeletonAnimation>();
 			colorFlicker.flickerMode = SpineColorFlicker.FlickerMode.Color;
@@ -549,8 +549,8 @@ public partial class HeroBrain : MonoBehaviour {
 		
 		// The burn visuals start on every fire hit. The shake is added only when the hero is free
 		// and not already playing a damaged animation, so it doesn't fight those motions.
-		if(hazardType == Hazard.HazardType.Fire && burningObject != null) {
-			if(controlState == ControlState.None &&
+		if(hazardType == Hazard.HazardType.Burning && burningObject != null) {
+			if(controlState == ControlState.Normal &&
 			   !heroAnimation.IsPlaying(damagedFrontAnimName) &&
 			   !heroAnimation.IsPlaying(damagedBackAnimName)) {
 				ShakeEffect.Shake(animatedObject.gameObject, Vector3.right * 0.3f, 15f, 0.25f, 0f, ShakeEffect.ShakeTarget.Position);

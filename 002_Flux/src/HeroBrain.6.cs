@@ -343,7 +343,7 @@ public partial class HeroBrain : MonoBehaviour
                    	    	// The Max then Min order means hit-stop is at least the hit's own
                    	    	// duration but never above 0.05 seconds.
                    	    	pauseTime = Mathf.Min(0.05f, pauseTime);
-	                        NamedActionData.CreateAllActionEffects(this.gameObject, "block_broken", ActionEffectData.TriggerTime.OnPerformAction, transform, false, new Vector3(), new Vector3(), true);
+	                        NamedActionData.CreateAllActionEffects(this.gameObject, "block_broken", ActionEffectData.TriggerTime.Start, transform, false, new Vector3(), new Vector3(), true);
 	                        if (!string.IsNullOrEmpty(blockBrokenSoundName))
 	                        {
 	                            MasterAudio.PlaySound3DAndForget(blockBrokenSoundName, transform);
@@ -406,7 +406,7 @@ public partial class HeroBrain : MonoBehaviour
                 	
                 	if (!string.IsNullOrEmpty(perfectBlockEffectName))
                 	{
-                		NamedActionData.CreateAllActionEffects(this.gameObject, perfectBlockEffectName, ActionEffectData.TriggerTime.OnPerformAction, animatedObject, false, new Vector3(), new Vector3(), true);
+                		NamedActionData.CreateAllActionEffects(this.gameObject, perfectBlockEffectName, ActionEffectData.TriggerTime.Start, animatedObject, false, new Vector3(), new Vector3(), true);
                 	}
 
 					AchievementManager instance = AchievementManager.GetInstance(userProfile);

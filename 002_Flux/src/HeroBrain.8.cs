@@ -737,12 +737,12 @@ public partial class HeroBrain : MonoBehaviour
                             {
                                 if (UnityEngine.Random.value < 0.5f)
                                 {
-                                    CustomActionData.CreateAllActionEffects(source, CustomActionData.ActionDataType.PlayerHit, 0, effectTarget);
+                                    CustomActionData.CreateAllActionEffects(source, CustomActionData.ActionDataType.DamagedLight, 0, effectTarget);
                                 }
                             }
                             else
                             {
-                                CustomActionData.CreateAllActionEffects(source, CustomActionData.ActionDataType.PlayerHeavyHit, 0, effectTarget);
+                                CustomActionData.CreateAllActionEffects(source, CustomActionData.ActionDataType.DamagedHeavy, 0, effectTarget);
                             }
 
 
@@ -966,7 +966,7 @@ public partial class HeroBrain : MonoBehaviour
                                     }
                                 }
 
-                                if (enemyBrain != null && enemyBrain.canStagger && enemyBrain.CurrentStatus == EnemyBrain.Status.Normal)
+                                if (enemyBrain != null && enemyBrain.canStagger && enemyBrain.CurrentStatus == EnemyBrain.ActionStatus.Normal)
                                 {
                                     float dirVal = enemyBrain.transform.position.x > transform.position.x ? 1.0f : -1.0f;
 

@@ -312,7 +312,7 @@ public partial class HeroBrain : MonoBehaviour
 			zero = component2.heldOffset;
 			// Heavy and Lunge weapons use their own offset sets; any other attack type falls back
 			// to the one handed offsets.
-			if (component2.attackType == Weapon.AttackType.HeavyWeapon)
+			if (component2.attackType == Weapon.AttackType.Heavy)
 			{
 				zero += heavyWeaponOffsets.heldOffset;
 				return zero;
@@ -339,7 +339,7 @@ public partial class HeroBrain : MonoBehaviour
 		{
 			Weapon component2 = go.GetComponent<Weapon>();
 			zero = Vector3.zero;
-			if (component2.attackType == Weapon.AttackType.HeavyWeapon)
+			if (component2.attackType == Weapon.AttackType.Heavy)
 			{
 				zero += heavyWeaponOffsets.heldRotation;
 			}
@@ -360,7 +360,7 @@ public partial class HeroBrain : MonoBehaviour
 	private Vector3 GetHolsterOffset(Weapon weapon)
 	{
 		Vector3 vector = weapon.holsterOffset;
-		if (weapon.attackType == Weapon.AttackType.HeavyWeapon)
+		if (weapon.attackType == Weapon.AttackType.Heavy)
 		{
 			return vector + heavyWeaponOffsets.holsterOffset;
 		}
@@ -374,7 +374,7 @@ public partial class HeroBrain : MonoBehaviour
 	private Vector3 GetHolsterRotation(Weapon weapon)
 	{
 		Vector3 zero = Vector3.zero;
-		if (weapon.attackType == Weapon.AttackType.HeavyWeapon)
+		if (weapon.attackType == Weapon.AttackType.Heavy)
 		{
 			return zero + heavyWeaponOffsets.holsterRotation;
 		}
@@ -388,7 +388,7 @@ public partial class HeroBrain : MonoBehaviour
 	private Vector3 GetHolsterScale(Weapon weapon)
 	{
 		Vector3 holsterScale = weapon.holsterScale;
-		if (weapon.attackType == Weapon.AttackType.HeavyWeapon)
+		if (weapon.attackType == Weapon.AttackType.Heavy)
 		{
 			return Vector3.Scale(holsterScale, heavyWeaponOffsets.holsterScale);
 		}
@@ -407,7 +407,7 @@ public partial class HeroBrain : MonoBehaviour
 		{
 			return oneHandedWeaponOffsets.heldScale;
 		}
-		if (weapon.attackType == Weapon.AttackType.HeavyWeapon)
+		if (weapon.attackType == Weapon.AttackType.Heavy)
 		{
 			return heavyWeaponOffsets.heldScale;
 		}
@@ -420,7 +420,7 @@ public partial class HeroBrain : MonoBehaviour
 
 	private string GetWeaponAttackAnimation(Weapon weapon)
 	{
-		if (weapon.attackType == Weapon.AttackType.HeavyWeapon)
+		if (weapon.attackType == Weapon.AttackType.Heavy)
 		{
 			return (!weapon.useAltAttackAnim) ? heavyWeaponAttackAnimName : heavyWeaponSlamAttackAnimName;
 		}

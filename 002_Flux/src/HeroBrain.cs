@@ -391,12 +391,6 @@ public partial class HeroBrain : MonoBehaviour {
     private AttackSuccessCache[] attackSuccessCache = new AttackSuccessCache[4];
     private Collider[] groundGrappleCheckColliders = new Collider[4];
     private GroundGrappleCache[] groundGrappleCache = new GroundGrappleCache[4];
-    
-    public Vitals Vitals {
-        get {
-            return vitals;
-        }
-    }
 
     public event System.Action<string> OnAttack;
 
@@ -482,7 +476,7 @@ public partial class HeroBrain : MonoBehaviour {
         // On Easy, maximum health is doubled and the hero starts at full health; for example, 100
         // becomes 200 with Health also set to 200. Because this runs in Awake, it applies once per
         // instance.
-        if (GlobalVariables.Difficulty == DifficultyMode.Easy) {
+        if (GlobalVariables.Difficulty == GameOption.Low) {
             vitals.maxHealth *= 2f;
             vitals.Health = vitals.maxHealth;
         }
@@ -610,7 +604,7 @@ public partial class HeroBrain : MonoBehaviour {
         if (GlobalVariables.Instance.IsShowingCutscene || placeInWorld) {
             this.myTransform.position = moveTarget;
             LookAt(lookAtTarget);
-            currentState = CharacterState.Idle;
+            currentState = CharacterState.IDLE;
             heroAnimation.Play("Idle", true);
             AlignShadowPlane();
         } else if (GlobalVariables.Instance.isSferrinTraining) {
@@ -618,13 +612,13 @@ public partial class HeroBrain : MonoBehaviour {
             // either is missing, Find returns null and the following access throws.
             this.transform.position = GameObject.Find("PlayerStart01").transform.position;
             LookAt(GameObject.Find("PlayerStart02").transform.position);
-            currentState = CharacterState.Idle;
+            currentState = CharacterState.IDLE;
             heroAnimation.Play("Idle", true);
             AlignShadowPlane();
         } else {
             this.transform.position = moveTarget;
             LookAt(lookAtTarget);
-            currentState = CharacterState.Idle;
+            currentState = CharacterState.IDLE;
             heroAnimation.Play("Idle", true);
             AlignShadowPlane();
             // Idle is played and the state set again after one frame, so the idle pose holds even
@@ -632,7 +626,7 @@ public partial class HeroBrain : MonoBehaviour {
             yield return null;
 
             heroAnimation.Play("Idle", true);
-            currentState = CharacterState.Idle;
+            currentState = CharacterState.IDLE;
             // The hero is left at the move target but given a forced move target too. After the
             // short wait it is switched to Cutscene control and Machine state and plays IntroWalk.
             forceMoveTarget = moveTarget;

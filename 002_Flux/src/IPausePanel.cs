@@ -480,3 +480,12 @@ public class SubMenuOptionsSound : MainMenuSubMenu, IPausePanel {
     base.OnShowTransitionComplete();
   }
 }
+
+/// <summary>
+/// A panel the pause menu shows and hides; CanHide lets a panel refuse to close.
+/// </summary>
+public interface IPausePanel {
+  bool CanHide();
+  void ShowPanel();
+  void HidePanel();
+}

@@ -305,7 +305,7 @@ public class Indestructible : MonoBehaviour
 		// Effects face left when the hit force points left.
 		effectTarget.rotation = (damageData.force.x < 0f ? Quaternion.Euler(0f, 180f, 0f) : Quaternion.identity) * transform.rotation;
 
-		CustomActionData.CreateAllActionEffects(gameObject, CustomActionData.ActionDataType.CustomActionData, ActionEffectData.TriggerTime.Start, effectTarget,
+		CustomActionData.CreateAllActionEffects(gameObject, CustomActionData.ActionDataType.DamagedLight, ActionEffectData.TriggerTime.Start, effectTarget,
 												new Vector3(), new Vector3(), true);
 
 		// Shake
@@ -314,7 +314,7 @@ public class Indestructible : MonoBehaviour
 			Vector3 shakeDirection = transform.position.x > source.transform.position.x ? Vector3.right : -Vector3.right;
 			shakeDirection.Normalize();
 
-			ShakeEffect.Shake(shakeTarget.gameObject, shakeRotation ? Vector3.forward * shakeStrength : shakeDirection * shakeStrength, shakeSpeed, shakeDuration, 0f, shakeRotation ? ShakeEffect.ShakeTarget.Angle : ShakeEffect.ShakeTarget.Position);
+			ShakeEffect.Shake(shakeTarget.gameObject, shakeRotation ? Vector3.forward * shakeStrength : shakeDirection * shakeStrength, shakeSpeed, shakeDuration, 0f, shakeRotation ? ShakeEffect.ShakeTarget.Rotation : ShakeEffect.ShakeTarget.Position);
 		}
 
 		// Flash

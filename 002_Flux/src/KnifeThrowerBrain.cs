@@ -278,7 +278,7 @@ public class KnifeThrowerBrain : EnemyBrain
                     else
                     {
                         // If we're not busy, throw a knife!
-                        if (restTime <= 0f && throwTime >= knifeThrowCooldown && AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Shoot) > (GlobalVariables.Difficulty == DifficultyType.Easy ? 5f : 0f))
+                        if (restTime <= 0f && throwTime >= knifeThrowCooldown && AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Shoot) > (GlobalVariables.Difficulty == GameOption.Low ? 5f : 0f))
                         {
                             AIBlackboard.Instance.UpdateCooldown(AICooldownType.Shoot);
                             currentActions.Add(new ThrowAction(this, MaxAttackDistanceX * 1.5f, 0.1f));
@@ -411,7 +411,7 @@ public class KnifeThrowerBrain : EnemyBrain
             base.OnDamaged(source, damageData);
 
         // If they interrupted us or we're not busy, go back to normal!
-        if (source != gameObject && currentStatus != ActionStatus.Busy)
+        if (source != gameObject && currentStatus != ActionStatus.None)
         {
             soldierState = SoldierState.Resting;
             restTime = Random.Range(restMinCountdown, restMaxCountdown);

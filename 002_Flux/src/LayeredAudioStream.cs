@@ -442,7 +442,7 @@ public class LayeredAudioStream : MonoBehaviour
 			bool flag = false;
 			// In Time mode the switch happens once any intro source passes introTransitionTime. In
 			// the other mode it waits until every intro source has finished.
-			if (audioObject.introTransitionMode == LayeredAudioObject.TransitionMode.Time)
+			if (audioObject.introTransitionMode == LayeredAudioObject.IntroTransitionMode.FixedTime)
 			{
 				int i;
 				for (i = 0; i < audioObject.introLayers.Length; i++)

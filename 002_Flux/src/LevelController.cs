@@ -950,7 +950,7 @@ public class LevelController : MonoBehaviour
             InputSensor sensor = InputManager.Instance.GetSensor(0);
             if (sensor != null)
             {
-                ModelessPopup.Instance.QueueMessage((sensor.LastInput == InputDeviceType.KeyboardAndMouse ? "Keyboard and mouse" : "Gamepad") + " control scheme loaded for Player 1", string.Empty);
+                ModelessPopup.Instance.QueueMessage((sensor.LastInput == InputManager.InputType.Keyboard ? "Keyboard and mouse" : "Gamepad") + " control scheme loaded for Player 1", string.Empty);
             }
 
             GlobalVariables.hasEngaged = true;

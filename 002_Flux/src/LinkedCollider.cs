@@ -1,5 +1,4 @@
 using UnityEngine;
-using WaterfallUtility;
 using DarkTonic.MasterAudio;
 
 [RequireComponent(typeof(Collider))]

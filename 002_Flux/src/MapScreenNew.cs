@@ -882,12 +882,12 @@ public class MapScreenNew : MonoBehaviour
                 this.previewPromptParent.gameObject.SetActive(false);
             }
             Vector2 a = Vector2.zero;
-            if (SingletonResource<InputManager>.Instance.GetSensor(InputManager.InputType.Navigation).GamepadNum >= 0)
+            if (SingletonResource<InputManager>.Instance.GetSensor(0).GamepadNum >= 0)
             {
-                float actionAxis = SingletonResource<InputManager>.Instance.GetSensor(InputManager.InputType.Navigation).GetActionAxis(InputManager.ActionType.Left, false);
-                float actionAxis2 = SingletonResource<InputManager>.Instance.GetSensor(InputManager.InputType.Navigation).GetActionAxis(InputManager.ActionType.Right, false);
-                float actionAxis3 = SingletonResource<InputManager>.Instance.GetSensor(InputManager.InputType.Navigation).GetActionAxis(InputManager.ActionType.Up, false);
-                float actionAxis4 = SingletonResource<InputManager>.Instance.GetSensor(InputManager.InputType.Navigation).GetActionAxis(InputManager.ActionType.Down, false);
+                float actionAxis = SingletonResource<InputManager>.Instance.GetSensor(0).GetActionAxis(InputManager.ActionType.Left, false);
+                float actionAxis2 = SingletonResource<InputManager>.Instance.GetSensor(0).GetActionAxis(InputManager.ActionType.Right, false);
+                float actionAxis3 = SingletonResource<InputManager>.Instance.GetSensor(0).GetActionAxis(InputManager.ActionType.Up, false);
+                float actionAxis4 = SingletonResource<InputManager>.Instance.GetSensor(0).GetActionAxis(InputManager.ActionType.Down, false);
                 // On each axis the stronger of the two opposing inputs wins. X is negated because
                 // moving the scroll position the other way pans the view toward the pressed
                 // direction.
@@ -1009,7 +1009,7 @@ public class MapScreenNew : MonoBehaviour
             {
                 this.selectReticule.gameObject.SetActive(false);
             }
-            if (SingletonResource<InputManager>.Instance.GetSensor(InputManager.InputType.Mouse_Keyboard).GetActionThisFrame(InputManager.ActionType.Cancel, false) || SingletonResource<InputManager>.Instance.GetNonCollidingKeyDown(KeyCode.Escape, 0, InputManager.ActionType.Menu))
+            if (SingletonResource<InputManager>.Instance.GetSensor(0).GetActionThisFrame(InputManager.ActionType.Cancel, false) || SingletonResource<InputManager>.Instance.GetNonCollidingKeyDown(KeyCode.Escape, 0, InputManager.ActionType.Menu))
             {
                 if (this.backButton != null)
                 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BitFab.KuiperSystem;
 using UnityEngine.UI;
 
 /// <summary>

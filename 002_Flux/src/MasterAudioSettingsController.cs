@@ -16,7 +16,7 @@ public class MasterAudioSettingsController : MonoBehaviour
 		yield return null;
 		if (LevelController.Instance != null)
 		{
-			while (LevelController.Instance.CurrentState == LevelController.State.None || LevelController.Instance.CurrentState == LevelController.State.Loading)
+			while (LevelController.Instance.CurrentState == LevelController.State.Initializing || LevelController.Instance.CurrentState == LevelController.State.Loading)
 			{
 				yield return null;
 			}

@@ -108,7 +108,7 @@ public class NoteManager
                 //We are reading from a text file
                 note.description = string.Empty;
             }
-            else if(EnumHelpers<PhraseID>.TryConvert(key, ref phraseID))
+            else if(EnumHelpers<PhraseID>.TryConvert(key, out phraseID))
             {
                 note.description = LanguageUtils.GetTranslation(phraseID);
             }
@@ -122,7 +122,7 @@ public class NoteManager
             key = (string)subNode["Title"];
             // phraseID still holds the last converted value, so TryConvert is relied on to
             // overwrite it or return false.
-            if(EnumHelpers<PhraseID>.TryConvert(key, ref phraseID))
+            if(EnumHelpers<PhraseID>.TryConvert(key, out phraseID))
             {
                 note.title = LanguageUtils.GetTranslation(phraseID);
             }
@@ -134,7 +134,7 @@ public class NoteManager
             if(subNode.ContainsKey("LockedSubtitle"))
             {
                 key = (string)subNode["LockedSubtitle"];
-                if(EnumHelpers<PhraseID>.TryConvert(key, ref phraseID))
+                if(EnumHelpers<PhraseID>.TryConvert(key, out phraseID))
                 {
                     note.lockedSubtitle = LanguageUtils.GetTranslation(phraseID);
                 }
@@ -147,7 +147,7 @@ public class NoteManager
             if(subNode.ContainsKey("UnlockedSubtitle"))
             {
                 key = (string)subNode["UnlockedSubtitle"];
-                if(EnumHelpers<PhraseID>.TryConvert(key, ref phraseID))
+                if(EnumHelpers<PhraseID>.TryConvert(key, out phraseID))
                 {
                     note.unlockedSubTitle = LanguageUtils.GetTranslation(phraseID);
                 }
@@ -168,7 +168,7 @@ public class NoteManager
             
             string noteTypeStr = (string)subNode["Type"];          
             // An unknown type is logged and falls back to Tablet so the note still loads.
-            if(EnumHelpers<NoteType>.TryConvert(noteTypeStr, ref note.noteType))
+            if(EnumHelpers<NoteType>.TryConvert(noteTypeStr, out note.noteType))
             {
             }
             else

@@ -701,7 +701,7 @@ public class PauseMenu : SceneManagerAssetBundle<PauseMenu>
    {
 		if (particlesParent != null)
 		{
-			if (GlobalVariables.environmentDetail == EnvironmentDetail.Off)
+			if (GlobalVariables.environmentDetail == GameOption.Off)
 			{
 				if (particlesParent.gameObject.activeSelf == true)
 				{

@@ -233,7 +233,7 @@ public class Pickup : MonoBehaviour
 			}
 			case PickupType.MiniHealth:
 				// Easy difficulty restores 50 health; the rest restore 25.
-				vitals.Health += (float)((GlobalVariables.Difficulty != Difficulty.Easy) ? 25 : 50);
+				vitals.Health += (float)((GlobalVariables.Difficulty != GameOption.Low) ? 25 : 50);
 				break;
 			case PickupType.MiniRage:
 			{

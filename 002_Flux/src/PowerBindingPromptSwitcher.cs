@@ -15,7 +15,7 @@ public class PowerBindingPromptSwitcher : MonoBehaviour
 			// Reads sensor 0 unless the ActionImage forces a specific sensor.
 			InputSensor.PowerAttackBinding currentPowerAttackBinding = SingletonResource<InputManager>.Instance.GetSensor((!this.ap.forceSensorNum) ? 0 : this.ap.forcedSensor).CurrentPowerAttackBinding;
 			// Any other binding leaves the action as set in the inspector.
-			if (currentPowerAttackBinding == InputSensor.PowerAttackBinding.AttackAndPower)
+			if (currentPowerAttackBinding == InputSensor.PowerAttackBinding.AttackAndJump)
 			{
 				this.ap.action = InputManager.ActionType.Jump;
 			}

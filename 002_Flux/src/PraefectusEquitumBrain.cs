@@ -806,7 +806,7 @@ public class PraefectusEquitumBrain : EnemyBrain
 		else if(arg == "walljumpstage1")
 		{
 			isWallSlamming = true;
-			CustomActionData.CreateAllActionEffects(gameObject, CustomActionData.ActionDataType.Attack, ActionEffectData.TriggerTime.Start, transform, new Vector3());
+			CustomActionData.CreateAllActionEffects(gameObject, CustomActionData.ActionDataType.Attack1, ActionEffectData.TriggerTime.Start, transform, new Vector3());
 		}
 		else if(arg == "walljumpstage2")
 		{

@@ -88,7 +88,7 @@ public class PraefectusLungeAction : QueuedAction
     public override void Tick(float deltaTime)
     {
         // Any status other than Default (for example a stun) ends the action at once.
-        if (this.actionData == null || this.brain.CurrentStatus != EnemyBrain.BrainStatus.Default)
+        if (this.actionData == null || this.brain.CurrentStatus != EnemyBrain.ActionStatus.None)
         {
             complete = true;
             return;

@@ -1,4 +1,3 @@
-using Brawler2D;
 using DarkTonic.MasterAudio;
 using Spine;
 using System;
@@ -426,9 +425,9 @@ public class PrimusPilusBrain : EnemyBrain
 			gameObject.transform.parent = base.transform;
 			DamageData damageData = new DamageData();
 			damageData.baseDamage = 10000f;
-			damageData.SetDamageEffectFlag(DamageEffectFlags.IgnoreBlock, value: true);
-			damageData.SetDamageEffectFlag(DamageEffectFlags.Knockdown, value: true);
-			damageData.SetDamageEffectFlag(DamageEffectFlags.HitFloored, value: true);
+			damageData.SetDamageEffectFlag(DamageEffectFlags.IgnoreBlock, true);
+			damageData.SetDamageEffectFlag(DamageEffectFlags.Knockdown, true);
+			damageData.SetDamageEffectFlag(DamageEffectFlags.HitFloored, true);
 			damageData.knockup = 1.8f;
 			for (int num8 = 0; num8 < spawned.Count; num8++)
 			{
@@ -477,7 +476,7 @@ public class PrimusPilusBrain : EnemyBrain
 		HeroBrain cachedTargetHeroBrain = CachedTargetHeroBrain;
 		// Targets that attack from the air, close by (within 2.5x the x range and 2x the z range),
 		// may trigger a block. States that already own the body are excluded.
-		if (cachedTargetHeroBrain != null && cachedTargetHeroBrain.CurrentState == HeroBrain.State.Attacking && num < (float)MaxAttackDistanceX * 2.5f && num2 < maxAttackDistanceZ * 2f && soldierState != SoldierState.Blocking && soldierState != SoldierState.Staggering && soldierState != SoldierState.Countering && soldierState != SoldierState.SwordFreeing && soldierState != SoldierState.SwordStuck && (cachedTargetHeroBrain.characterController.State == CharacterState.AIRBORNE || cachedTargetHeroBrain.characterController.State == CharacterState.JUMPING))
+		if (cachedTargetHeroBrain != null && cachedTargetHeroBrain.CurrentState == HeroBrain.ControlState.Normal && num < (float)MaxAttackDistanceX * 2.5f && num2 < maxAttackDistanceZ * 2f && soldierState != SoldierState.Blocking && soldierState != SoldierState.Staggering && soldierState != SoldierState.Countering && soldierState != SoldierState.SwordFreeing && soldierState != SoldierState.SwordStuck && (cachedTargetHeroBrain.characterController.State == CharacterState.AIRBORNE || cachedTargetHeroBrain.characterController.State == CharacterState.JUMPING))
 		{
 			// Checks are at least 0.5 s apart. Each check resets the timer, so repeated air
 			// attacks inside that window never start a block.

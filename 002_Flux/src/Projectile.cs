@@ -713,8 +713,8 @@ public class Projectile : MonoBehaviour {
 						damageData.hitStopDuration = this.hitStopDuration;
 						damageData.SetDamageEffectFlags(this.damageEffectFlags);
 						// Ranged and Sticky are always added on top of the configured flags.
-						damageData.damageEffectFlags |= (uint) DamageEffectFlags.Ranged;
-						damageData.damageEffectFlags |= (uint) DamageEffectFlags.Sticky;
+						damageData.damageEffectFlags |= (int) DamageEffectFlags.Ranged;
+						damageData.damageEffectFlags |= (int) DamageEffectFlags.Sticky;
 						damageData.sourceAttackTag = "projectile";
 						damageData.weapon = WeaponType.Projectile;
 						hitDamageZone.NotifyDamage(source == null ? null : source.gameObject, damageData, false);

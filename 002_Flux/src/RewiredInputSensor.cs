@@ -77,14 +77,14 @@ public class RewiredInputSensor : InputSensor
 		// must match the Rewired action name.
 		if (actionNames == null || actionNames.Length == 0)
 		{
-			actionNames = new string[(int)InputManager.ActionType.Count];
-			for (int i = 0; i < (int)InputManager.ActionType.Count; ++i)
+			actionNames = new string[(int)InputManager.ActionType.LastAction];
+			for (int i = 0; i < (int)InputManager.ActionType.LastAction; ++i)
 			{
 				actionNames[i] = ((InputManager.ActionType)i).ToString();
 			}
 		}
 
-		for (int i = 0; i < (int)InputManager.ActionType.Count; ++i)
+		for (int i = 0; i < (int)InputManager.ActionType.LastAction; ++i)
 		{
 			// Fresh empty mappings stand in for the per-action slots, because Rewired resolves the
 			// real bindings itself.

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 public class RomanArcherBrain : EnemyBrain
 {
 	public enum SoldierState

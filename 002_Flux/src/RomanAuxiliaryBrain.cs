@@ -276,7 +276,7 @@ public class RomanAuxiliaryBrain : EnemyBrain
             }
             
             // If the hero is in an aerial state and the soldier is close, the soldier needs to block
-            if (hero != null && hero.CurrentState == Action.HeroStates.AERIAL && distX < (MaxAttackDistanceX * 2.0f) && soldierState != SoldierState.Blocking && currentAttackData == null ) {
+            if (hero != null && hero.CurrentState == HeroBrain.ControlState.Normal && distX < (MaxAttackDistanceX * 2.0f) && soldierState != SoldierState.Blocking && currentAttackData == null ) {
                 if (hero.characterController.State == CharacterState.AIRBORNE || hero.characterController.State == CharacterState.JUMPING) {
                         // The block roll is throttled to at most once every 0.5 s, using
                         // lastBlockCheckTime, and is also limited by blockCooldown.
@@ -470,7 +470,7 @@ public class RomanAuxiliaryBrain : EnemyBrain
 
 
                                 // Switch things up every now and then
-                                if (Random.value < blockingChance && usesShield && hasShield && Time.time - lastBlockTime >= blockCooldown && GlobalVariables.Difficulty != GameDifficulty.Easy) {
+                                if (Random.value < blockingChance && usesShield && hasShield && Time.time - lastBlockTime >= blockCooldown && GlobalVariables.Difficulty != GameOption.Low) {
                                     enemyAnimation.blocking = true;
                                     enemyAnimation.ForceLooped();
                                     blockTime = blockingDuration;
@@ -490,7 +490,7 @@ public class RomanAuxiliaryBrain : EnemyBrain
                                     
                                     // The jump attack is shared across all enemies through the
                                     // blackboard's Pounce cooldown: 10 s on Easy, 5 s otherwise.
-                                    if (Random.value < 0.5f && AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) >= (GlobalVariables.Difficulty == GameDifficulty.Easy ? 10.0f : 5.0f)) {
+                                    if (Random.value < 0.5f && AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) >= (GlobalVariables.Difficulty == GameOption.Low ? 10.0f : 5.0f)) {
                                         currentActions.Add (new PowerAttackAction (this, "attack4", 1.5f));
                                         AIBlackboard.Instance.UpdateCooldown(AICooldownType.Pounce);
                                     } else if (!usesShield || hasShield) {
@@ -796,7 +796,7 @@ public class RomanAuxiliaryBrain : EnemyBrain
             kickTime = kickAttackCooldown;
 
             soldierState = SoldierState.Attack;
-        } else if (target != null && distZ <= maxAttackDistanceZ * 1.5f && distX <= MaxAttackDistanceX * 1.5f && GlobalVariables.Difficulty != GameDifficulty.Easy) {
+        } else if (target != null && distZ <= maxAttackDistanceZ * 1.5f && distX <= MaxAttackDistanceX * 1.5f && GlobalVariables.Difficulty != GameOption.Low) {
             if (IsOffscreen() && IsTargetEdgeCamping()) {
                 showDangerPrompt = true;
             }
@@ -862,7 +862,7 @@ public class RomanAuxiliaryBrain : EnemyBrain
     {
         // This reads shieldBlock.isBlocking before the null check further down, so it needs a
         // ShieldBlock component to be present.
-        if (target != null && currentStatus == ActionStatus.None && !shieldBlock.isBlocking && rank > 1 && usesShield && hasShield && GlobalVariables.Difficulty != GameDifficulty.Easy) {
+        if (target != null && currentStatus == ActionStatus.None && !shieldBlock.isBlocking && rank > 1 && usesShield && hasShield && GlobalVariables.Difficulty != GameOption.Low) {
             FaceTarget();
             enemyAnimation.blocking = true;
             blockTime = blockingDuration;

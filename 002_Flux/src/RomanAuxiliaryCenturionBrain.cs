@@ -370,7 +370,7 @@ public class RomanAuxiliaryCenturionBrain : EnemyBrain {
 
       bool airborneBlockChecked = false;
       if (hasShield && targetHeroBrain != null
-          && targetHeroBrain.CurrentState == HeroBrain.State.Idle
+          && targetHeroBrain.CurrentState == HeroBrain.ControlState.Normal
           && dx < MaxAttackDistanceX * 2.5f
           && dz < maxAttackDistanceZ * 2f
           && soldierState != SoldierState.Blocking
@@ -401,7 +401,7 @@ public class RomanAuxiliaryCenturionBrain : EnemyBrain {
       } 
       
       if (!airborneBlockChecked && hasShield && targetHeroBrain != null
-          && targetHeroBrain.CurrentState == HeroBrain.State.Idle
+          && targetHeroBrain.CurrentState == HeroBrain.ControlState.Normal
           && (currentAttackData == null || !enemyAnimation.IsPlaying(currentAttackData.animName))) {
         if (dx < MaxAttackDistanceX * 2.0f
             && dz < maxAttackDistanceZ
@@ -555,7 +555,7 @@ public class RomanAuxiliaryCenturionBrain : EnemyBrain {
                   }
                 }
               }
-              else if (rushTime >= rushCooldown && GlobalVariables.Difficulty != Difficulty.Easy) {
+              else if (rushTime >= rushCooldown && GlobalVariables.Difficulty != GameOption.Low) {
                 alwaysFaceTarget = false;
                 shieldBlock.blockTime = -1f;
                 shieldBlock.isBlocking = false;
@@ -1249,7 +1249,7 @@ public class RomanAuxiliaryCenturionBrain : EnemyBrain {
       // Without a shield, the pounce counter needs the shared pounce cooldown to have passed: 8
       // seconds on Easy, 5 otherwise.
       if (!hasShield && UnityEngine.Random.value < 1f - counterAttackBlockChance
-          && AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) > (GlobalVariables.Difficulty == Difficulty.Easy ? 8f : 5f)) {
+          && AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) > (GlobalVariables.Difficulty == GameOption.Low ? 8f : 5f)) {
         if (IsOffscreen() && IsTargetEdgeCamping(3f)) {
           showDangerPrompt = true;
         }

@@ -236,7 +236,7 @@ public class RomanAuxiliarySliderBrain : EnemyBrain
 				soldierState = RomanAuxiliarySliderBrain.SoldierState.Resting;
 				restTime = 0.1f;
 			}
-			if (heroBrain != null && heroBrain.CurrentState == HeroBrain.HeroState.Normal && distanceX < MaxAttackDistanceX * 2f && soldierState != RomanAuxiliarySliderBrain.SoldierState.Blocking && currentAttackData == null)
+			if (heroBrain != null && heroBrain.CurrentState == HeroBrain.ControlState.Normal && distanceX < MaxAttackDistanceX * 2f && soldierState != RomanAuxiliarySliderBrain.SoldierState.Blocking && currentAttackData == null)
 			{
 				if (heroBrain.characterController.State == CharacterState.AIRBORNE || heroBrain.characterController.State == CharacterState.JUMPING)
 				{
@@ -323,7 +323,7 @@ public class RomanAuxiliarySliderBrain : EnemyBrain
 						// On Easy, the slide also waits for the shared Pounce cooldown to exceed 8
 						// s since any enemy last used it. On other difficulties, any elapsed time
 						// above 0 is enough.
-						if (AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) > (GlobalVariables.Difficulty == Difficulty.Easy ? 8f : 0f))
+						if (AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) > (GlobalVariables.Difficulty == GameOption.Low ? 8f : 0f))
 						{
 							AIBlackboard.Instance.UpdateCooldown(AICooldownType.Pounce);
 							slideAttackTime = 0f;

@@ -902,7 +902,7 @@ public class RomanChampionBrain : EnemyBrain
                 if (!enemyAnimation.IsPlaying(impaleLoopAnimName))
                 {
                     // On Brave difficulty the boss stays on the spike twice as long.
-                    if (impaleTime >= (GlobalVariables.Difficulty == Difficulty.Brave ? impaledDuration * 2f : impaledDuration))
+                    if (impaleTime >= (GlobalVariables.Difficulty == GameOption.Low ? impaledDuration * 2f : impaledDuration))
                     {
                         if (!string.IsNullOrEmpty(impaleFreeEffectName))
                         {
@@ -996,7 +996,7 @@ public class RomanChampionBrain : EnemyBrain
                     // A rush can chain into one follow-up lunge, with a 50% chance, never on
                     // Brave. lungeCount starts at 0 from rest and 1 from an attack, so a rush that
                     // starts from an attack never chains.
-                    if (lungeCount <= 1 && zDist <= maxAttackDistanceZ * 1.25f && Random.value < 0.5f && GlobalVariables.Difficulty != Difficulty.Brave)
+                    if (lungeCount <= 1 && zDist <= maxAttackDistanceZ * 1.25f && Random.value < 0.5f && GlobalVariables.Difficulty != GameOption.Low)
                     {
                         if (xDist > pounceDistance)
                         {
@@ -1293,7 +1293,7 @@ public class RomanChampionBrain : EnemyBrain
                     flinch = false;
                 }
             }
-            if (GlobalVariables.Difficulty == Difficulty.Brave)
+            if (GlobalVariables.Difficulty == GameOption.Low)
             {
                 flinch = true;
             }

@@ -28,7 +28,7 @@ public class RomanHeavyLegionnaireBrain : RomanLegionnaireBrain
 			{
 				StopCoroutine(this.utteranceCoroutine);
 			}
-			this.utteranceCoroutine = StartCoroutine(DelayedTriggerUtterance(Hero.UtteranceTrigger.Misc, "charge", 0.4f));
+			this.utteranceCoroutine = StartCoroutine(DelayedTriggerUtterance(UtteranceTrigger.Misc, "charge", 0.4f));
 			
 			this.lastChargeTime = Time.time;
 

@@ -331,7 +331,7 @@ public class RomanLegionnaireCenturionBrain : EnemyBrain
                     return;
                 }
 
-                if (player.CurrentState == HeroBrain.ActionState.Ready && dx < (MaxAttackDistanceX * 2) &&
+                if (player.CurrentState == HeroBrain.ControlState.Normal && dx < (MaxAttackDistanceX * 2) &&
                     soldierState != SoldierState.Blocking && soldierState != SoldierState.Staggering &&
                     soldierState != SoldierState.Countering && currentAttackData == null)
                 {
@@ -580,7 +580,7 @@ public class RomanLegionnaireCenturionBrain : EnemyBrain
                         }
                     }
                     else if ((Time.time - lastBlockTime) > 1f && Random.value < blockingChance &&
-                        GlobalVariables.Difficulty != GameDifficulty.Easy)
+                        GlobalVariables.Difficulty != GameOption.Low)
                     {
                         enemyAnimation.blocking = true;
                         blockTime = blockingDuration;
@@ -1548,7 +1548,7 @@ public class RomanLegionnaireCenturionBrain : EnemyBrain
         }
         else if (dz < maxAttackDistanceZ && dx <= (pounceActionData.maxAttackDistanceX + pounceDistance))
         {
-            if (AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) > (GlobalVariables.Difficulty == GameDifficulty.Easy ? 8f : 0f))
+            if (AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) > (GlobalVariables.Difficulty == GameOption.Low ? 8f : 0f))
             {
                 if (IsOffscreen() == true && IsTargetEdgeCamping(3f) == true)
                     showDangerPrompt = true;

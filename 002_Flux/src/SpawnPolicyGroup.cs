@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Rewired.Data.Mapping;
 using UnityEngine;
 
 /// <summary>

@@ -82,7 +82,7 @@ public class StandaloneInputSensor : InputSensor
 
 		// This goes after the defaults because it returns an object already stored in mappings,
 		// which would otherwise be from the previous load.
-		mappings[(int)InputManager.ActionType.InteractPickup] = ActionMappingFromPickupBinding();
+		mappings[(int)InputManager.ActionType.Interact] = ActionMappingFromPickupBinding();
 
 		if (profile != null)
 		{
@@ -222,7 +222,7 @@ public class StandaloneInputSensor : InputSensor
 			InputBinding binding = GetDefaultBindingsForGamepad(gamepad);
 			
 			// Set keyboard bindings
-			for (int i = 0; i < (int)InputManager.ActionType.Count; ++i)
+			for (int i = 0; i < (int)InputManager.ActionType.LastAction; ++i)
 			{
 				InputManager.ActionType action = (InputManager.ActionType)i;
 				InputManager.ActionMapping bindingMapping = null;
@@ -339,7 +339,7 @@ public class StandaloneInputSensor : InputSensor
 		currentPresetBinding = index;
 		// The pickup mapping is rebuilt here, even though it depends only on the pickup preset and
 		// not on index.
-		mappings[(int)InputManager.ActionType.InteractPickup] = ActionMappingFromPickupBinding();
+		mappings[(int)InputManager.ActionType.Interact] = ActionMappingFromPickupBinding();
 	}
 	
 	public override int CurrentPresetBinding

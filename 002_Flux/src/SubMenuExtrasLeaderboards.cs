@@ -152,7 +152,7 @@ public class SubMenuExtrasLeaderboards : MainMenuSubMenu
 		}
 
 		// Go to the previous page if we're not on the first page already
-		if(currentPage > 0 && activeBoard != null && activeBoard.CurrentState == Leaderboard.LoadingState.Success)
+		if(currentPage > 0 && activeBoard != null && activeBoard.CurrentState == LeaderboardState.Default)
 		{
 			currentPage--;
 
@@ -181,7 +181,7 @@ public class SubMenuExtrasLeaderboards : MainMenuSubMenu
 		}
 
 		// Go to the next page if there are any more entries on it
-		if(activeBoard != null && ((currentPage * 10) + 10) < activeBoard.EntryCount && activeBoard.CurrentState == Leaderboard.LoadingState.Success)
+		if(activeBoard != null && ((currentPage * 10) + 10) < activeBoard.EntryCount && activeBoard.CurrentState == LeaderboardState.Default)
 		{
 			currentPage++;
 
@@ -422,11 +422,11 @@ public class SubMenuExtrasLeaderboards : MainMenuSubMenu
 				// same frame.
 				StartCoroutine(DelayedClearParentState());
 			}
-			else if(!loadingObject.activeSelf && currentPage > 0 && InputManager.Instance.GetActionThisFrame(InputManager.ActionType.Previous, false) && activeBoard != null && activeBoard.CurrentState == Leaderboard.LoadingState.Success)
+			else if(!loadingObject.activeSelf && currentPage > 0 && InputManager.Instance.GetActionThisFrame(InputManager.ActionType.Previous, false) && activeBoard != null && activeBoard.CurrentState == LeaderboardState.Default)
 			{
 				OnGoPrevious();
 			}
-			else if(!loadingObject.activeSelf && activeBoard != null && (((currentPage * 10) + 10) < activeBoard.EntryCount && InputManager.Instance.GetActionThisFrame(InputManager.ActionType.Next, false) && activeBoard.CurrentState == Leaderboard.LoadingState.Success))
+			else if(!loadingObject.activeSelf && activeBoard != null && (((currentPage * 10) + 10) < activeBoard.EntryCount && InputManager.Instance.GetActionThisFrame(InputManager.ActionType.Next, false) && activeBoard.CurrentState == LeaderboardState.Default))
 			{
 				OnGoNext();
 			}

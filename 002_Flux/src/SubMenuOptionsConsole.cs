@@ -167,7 +167,7 @@ public class SubMenuOptionsConsole : SubMenuOptionsSound
 		
 		for(int i = 0; i < keys.Length; i++)
 		{
-			if(UnlockManager.Instance.GetUnlockType(keys[i]) == UnlockManager.UnlockType.Story)
+			if(UnlockManager.Instance.GetUnlockType(keys[i]) == UnlockManager.UnlockType.Level)
 			{
 				UnlockManager.Instance.AddUnlockOverride(keys[i]);
 			}

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class TargetFollowPattern : MonoBehaviour
 {
-	public ProjectileSpawner.TargetType targetType = ProjectileSpawner.TargetType.Player;
+	public ProjectileSpawner.TargetType targetType = ProjectileSpawner.TargetType.RandomPlayer;
 	public Transform target = null;
 	public Transform[] childPoints = null;
 	public float patternOffset = 0;
@@ -22,7 +22,7 @@ public class TargetFollowPattern : MonoBehaviour
 		// A new player is picked at random on each cooldown, or at once when there is none; with
 		// no players the target stays as it was.
 		if(currentTime >= retargetCooldown || target == null) {
-			if(targetType == ProjectileSpawner.TargetType.Player) {
+			if(targetType == ProjectileSpawner.TargetType.RandomPlayer) {
 				if(AIBlackboard.Instance.Players.Count > 0) target = AIBlackboard.Instance.Players[Random.Range(0, AIBlackboard.Instance.Players.Count)].transform;
 			}
 		}

@@ -188,7 +188,7 @@ public class TimeUtils
         }
     }
 
-    public static float GetDeltaTime(TimeScaleType type)
+    public static float GetDeltaTime(TimeScaleType type = TimeScaleType.World)
     {
         if (type == TimeScaleType.Unscaled)
             return UnityEngine.Time.unscaledDeltaTime;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Nuba;
 using DarkTonic.MasterAudio;
 using Rewired;
 
@@ -391,7 +390,7 @@ public class TribalArcherBrain : EnemyBrain
 		}
 		// Any status change other than Alive from outside damage drops the state machine back to
 		// Resting with a fresh timer.
-		if (source != base.gameObject && currentStatus != EnemyStatus.Alive)
+		if (source != base.gameObject && currentStatus != ActionStatus.None)
 		{
 			soldierState = TribalArcherBrain.SoldierState.Resting;
 			restTime = UnityEngine.Random.Range(restMinCountdown, restMaxCountdown);

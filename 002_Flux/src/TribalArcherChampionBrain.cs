@@ -611,7 +611,7 @@ public class TribalArcherChampionBrain : EnemyBrain
 		}
 		// Reacts at most once a second to an airborne or jumping target, either with a roll (25%
 		// when close, 3.5 s after the last dodge) or by moving off the target's line.
-		if (cachedTargetHeroBrain != null && cachedTargetHeroBrain.CurrentState == EnemyBrain.ActionStatus.Idle && soldierState != SoldierState.Traveling && soldierState != SoldierState.DodgeJumping && soldierState != SoldierState.DodgeJumpLanding && soldierState != SoldierState.DodgeJumpRecovering && soldierState != SoldierState.Attack && soldierState != SoldierState.Dodging && soldierState != SoldierState.Staggering && !enemyAnimation.IsPlaying(hopAnimName) && !enemyAnimation.IsPlaying(dodgeForwardAnimName) && !enemyAnimation.IsPlaying(dodgeBackAnimName) && airbornCheckTime >= 1f && (cachedTargetHeroBrain.characterController.State == CharacterState.AIRBORNE || cachedTargetHeroBrain.characterController.State == CharacterState.JUMPING))
+		if (cachedTargetHeroBrain != null && cachedTargetHeroBrain.CurrentState == HeroBrain.ControlState.Normal && soldierState != SoldierState.Traveling && soldierState != SoldierState.DodgeJumping && soldierState != SoldierState.DodgeJumpLanding && soldierState != SoldierState.DodgeJumpRecovering && soldierState != SoldierState.Attack && soldierState != SoldierState.Dodging && soldierState != SoldierState.Staggering && !enemyAnimation.IsPlaying(hopAnimName) && !enemyAnimation.IsPlaying(dodgeForwardAnimName) && !enemyAnimation.IsPlaying(dodgeBackAnimName) && airbornCheckTime >= 1f && (cachedTargetHeroBrain.characterController.State == CharacterState.AIRBORNE || cachedTargetHeroBrain.characterController.State == CharacterState.JUMPING))
 		{
 			airbornCheckTime = 0f;
 			if (distanceX <= MaxAttackDistanceX * 2f && distanceZ <= maxAttackDistanceZ * 1.5f && UnityEngine.Random.value < 0.25f && Time.time - lastDodgeTime >= 3.5f)
@@ -1058,7 +1058,7 @@ public class TribalArcherChampionBrain : EnemyBrain
 			{
 				if (!string.IsNullOrEmpty(specialShotChargeEffectName))
 				{
-					NamedActionData.CreateAllActionEffects(base.gameObject, specialShotChargeEffectName, ActionEffectData.TriggerTime.Animation, arrowShootRoot, false, new Vector3(), new Vector3());
+					NamedActionData.CreateAllActionEffects(base.gameObject, specialShotChargeEffectName, ActionEffectData.TriggerTime.Start, arrowShootRoot, false, new Vector3(), new Vector3());
 				}
 				if (!string.IsNullOrEmpty(specialShotChargeSoundName))
 				{
@@ -1600,7 +1600,7 @@ public class TribalArcherChampionBrain : EnemyBrain
 			{
 				if (currentAttackData == barrageShotAction)
 				{
-					NamedActionData.CreateAllActionEffects(base.gameObject, "barrage", ActionEffectData.TriggerTime.Animation, arrowShootRoot, false, new Vector3(), new Vector3());
+					NamedActionData.CreateAllActionEffects(base.gameObject, "barrage", ActionEffectData.TriggerTime.Start, arrowShootRoot, false, new Vector3(), new Vector3());
 					if (currentAttackData != null && !string.IsNullOrEmpty(currentAttackData.soundEffectGroupName))
 					{
 						DarkTonic.MasterAudio.MasterAudio.PlaySound3DAndForget(currentAttackData.soundEffectGroupName, base.transform);

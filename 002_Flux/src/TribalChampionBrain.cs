@@ -412,7 +412,7 @@ public class TribalChampionBrain : EnemyBrain
 							this.enemyAnimation.PlayOnce(this.spawnAnimName, 0f, this.spawnAnimSpeed, 0f, 0f);
 							this.soldierState = TribalChampionBrain.SoldierState.Spawning;
 						}
-						else if (this.groundSlamTime >= this.groundSlamCooldown && AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Special) >= ((GlobalVariables.Difficulty != GlobalVariables.GameDifficulty.Easy) ? 10f : 20f))
+						else if (this.groundSlamTime >= this.groundSlamCooldown && AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Special) >= ((GlobalVariables.Difficulty != GameOption.Low) ? 10f : 20f))
 						{
 							this.FaceTarget();
 							this.currentActions.Add(new PowerAttackAction(this, this.slamAttackName, 1f));
@@ -451,7 +451,7 @@ public class TribalChampionBrain : EnemyBrain
 							bool flag2 = false;
 							// On Easy, it rerolls its rest instead of attacking while another
 							// champion is attacking, so two never combo together.
-							if (GlobalVariables.Difficulty == GlobalVariables.GameDifficulty.Easy)
+							if (GlobalVariables.Difficulty == GameOption.Low)
 							{
 								for (int j = 0; j < AIBlackboard.Instance.Enemies.Count; j++)
 								{
@@ -630,7 +630,7 @@ public class TribalChampionBrain : EnemyBrain
 					ParticleUtils.SetParticlesActive(this.dazedEffect, true, 2f);
 				}
 				// The daze lasts twice as long on Easy.
-				if (this.dazeTime >= ((GlobalVariables.Difficulty != GlobalVariables.GameDifficulty.Easy) ? this.dazeDuration : (this.dazeDuration * 2f)))
+				if (this.dazeTime >= ((GlobalVariables.Difficulty != GameOption.Low) ? this.dazeDuration : (this.dazeDuration * 2f)))
 				{
 					this.moveLockTime = 0f;
 					this.restTime = UnityEngine.Random.Range(this.restMinCountdown, this.restMaxCountdown);

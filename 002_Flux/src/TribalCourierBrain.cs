@@ -1,5 +1,4 @@
 using System;
-using RedBlueGames.Tools.TextTyper;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -500,7 +500,7 @@ public class TribalHammerChampionBrain : EnemyBrain {
 					moveLockTime = 0.1f;
 					hammerStuckTime += TimeUtils.GetDeltaTime(currentTimeScaleType);
                     if (!enemyAnimation.IsPlaying(hammerStuckAnimName) && !enemyAnimation.IsPlaying(hammerStuckDamagedAnimName)) {
-                        if (hammerStuckTime >= (GlobalVariables.Difficulty == Difficulty.Easy ? hammerStuckDuration * 2.0f : hammerStuckDuration)) {
+                        if (hammerStuckTime >= (GlobalVariables.Difficulty == GameOption.Low ? hammerStuckDuration * 2.0f : hammerStuckDuration)) {
 							enemyAnimation.PlayOnce(hammerPullAnimName, 0, 1.0f, 0.0f, 0.0f);
 							soldierState = SoldierState.HammerFree;
 							hammerSlamTime = 0.0f;

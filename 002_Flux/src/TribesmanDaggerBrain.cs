@@ -191,7 +191,7 @@ public class TribesmanDaggerBrain : EnemyBrain
 
 			// Reaction to an airborne or jumping hero, checked at most once per second: half the
 			// time a pounce if in z range and off cooldown, otherwise a dodge.
-			if (heroBrain != null && heroBrain.CurrentState == HeroState.Normal &&
+			if (heroBrain != null && heroBrain.CurrentState == HeroBrain.ControlState.Normal &&
 				soldierState != SoldierState.Traveling && soldierState != SoldierState.Attack &&
 				airbornCheckTime > 1f && (heroBrain.characterController.State == CharacterState.AIRBORNE || heroBrain.characterController.State == CharacterState.JUMPING))
 			{
@@ -397,7 +397,7 @@ public class TribesmanDaggerBrain : EnemyBrain
 					{
 						// Pounce only from beyond 1.5x attack range; the shared pounce cooldown is
 						// 5s on Easy and 1s otherwise.
-						if(distX > MaxAttackDistanceX * 1.5f && (Random.value < pounceChance) && (AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) >= ((GlobalVariables.Difficulty == DifficultyMode.Easy) ? 5f : 1f) && pounceTime >= pounceCooldown))
+						if(distX > MaxAttackDistanceX * 1.5f && (Random.value < pounceChance) && (AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) >= ((GlobalVariables.Difficulty == GameOption.Low) ? 5f : 1f) && pounceTime >= pounceCooldown))
 						{
 							AIBlackboard.Instance.UpdateCooldown(AICooldownType.Pounce);
 							pounceTime = 0f;
@@ -429,7 +429,7 @@ public class TribesmanDaggerBrain : EnemyBrain
 						// terrible leftover confusing naming.. this is for repounce
 						AIBlackboard.Instance.UpdateCooldown(AICooldownType.Pounce);
 						pounceTime = 0f;
-						currentRepounceChance = (GlobalVariables.Difficulty == DifficultyMode.Easy) ? 0f : Mathf.Max(0f, currentRepounceChance - repounceChanceDecay);
+						currentRepounceChance = (GlobalVariables.Difficulty == GameOption.Low) ? 0f : Mathf.Max(0f, currentRepounceChance - repounceChanceDecay);
 
 						currentActions.Add(new PounceAction(this, pounceActionData, MaxAttackDistanceX + pounceDistance, true));
 					}

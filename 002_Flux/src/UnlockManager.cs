@@ -26,6 +26,18 @@ public class UnlockManager
     LessEqual,
   }
 
+  /// <summary>
+  /// Kind of unlock, named by the Type field of the unlocks data; entries without one are Unknown.
+  /// </summary>
+  public enum UnlockType
+  {
+    Level,
+    Character,
+    Tablet,
+    Media,
+    Unknown,
+  }
+
   struct UnlockDefinition
   {
     public string prefKey;

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using Rewired;
-using ProBuilder2.Common;
 using Xft;
 
 public class Weapon : MonoBehaviour

@@ -1,0 +1,8 @@
+/// <summary>
+/// Kind of session being played.
+/// </summary>
+public enum GameMode
+{
+	Campaign,
+	Arena,
+}

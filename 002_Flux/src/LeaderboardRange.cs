@@ -1,0 +1,9 @@
+/// <summary>
+/// Which scores a leaderboard request asks for.
+/// </summary>
+public enum LeaderboardRange
+{
+	Global,
+	Friends,
+	Local,
+}

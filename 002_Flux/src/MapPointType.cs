@@ -1,0 +1,10 @@
+/// <summary>
+/// What a point of interest on the campaign map opens.
+/// </summary>
+public enum MapPointType
+{
+	Level,
+	Tablet,
+	Picture,
+	Video,
+}

@@ -1,0 +1,14 @@
+/// <summary>
+/// Kinds of note; the notes data names them in its Type field.
+/// </summary>
+public enum NoteType
+{
+	Tablet,
+	Weapon,
+	History,
+	Tip,
+	Cutscene,
+	ConceptArt,
+	LocationVideo,
+	LocationPhoto,
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Kinds of pickup.
+/// </summary>
+public enum PickupType
+{
+	Health,
+	Rage,
+	MiniHealth,
+	MiniRage,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Kinds of score pickup.
+/// </summary>
+public enum ScorePickupType
+{
+	Pouch,
+}

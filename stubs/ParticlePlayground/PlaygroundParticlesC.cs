@@ -1,0 +1,10 @@
+// Stand-in for Particle Playground's particle system component (no particles): whether it emits.
+using UnityEngine;
+
+namespace ParticlePlayground
+{
+	public class PlaygroundParticlesC : MonoBehaviour
+	{
+		public bool emit = true;
+	}
+}

@@ -1,0 +1,82 @@
+// Stand-in for Unity's colliders and collision reports (no physics engine): shapes and flags hold
+// their values; bounds follow from the transform.
+namespace UnityEngine
+{
+	public class Collider : Component
+	{
+		public bool enabled = true;
+		public PhysicMaterial sharedMaterial;
+
+		public PhysicMaterial material
+		{
+			get { return sharedMaterial; }
+			set { sharedMaterial = value; }
+		}
+
+		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+
+		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+
+		public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center;
+		public Vector3 size = Vector3.one;
+
+		public override Bounds bounds
+		{
+			get
+			{
+				Vector3 s = Vector3.Scale(size, transform.lossyScale);
+				Vector3 half = s * 0.5f;
+				Bounds b = new Bounds(transform.TransformPoint(center), Vector3.zero);
+				// the box's eight corners, turned with the transform
+				for (int i = 0; i < 8; i++)
+				{
+					Vector3 c = new Vector3((i & 1) == 0 ? -half.x : half.x, (i & 2) == 0 ? -half.y : half.y, (i & 4) == 0 ? -half.z : half.z);
+					b.Encapsulate(b.center + transform.rotation * c);
+				}
+				return b;
+			}
+		}
+	}
+
+	public class SphereCollider : Collider
+	{
+		public Vector3 center;
+		public float radius = 0.5f;
+
+		public override Bounds bounds
+		{
+			get
+			{
+				Vector3 s = transform.lossyScale;
+				float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
+				return new Bounds(transform.TransformPoint(center), Vector3.one * (2f * r));
+			}
+		}
+	}
+
+	public class PhysicMaterial : Object
+	{
+	}
+
+	public struct ContactPoint
+	{
+		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
+		public Collider otherCollider { get; set; }
+	}
+
+	public class Collision
+	{
+		public Collider collider { get; set; }
+		public Vector3 relativeVelocity { get; set; }
+		public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
+		public Transform transform => collider != null ? collider.transform : null;
+		public GameObject gameObject => collider != null ? collider.gameObject : null;
+		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
+	}
+}

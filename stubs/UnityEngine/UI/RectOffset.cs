@@ -1,0 +1,21 @@
+// Stand-in for Unity's RectOffset: the padding of a layout group.
+namespace UnityEngine
+{
+	public class RectOffset
+	{
+		public int left { get; set; }
+		public int right { get; set; }
+		public int top { get; set; }
+		public int bottom { get; set; }
+
+		public int horizontal
+		{
+			get { return left + right; }
+		}
+
+		public int vertical
+		{
+			get { return top + bottom; }
+		}
+	}
+}

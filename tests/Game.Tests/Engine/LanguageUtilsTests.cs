@@ -1,0 +1,29 @@
+using System;
+using System.Linq;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests.Engine
+{
+	public class LanguageUtilsTests
+	{
+		public LanguageUtilsTests()
+		{
+			PlayerLoop.Reset();
+		}
+
+		[Fact]
+		public void GetTranslationReturnsTheLineOfThePhraseID()
+		{
+			string text = string.Join("\n", Enum.GetNames(typeof(PhraseID)).Select(n => "text of " + n));
+			text = text.Replace("text of MAP_CONFIRM_EXIT", "Exit map?<newline>You will lose progress.");
+
+			LanguageUtils.LoadPhrases(text, true);
+
+			Assert.Equal("text of COMMON_ON", LanguageUtils.GetTranslation(PhraseID.COMMON_ON));
+			Assert.Equal("text of COMMON_OFF", LanguageUtils.GetTranslation("COMMON_OFF", "Off"));
+			Assert.Equal("Exit map?\nYou will lose progress.", LanguageUtils.GetTranslation(PhraseID.MAP_CONFIRM_EXIT));
+			Assert.Equal("*Nope", LanguageUtils.GetTranslation("NO_SUCH_PHRASE", "Nope"));
+		}
+	}
+}

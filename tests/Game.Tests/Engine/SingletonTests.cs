@@ -1,0 +1,63 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests.Engine
+{
+	public class PlainSingletonService : Singleton<PlainSingletonService>
+	{
+		public int awakeCalls;
+
+		void Awake()
+		{
+			awakeCalls++;
+		}
+	}
+
+	public class ResourceSingletonService : SingletonResource<ResourceSingletonService>
+	{
+		public int updates;
+
+		void Update()
+		{
+			updates++;
+		}
+	}
+
+	public class SingletonTests
+	{
+		public SingletonTests()
+		{
+			PlayerLoop.Reset();
+		}
+
+		[Fact]
+		public void SingletonCreatesAPersistentInstanceWhenNoneExists()
+		{
+			PlainSingletonService first = PlainSingletonService.Instance;
+
+			Assert.NotNull(first);
+			Assert.Equal(1, first.awakeCalls);
+			Assert.Equal("(singleton) Game.Tests.Engine.PlainSingletonService", first.gameObject.name);
+			Assert.Same(first, PlainSingletonService.Instance);
+
+			SceneManager.LoadScene("OtherScene");
+			PlayerLoop.Step();
+			Assert.Equal("OtherScene", SceneManager.GetActiveScene().name);
+			Assert.True(first != null);
+			Assert.Same(first, PlainSingletonService.Instance);
+		}
+
+		[Fact]
+		public void SingletonResourceFallsBackToANewObjectWithoutAPrefab()
+		{
+			ResourceSingletonService service = ResourceSingletonService.Instance;
+
+			Assert.NotNull(service);
+			Assert.Same(service, ResourceSingletonService.Instance);
+			PlayerLoop.RunFrames(3);
+			Assert.Equal(3, service.updates);
+		}
+	}
+}

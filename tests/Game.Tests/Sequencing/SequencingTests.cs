@@ -1,0 +1,109 @@
+// Cutscene events played by their sequencers, and a tween run by a game script, on the stand-in clock.
+using System.Reflection;
+using Flux;
+using UnityEngine;
+using UnityEngine.StandIn;
+using WellFired;
+using Xunit;
+
+public class SequencingTests
+{
+	public SequencingTests()
+	{
+		PlayerLoop.Reset();
+	}
+
+	static T AddChild<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go.AddComponent<T>();
+	}
+
+	[Fact]
+	public void PlayingSequencerSwitchesObjectOffAtTheEventsTime()
+	{
+		GameObject target = new GameObject("Gate");
+		USSequencer sequencer = new GameObject("Sequence").AddComponent<USSequencer>();
+		sequencer.Duration = 1f;
+		USTimelineContainer timeline = AddChild<USTimelineContainer>(sequencer.gameObject, "Timeline");
+		SetRandomObjectActiveSequenceEvent hide = AddChild<SetRandomObjectActiveSequenceEvent>(timeline.gameObject, "Hide");
+		hide.objects = new[] { new SetRandomObjectActiveSequenceEvent.ObjectData { gameObject = target } };
+		hide.activate = false;
+		hide.FireTime = 0.5f;
+		bool finished = false;
+		sequencer.PlaybackFinished += s => finished = true;
+
+		sequencer.Play();
+		PlayerLoop.RunFrames(20);
+		Assert.True(target.activeSelf);
+		PlayerLoop.RunFrames(20);
+		Assert.False(target.activeSelf);
+		Assert.False(finished);
+		PlayerLoop.RunFrames(25);
+		Assert.True(finished);
+		Assert.False(sequencer.IsPlaying);
+	}
+
+	[Fact]
+	public void SkippingACutsceneToItsEndStillAppliesItsEvents()
+	{
+		GameObject target = new GameObject("Gate");
+		USSequencer sequencer = new GameObject("Sequence").AddComponent<USSequencer>();
+		sequencer.Duration = 10f;
+		USTimelineContainer timeline = AddChild<USTimelineContainer>(sequencer.gameObject, "Timeline");
+		SetRandomObjectActiveSequenceEvent hide = AddChild<SetRandomObjectActiveSequenceEvent>(timeline.gameObject, "Hide");
+		hide.objects = new[] { new SetRandomObjectActiveSequenceEvent.ObjectData { gameObject = target } };
+		hide.activate = false;
+		hide.FireTime = 8f;
+
+		sequencer.Play();
+		PlayerLoop.RunFrames(10);
+		sequencer.SkipTimelineTo(sequencer.Duration);
+		Assert.False(target.activeSelf);
+		Assert.False(sequencer.IsPlaying);
+	}
+
+	[Fact]
+	public void FluxTweenEventMovesItsOwnerToTheTargetAsTheSequencePlays()
+	{
+		Transform owner = new GameObject("Actor").transform;
+		Transform target = new GameObject("Mark").transform;
+		target.position = new Vector3(10f, 0f, 0f);
+		FSequence sequence = new GameObject("Flux").AddComponent<FSequence>();
+		sequence.FrameRate = 60;
+		sequence.Length = 120;
+		TweenToTargetFluxEvent walk = AddChild<TweenToTargetFluxEvent>(sequence.gameObject, "Walk");
+		walk.Owner = owner;
+		walk.Start = 0;
+		walk.End = 60;
+		// The target is a scene reference set in the editor.
+		typeof(TweenToTargetFluxEvent).GetField("_target", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(walk, target);
+
+		sequence.Play();
+		PlayerLoop.RunFrames(30);
+		Assert.InRange(owner.position.x, 4.4f, 5.6f);
+		PlayerLoop.RunFrames(40);
+		Assert.Equal(10f, owner.position.x);
+		Assert.True(sequence.IsPlaying);
+		PlayerLoop.RunFrames(60);
+		Assert.True(sequence.IsFinished);
+	}
+
+	[Fact]
+	public void LeanTweenMoveReachesTheEndAndItsCallbackStartsTheNextPass()
+	{
+		GameObject cloud = new GameObject("Cloud");
+		cloud.transform.localPosition = new Vector3(10f, 0f, 0f);
+		ObjTransformMoveRepeat mover = cloud.AddComponent<ObjTransformMoveRepeat>();
+		mover.spawnPoint = 10f;
+		mover.endPoint = 0f;
+		mover.speed = 10f;
+
+		PlayerLoop.RunFrames(31);
+		Assert.InRange(cloud.transform.localPosition.x, 4.4f, 5.6f);
+		PlayerLoop.RunFrames(32);
+		// At x = 0 the completion callback put it back at the spawn point and set off again.
+		Assert.InRange(cloud.transform.localPosition.x, 9f, 10f);
+	}
+}
