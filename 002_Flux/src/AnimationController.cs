@@ -117,7 +117,7 @@ public class AnimationController : MonoBehaviour
     /// <param name="speedFactor"></param>
     /// <param name="delay"></param>
     /// <param name="startTime"></param>
-    public virtual void PlayOnce(string name, float blendTime, float speedFactor = 1.0f, float delay = 0.0f, float startTime = 0.0f)     { }
+    public virtual void PlayOnce(string name, float blendTime = 0f, float speedFactor = 1.0f, float delay = 0.0f, float startTime = 0.0f)     { }
     /// <summary>
     /// The base versions do nothing, and subclasses give them meaning.
     /// </summary>

@@ -50,7 +50,7 @@ public class ArenaMenuController : MonoBehaviour
 		}
 		AIBlackboard.Instance.ClearAll();
 		Debug.Log("Loading saved input settings");
-		SingletonResource<InputManager>.Instance.LoadMappings(userOnly: false);
+		SingletonResource<InputManager>.Instance.LoadMappings(false);
 		GlobalVariables.pauseMenuActive = false;
 		Time.timeScale = 1f;
 		for (int j = 0; j < menuSoundGroups.Length; j++)

@@ -201,7 +201,7 @@ public class BackgroundCharacterSpineAnimationController : AnimationController
     /// <param name="speedFactor"></param>
     /// <param name="delay"></param>
     /// <param name="startTime"></param>
-    public override void PlayOnce(string name, float blendTime, float speedFactor = 1.0f, float delay = 0.0f, float startTime = 0.0f)
+    public override void PlayOnce(string name, float blendTime = 0f, float speedFactor = 1.0f, float delay = 0.0f, float startTime = 0.0f)
     {
         // The blend time is not applied
         Spine.TrackEntry existingAnim = spineAnimation.state.SetAnimation(0, name, false);

@@ -225,7 +225,8 @@ public class CutsceneManager : SceneManagerResource<CutsceneManager> {
 			return listener != null;
 		}
 		set {
-			listener.enabled = value;
+			if (listener != null)
+				listener.enabled = value;
 		}
 	}
 
@@ -236,7 +237,7 @@ public class CutsceneManager : SceneManagerResource<CutsceneManager> {
 		set {
 			_canSkip = value;
 
-			if (gameObject.activeSelf) {
+			if (gameObject.activeSelf && skipMessage != null) {
 				skipMessage.gameObject.SetActive(value);
 			}
 		}

@@ -1200,4 +1200,54 @@ public partial class EnemyBrain : MonoBehaviour
     public virtual void NotifyDodgeTarget()
     {
     }
+
+    /// <summary>
+    /// An inspired enemy carries the Inspired prompt over its head until the inspiration ends.
+    /// </summary>
+    protected virtual void OnInspiredStart(float duration)
+    {
+        this.OnInspiredEnd();
+        this.inspirePromptId = SingletonResource<PromptManager>.Instance.CreateHeadHoverPrompt(this, StaticPromptType.Inspired, default(Vector3), -1f);
+    }
+
+    protected virtual void OnInspiredEnd()
+    {
+        if (!string.IsNullOrEmpty(this.inspirePromptId))
+        {
+            SingletonResource<PromptManager>.Instance.DestroyPrompt(this.inspirePromptId);
+            this.inspirePromptId = string.Empty;
+        }
+    }
+
+    /// <summary>
+    /// Update advances each swipe at the attack speed; an animator already in the list keeps its
+    /// one entry.
+    /// </summary>
+    private void AddSpriteEffectAnimation(SpriteEffectAnimation spriteEffect)
+    {
+        for (int i = 0; i < this.spriteEffectAnimations.Count; i++)
+        {
+            if (this.spriteEffectAnimations[i].animator == spriteEffect.animator)
+            {
+                return;
+            }
+        }
+        this.spriteEffectAnimations.Add(spriteEffect);
+    }
+
+    /// <summary>
+    /// Hooks for enemies whose gear changes what they can lose: run before a slot is picked (to
+    /// set the slots' priorities), on the slot about to be severed, and before the drops are rolled.
+    /// </summary>
+    protected virtual void UpdateAllDismembers()
+    {
+    }
+
+    protected virtual void UpdateDismemberSlot(DismemberSlot slot)
+    {
+    }
+
+    protected virtual void UpdateDrops()
+    {
+    }
 }

@@ -767,4 +767,200 @@ public partial class EnemyBrain : MonoBehaviour
         lastPlayerToContact = source;
         thrownHits.Clear();
     }
+
+    /// <summary>
+    /// The leap animation winds up for leapData.animStartTime (enemy time) before the jump
+    /// itself starts; an enemy knocked out of the wind-up does not leap.
+    /// </summary>
+    protected System.Collections.IEnumerator DelayedLeap()
+    {
+        float time = 0f;
+        while (time < leapData.animStartTime)
+        {
+            time += TimeUtils.GetDeltaTime(currentTimeScaleType);
+            yield return null;
+        }
+        if (currentStatus == ActionStatus.Navigating)
+        {
+            currentStatus = ActionStatus.Leaping;
+        }
+    }
+
+    protected System.Collections.IEnumerator DelayedSetAnimationControllerEnabled(bool b, int frames)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            yield return null;
+        }
+        enemyAnimation.enabled = b;
+    }
+
+    /// <summary>
+    /// Circles to the far side of the target: past it along x and across it along z, inside the
+    /// walkable depth. False when no path there is found.
+    /// </summary>
+    protected bool MoveAround(bool restrictToCamera)
+    {
+        if (target == null)
+        {
+            return false;
+        }
+        Vector3 targetPosition = target.position;
+        targetPosition.x += (target.position.x < myTransform.position.x) ? -2f : 2f;
+        Vector2 bounds = GetZBounds(target.position);
+        float margin = Mathf.Min(Mathf.Abs(bounds.x - bounds.y) * 0.25f, 1f);
+        targetPosition.z = (myTransform.position.z < target.position.z) ? bounds.y - margin : bounds.x + margin;
+        if (restrictToCamera && CameraSystem.Instance != null)
+        {
+            Vector2 cameraBounds = CameraSystem.Instance.GetCameraBounds(1f);
+            targetPosition.x = Mathf.Clamp(targetPosition.x, cameraBounds.x, cameraBounds.y);
+        }
+        Vector3 foundPos;
+        if (NavUtils.FindValidPathPosition(myTransform.position, targetPosition, int.MaxValue, 5f, out foundPos))
+        {
+            Destination = foundPos;
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// The walkable depth at pos: x is the nearest z and y the farthest z the nav mesh reaches;
+    /// off the nav mesh both are pos.z.
+    /// </summary>
+    protected Vector2 GetZBounds(Vector3 pos)
+    {
+        float minDepth;
+        float maxDepth;
+        if (NavUtils.GetNavDepth(pos, int.MaxValue, 0.25f, out minDepth, out maxDepth))
+        {
+            return new Vector2(minDepth, maxDepth);
+        }
+        return new Vector2(pos.z, pos.z);
+    }
+
+    /// <summary>
+    /// Keeps enemies from piling onto one spot: tries pos, then spots stepped along z on either
+    /// side within the walkable depth, and returns the first no other enemy stands on or heads for.
+    /// </summary>
+    public Vector3 FindNonConflictingPosition(Vector3 pos, float minDistance)
+    {
+        Vector2 bounds = GetZBounds(pos);
+        for (int i = 0; i < 5; i++)
+        {
+            Vector3 tryPos = pos + Vector3.forward * minDistance * ((i + 1) / 2) * ((i % 2 == 1) ? 1f : -1f);
+            if (i > 0 && (tryPos.z < bounds.x || tryPos.z > bounds.y))
+            {
+                continue;
+            }
+            bool taken = false;
+            for (int j = 0; j < AIBlackboard.Instance.Enemies.Count && !taken; j++)
+            {
+                EnemyBrain other = AIBlackboard.Instance.Enemies[j];
+                taken = other != this && other.gameObject.activeInHierarchy &&
+                    (Vector3.Distance(other.Destination, tryPos) < minDistance || Vector3.Distance(other.transform.position, tryPos) < minDistance);
+            }
+            if (!taken)
+            {
+                return tryPos;
+            }
+        }
+        return pos;
+    }
+
+    /// <summary>
+    /// Hangs the speech bubble over the head for the duration; at most one is shown at a time.
+    /// </summary>
+    public System.Collections.IEnumerator ShowAndDestroySpeechBubble(float duration)
+    {
+        if (speechBubble != null || speechBubblePrefab == null || headHoverRoot == null)
+        {
+            yield break;
+        }
+        speechBubble = UnityEngine.Object.Instantiate(speechBubblePrefab, Vector3.zero, Quaternion.identity);
+        speechBubble.transform.parent = headHoverRoot;
+        speechBubble.transform.localPosition = Vector3.zero;
+        speechBubble.transform.localRotation = Quaternion.identity;
+        yield return new WaitForSeconds(duration);
+        Destroy(speechBubble);
+        speechBubble = null;
+    }
+
+    /// <summary>
+    /// Speaks a line of this enemy's utterance source after the delay, unless the level is not
+    /// running or a slowdown is on. Without canInterrupt a line or caption still playing wins and
+    /// the new one is dropped.
+    /// </summary>
+    protected System.Collections.IEnumerator DelayedTriggerUtterance(UtteranceTrigger trigger, string tag, float extraDelay = 0f, bool canInterrupt = true)
+    {
+        if (!playUtterances || !GlobalVariables.utterancesEnabled || string.IsNullOrEmpty(utteranceSource) ||
+            (LevelController.Instance != null && LevelController.Instance.CurrentState != LevelController.State.Ready))
+        {
+            yield break;
+        }
+        if (extraDelay > 0f)
+        {
+            yield return new WaitForSeconds(extraDelay);
+        }
+        while (SingletonResource<SlowdownManager>.Exists && SingletonResource<SlowdownManager>.Instance.IsSlow(TimeScaleType.Global))
+        {
+            yield return null;
+        }
+        if (canInterrupt || ((VoiceOverPlayer.Instance == null || !VoiceOverPlayer.Instance.IsPlaying(VoiceOverChannelType.Utterance)) &&
+            (string.IsNullOrEmpty(utterancePromptId) || !SingletonResource<PromptManager>.Instance.HasPrompt(utterancePromptId))))
+        {
+            UtteranceController.Instance.TriggerUtterance(utteranceSource, trigger, tag, false, OnUtterancePlayed);
+        }
+        utteranceCoroutine = null;
+    }
+
+    /// <summary>
+    /// As the hero's: waits out messages, dialog and the utterance already running, then speaks.
+    /// </summary>
+    public System.Collections.IEnumerator WaitTriggerUtterance(UtteranceTrigger trigger, string tag, bool waitForMessages, bool waitForDialog)
+    {
+        while (waitForMessages && SceneManagerResource<ModelessFadeIn>.Exists && SceneManagerResource<ModelessFadeIn>.Instance.IsShown)
+        {
+            yield return null;
+        }
+        while (waitForDialog && SceneManagerResource<DialogSystem>.Exists && SceneManagerResource<DialogSystem>.Instance.IsPlaying)
+        {
+            yield return null;
+        }
+        if (utteranceCoroutine != null)
+        {
+            yield return utteranceCoroutine;
+        }
+        utteranceCoroutine = StartCoroutine(DelayedTriggerUtterance(trigger, tag));
+    }
+
+    /// <summary>
+    /// Captions the line over this enemy (when captions are on) and plays its voice, replacing
+    /// the line before.
+    /// </summary>
+    private void OnUtterancePlayed(UtteranceTriggerData triggerData, UtteranceLine line)
+    {
+        if (utteranceLine != null && !string.IsNullOrEmpty(utteranceLine.voiceOverName) && VoiceOverPlayer.Instance != null)
+        {
+            VoiceOverPlayer.Instance.Stop(VoiceOverChannelType.Utterance);
+        }
+        SingletonResource<PromptManager>.Instance.DestroyPrompt(utterancePromptId);
+        utteranceLine = line;
+        if (GlobalVariables.showCaptions)
+        {
+            utterancePromptId = SingletonResource<PromptManager>.Instance.CreateCaptionPrompt(this, line.Text, Vector3.forward * -0.1f, line.GetLineAutoDuration(), line.translationText);
+        }
+        if (!string.IsNullOrEmpty(line.voiceOverName) && VoiceOverPlayer.Instance != null)
+        {
+            VoiceOverPlayer.Instance.StartCoroutine(VoiceOverPlayer.Instance.PlayAsync(line.voiceOverName, VoiceOverChannelType.Utterance, line.voiceOverVolume, false, false, null));
+        }
+    }
+
+    /// <summary>
+    /// The nav mesh floor (walkable or hazard) below start, searched down to maxDistance.
+    /// </summary>
+    protected bool GetClosestNavMeshFloor(out Vector3 floor, Vector3 start, float maxDistance, float sampleDist)
+    {
+        return NavUtils.Cast(start, start - Vector3.up * maxDistance, fallGroundMask, sampleDist, out floor);
+    }
 }

@@ -427,4 +427,23 @@ public partial class EnemyBrain : MonoBehaviour
             StartCoroutine("DelayedDisableFireEffects");
         }
     }
+
+    /// <summary>
+    /// After the delay (enemy time) the knockdown animation plays from startTime at the given
+    /// speed; the animation controller is then switched off so the looped pass cannot replace the
+    /// pose while the enemy flies and lies. Standing up switches it on again.
+    /// </summary>
+    protected System.Collections.IEnumerator DelayedPlayKnockdownAnimation(float delay, float startTime, float speed, string animName)
+    {
+        float time = 0f;
+        while (time < delay)
+        {
+            time += TimeUtils.GetDeltaTime(currentTimeScaleType);
+            yield return null;
+        }
+        enemyAnimation.enabled = true;
+        enemyAnimation.PlayOnce(animName, 0f, speed, 0f, startTime);
+        yield return null;
+        enemyAnimation.enabled = false;
+    }
 }

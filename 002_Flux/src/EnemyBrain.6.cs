@@ -1442,4 +1442,18 @@ public partial class EnemyBrain : MonoBehaviour
             Debug.LogWarning("No hud prefab assigned to enemy");
         }
     }
+
+    /// <summary>
+    /// Announces the kill after the delay (real time, so a kill slowdown does not stretch it),
+    /// by the enemy's name, or its type when it has no fixed name.
+    /// </summary>
+    private System.Collections.IEnumerator DelayedShowKillMessage(string killedName, float delay)
+    {
+        float startTime = Time.realtimeSinceStartup;
+        while (Time.realtimeSinceStartup - startTime < delay)
+        {
+            yield return null;
+        }
+        ModelessFadeIn.Instance.QueueMessage(LanguageUtils.GetTranslation("KILL_MESSAGE", "Killed:") + " " + (string.IsNullOrEmpty(killedName) ? enemyType.ToString() : killedName), false, ModelessFadeIn.MessageType.Normal, string.Empty, InputManager.ActionType.LastAction, string.Empty);
+    }
 }

@@ -1102,4 +1102,149 @@ public partial class EnemyBrain : MonoBehaviour
 			}
 		}
 	}
+
+	/// <summary>
+	/// Every queued action hears the event first. The current attack's "attack" event opens its
+	/// damage zone and plays its sounds; "recovery" closes the zone again; "chargeup" starts the
+	/// charge of a charged attack, which Update holds until chargeDuration has passed.
+	/// </summary>
+	public virtual void OnAnimationEvent(string name, string arg, int intArg, float floatArg)
+	{
+		for (int i = 0; i < currentActions.Count; i++)
+		{
+			currentActions[i].OnAnimationEvent(name, arg, intArg, floatArg);
+		}
+		if (currentAttackData == null)
+		{
+			return;
+		}
+		if (arg == "attack")
+		{
+			currentAttackData.didAttackEvent = true;
+			if (currentAttackData.attackZone != null)
+			{
+				currentAttackData.attackZone.gameObject.SetActive(true);
+			}
+			if (currentAttackData.attackEffect != null)
+			{
+				currentAttackData.attackEffect.SetActive(true);
+			}
+			if (!string.IsNullOrEmpty(currentAttackData.soundEffectGroupName))
+			{
+				DarkTonic.MasterAudio.MasterAudio.PlaySound3DAndForget(currentAttackData.soundEffectGroupName, myTransform);
+			}
+			if (!string.IsNullOrEmpty(currentAttackData.voiceEffectGroupName) && UnityEngine.Random.value <= currentAttackData.voiceEffectPlayChance)
+			{
+				DarkTonic.MasterAudio.MasterAudio.PlaySound3DAndForget(currentAttackData.voiceEffectGroupName, myTransform);
+			}
+		}
+		else if (arg == "recovery")
+		{
+			currentAttackData.inRecovery = true;
+			if (currentAttackData.attackZone != null)
+			{
+				currentAttackData.attackZone.gameObject.SetActive(false);
+			}
+		}
+		else if (arg == "chargeup" && currentAttackData.charged && currentAttackData.chargeTime < 0f)
+		{
+			currentAttackData.chargeTime = 0f;
+			ShowChargeUpPrompt();
+		}
+	}
+
+	/// <summary>
+	/// The current attack's animation starting again begins a fresh swing: no attack event yet and
+	/// not in recovery.
+	/// </summary>
+	protected virtual void OnAnimationStart(string name)
+	{
+		if (currentAttackData != null && currentAttackData.animName == name)
+		{
+			currentAttackData.didAttackEvent = false;
+			currentAttackData.inRecovery = false;
+		}
+	}
+
+	/// <summary>
+	/// Runs once the skeleton is valid: a first life picks its slot variation here, as a pooled
+	/// respawn does in OnSpawned.
+	/// </summary>
+	protected virtual void OnSkeletonReset(Spine.Unity.SkeletonRenderer skeletonRenderer)
+	{
+		skeletonRenderer.OnReset -= OnSkeletonReset;
+		CharacterSlotVariation variation = (UnityEngine.Random.value < variationChance) ? CharacterSlotVariation.SelectVariation(slotVariations) : null;
+		if (variation == null)
+		{
+			return;
+		}
+		for (int i = 0; i < variation.disabledSlots.Length; i++)
+		{
+			Slot slot = skeletonRenderer.skeleton.FindSlot(variation.disabledSlots[i]);
+			if (slot != null)
+			{
+				slot.A = 0f;
+			}
+		}
+		for (int j = 0; j < variation.enabledSlots.Length; j++)
+		{
+			Slot slot = skeletonRenderer.skeleton.FindSlot(variation.enabledSlots[j]);
+			if (slot != null)
+			{
+				slot.A = 1f;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Makes the dismembered pieces ahead of time, one slot a frame, so severing a limb does not
+	/// instantiate in the middle of a fight. OnDestroy destroys the ones never used.
+	/// </summary>
+	protected System.Collections.IEnumerator CacheDismembers()
+	{
+		for (int i = 0; i < dismemberSlots.Length; i++)
+		{
+			for (int j = 0; j < dismemberSlots[i].dismembers.Length; j++)
+			{
+				if (dismemberSlots[i].dismembers[j] != null && dismemberSlots[i].dismembers[j].CachedObject == null)
+				{
+					dismemberSlots[i].dismembers[j].PreloadPrefab();
+				}
+			}
+			yield return null;
+		}
+	}
+
+	/// <summary>
+	/// Loads this enemy's utterance lines (Resources/Utterances/&lt;sourceName&gt;) in the background and
+	/// hands them to the UtteranceController.
+	/// </summary>
+	protected System.Collections.IEnumerator LoadUtterances(string sourceName)
+	{
+		ResourceRequest request = Resources.LoadAsync<UtteranceSource>("Utterances/" + sourceName);
+		yield return request;
+		UtteranceSource source = request.asset as UtteranceSource;
+		if (source != null)
+		{
+			UtteranceController.Instance.LoadDefinition(sourceName, source);
+		}
+		else
+		{
+			Debug.LogError("Failed to load utterances " + sourceName);
+		}
+	}
+
+	/// <summary>
+	/// Yellow shows the attack reach on X and Z; red shows the way to the target.
+	/// </summary>
+	protected virtual void OnDrawGizmosSelected()
+	{
+		Gizmos.color = Color.yellow;
+		Gizmos.DrawWireCube(transform.position, new Vector3(MaxAttackDistanceX * 2f, 0.1f, maxAttackDistanceZ * 2f));
+		if (target != null)
+		{
+			Gizmos.color = Color.red;
+			Gizmos.DrawLine(transform.position, target.position);
+		}
+	}
 }

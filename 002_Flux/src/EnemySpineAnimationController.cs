@@ -278,7 +278,7 @@ public class EnemySpineAnimationController : AnimationController {
 	/// Replaces track 0 with a non-looping entry; the loop reference is dropped so the next looped
 	/// frame must set a fresh loop.
 	/// </summary>
-	public override void PlayOnce (string name, float blendTime, float speedFactor = 1.0f, float delay = 0, float startTime = 0) {
+	public override void PlayOnce (string name, float blendTime = 0f, float speedFactor = 1.0f, float delay = 0, float startTime = 0) {
 		TrackEntry entry = spineAnimation.state.SetAnimation (0, name, /* loop */ false);
 		entry.Delay = delay;
 		entry.Time = startTime;

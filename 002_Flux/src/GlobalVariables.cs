@@ -144,6 +144,12 @@ public static class GlobalVariables
     public static float GravityReductionThreshold = 5.0f;
     public static GameObject[] rageChunkPrefabs;
     public static GameObject[] healthChunkPrefabs;
+    public static bool isSferrinTraining = false;
+    // True while a level video plays, so heroes are placed at their start rather than walked in.
+    public static bool IsShowingCutscene { get { return SceneManagerResource<CutsceneManager>.Exists && CutsceneManager.Instance.IsPlaying; } }
+
+    // Voice clips are loaded by VoiceOverPlayer as each is played, so there is nothing to load ahead.
+    public static void EnsureVoiceBanksLoaded() { }
 
     private static bool pauseMenuActiveValue = true;    
 }

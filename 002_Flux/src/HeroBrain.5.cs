@@ -3,27 +3,27 @@ using UnityEngine;
 using DarkTonic.MasterAudio;
 public partial class HeroBrain : MonoBehaviour {
 	public void OnSetAttackPhaseWarmup() {
-		SetAttackPhase(AttackPhase.Warmup);
+		SetAttackPhase((int)AttackPhase.Warmup);
 	}
 	
 	public void OnSetAttackPhaseAttack() {
-		SetAttackPhase(AttackPhase.Attack);
+		SetAttackPhase((int)AttackPhase.Attack);
 	}
 	
 	public void OnSetAttackPhaseAttack2() {
-		SetAttackPhase(AttackPhase.Attack2);
+		SetAttackPhase((int)AttackPhase.Attack2);
 	}
 	
 	public void OnSetAttackPhaseFollowThrough1() {
-		SetAttackPhase(AttackPhase.FollowThrough1);
+		SetAttackPhase((int)AttackPhase.FollowThrough1);
 	}
 	
 	public void OnSetAttackPhaseFollowThrough2() {
-		SetAttackPhase(AttackPhase.FollowThrough2);
+		SetAttackPhase((int)AttackPhase.FollowThrough2);
 	}
 	
 	public void OnSetAttackPhaseRecovery() {
-		SetAttackPhase(AttackPhase.Recovery);
+		SetAttackPhase((int)AttackPhase.Recovery);
 	}
 	
 	/// <summary>

@@ -469,11 +469,11 @@ public partial class HeroBrain : MonoBehaviour
 		currentFinisher.currentTarget.canDoubleBounce = false;
 		if (currentFinisher.currentTarget.damageZones.Length > 0 && currentFinisher.currentTarget.damageZones[0].enabled)
 		{
-			currentFinisher.currentTarget.damageZones[0].NotifyDamage(base.gameObject, executionDamageData, blockable: true);
+			currentFinisher.currentTarget.damageZones[0].NotifyDamage(base.gameObject, executionDamageData);
 		}
 		if (currentFinisher.forceGore)
 		{
-			DismemberSlot dismemberSlot = currentFinisher.currentTarget.SelectDismemberSlot(currentFinisher.goreSlotMask, currentFinisher.goreTag, ignoreColliderCheck: false);
+			DismemberSlot dismemberSlot = currentFinisher.currentTarget.SelectDismemberSlot(currentFinisher.goreSlotMask, currentFinisher.goreTag, ignoreCategories: false);
 			if (dismemberSlot != null)
 			{
 				// Horizontal push follows the hero's facing. Example: with multiplier 1 the force
@@ -755,7 +755,7 @@ public partial class HeroBrain : MonoBehaviour
 		PlayBlood(action);
 	}
 
-	private IEnumerator DelayedSetInputEnabled(bool b, bool reset, int frames)
+	private IEnumerator DelayedSetInputEnabled(bool b, bool reset, int frames = 1)
 	{
 		for (int i = 0; i < frames; i++)
 		{

@@ -601,13 +601,13 @@ public partial class HeroBrain : MonoBehaviour {
 
         // During a cutscene, or when placeInWorld is set, the hero is placed at the intro target
         // at once and idles there without walking in.
-        if (GlobalVariables.Instance.IsShowingCutscene || placeInWorld) {
+        if (GlobalVariables.IsShowingCutscene || placeInWorld) {
             this.myTransform.position = moveTarget;
             LookAt(lookAtTarget);
             currentState = CharacterState.IDLE;
             heroAnimation.Play("Idle", true);
             AlignShadowPlane();
-        } else if (GlobalVariables.Instance.isSferrinTraining) {
+        } else if (GlobalVariables.isSferrinTraining) {
             // This training path needs scene objects named PlayerStart01 and PlayerStart02. If
             // either is missing, Find returns null and the following access throws.
             this.transform.position = GameObject.Find("PlayerStart01").transform.position;
@@ -657,7 +657,7 @@ public partial class HeroBrain : MonoBehaviour {
         blockDamageData.source = gameObject;
         
         // Make sure all voice banks are loaded.
-        GlobalVariables.Instance.EnsureVoiceBanksLoaded();
+        GlobalVariables.EnsureVoiceBanksLoaded();
 
         isInitialized = true;
     }
@@ -671,5 +671,47 @@ public partial class HeroBrain : MonoBehaviour {
         heroAnimation = null;
 
         AIBlackboard.Instance.RemovePlayer(gameObject);
+    }
+
+    private CharacterState currentState;
+    private bool isInitialized;
+
+    /// <summary>
+    /// The hero starts where it was spawned, facing the way it already faces.
+    /// </summary>
+    private void GetIntroTargets(out Vector3 moveTarget, out Vector3 lookAtTarget) {
+        moveTarget = transform.position;
+        lookAtTarget = moveTarget + Vector3.right * characterController.CurrentDirection;
+    }
+
+    /// <summary>
+    /// Turns the hero to face the target along x; LateUpdate then turns the animated object.
+    /// </summary>
+    private void LookAt(Vector3 target) {
+        characterController.directionChecker.ForceDirection((target.x >= transform.position.x) ? 1 : -1);
+    }
+
+    /// <summary>
+    /// Puts the shadow plane on the ground below the hero, found as the landing checks find it.
+    /// </summary>
+    private void AlignShadowPlane() {
+        RaycastHit hit;
+        if (shadowPlane != null && Physics.Raycast(transform.position + Vector3.up * 0.1f, -Vector3.up, out hit, 100f, characterController.BackgroundLayerMask, QueryTriggerInteraction.Ignore)) {
+            shadowPlane.position = hit.point;
+        }
+    }
+
+    /// <summary>
+    /// Collects the renderers again and returns every colour controller to its default colour.
+    /// </summary>
+    private void RefreshMaterials() {
+        blinkRenderers = GetComponentsInChildren<Renderer>();
+        for (int i = 0; i < colorControllers.Length; i++) {
+            colorControllers[i].Reset();
+        }
+    }
+
+    private void SetControlState(ControlState state) {
+        controlState = state;
     }
 }

@@ -346,7 +346,7 @@ public class HeroSpineAnimationController : AnimationController
 	/// Replaces whatever is on track 0. loopedAnim is cleared so the next looped pass rebuilds it
 	/// from idle.
 	/// </summary>
-	public override void PlayOnce(string name, float blendTime, float speedFactor = 1, float delay = 0, float startTime = 0)
+	public override void PlayOnce(string name, float blendTime = 0f, float speedFactor = 1, float delay = 0, float startTime = 0)
 	{
 		Spine.TrackEntry track = spineAnimation.state.SetAnimation(0, name, false);
 		track.Delay = delay;
@@ -487,6 +487,24 @@ public class HeroSpineAnimationController : AnimationController
 		}
 	}
 	
+	/// <summary>
+	/// Plays a clip on track 0 at once: looped, it becomes the clip the looped pass goes on from;
+	/// otherwise it plays once, as PlayOnce.
+	/// </summary>
+	public void Play(string name, bool loop = false)
+	{
+		if (!loop)
+		{
+			PlayOnce(name, 0f);
+			return;
+		}
+		loopedAnim = spineAnimation.state.SetAnimation(0, name, true);
+		loopedAnim.TimeScale = animSpeedFactor;
+		loopedAnim.TimeScaleType = timeScaleType;
+		currentState = AnimState.Looped;
+		FireAnimationStart(name);
+	}
+
 	public override void ForceLooped()
 	{
 		spineAnimation.state.ClearTracks();

@@ -316,7 +316,7 @@ public class InputBinding
 
 		foreach (InputManager.ActionType actionType in bindings.Keys)
 		{
-			var id = PromptManager.GetButtonPromptId(actionType, sensor, showActionButtons:false, whichType:InputManager.InputType.Gamepad);
+			var id = PromptManager.GetButtonPromptId(actionType, sensor, false, InputManager.InputType.Gamepad);
 
 			// button_x = X
 			// Offset by one to remove the "button_" prefix and keep undescores
@@ -329,7 +329,7 @@ public class InputBinding
 
 		foreach (InputManager.ActionType actionType in altBindings.Keys)
 		{
-			var id = PromptManager.GetButtonPromptId(actionType, sensor, showActionButtons: false, whichType: InputManager.InputType.Gamepad);
+			var id = PromptManager.GetButtonPromptId(actionType, sensor, false, InputManager.InputType.Gamepad);
 
 			// button_x = X
 			// Offset by one to remove the "button_" prefix and keep undescores

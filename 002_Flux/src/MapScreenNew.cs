@@ -1009,7 +1009,7 @@ public class MapScreenNew : MonoBehaviour
             {
                 this.selectReticule.gameObject.SetActive(false);
             }
-            if (SingletonResource<InputManager>.Instance.GetSensor(0).GetActionThisFrame(InputManager.ActionType.Cancel, false) || SingletonResource<InputManager>.Instance.GetNonCollidingKeyDown(KeyCode.Escape, 0, InputManager.ActionType.Menu))
+            if (SingletonResource<InputManager>.Instance.GetSensor(0).GetActionThisFrame(InputManager.ActionType.Cancel) || SingletonResource<InputManager>.Instance.GetNonCollidingKeyDown(KeyCode.Escape, 0, InputManager.ActionType.Menu))
             {
                 if (this.backButton != null)
                 {

@@ -604,7 +604,7 @@ public class PauseMenu : SceneManagerAssetBundle<PauseMenu>
 
 	void UpdateLanguageFont()
 	{
-		Font[] appliedFonts = LanguageUtils.ApplyOverrideFont(new Text[]{ titleTxt, soundTitleTxt, levelNumberTitleTxt, levelNameTitleTxt });
+		LanguageUtils.ApplyOverrideFont(new Text[]{ titleTxt, soundTitleTxt, levelNumberTitleTxt, levelNameTitleTxt });
 		LanguageUtils.ApplyOverrideFont(TipOverrideFont, new Text[]{ tipText });
 	}
 

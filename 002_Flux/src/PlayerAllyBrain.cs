@@ -625,7 +625,7 @@ public class PlayerAllyBrain : EnemyBrain
 
                 if (NavUtils.FindValidPathPosition(transform.position, transform.position + avgDir * i, int.MaxValue, 5.0f, out result))
                 {
-                    int layer = NavUtils.GetLayerMask(result);
+                    int layer = NavUtils.GetLayerMask(result, 0.25f);
                     // A negative layer is accepted as a usable point. Otherwise the point is
                     // rejected when its area mask includes the Hazard area bit.
                     if (layer < 0 || (layer & (1 << NavMesh.GetAreaFromName("Hazard"))) == 0)

@@ -595,14 +595,14 @@ public class PrimusPilusBrain : EnemyBrain
 					AIBlackboard.Instance.UpdateCooldown(AICooldownType.Pounce);
 					slamTime = 0f;
 					alwaysFaceTarget = false;
-					currentActions.Add(new PounceAction(this, slamAttackAction, pounceDistance, jumpOnly: true));
+					currentActions.Add(new PounceAction(this, slamAttackAction, pounceDistance));
 					soldierState = SoldierState.Attack;
 				}
 				else if (attackTime >= AttackCooldown)
 				{
 					alwaysFaceTarget = false;
 					attackTime = 0f;
-					currentActions.Add(new ForceComboAction(this, loop: true, resetState: true));
+					currentActions.Add(new ForceComboAction(this));
 					soldierState = SoldierState.Attack;
 				}
 				else

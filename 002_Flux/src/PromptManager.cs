@@ -476,7 +476,7 @@ public class PromptManager : SingletonResource<PromptManager> {
 		Prompt prompt = new Prompt();
 		prompt.isPooled = false;
 
-		GameObject danger_prefab = (hasShadow ? dangerPrompt : dangerNoShadowPrompt);
+		GameObject danger_prefab = (hasShadow ? this.dangerPrompt : dangerNoShadowPrompt);
 		
 		if (IsPooled(danger_prefab)){
 			prompt.obj = PoolManager.Pools["Prompts"].Spawn(danger_prefab, target.position, Quaternion.identity).gameObject;
@@ -513,7 +513,7 @@ public class PromptManager : SingletonResource<PromptManager> {
 		Prompt prompt = new Prompt();
 		prompt.isPooled = false;
 
-		GameObject danger_prefab = (hasShadow ? dangerPrompt : dangerNoShadowPrompt);
+		GameObject danger_prefab = (hasShadow ? this.dangerPrompt : dangerNoShadowPrompt);
 
 		if (IsPooled(danger_prefab)){
 			prompt.obj = PoolManager.Pools["Prompts"].Spawn(danger_prefab, pos, Quaternion.identity).gameObject;

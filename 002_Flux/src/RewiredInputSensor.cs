@@ -56,7 +56,7 @@ public class RewiredInputSensor : InputSensor
 	{
 		get
 		{
-			return currentPlayer.controllers.joystickCount > 0 ? InputManager.GetGamepadType(currentPlayer.controllers.Joysticks[0].name) : InputManager.GamepadType.Unknown;
+			return currentPlayer.controllers.joystickCount > 0 ? InputManager.GetGamepadType(currentPlayer.controllers.Joysticks[0].name, null) : InputManager.GamepadType.Unknown;
 		}
 	}
 
@@ -95,7 +95,7 @@ public class RewiredInputSensor : InputSensor
 		{
 			gamepadNum = currentPlayer.controllers.Joysticks[0].id;
 			gamepadName = currentPlayer.controllers.Joysticks[0].name;
-			gamepadType = InputManager.GetGamepadType(gamepadName);
+			gamepadType = InputManager.GetGamepadType(gamepadName, null);
 		}
 		
 		// The base call comes last so it sees the gamepad fields already set.

@@ -118,7 +118,7 @@ public class RomanChargeAction : QueuedAction
                     // Facing is fixed at wind-up so the soldier does not turn during the
                     // straight-line run.
                     brain.alwaysFaceTarget = false;
-                    brain.enemyAnimation.PlayOnce(brain.chargeStartAnimName, speed: brain.chargeStartAnimSpeed);
+                    brain.enemyAnimation.PlayOnce(brain.chargeStartAnimName, speedFactor: brain.chargeStartAnimSpeed);
                     currentState = State.Starting;
                 }
                 else
@@ -277,7 +277,7 @@ public class RomanChargeAction : QueuedAction
 
                     if (!brain.enemyAnimation.IsPlaying(brain.chargeAnimName))
                     {
-                        brain.enemyAnimation.PlayOnce(brain.chargeAnimName, speed: animSpeed * animTimeScale);
+                        brain.enemyAnimation.PlayOnce(brain.chargeAnimName, speedFactor: animSpeed * animTimeScale);
                     }
                 }
                 

@@ -1450,7 +1450,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 				float damage = damageData.baseDamage;
 				vitals.Health -= damage;
 				counterAttackDamage += damage;
-				colorController.Flash(damageFlashColor);
+				colorController.Flash(damageFlashColor, 0.1f);
 				SceneManager<EnemyHUDManager>.Instance.AddEnemy(this, hudPrefab);
 				if (currentAttackData != pilumPounceActionData)
 				{

@@ -17,7 +17,7 @@ public class ShootAction : QueuedAction
 	private bool damageCanInterrupt = true;
 	private string attackActionName = string.Empty;
 	
-	public ShootAction(EnemyBrain parent, float throwDistance, float throwWaitTime, bool damageInterrupts = true, string attackName = "shoot")
+	public ShootAction(EnemyBrain parent, float throwDistance, float throwWaitTime = 0f, bool damageInterrupts = true, string attackName = "shoot")
 	{
 		actionType = QueuedActionType.Combat;
 		

@@ -16,7 +16,7 @@ public class ShootFastAction : QueuedAction
 	private float approachTime;
 	private bool damageCanInterrupt = true;
 	
-	public ShootFastAction(EnemyBrain parent, float throwWaitTime, bool damageInterrupts = true)
+	public ShootFastAction(EnemyBrain parent, float throwWaitTime = 0f, bool damageInterrupts = true)
 	{
 		actionType = QueuedActionType.Combat;
 		

@@ -85,7 +85,7 @@ public class SpearmanChargeAction : QueuedAction {
 					var animDuration = anim.Duration / brain.enemyAnimation.AnimSpeedFactor;
 
 					brain.SetMoveLock(animDuration);
-					brain.enemyAnimation.PlayOnce(brain.chargeEndAnimName, startPlayback: 0f, playbackSpeed: 1f, delay: 0f, startTime: 0f);
+					brain.enemyAnimation.PlayOnce(brain.chargeEndAnimName, blendTime: 0f, speedFactor: 1f, delay: 0f, startTime: 0f);
 				} else {
 					brain.enemyAnimation.ForceLooped();
 				}
@@ -128,7 +128,7 @@ public class SpearmanChargeAction : QueuedAction {
 
 				// charging animation
 				if (brain.Speed > 0f && !string.IsNullOrEmpty(brain.chargeRunAnimName) && !brain.enemyAnimation.IsPlaying(brain.chargeRunAnimName)) {
-					brain.enemyAnimation.PlayOnce(brain.chargeRunAnimName, startPlayback: 0f, playbackSpeed: 1f, delay: 0f, startTime: 0f);
+					brain.enemyAnimation.PlayOnce(brain.chargeRunAnimName, blendTime: 0f, speedFactor: 1f, delay: 0f, startTime: 0f);
 				}
 
 				// enable damage
@@ -169,7 +169,7 @@ public class SpearmanChargeAction : QueuedAction {
 						chargeDest = dest;
 
 						if (!string.IsNullOrEmpty(brain.chargeStartAnimName)) {
-							brain.enemyAnimation.PlayOnce(brain.chargeStartAnimName, startPlayback: 0f, playbackSpeed: 1f, delay: 0f, startTime: 0f);
+							brain.enemyAnimation.PlayOnce(brain.chargeStartAnimName, blendTime: 0f, speedFactor: 1f, delay: 0f, startTime: 0f);
 						}
 					} else {
 						complete = true;

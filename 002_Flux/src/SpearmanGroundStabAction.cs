@@ -105,7 +105,7 @@ public class SpearmanGroundStabAction : QueuedAction {
 					brain.enemyAnimation.spineAnimation.state.TimeScale = 1f;
 					// The animation speed multiplies the attack's own speed by the brain's bonus,
 					// e.g. 1.2 × 1.5 plays at 1.8.
-					brain.enemyAnimation.PlayOnce(attackData.animName, startPlayback: 0f, playbackSpeed: attackData.attackSpeed * brain.AttackSpeedBonus, delay: 0f, startTime: attackData.animStartTime);
+					brain.enemyAnimation.PlayOnce(attackData.animName, blendTime: 0f, speedFactor: attackData.attackSpeed * brain.AttackSpeedBonus, delay: 0f, startTime: attackData.animStartTime);
 					brain.PlaySwipe(attackData);
 
 					currentState = ActionState.Attacking;

@@ -160,7 +160,7 @@ public class SubMenuExtrasLeaderboards : MainMenuSubMenu
 
 			LeaderboardDownloadEntriesMemento memento = new LeaderboardDownloadEntriesMemento();
 			// Pages hold 10 entries. Page 2 requests entries 20 to 30.
-			activeBoard.DownloadEntries(LeaderboardRange.Global, UserProfilesManager.Instance.GetProfile(), (currentPage * 10), (currentPage * 10) + 10, memento);
+			activeBoard.DownloadEntries(LeaderboardRange.Global, UserProfilesManager.Instance.GetProfile(0), (currentPage * 10), (currentPage * 10) + 10, memento);
 			StartCoroutine(LeaderboardLoaded(memento));
 		}
 		else if(currentPage <= 0 && !string.IsNullOrEmpty(errorSound))
@@ -188,7 +188,7 @@ public class SubMenuExtrasLeaderboards : MainMenuSubMenu
 			MainMenuSoundManager.Instance.PlayAccept();
 
 			LeaderboardDownloadEntriesMemento memento = new LeaderboardDownloadEntriesMemento();
-			activeBoard.DownloadEntries(LeaderboardRange.Global, UserProfilesManager.Instance.GetProfile(), (currentPage * 10), (currentPage * 10) + 10, memento);
+			activeBoard.DownloadEntries(LeaderboardRange.Global, UserProfilesManager.Instance.GetProfile(0), (currentPage * 10), (currentPage * 10) + 10, memento);
 			StartCoroutine(LeaderboardLoaded(memento));
 		}
 		else if(activeBoard != null && ((currentPage * 10) + 10) >= activeBoard.EntryCount && !string.IsNullOrEmpty(errorSound))
@@ -206,7 +206,7 @@ public class SubMenuExtrasLeaderboards : MainMenuSubMenu
 
 		// Get the entries
 		LeaderboardDownloadEntriesMemento memento = new LeaderboardDownloadEntriesMemento();
-		l.DownloadEntries(LeaderboardRange.Global, UserProfilesManager.Instance.GetProfile(), (currentPage * 10), (currentPage * 10) + 10, memento);
+		l.DownloadEntries(LeaderboardRange.Global, UserProfilesManager.Instance.GetProfile(0), (currentPage * 10), (currentPage * 10) + 10, memento);
 		StartCoroutine(LeaderboardLoaded(memento));
 	}
 
@@ -320,7 +320,7 @@ public class SubMenuExtrasLeaderboards : MainMenuSubMenu
 	private void LoadScore(Leaderboard l)
 	{
 		LeaderboardDownloadEntriesMemento memento = new LeaderboardDownloadEntriesMemento();
-		l.DownloadScore(UserProfilesManager.Instance.GetProfile(), memento);
+		l.DownloadScore(UserProfilesManager.Instance.GetProfile(0), memento);
 		StartCoroutine(ScoreLoaded(memento));
 	}
 

@@ -28,12 +28,12 @@ public class TriggerBase : MonoBehaviour
 	/// <summary>
 	/// Forcing bypasses fireOnce, canTrigger and the filters, but it still honours the delay.
 	/// </summary>
-	public void ForceTrigger(GameObject triggeringObject, object[] args)
+	public void ForceTrigger(GameObject triggeringObject, object[] args = null)
 	{
 		Trigger(triggeringObject, args, force: true);
 	}
 
-	protected virtual void Trigger(GameObject triggeringObject, object[] args, bool force = false)
+	protected virtual void Trigger(GameObject triggeringObject, object[] args = null, bool force = false)
 	{
 		// Without force, firing needs canTrigger, and also needs either fireOnce off or no earlier
 		// firing.

@@ -168,7 +168,7 @@ public class WolfSpineAnimationController : AnimationController
 		}
 	}
 	
-	public override void PlayOnce(string name, float blendTime, float speedFactor = 1.0f, float delay = 0.0f, float startTime = 0.0f)
+	public override void PlayOnce(string name, float blendTime = 0f, float speedFactor = 1.0f, float delay = 0.0f, float startTime = 0.0f)
 	{
 		// Replaces whatever is on track 0, including the looped clip, so looping state is dropped
 		// below.

@@ -250,6 +250,11 @@ namespace UnityEngine
 			return localToWorldMatrix.MultiplyVector(v);
 		}
 
+		public Vector3 TransformVector(float x, float y, float z)
+		{
+			return TransformVector(new Vector3(x, y, z));
+		}
+
 		// Movement
 
 		public void Translate(Vector3 translation)

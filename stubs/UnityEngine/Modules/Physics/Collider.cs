@@ -43,22 +43,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-
-		public override Bounds bounds
-		{
-			get
-			{
-				Vector3 s = transform.lossyScale;
-				float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
-				return new Bounds(transform.TransformPoint(center), Vector3.one * (2f * r));
-			}
-		}
-	}
-
 	public class PhysicMaterial : Object
 	{
 	}
