@@ -53,9 +53,7 @@ public class ArenaMenuItem : MonoBehaviour, ISelectHandler, IDeselectHandler
         LevelManifest.ArenaInfo arenaInfo = SingletonAssetBundle<LevelManifest>.Instance.GetArenaFromScene(sceneName);
         if(arenaInfo != null && !string.IsNullOrEmpty(arenaInfo.unlockId))
         {
-            // The lock object is turned on when IsLocked is false, so IsLocked below reflects that
-            // inverted state.
-            if(!arenaInfo.IsLocked)
+            if(arenaInfo.IsLocked)
             {
                 lockObject.SetActive(true);
             }

@@ -17,7 +17,7 @@ public class Cmd_SetContinues : CPlayModeCommand {
             return;
         }
 
-        (GlobalVariables.gameSession as CampaignSession).continues = new List<int>{3,3};
+        (GlobalVariables.gameSession as CampaignSession).continues = new List<int>{contCount,contCount};
     }
 }
 
@@ -38,6 +38,6 @@ public class Cmd_PrintContinues : CPlayModeCommand {
         }
 
         CampaignSession cs = GlobalVariables.gameSession as CampaignSession;
-        Print(cs.isArcade ? ((cs.continues).ToString()) : ("Infinite (" + cs.continues + ")"));
+        Print(cs.isArcade ? string.Join(",", cs.continues) : ("Infinite (" + string.Join(",", cs.continues) + ")"));
     }
 }

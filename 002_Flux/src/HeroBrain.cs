@@ -659,6 +659,7 @@ public partial class HeroBrain : MonoBehaviour {
         // Make sure all voice banks are loaded.
         GlobalVariables.EnsureVoiceBanksLoaded();
 
+        StartCoroutine(DoSetup());
         isInitialized = true;
     }
 

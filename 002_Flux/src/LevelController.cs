@@ -3924,7 +3924,7 @@ public class LevelController : MonoBehaviour
         {
             return GlobalVariables.menuScene;
         }
-        LevelManifest.LevelInfo currentLevel = GlobalVariables.CurrentLevelInfo == null ? GlobalVariables.CurrentLevelInfo : LevelManifest.Instance.GetLevelFromScene(gameScene);
+        LevelManifest.LevelInfo currentLevel = GlobalVariables.CurrentLevelInfo != null ? GlobalVariables.CurrentLevelInfo : LevelManifest.Instance.GetLevelFromScene(gameScene);
         if (!currentLevel.isMainLevel)
         {
             return GlobalConstants.MapScene;

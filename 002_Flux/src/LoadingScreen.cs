@@ -133,6 +133,7 @@ public class LoadingScreen : SceneManagerResource<LoadingScreen>
             return;
         }
 
+        _isLoading = true;
         _levelToLoad = levelToLoad;
         _asyncOp = loadingOp;
         _style = style;

@@ -61,22 +61,6 @@ namespace DarkTonic.MasterAudio
 			return false;
 		}
 
-		public static float GetGroupVolume(string sType)
-		{
-			float volume;
-			return Instance != null && sType != null && Instance.groupVolumes.TryGetValue(sType, out volume) ? volume : 1f;
-		}
-
-		public static string CurrentPlaylistName
-		{
-			get { return Instance != null && Instance.playlistPlaying ? Instance.currentPlaylistName : null; }
-		}
-
-		public static float PlaylistVolume
-		{
-			get { return Instance == null ? 0f : Instance.playlistVolume; }
-		}
-
 		void Awake()
 		{
 			instance = this;

@@ -12,8 +12,7 @@ namespace Rewired
 
 	public enum ControllerElementType
 	{
-		Axis,
-		Button,
+		Axis
 	}
 
 	public class Controller

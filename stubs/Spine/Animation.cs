@@ -51,13 +51,6 @@ namespace Spine
 		public float[] Frames;
 		public Event[] Events;
 
-		public EventTimeline(int frameCount)
-		{
-			typeFlag = TimelineType.Event;
-			Frames = new float[frameCount];
-			Events = new Event[frameCount];
-		}
-
 		public override bool IsRedundant()
 		{
 			return false;

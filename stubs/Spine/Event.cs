@@ -6,12 +6,6 @@ namespace Spine
 		public string Name;
 		public int Int;
 		public float Float;
-		public string String;
-
-		public EventData(string name)
-		{
-			Name = name;
-		}
 	}
 
 	public class Event
@@ -20,13 +14,5 @@ namespace Spine
 		public int Int;
 		public float Float;
 		public string String;
-
-		public Event(EventData data)
-		{
-			Data = data;
-			Int = data.Int;
-			Float = data.Float;
-			String = data.String;
-		}
 	}
 }

@@ -13,6 +13,19 @@ namespace UnityEngine.StandIn
 	public static class AssetFiles
 	{
 		internal static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+		internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
+
+		/// No prefab files exist: a test or the Host builds one as an inactive GameObject and names it here
+		/// by its Resources path; Resources.Load returns it and its copies come out active, as a prefab's do.
+		public static void AddPrefab(string path, GameObject prefab)
+		{
+			prefabs[path] = prefab;
+		}
+
+		internal static bool IsPrefab(GameObject go)
+		{
+			return prefabs.ContainsValue(go);
+		}
 		static readonly string[] TextExtensions = { ".txt", ".json", ".bytes" };
 		const BindingFlags Fields = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 

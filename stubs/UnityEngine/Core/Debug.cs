@@ -23,10 +23,6 @@ namespace UnityEngine
 			string where = exception.StackTrace == null ? "" : " (" + exception.StackTrace.Split('\n')[0].Trim() + ")";
 			Write("Exception: ", exception.GetType().Name + ": " + exception.Message + where);
 		}
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
-
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
 		public static void Assert(bool condition) { }
 		public static void Assert(bool condition, object message) { }
 		public static void Break() { }

@@ -67,7 +67,7 @@ namespace UnityEngine.StandIn
 			return cond();
 		}
 
-		/// Destroys every object (no messages), and resets the clock, scene, input, loaded assets and the paths.
+		/// Destroys every object (no messages), and resets the clock, scene, input, loaded assets, the paths and the physics settings.
 		public static void Reset()
 		{
 			Runtime.Reset();
@@ -78,6 +78,8 @@ namespace UnityEngine.StandIn
 			Application.ResetPaths();
 			Resources.ResetState();
 			QuitRequested = false;
+			UnityEngine.Random.ResetSeed();
+			Physics.ResetSettings();
 		}
 	}
 }

@@ -26,7 +26,6 @@ namespace UnityEngine
 		}
 
 		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
-		public byte[] bytes { get { return m_Bytes; } }
 
 		public override string ToString()
 		{
@@ -92,6 +91,9 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
+			GameObject prefab;
+			if (AssetFiles.prefabs.TryGetValue(path, out prefab) && prefab && (systemTypeInstance == null || systemTypeInstance.IsAssignableFrom(typeof(GameObject))))
+				return prefab;
 			return AssetFiles.Load(Root, path, systemTypeInstance);
 		}
 
@@ -154,6 +156,7 @@ namespace UnityEngine
 		internal static void ResetState()
 		{
 			AssetFiles.cache.Clear();
+			AssetFiles.prefabs.Clear();
 		}
 	}
 }

@@ -491,6 +491,8 @@ namespace UnityEngine
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			GameObject clone = CloneTree(srcGo, map);
 			clone.name = srcGo.name + "(Clone)";
+			if (StandIn.AssetFiles.IsPrefab(srcGo))
+				clone.m_ActiveSelf = true;
 			foreach (KeyValuePair<Object, Object> p in map)
 				if (p.Key is Component && !(p.Key is Transform))
 					Serializer.CopyFields(p.Key, p.Value, map, !(p.Key is MonoBehaviour));

@@ -21,11 +21,6 @@ namespace UnityEngine.EventSystems
 
 		public bool used { get; private set; }
 
-		public void Use()
-		{
-			used = true;
-		}
-
 		public void Reset()
 		{
 			used = false;

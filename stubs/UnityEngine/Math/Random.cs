@@ -5,14 +5,14 @@ namespace UnityEngine
 	{
 		static System.Random source = new System.Random();
 
-		public static void InitState(int seed) { source = new System.Random(seed); }
+		// PlayerLoop.Reset starts every run from the same seed, so a run gives the same result every time.
+		internal static void ResetSeed() => source = new System.Random(0);
 
 		// In [0, 1], both ends included.
 		public static float value => (float)(source.Next(0x1000001) / (double)0x1000000);
 
 		public static float Range(float min, float max) => min + (max - min) * value;
 		public static int Range(int min, int max) => max > min ? source.Next(min, max) : min;
-		public static float RandomRange(float min, float max) => Range(min, max);
 		public static int RandomRange(int min, int max) => Range(min, max);
 
 		public static Vector3 onUnitSphere

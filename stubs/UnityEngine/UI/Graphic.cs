@@ -11,6 +11,7 @@ namespace UnityEngine.UI
 
 		[SerializeField]
 		private Material m_Material;
+		private static Material s_DefaultMaterial;
 
 		public virtual Color color
 		{
@@ -20,7 +21,15 @@ namespace UnityEngine.UI
 
 		public virtual Material material
 		{
-			get { return m_Material; }
+			get
+			{
+				// With none set, a graphic draws with the shared default material, as in Unity.
+				if (m_Material != null)
+					return m_Material;
+				if (!s_DefaultMaterial)
+					s_DefaultMaterial = new Material((Shader)null) { name = "Default UI Material" };
+				return s_DefaultMaterial;
+			}
 			set { m_Material = value; }
 		}
 

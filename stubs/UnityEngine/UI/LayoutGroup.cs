@@ -126,8 +126,7 @@ namespace UnityEngine.UI
 		public enum Constraint
 		{
 			Flexible = 0,
-			FixedColumnCount = 1,
-			FixedRowCount = 2
+			FixedColumnCount = 1
 		}
 
 		[SerializeField]

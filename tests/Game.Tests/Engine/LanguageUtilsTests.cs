@@ -5,11 +5,16 @@ using Xunit;
 
 namespace Game.Tests.Engine
 {
-	public class LanguageUtilsTests
+	public class LanguageUtilsTests : IDisposable
 	{
 		public LanguageUtilsTests()
 		{
 			PlayerLoop.Reset();
+		}
+
+		public void Dispose()
+		{
+			GameStatics.ResetLanguage();
 		}
 
 		[Fact]

@@ -19,12 +19,14 @@ public class SteamTests : IDisposable
 	public SteamTests()
 	{
 		PlayerLoop.Reset();
+		GameStatics.ClearAchievementManagers();
 	}
 
 	public void Dispose()
 	{
 		PlayerLoop.Reset();
 		SteamAPI.Shutdown();
+		GameStatics.ClearAchievementManagers();
 		if (Directory.Exists(persistent))
 			Directory.Delete(persistent, true);
 	}

@@ -14,10 +14,8 @@ namespace UnityEngine.AI
 	public struct NavMeshHit
 	{
 		public Vector3 position { get; set; }
-		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public int mask { get; set; }
-		public bool hit { get; set; }
 	}
 
 	public sealed class NavMeshPath
@@ -69,7 +67,6 @@ namespace UnityEngine.AI
 		public bool isStopped { get; set; }
 
 		public void Stop() { isStopped = true; }
-		public void Resume() { isStopped = false; }
 
 		public bool Warp(Vector3 newPosition)
 		{

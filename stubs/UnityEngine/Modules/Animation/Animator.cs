@@ -6,8 +6,7 @@ namespace UnityEngine
 {
 	public enum PlayMode
 	{
-		StopSameLayer = 0,
-		StopAll = 4
+		StopSameLayer = 0
 	}
 
 	public class RuntimeAnimatorController : Object
@@ -22,18 +21,11 @@ namespace UnityEngine
 
 	public sealed class AnimationEvent
 	{
-		public string functionName = "";
-		public string stringParameter = "";
-		public float floatParameter;
-		public int intParameter;
-		public Object objectReferenceParameter;
 		public float time;
 	}
 
 	public class Animator : Behaviour
 	{
-		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-
 		public RuntimeAnimatorController runtimeAnimatorController;
 		public float speed = 1f;
 
@@ -47,15 +39,6 @@ namespace UnityEngine
 		}
 
 		public void StopPlayback() { playingBack = false; }
-
-		public void SetBool(string name, bool value) { parameters[name] = value; }
-		public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
-		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
-		public void SetInteger(string name, int value) { parameters[name] = value; }
-		public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
-		public void SetTrigger(string name) { parameters[name] = true; }
-		public void ResetTrigger(string name) { parameters.Remove(name); }
 	}
 
 	public class Animation : Behaviour
@@ -66,9 +49,6 @@ namespace UnityEngine
 
 		public AnimationClip clip;
 		public WrapMode wrapMode;
-		public bool playAutomatically = true;
-
-		public void AddClip(AnimationClip clip, string newName) { clips[newName] = clip; }
 
 		AnimationClip Find(string name) => clips.TryGetValue(name, out AnimationClip c) ? c : clip != null && clip.name == name ? clip : null;
 
@@ -94,7 +74,5 @@ namespace UnityEngine
 			playingName = null;
 			return false;
 		}
-
-		public bool isPlaying => playingName != null && IsPlaying(playingName);
 	}
 }

@@ -5,15 +5,12 @@ namespace UnityEngine
 	public enum ParticleSystemSimulationSpace
 	{
 		Local = 0,
-		World = 1,
-		Custom = 2
+		World = 1
 	}
 
 	public struct ParticleCollisionEvent
 	{
 		public Vector3 intersection { get; set; }
-		public Vector3 normal { get; set; }
-		public Vector3 velocity { get; set; }
 	}
 
 	public class ParticleSystem : Component
@@ -25,9 +22,6 @@ namespace UnityEngine
 		public bool playOnAwake = true;
 		public int maxParticles = 1000;
 		public ParticleSystemSimulationSpace simulationSpace;
-
-		public bool isPlaying => playing && !paused;
-		public bool isPaused => paused;
 		public int particleCount => 0;
 
 		public EmissionModule emission => new EmissionModule(this);
@@ -48,10 +42,8 @@ namespace UnityEngine
 		public struct Particle
 		{
 			public Vector3 position { get; set; }
-			public Vector3 velocity { get; set; }
 			public float startLifetime { get; set; }
 			public float remainingLifetime { get; set; }
-			public Color32 startColor { get; set; }
 		}
 
 		ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new ParticleSystem[] { this };

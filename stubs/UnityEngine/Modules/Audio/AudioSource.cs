@@ -5,9 +5,7 @@ namespace UnityEngine
 	public enum AudioDataLoadState
 	{
 		Unloaded = 0,
-		Loading = 1,
-		Loaded = 2,
-		Failed = 3
+		Loaded = 2
 	}
 
 	public sealed class AudioClip : Object
@@ -15,7 +13,6 @@ namespace UnityEngine
 		public float length { get; private set; }
 		public int frequency { get; private set; } = 44100;
 		public int channels { get; private set; } = 2;
-		public int samples => (int)(length * frequency);
 		public bool preloadAudioData = true;
 		public bool loadInBackground;
 		public AudioDataLoadState loadState { get; private set; } = AudioDataLoadState.Loaded;
@@ -93,12 +90,6 @@ namespace UnityEngine
 			startedAt = Now;
 		}
 
-		public void PlayDelayed(float delay)
-		{
-			Play();
-			startedAt += delay;
-		}
-
 		public void Stop()
 		{
 			playing = false;
@@ -122,8 +113,6 @@ namespace UnityEngine
 
 	public class AudioListener : Behaviour
 	{
-		public static float volume = 1f;
-		public static bool pause;
 	}
 }
 
@@ -139,8 +128,6 @@ namespace UnityEngine.Audio
 			parameters[name] = value;
 			return true;
 		}
-
-		public bool GetFloat(string name, out float value) => parameters.TryGetValue(name, out value);
 	}
 
 }

@@ -13,8 +13,6 @@ namespace UnityEngine
 			set { sharedMaterial = value; }
 		}
 
-		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
-
 		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
 		public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
@@ -60,7 +58,5 @@ namespace UnityEngine
 		public Vector3 relativeVelocity { get; set; }
 		public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
 		public Transform transform => collider != null ? collider.transform : null;
-		public GameObject gameObject => collider != null ? collider.gameObject : null;
-		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
 	}
 }

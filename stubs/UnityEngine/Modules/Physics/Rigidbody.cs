@@ -8,15 +8,7 @@ namespace UnityEngine
 	public enum RigidbodyConstraints
 	{
 		None = 0,
-		FreezePositionX = 2,
-		FreezePositionY = 4,
-		FreezePositionZ = 8,
-		FreezePosition = 14,
-		FreezeRotationX = 16,
-		FreezeRotationY = 32,
-		FreezeRotationZ = 64,
-		FreezeRotation = 112,
-		FreezeAll = 126
+		FreezePositionZ = 8
 	}
 
 	public class Rigidbody : Component
@@ -28,7 +20,6 @@ namespace UnityEngine
 		public bool isKinematic;
 		public bool useGravity = true;
 		public float mass = 1f;
-		public float drag;
 		public RigidbodyConstraints constraints;
 		public Vector3 inertiaTensor = Vector3.one;
 		public Quaternion inertiaTensorRotation = Quaternion.identity;
@@ -55,14 +46,11 @@ namespace UnityEngine
 		}
 
 		public void WakeUp() { sleeping = false; }
-		public void Sleep() { sleeping = true; velocity = Vector3.zero; angularVelocity = Vector3.zero; }
 		public bool IsSleeping() => sleeping;
 	}
 
 	public class Rigidbody2D : Component
 	{
 		public Vector2 velocity;
-		public float angularVelocity;
-		public bool isKinematic;
 	}
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
 		Skybox = 1,
 		Color = 2,
 		SolidColor = 2,
-		Depth = 3,
 		Nothing = 4
 	}
 
@@ -32,38 +31,6 @@ namespace UnityEngine
 
 		// Set while a camera renders; nothing renders here.
 		public static Camera current => null;
-
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera c in Object.FindObjectsOfType<Camera>())
-				{
-					if (c.enabled && c.gameObject.activeInHierarchy && c.CompareTag("MainCamera"))
-					{
-						return c;
-					}
-				}
-				return null;
-			}
-		}
-
-		public static Camera[] allCameras
-		{
-			get
-			{
-				List<Camera> list = new List<Camera>();
-				foreach (Camera c in Object.FindObjectsOfType<Camera>())
-				{
-					if (c.enabled && c.gameObject.activeInHierarchy)
-					{
-						list.Add(c);
-					}
-				}
-				list.Sort((a, b) => a.depth.CompareTo(b.depth));
-				return list.ToArray();
-			}
-		}
 
 		public int pixelWidth => Mathf.RoundToInt((targetTexture != null ? targetTexture.width : Screen.width) * rect.width);
 		public int pixelHeight => Mathf.RoundToInt((targetTexture != null ? targetTexture.height : Screen.height) * rect.height);
@@ -96,7 +63,6 @@ namespace UnityEngine
 			}
 			set { m_Projection = value; }
 		}
-		public void ResetProjectionMatrix() { m_Projection = null; }
 
 		// Camera space looks down -z, as the engine's.
 		public Matrix4x4 worldToCameraMatrix => Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;

@@ -57,39 +57,18 @@ namespace UnityEngine
 			return i >= 0 && values[i] is T t ? t : fallback;
 		}
 
-		public bool HasProperty(string name) => names.Contains(name);
-		public bool HasProperty(int nameID) => HasProperty(Shader.IDToName(nameID));
-
 		public void SetFloat(string name, float value) { Set(name, value); }
-		public void SetFloat(int nameID, float value) { SetFloat(Shader.IDToName(nameID), value); }
 		public float GetFloat(string name) => Get(name, 0f);
-		public float GetFloat(int nameID) => GetFloat(Shader.IDToName(nameID));
-		public void SetInt(string name, int value) { SetFloat(name, value); }
-		public int GetInt(string name) => (int)GetFloat(name);
 
 		public void SetColor(string name, Color value) { Set(name, value); }
-		public void SetColor(int nameID, Color value) { SetColor(Shader.IDToName(nameID), value); }
-		public Color GetColor(string name) => Get(name, new Color(0f, 0f, 0f, 0f));
-		public Color GetColor(int nameID) => GetColor(Shader.IDToName(nameID));
 
 		public void SetVector(string name, Vector4 value) { Set(name, value); }
-		public void SetVector(int nameID, Vector4 value) { SetVector(Shader.IDToName(nameID), value); }
-		public Vector4 GetVector(string name) => Get(name, Vector4.zero);
-		public Vector4 GetVector(int nameID) => GetVector(Shader.IDToName(nameID));
 
 		public void SetTexture(string name, Texture value) { Set(name, value); }
-		public void SetTexture(int nameID, Texture value) { SetTexture(Shader.IDToName(nameID), value); }
 		public Texture GetTexture(string name) => Get<Texture>(name, null);
-		public Texture GetTexture(int nameID) => GetTexture(Shader.IDToName(nameID));
 
 		public void SetTextureOffset(string name, Vector2 value) { Set(name + "_ST.offset", value); }
 		public void SetTextureScale(string name, Vector2 value) { Set(name + "_ST.scale", value); }
-
-		public Color color
-		{
-			get { return Get("_Color", Color.white); }
-			set { SetColor("_Color", value); }
-		}
 
 		public Texture mainTexture
 		{

@@ -7,7 +7,6 @@ namespace UnityEngine
 		Material m_SharedMaterial;
 
 		public bool enabled = true;
-		public int sortingOrder;
 
 		public Material sharedMaterial
 		{

@@ -3,8 +3,8 @@ using System;
 
 namespace UnityEngine
 {
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum FilterMode { Point = 0, Bilinear = 1 }
+	public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
 	public enum RenderTextureFormat { ARGB32 = 0, ARGBHalf = 2, RGB565 = 4, Default = 7 }
 
 	public class Texture : Object
@@ -22,8 +22,6 @@ namespace UnityEngine
 		Color[] pixels;
 
 		public TextureFormat format;
-
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			m_Width = width;
@@ -32,19 +30,10 @@ namespace UnityEngine
 			pixels = new Color[Math.Max(0, width * height)];
 		}
 
-		public Color GetPixel(int x, int y)
-		{
-			x = Mathf.Clamp(x, 0, m_Width - 1);
-			y = Mathf.Clamp(y, 0, m_Height - 1);
-			return pixels.Length == 0 ? new Color(0f, 0f, 0f, 0f) : pixels[y * m_Width + x];
-		}
-
 		public void SetPixel(int x, int y, Color color)
 		{
 			if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) pixels[y * m_Width + x] = color;
 		}
-
-		public Color[] GetPixels() => (Color[])pixels.Clone();
 
 		public void SetPixels(Color[] colors)
 		{
@@ -53,7 +42,6 @@ namespace UnityEngine
 		}
 
 		public void Apply() { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
 	}
 
 	public class RenderTexture : Texture
@@ -66,8 +54,6 @@ namespace UnityEngine
 		public bool autoGenerateMips = true;
 		public bool useMipMap;
 		bool created;
-
-		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
 		{
 			m_Width = width;

@@ -38,10 +38,7 @@ namespace UnityEngine
 		public string url { get; private set; }
 		public string error { get; private set; }
 		public bool isDone => true;
-		public float progress => 1f;
 		public override bool keepWaiting => !isDone;
-		public byte[] bytes => m_Bytes ?? new byte[0];
-		public string text => m_Bytes == null ? "" : Encoding.UTF8.GetString(m_Bytes);
 
 		// The file read as an Ogg Theora movie; null when it is missing or not one.
 		public MovieTexture movie

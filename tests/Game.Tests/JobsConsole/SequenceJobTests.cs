@@ -1,0 +1,97 @@
+// J23 and J24: a level trigger whose handler plays a uSequencer or Flux sequence, and the sequence's event changing the level.
+using System.Reflection;
+using Flux;
+using UnityEngine;
+using UnityEngine.StandIn;
+using WellFired;
+using Xunit;
+
+public class SequenceJobTests
+{
+	public SequenceJobTests()
+	{
+		PlayerLoop.Reset();
+	}
+
+	// The handler subscribes to its trigger in Awake, so, as in a scene, the trigger is set before it wakes.
+	static T Handler<T>(TriggerBase trigger) where T : TriggerHandler
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		T handler = go.AddComponent<T>();
+		handler.trigger = trigger;
+		return handler;
+	}
+
+	[Fact]
+	public void J23_TriggeredPlayuSequenceOpensTheGateAtTheEventsTime()
+	{
+		GameObject gate = new GameObject("Gate");
+		USSequencer sequencer = new GameObject("OpenGate").AddComponent<USSequencer>();
+		sequencer.Duration = 2f;
+		GameObject timeline = new GameObject("Timeline");
+		timeline.transform.parent = sequencer.transform;
+		timeline.AddComponent<USTimelineContainer>();
+		GameObject eventObject = new GameObject("Open");
+		eventObject.transform.parent = timeline.transform;
+		SetObjectActiveSequenceEvent open = eventObject.AddComponent<SetObjectActiveSequenceEvent>();
+		open.targetType = PlayerTargetSequenceEvent.TargetType.Reference;
+		open.referenceObj = gate;
+		open.active = false;
+		open.FireTime = 1f;
+		TriggerBase trigger = new GameObject("Zone").AddComponent<TriggerBase>();
+		PlayuSequence play = Handler<PlayuSequence>(trigger);
+		play.autoPlaySequences = new[] { sequencer };
+		play.requiredCharacters = new PlayerCharacter[0];
+		play.excludedCharacters = new PlayerCharacter[0];
+		play.gameObject.SetActive(true);
+
+		PlayerLoop.Step();
+		Assert.False(sequencer.IsPlaying);
+		trigger.ForceTrigger(null);
+		Assert.True(sequencer.IsPlaying);
+		PlayerLoop.RunFrames(30);
+		Assert.True(gate.activeSelf);
+		Assert.True(PlayerLoop.RunUntil(() => !gate.activeSelf, 60));
+	}
+
+	[Fact]
+	public void J24_TriggeredPlayFluxSwitchesTheComponentAndStopFluxStopsTheSequence()
+	{
+		Behaviour light = new GameObject("Torch").AddComponent<MainMenuLightningFlash>();
+		FSequence sequence = new GameObject("Flux").AddComponent<FSequence>();
+		sequence.FrameRate = 60;
+		sequence.Length = 300;
+		GameObject eventObject = new GameObject("Off");
+		eventObject.transform.parent = sequence.transform;
+		SetComponentActiveFluxEvent off = eventObject.AddComponent<SetComponentActiveFluxEvent>();
+		off.Start = 30;
+		off.End = 31;
+		// Scene references set in the editor.
+		typeof(SetComponentActiveFluxEvent).GetField("_behavior", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(off, light);
+		typeof(SetComponentActiveFluxEvent).GetField("_enable", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(off, false);
+		TriggerBase startZone = new GameObject("StartZone").AddComponent<TriggerBase>();
+		PlayFlux play = Handler<PlayFlux>(startZone);
+		play.autoPlaySequences = new[] { sequence };
+		play.requiredCharacters = new PlayerCharacter[0];
+		play.excludedCharacters = new PlayerCharacter[0];
+		play.gameObject.SetActive(true);
+		TriggerBase stopZone = new GameObject("StopZone").AddComponent<TriggerBase>();
+		StopFlux stop = Handler<StopFlux>(stopZone);
+		stop.autoStopSequences = new[] { sequence };
+		stop.requiredCharacters = new PlayerCharacter[0];
+		stop.excludedCharacters = new PlayerCharacter[0];
+		stop.gameObject.SetActive(true);
+
+		startZone.ForceTrigger(null);
+		Assert.True(sequence.IsPlaying);
+		PlayerLoop.RunFrames(20);
+		Assert.True(light.enabled);
+		PlayerLoop.RunFrames(20);
+		Assert.False(light.enabled);
+
+		stopZone.ForceTrigger(null);
+		Assert.False(sequence.IsPlaying);
+		Assert.Equal(-1, sequence.CurrentFrame);
+	}
+}

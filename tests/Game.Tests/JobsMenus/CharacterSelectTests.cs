@@ -1,0 +1,76 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests.JobsMenus
+{
+	// J12: character select: the hero clicked twice is the session's player 1, and Start goes to
+	// the first level on a new campaign, to the map once a later level is unlocked.
+	public class CharacterSelectTests : IDisposable
+	{
+		readonly string saves;
+
+		public CharacterSelectTests()
+		{
+			PlayerLoop.Reset();
+			saves = MenuScene.Boot();
+		}
+
+		public void Dispose()
+		{
+			MenuScene.Clear(saves);
+		}
+
+		static CharacterSelectScreen Screen()
+		{
+			CampaignSession session = CampaignSession.Create(false, false);
+			session.Init(UserProfilesManager.Instance.GetProfile(0));
+			GlobalVariables.gameSession = session;
+			SceneManager.LoadScene(GlobalConstants.CharacterSelectScene);
+			PlayerLoop.Step();
+			return MenuScene.Add<CharacterSelectScreen>("CharacterSelect", s =>
+			{
+				PlayerCharacter[] heroes = { PlayerCharacter.Guinevere, PlayerCharacter.Caradoc, PlayerCharacter.Brennus };
+				s.characterSelectIcons = new CharacterSelectIcon[heroes.Length];
+				for (int i = 0; i < heroes.Length; i++)
+				{
+					s.characterSelectIcons[i] = MenuScene.Add<CharacterSelectIcon>("Icon" + heroes[i], null, s.transform);
+					s.characterSelectIcons[i].gameObject.AddComponent<Button>();
+					s.characterSelectIcons[i].stats = new CharacterSelectScreen.CharacterStats { character = heroes[i] };
+				}
+			});
+		}
+
+		static void PickAndStart(CharacterSelectScreen screen, PlayerCharacter hero)
+		{
+			PlayerLoop.RunFrames(2);
+			screen.OnCharacterButtonClick((int)hero);
+			PlayerLoop.RunFrames(30);
+			screen.OnCharacterButtonClick((int)hero);
+			PlayerLoop.RunFrames(30);
+			screen.OnStartGameClick();
+		}
+
+		[Fact]
+		public void ANewCampaignStartsTheFirstLevelWithTheChosenHero()
+		{
+			PickAndStart(Screen(), PlayerCharacter.Brennus);
+			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Level1", 600));
+			CampaignSession session = (CampaignSession)GlobalVariables.gameSession;
+			Assert.Equal(1, session.numPlayers);
+			Assert.Equal(PlayerCharacter.Brennus, session.playerCharacters[0]);
+			Assert.Equal("Level 1", GlobalVariables.CurrentLevelInfo.levelName);
+		}
+
+		[Fact]
+		public void OnceALaterLevelIsUnlockedStartGoesToTheMap()
+		{
+			UnlockManager.Instance.SetUnlockPref("level_1_complete", true);
+			PickAndStart(Screen(), PlayerCharacter.Caradoc);
+			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == GlobalConstants.MapScene, 600));
+		}
+	}
+}

@@ -1,0 +1,53 @@
+using System;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests.JobsMenus
+{
+	// J10: the tablets gallery lists the found tablets of the notes data, and opening one marks it
+	// read in profile 0's save.
+	public class GalleryTests : IDisposable
+	{
+		readonly string saves;
+
+		public GalleryTests()
+		{
+			PlayerLoop.Reset();
+			GameStatics.ClearUnlocks();
+			saves = MenuScene.Boot();
+		}
+
+		public void Dispose()
+		{
+			MenuScene.Clear(saves);
+		}
+
+		[Fact]
+		public void OpeningAFoundTabletMarksItReadInTheSave()
+		{
+			UnlockManager.Instance.SetUnlockPref("tablet_1_found", true);
+			TabletPopup popup = MenuScene.Prefab<TabletPopup>("Res/TabletPopup_Data", p =>
+			{
+				p.textContentTemplate.gameObject.AddComponent<Text>();
+				p.closeButton.gameObject.AddComponent<Button>();
+			});
+			SceneManagerAssetBundle<TabletPopup>.GetInstanceFromPrefab(popup.gameObject);
+			MenuManager menu = MenuScene.Add<MenuManager>("Extras");
+			SubMenuExtrasTablets tablets = MenuScene.Add<SubMenuExtrasTablets>("Tablets", p => p.parent = menu, menu.transform);
+			menu.states.Add(tablets);
+			menu.GotoState(tablets);
+			PlayerLoop.RunFrames(5);
+
+			TabletMenuItem[] items = tablets.factsGroup.GetComponentsInChildren<TabletMenuItem>();
+			TabletMenuItem item = Assert.Single(items);
+			Assert.Equal("tablet_1", item.note.id);
+			tablets.OpenTablet(item);
+			PlayerLoop.RunFrames(5);
+
+			UserProfilesManager.Instance.LoadAll();
+			Assert.True(UserProfilesManager.Instance.GetProfile(0).GetBool(NoteManager.ReadPrefix + "tablet_1", false));
+		}
+	}
+}

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests.JobsPlay
+{
+	// J15: arena wave survival in an arena scene: the ArenaSpawnController waits in Idle until the
+	// "kill to start" dummy dies, counts down, picks a wave allowed for the wave number, spawns it,
+	// and when its enemies are gone ends the wave and starts the next; the arena then ends through
+	// the score screen back at the menu. No hero prefab exists, so no hero spawns.
+	public class ArenaTests : IDisposable
+	{
+		readonly string saves = SceneBuilder.FreshDataPath();
+
+		public ArenaTests()
+		{
+			PlayerLoop.Reset();
+			GameStatics.ClearAIBlackboard();
+			Assert.True(Program.StartGame(saves));
+		}
+
+		public void Dispose()
+		{
+			PlayerLoop.Reset();
+			GlobalVariables.gameSession = null;
+			GlobalVariables.forceMainMenuState = -1;
+			Directory.Delete(saves, true);
+		}
+
+		static WaveSpawnController.SpawnWave Wave(string name, int minWave, int maxWave, GameObject enemy)
+		{
+			WaveSpawnController.SpawnGroup group = new WaveSpawnController.SpawnGroup { prefabs = new[] { enemy, enemy }, customEvents = new WaveCustomEvent[0], teleportToEdge = false };
+			return new WaveSpawnController.SpawnWave { name = name, minWave = minWave, maxWave = maxWave, groups = new[] { group } };
+		}
+
+		[Fact]
+		public void ClearingAWaveStartsTheNextWithAWaveAllowedForIt()
+		{
+			ArenaSession session = ArenaSession.Create();
+			session.Init(UserProfilesManager.Instance.GetProfile(0));
+			GlobalVariables.gameSession = session;
+			GlobalVariables.CurrentLevelInfo = null;
+			SceneBuilder.Manifest(new List<LevelManifest.LevelInfo>(), new List<LevelManifest.ArenaInfo> { new LevelManifest.ArenaInfo { arenaName = "Arena", sceneName = "Arena 1", introVideos = new string[0], outroVideos = new string[0] } });
+			LevelController level = SceneBuilder.StartLevel("Arena 1", true);
+			level.AddPlayer(0, PlayerCharacter.Caradoc);
+
+			GameObject enemy = new GameObject("Enemy-Spearman");
+			enemy.SetActive(false);
+			enemy.AddComponent<Vitals>().maxHealth = 10;
+			Vitals dummy = new GameObject("KillToStart").AddComponent<Vitals>();
+			ArenaSpawnController arena = SceneBuilder.Add<ArenaSpawnController>("ArenaSpawner", a =>
+			{
+				a.startingVitals = new[] { dummy };
+				a.spawnPoints = new[] { new GameObject("SpawnLeft").transform };
+				a.waves = new[] { Wave("first", -1, 0, enemy), Wave("later", 1, -1, enemy) };
+			});
+			List<int> started = new List<int>();
+			arena.OnWaveStart += started.Add;
+
+			PlayerLoop.RunFrames(30);
+			Assert.Equal(WaveSpawnController.ControllerState.Idle, arena.CurrentState);
+			dummy.Health = 0;
+			dummy.Lives = 0;
+			Assert.True(PlayerLoop.RunUntil(() => arena.Spawned.Count == 2, 600));
+			Assert.Equal("first", arena.CurrentSpawnWave.name);
+			Assert.Equal("arena", GlobalVariables.leaderboardName);
+
+			foreach (Vitals spawned in arena.Spawned)
+				UnityEngine.Object.Destroy(spawned.gameObject);
+			Assert.True(PlayerLoop.RunUntil(() => arena.CurrentState == WaveSpawnController.ControllerState.BetweenWaves, 60));
+			Assert.Equal(1, arena.CurrentWave);
+			Assert.True(PlayerLoop.RunUntil(() => arena.Spawned.Count == 2, 900));
+			Assert.Equal("later", arena.CurrentSpawnWave.name);
+			Assert.Equal(new[] { 0, 1 }, started);
+			Assert.Equal(1, GlobalVariables.LastWaveNumber);
+			Assert.Equal("2", arena.waveNumberText.text);
+
+			level.OnScoreContinue();
+			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == GlobalVariables.menuScene, 600));
+			Assert.Equal(1, GlobalVariables.forceMainMenuState);
+		}
+	}
+}

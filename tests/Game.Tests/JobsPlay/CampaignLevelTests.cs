@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests.JobsPlay
+{
+	// J14: a campaign level from the booted game: the level scene's LevelController (see
+	// SceneBuilder.StartLevel), the heroes asked for (no hero prefab, so the slots stay empty), the
+	// level finished, the score screen shown and continued, and the next scene loaded through the
+	// loading screen.
+	public class CampaignLevelTests : IDisposable
+	{
+		readonly string saves = SceneBuilder.FreshDataPath();
+		readonly List<LevelManifest.LevelInfo> levels = new List<LevelManifest.LevelInfo> { Level("Level 1", "Level 2"), Level("Level 2", string.Empty) };
+
+		public CampaignLevelTests()
+		{
+			PlayerLoop.Reset();
+			Assert.True(Program.StartGame(saves));
+			SceneBuilder.Manifest(levels, new List<LevelManifest.ArenaInfo>());
+		}
+
+		public void Dispose()
+		{
+			PlayerLoop.Reset();
+			GlobalVariables.gameSession = null;
+			GlobalVariables.CurrentLevelInfo = null;
+			Directory.Delete(saves, true);
+		}
+
+		static LevelManifest.LevelInfo Level(string name, string next)
+		{
+			return new LevelManifest.LevelInfo { levelName = name, sceneName = name, introVideos = new string[0], outroVideos = new string[0], parTime = 120, maxTimeBonusScore = 10000, linkedNextLevelName = next };
+		}
+
+		// Plays levels[index] as the map screen starts it, finishes it and continues from the score
+		// screen; returns the scene loaded next.
+		string PlayAndFinish(int index)
+		{
+			CampaignSession session = CampaignSession.Create(false, false);
+			session.Init(UserProfilesManager.Instance.GetProfile(0));
+			GlobalVariables.gameSession = session;
+			GlobalVariables.CurrentLevelInfo = levels[index];
+			LevelController level = SceneBuilder.StartLevel(levels[index].sceneName, false);
+			level.AddPlayer(0, PlayerCharacter.Caradoc);
+
+			level.NotifyLevelComplete();
+			Assert.True(PlayerLoop.RunUntil(() => ScoreScreenUI.Exists, 120));
+			level.OnScoreContinue();
+			string before = SceneManager.GetActiveScene().name;
+			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name != before && SceneManager.GetActiveScene().name != "Empty", 600));
+			return SceneManager.GetActiveScene().name;
+		}
+
+		[Fact]
+		public void FinishingALevelSavesProgressAndGoesToTheMap()
+		{
+			Assert.Equal(GlobalConstants.MapScene, PlayAndFinish(0));
+
+			UserProfile profile = UserProfilesManager.Instance.GetProfile(0);
+			Assert.Equal(1, profile.GetInt("CAMPAIGN_PROGRESS", 0));
+			Assert.True(profile.GetBool("level_1_complete", false));
+			Assert.False(UnlockManager.Instance.IsLocked("level_2"));
+			Assert.True(((CampaignSession)GlobalVariables.gameSession).shouldShowMapProgress);
+		}
+
+		// The last main level ends the campaign at the menu; replaying it keeps the higher progress
+		// already saved and shows no map progress.
+		[Fact]
+		public void FinishingTheLastLevelAgainKeepsProgressAndEndsAtTheMenu()
+		{
+			UserProfilesManager.Instance.GetProfile(0).SetInt("CAMPAIGN_PROGRESS", 5);
+
+			Assert.Equal(GlobalVariables.menuScene, PlayAndFinish(1));
+
+			UserProfile profile = UserProfilesManager.Instance.GetProfile(0);
+			Assert.Equal(5, profile.GetInt("CAMPAIGN_PROGRESS", 0));
+			Assert.False(((CampaignSession)GlobalVariables.gameSession).shouldShowMapProgress);
+		}
+	}
+}

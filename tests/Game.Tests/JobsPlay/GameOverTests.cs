@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests.JobsPlay
+{
+	// J19: an arcade hero out of lives gives up at the continue prompt: no continues are left, the
+	// dead check opens the game-over popup with the arcade buttons, and Exit returns to the menu.
+	public class GameOverTests : IDisposable
+	{
+		readonly string saves = SceneBuilder.FreshDataPath();
+
+		public GameOverTests()
+		{
+			PlayerLoop.Reset();
+			Assert.True(Program.StartGame(saves));
+		}
+
+		public void Dispose()
+		{
+			PlayerLoop.Reset();
+			GlobalVariables.gameSession = null;
+			GlobalVariables.CurrentLevelInfo = null;
+			TimeUtils.Paused = false;
+			GlobalVariables.pauseMenuActive = false;
+			Directory.Delete(saves, true);
+		}
+
+		[Fact]
+		public void GivingUpWithNoContinuesShowsGameOverAndExitGoesToTheMenu()
+		{
+			LevelManifest.LevelInfo info = new LevelManifest.LevelInfo { levelName = "Level 1", sceneName = "Level 1", introVideos = new string[0], outroVideos = new string[0], parTime = 120 };
+			SceneBuilder.Manifest(new List<LevelManifest.LevelInfo> { info }, new List<LevelManifest.ArenaInfo>());
+			CampaignSession session = CampaignSession.Create(true, false);
+			session.Init(UserProfilesManager.Instance.GetProfile(0));
+			GlobalVariables.gameSession = session;
+			GlobalVariables.CurrentLevelInfo = info;
+			LevelController level = SceneBuilder.StartLevel("Level 1", false);
+			SceneBuilder.Hero(level, 0, PlayerCharacter.Guinevere);
+			level.SetLives(0, 0);
+			Assert.True(level.EveryoneReallyDead);
+
+			// Res/GameOverPopup_Data, instantiated as the popup is first asked for.
+			PauseMenuButton arcadeExit = SceneBuilder.Prefab<PauseMenuButton>("ArcadeExit");
+			PauseMenuButton normalMap = SceneBuilder.Prefab<PauseMenuButton>("Map");
+			GameOverPopup popup = GameOverPopup.GetInstanceFromPrefab(SceneBuilder.Prefab<GameOverPopup>("GameOverPopup_Data", p =>
+			{
+				p.arcadeButtons = new[] { arcadeExit };
+				p.normalButtons = new[] { normalMap };
+			}).gameObject);
+			popup.gameObject.SetActive(true);
+
+			level.GiveUpPlayer(0);
+			Assert.Equal(0, session.continues[0]);
+			Assert.True(PlayerLoop.RunUntil(() => TimeUtils.Paused, 120));
+			Assert.True(GlobalVariables.pauseMenuActive);
+			Assert.True(arcadeExit.gameObject.activeSelf);
+			Assert.False(normalMap.gameObject.activeSelf);
+			Assert.False(PauseMenu.Exists);
+
+			popup.OnExitBtnClick();
+			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == GlobalVariables.menuScene, 600));
+		}
+
+		// Continues are spent only in arcade: three of them run out there, never in the campaign;
+		// lives refill to 3 either way.
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void ContinuesRunOutOnlyInArcade(bool arcade)
+		{
+			CampaignSession session = CampaignSession.Create(arcade, false);
+			session.Init(null);
+			for (int i = 0; i < 3; i++)
+			{
+				Assert.True(session.CanContinue(1));
+				session.lives[1] = 0;
+				session.OnContinueUsed(1);
+				Assert.Equal(3, session.lives[1]);
+			}
+			Assert.Equal(!arcade, session.CanContinue(1));
+			Assert.True(session.CanContinue(0));
+		}
+	}
+}

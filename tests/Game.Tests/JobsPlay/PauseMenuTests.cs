@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests.JobsPlay
+{
+	// J17: the pause menu in a campaign level: the level's ShowMenu opens it in the state for the
+	// session (campaign, alive), Resume closes it and unpauses, Exit goes back to the menu scene;
+	// Checkpoint reloads the level only when a checkpoint is active.
+	public class PauseMenuTests : IDisposable
+	{
+		readonly string saves = SceneBuilder.FreshDataPath();
+		readonly LevelController level;
+
+		public PauseMenuTests()
+		{
+			PlayerLoop.Reset();
+			Assert.True(Program.StartGame(saves));
+			LevelManifest.LevelInfo info = new LevelManifest.LevelInfo { levelName = "Level 1", sceneName = "Level 1", introVideos = new string[0], outroVideos = new string[0], parTime = 120 };
+			SceneBuilder.Manifest(new List<LevelManifest.LevelInfo> { info }, new List<LevelManifest.ArenaInfo>());
+			CampaignSession session = CampaignSession.Create(false, false);
+			session.Init(UserProfilesManager.Instance.GetProfile(0));
+			GlobalVariables.gameSession = session;
+			GlobalVariables.CurrentLevelInfo = info;
+			level = SceneBuilder.StartLevel("Level 1", false);
+		}
+
+		public void Dispose()
+		{
+			PlayerLoop.Reset();
+			GlobalVariables.gameSession = null;
+			GlobalVariables.CurrentLevelInfo = null;
+			GlobalVariables.isReloading = false;
+			TimeUtils.Paused = false;
+			GlobalVariables.pauseMenuActive = false;
+			Directory.Delete(saves, true);
+		}
+
+		[Fact]
+		public void PausingShowsTheCampaignMenuResumeUnpausesAndExitGoesToTheMenu()
+		{
+			level.ShowMenu();
+			Assert.True(TimeUtils.Paused);
+			Assert.True(PauseMenu.Exists);
+			Assert.Equal("CampaignAlive", PauseMenu.Instance.transform.Find("titleTxt").GetComponent<Text>().text);
+
+			PauseMenu.Instance.OnResumeGame();
+			Assert.True(PlayerLoop.RunUntil(() => !TimeUtils.Paused, 60));
+			Assert.False(GlobalVariables.pauseMenuActive);
+			Assert.Equal(1f, Time.timeScale);
+
+			level.ShowMenu();
+			PauseMenu.Instance.OnExitBtnClick();
+			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == GlobalVariables.menuScene, 600));
+		}
+
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void CheckpointReloadsTheLevelOnlyWithACheckpoint(bool checkpointActive)
+		{
+			if (checkpointActive)
+				(GlobalVariables.gameSession as CampaignSession).ActivateMidCheckpoint();
+			List<string> loaded = new List<string>();
+			SceneManager.sceneLoaded += (scene, mode) => loaded.Add(scene.name);
+
+			level.ShowMenu();
+			PauseMenu.Instance.OnCheckpointBtnClick();
+			PlayerLoop.RunFrames(300);
+
+			Assert.Equal(checkpointActive, loaded.Contains("Level 1"));
+			Assert.Equal(checkpointActive, GlobalVariables.isReloading);
+		}
+	}
+}

@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using DarkTonic.MasterAudio;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests.JobsWorld
+{
+	// J44: the profile's audio settings reach the MasterAudio buses and the menu music, which eases
+	// up to the music volume and fades out when the menu closes; timed volume requests on the
+	// AudioStreamManager hold for their time only.
+	public class AudioTests : IDisposable
+	{
+		readonly string persistent = Path.Combine(Path.GetTempPath(), "jobsworld-" + Guid.NewGuid().ToString("N"));
+		readonly float musicVolume = GlobalVariables.musicVolume;
+		readonly float sfxVolume = GlobalVariables.sfxVolume;
+		readonly SystemLanguage language = LanguageUtils.CurrentLanguage;
+
+		public AudioTests()
+		{
+			PlayerLoop.Reset();
+			Directory.CreateDirectory(persistent);
+			Application.persistentDataPath = persistent;
+		}
+
+		public void Dispose()
+		{
+			GlobalVariables.musicVolume = musicVolume;
+			GlobalVariables.sfxVolume = sfxVolume;
+			LanguageUtils.CurrentLanguage = language;
+			MasterAudio.PlaylistMasterVolume = 1f;
+			PersistentAudioSettings.MusicVolume = 1f;
+			PlayerLoop.Reset();
+			Directory.Delete(persistent, true);
+		}
+
+		[Fact]
+		public void ProfileVolumesSetTheBusesAndTheMenuMusicFollows()
+		{
+			new GameObject("MasterAudio").AddComponent<MasterAudio>();
+			UserProfile profile = Singleton<UserProfilesManager>.Instance.GetProfile(0);
+			profile.SetFloat("Audio_Music_Volume", 0.4f);
+			profile.SetFloat("Audio_SFX_Volume", 0.7f);
+			GlobalUtils.LoadSettingsFromProfile(profile);
+			Assert.Equal(0.4f, MasterAudio.PlaylistMasterVolume);
+			Assert.Equal(0.7f, MasterAudio.GrabBusByName("SFX").volume);
+			Assert.Equal(0.7f, MasterAudio.GrabBusByName("UI").volume);
+
+			MenuMusicManager music = SingletonResource<MenuMusicManager>.Instance;
+			music.clips = new AudioClip[] { AudioClip.Create("MenuTheme", 44100 * 60, 2, 44100, false) };
+			PlayerLoop.RunFrames(120);
+			Assert.True(music.source.isPlaying);
+			Assert.True(music.source.loop);
+			Assert.Equal(0.4f, music.source.volume, 2);
+
+			music.FadeAndDestroy();
+			PlayerLoop.RunFrames(20);
+			Assert.InRange(music.source.volume, 0.05f, 0.1f);
+			Assert.True(PlayerLoop.RunUntil(() => music == null, 10));
+		}
+
+		[Fact]
+		public void ATimedVolumeRequestHoldsForItsTimeThenLapses()
+		{
+			AudioStreamManager streams = SingletonResource<AudioStreamManager>.Instance;
+			streams.MasterVolume = 1f;
+			int duck = streams.AddVolumeRequest(0.5f, AudioStreamManager.VolumeOperation.Modulate, AudioStreamManager.VolumeTargetType.Music);
+			streams.AddTimedVolumeRequest(0.2f, 0.5f, AudioStreamManager.VolumeOperation.Threshold, AudioStreamManager.VolumeTargetType.Music);
+			streams.AddSingleFrameVolumeRequest(0f, AudioStreamManager.VolumeOperation.Modulate, AudioStreamManager.VolumeTargetType.SFX);
+			Assert.Equal(0.2f, streams.TotalVolume);
+			Assert.Equal(0f, streams.ProcessVolumeRequests(1f, AudioStreamManager.VolumeTargetType.SFX));
+
+			PlayerLoop.Step();
+			Assert.Equal(1f, streams.ProcessVolumeRequests(1f, AudioStreamManager.VolumeTargetType.SFX));
+			Assert.Equal(0.2f, streams.TotalVolume);
+			PlayerLoop.RunFrames(30);
+			Assert.Equal(0.5f, streams.TotalVolume);
+			streams.RemoveVolumeRequest(duck);
+			Assert.Equal(1f, streams.TotalVolume);
+		}
+	}
+}

@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests.JobsWorld
+{
+	// J22: level scripting as a level scene joins it: trigger zones with filters feed an aggregate
+	// trigger whose handler writes a trigger property; a kill zone kills the hero who falls in.
+	// The physics engine's OnTriggerEnter call is made by the test.
+	public class WorldTests : IDisposable
+	{
+		readonly string persistent = Path.Combine(Path.GetTempPath(), "jobsworld-" + Guid.NewGuid().ToString("N"));
+
+		public WorldTests()
+		{
+			PlayerLoop.Reset();
+			Directory.CreateDirectory(persistent);
+			Application.persistentDataPath = persistent;
+		}
+
+		public void Dispose()
+		{
+			Levels.EndSlowdowns();
+			PlayerLoop.Reset();
+			Directory.Delete(persistent, true);
+		}
+
+		static TriggerZone Zone(string name)
+		{
+			GameObject go = WorldBuilder.Inactive(name);
+			go.AddComponent<BoxCollider>();
+			TriggerZone zone = WorldBuilder.Add<TriggerZone>(go);
+			TagTriggerFilter filter = WorldBuilder.Add<TagTriggerFilter>(go);
+			filter.tagName = "Player";
+			zone.filters = new TriggerFilter[] { filter };
+			go.SetActive(true);
+			return zone;
+		}
+
+		[Fact]
+		public void BothZonesEnteredByAPlayerFireTheAggregateAndItsHandler()
+		{
+			HeroBrain hero = Heroes.Make("Hero", 0, Vector3.zero);
+			Collider heroBody = hero.transform.Find("Body").GetComponent<Collider>();
+			TriggerZone left = Zone("Left");
+			TriggerZone right = Zone("Right");
+
+			GameObject logic = WorldBuilder.Inactive("GateLogic");
+			AggregateTrigger both = WorldBuilder.Add<AggregateTrigger>(logic);
+			both.sourceTriggers = new TriggerBase[] { left, right };
+			both.aggregateType = AggregateTrigger.AggregateType.All;
+			SetProperty handler = WorldBuilder.Add<SetProperty>(logic);
+			handler.trigger = both;
+			handler.propertyType = PlayerPrefs2.PropertyType.Int;
+			handler.propertyName = "gate_opened";
+			handler.intVal = 1;
+			logic.SetActive(true);
+			PlayerLoop.Step();
+			UserProfile profile = Singleton<UserProfilesManager>.Instance.GetProfile(0);
+
+			left.OnTriggerEnter(heroBody);
+			GameObject crate = new GameObject("Crate");
+			right.OnTriggerEnter(crate.AddComponent<BoxCollider>());
+			Assert.True(left.HasFired);
+			Assert.False(right.HasFired);
+			Assert.False(profile.HasKey("__TRIGGER_PROPERTY_gate_opened"));
+
+			right.OnTriggerEnter(heroBody);
+			Assert.True(both.HasFired);
+			Assert.Equal(1, profile.GetInt("__TRIGGER_PROPERTY_gate_opened", 0));
+			PlayerLoop.Step();
+			Assert.True(handler == null);
+		}
+
+		[Fact]
+		public void AKillZoneKillsAHeroWhoseBodyEntersIt()
+		{
+			HeroBrain hero = Heroes.Make("Hero", 0, Vector3.zero);
+			PlayerLoop.RunFrames(2);
+			KillZone pit = new GameObject("Pit").AddComponent<KillZone>();
+			pit.killPlayers = true;
+
+			pit.OnTriggerEnter(hero.transform.Find("Body").GetComponent<Collider>());
+			Assert.True(hero.Vitals.IsDead);
+			Assert.Equal(0f, hero.Vitals.Health);
+		}
+	}
+}
