@@ -23,8 +23,6 @@ namespace UnityEngine
 			string where = exception.StackTrace == null ? "" : " (" + exception.StackTrace.Split('\n')[0].Trim() + ")";
 			Write("Exception: ", exception.GetType().Name + ": " + exception.Message + where);
 		}
-		public static void Assert(bool condition) { }
-		public static void Assert(bool condition, object message) { }
 		public static void Break() { }
 	}
 }
