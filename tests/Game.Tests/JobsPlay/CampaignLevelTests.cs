@@ -68,6 +68,32 @@ namespace Game.Tests.JobsPlay
 			Assert.True(((CampaignSession)GlobalVariables.gameSession).shouldShowMapProgress);
 		}
 
+		// The campaign map's marker for level 3 (unlock "level_3") opens once level 2 is finished.
+		[Fact]
+		public void FinishingLevelTwoUnlocksLevelThreeOnTheMap()
+		{
+			levels[1].linkedNextLevelName = "Level 3";
+			LevelManifest.LevelInfo third = Level("Level 3", string.Empty);
+			third.unlockId = "level_3";
+			levels.Add(third);
+			GlobalVariables.gameSession = CampaignSession.Create(false, false);
+			// As the menus before the map do it: the unlock data over this run's profile.
+			UnlockManager.Instance.Init(UserProfilesManager.Instance.GetProfile(0));
+			Assert.True(Marker("Level 3").IsLocked);
+
+			Assert.Equal(GlobalConstants.MapScene, PlayAndFinish(1));
+
+			Assert.True(UserProfilesManager.Instance.GetProfile(0).GetBool("level_2_complete", false));
+			Assert.False(Marker("Level 3").IsLocked);
+		}
+
+		static LevelMapPoint Marker(string levelName)
+		{
+			LevelMapPoint marker = SceneBuilder.Add<LevelMapPoint>("Marker", p => p.levelName = levelName);
+			marker.UpdateUnlock();
+			return marker;
+		}
+
 		// The last main level ends the campaign at the menu; replaying it keeps the higher progress
 		// already saved and shows no map progress.
 		[Fact]

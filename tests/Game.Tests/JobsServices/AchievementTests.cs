@@ -113,4 +113,23 @@ public class AchievementTests : IDisposable
 		Assert.True(SteamUserStats.GetAchievement("executioner", out achieved));
 		Assert.True(achieved);
 	}
+
+	// The game's own achievement data, as Startup loads it: the first secret found in a campaign
+	// level completes "explorer_1" for the hero's profile, titled from its phrase.
+	[Fact]
+	public void FirstSecretCompletesExplorerFromTheGamesData()
+	{
+		Assert.True(Program.StartGame(persistent));
+		CampaignSession session = CampaignSession.Create(false, false);
+		session.Init(UserProfilesManager.Instance.GetProfile(0));
+		GlobalVariables.gameSession = session;
+		LevelController level = Game.Tests.JobsPlay.SceneBuilder.StartLevel("Level 1", false);
+		HeroBrain hero = Game.Tests.JobsPlay.SceneBuilder.Hero(level, 0, PlayerCharacter.Caradoc);
+
+		level.NotifySecretFound(false, false);
+		GlobalVariables.gameSession = null;
+
+		Assert.Equal(new[] { hero.userProfile.UserID + ":explorer_1" }, completed);
+		Assert.Equal("Explorer I", AchievementManager.GetInstance(hero.userProfile).GetAchievement("explorer_1").title);
+	}
 }
