@@ -40,7 +40,7 @@ namespace Game.Tests.JobsMenus
 			return saves;
 		}
 
-		// Level 2 unlocks with "level_2" (level 1 complete); "level_3" is in no unlock data, so stays locked.
+		// Level 2 unlocks with "level_2" (level 1 complete); "level_3" (level 2 complete) stays locked.
 		static LevelManifest.LevelInfo Level(string name, string next, string unlockId)
 		{
 			return new LevelManifest.LevelInfo { levelName = name, sceneName = name.Replace(" ", ""), introVideos = new string[0], outroVideos = new string[0], parTime = 120, linkedNextLevelName = next, unlockId = unlockId, description = string.Empty, loadingImage = string.Empty, loadingAssetPack = string.Empty };
