@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Game.Tests.JobsPlay;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -9,7 +10,7 @@ using Xunit;
 // the Steam provider turns them into Steam stats once SteamManager has started the client.
 public class AnalyticsTests : IDisposable
 {
-	readonly string persistent = Path.Combine(Path.GetTempPath(), "analytics-tests-" + Guid.NewGuid().ToString("N"));
+	readonly string persistent = SceneBuilder.FreshDataPath();
 
 	public AnalyticsTests()
 	{
@@ -20,10 +21,8 @@ public class AnalyticsTests : IDisposable
 
 	public void Dispose()
 	{
-		PlayerLoop.Reset();
+		SceneBuilder.CleanUp(persistent);
 		SteamAPI.Shutdown();
-		if (Directory.Exists(persistent))
-			Directory.Delete(persistent, true);
 	}
 
 	static void Queue(AnalyticsEventType type, int levelNumber)

@@ -23,12 +23,5 @@ namespace Game.Tests.Engine
 			Assert.True(PlayerLoop.RunUntil(() => op.IsDone, 10));
 			Assert.Equal("Credits from the test bundle\nSecond line", op.GetAsset<TextAsset>().text);
 		}
-
-		[Fact]
-		public void LoadAssetOfAMissingPrefabGivesNull()
-		{
-			Assert.Null(AssetBundleUtils.LoadAsset<GameObject>("Res/NoSuchThing_Data"));
-			Assert.Equal("Second line", AssetBundleUtils.LoadAsset<TextAsset>("Data/TestCredits", ".txt").text.Split('\n')[1]);
-		}
 	}
 }

@@ -1,6 +1,7 @@
 // The console jobs J27-J34: one typed command each, through the first commit's command classes, asserting what it changed.
 using System;
 using System.IO;
+using Game.Tests.JobsPlay;
 using LunarPlugin;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -12,7 +13,7 @@ using Xunit;
 public class ConsoleJobTests : IDisposable
 {
 	readonly StringWriter output = new StringWriter();
-	readonly string saves = Path.Combine(Path.GetTempPath(), "ConsoleJobTests", Path.GetRandomFileName());
+	readonly string saves = SceneBuilder.FreshDataPath();
 
 	public ConsoleJobTests()
 	{
@@ -32,9 +33,7 @@ public class ConsoleJobTests : IDisposable
 		GlobalVariables.disableOptions = false;
 		AIBlackboard.Instance.ClearPlayers();
 		UnlockManager.Instance.ClearUnlockOverrides();
-		PlayerLoop.Reset();
-		if (Directory.Exists(saves))
-			Directory.Delete(saves, true);
+		SceneBuilder.CleanUp(saves);
 	}
 
 	static T Child<T>(GameObject parent, string name) where T : Component

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using Game.Tests.JobsPlay;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
@@ -17,8 +18,7 @@ namespace Game.Tests.JobsMenus
 		/// gives the scene its EventSystem.
 		public static string Boot()
 		{
-			string saves = Path.Combine(Path.GetTempPath(), "JobsMenus", Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(saves);
+			string saves = SceneBuilder.FreshDataPath();
 			Assert(Program.StartGame(saves), "the game did not reach the menu scene");
 			if (EventSystem.current == null)
 				new GameObject("EventSystem").AddComponent<EventSystem>();
@@ -48,15 +48,13 @@ namespace Game.Tests.JobsMenus
 
 		public static void Clear(string saves)
 		{
-			PlayerLoop.Reset();
+			SceneBuilder.CleanUp(saves);
 			GlobalVariables.gameSession = null;
 			GlobalVariables.CurrentLevelInfo = null;
 			GlobalVariables.forceCampaignProgress = -1;
 			GlobalVariables.menuScene = "MainMenuUGUI";
 			GlobalVariables.friendlyFire = FriendlyFireOption.Off;
 			UnlockManager.Instance.ClearUnlockOverrides();
-			if (saves != null && Directory.Exists(saves))
-				Directory.Delete(saves, true);
 		}
 
 		static void Assert(bool ok, string what)

@@ -25,10 +25,9 @@ namespace Game.Tests.JobsPlay
 
 		public void Dispose()
 		{
-			PlayerLoop.Reset();
+			SceneBuilder.CleanUp(saves);
 			GlobalVariables.gameSession = null;
 			GlobalVariables.forceMainMenuState = -1;
-			Directory.Delete(saves, true);
 		}
 
 		static WaveSpawnController.SpawnWave Wave(string name, int minWave, int maxWave, GameObject enemy)

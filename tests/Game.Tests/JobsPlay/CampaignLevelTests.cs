@@ -26,10 +26,9 @@ namespace Game.Tests.JobsPlay
 
 		public void Dispose()
 		{
-			PlayerLoop.Reset();
+			SceneBuilder.CleanUp(saves);
 			GlobalVariables.gameSession = null;
 			GlobalVariables.CurrentLevelInfo = null;
-			Directory.Delete(saves, true);
 		}
 
 		static LevelManifest.LevelInfo Level(string name, string next)

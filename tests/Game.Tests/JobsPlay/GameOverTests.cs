@@ -22,12 +22,11 @@ namespace Game.Tests.JobsPlay
 
 		public void Dispose()
 		{
-			PlayerLoop.Reset();
+			SceneBuilder.CleanUp(saves);
 			GlobalVariables.gameSession = null;
 			GlobalVariables.CurrentLevelInfo = null;
 			TimeUtils.Paused = false;
 			GlobalVariables.pauseMenuActive = false;
-			Directory.Delete(saves, true);
 		}
 
 		[Fact]

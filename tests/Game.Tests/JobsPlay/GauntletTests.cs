@@ -23,9 +23,8 @@ namespace Game.Tests.JobsPlay
 
 		public void Dispose()
 		{
-			PlayerLoop.Reset();
+			SceneBuilder.CleanUp(saves);
 			GlobalVariables.gameSession = null;
-			Directory.Delete(saves, true);
 		}
 
 		static GauntletController.GauntletArea Area(string name, int minWave, GameObject enemy)

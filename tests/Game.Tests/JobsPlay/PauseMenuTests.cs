@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
+using WellFired;
 using Xunit;
 
 namespace Game.Tests.JobsPlay
@@ -32,13 +34,12 @@ namespace Game.Tests.JobsPlay
 
 		public void Dispose()
 		{
-			PlayerLoop.Reset();
+			SceneBuilder.CleanUp(saves);
 			GlobalVariables.gameSession = null;
 			GlobalVariables.CurrentLevelInfo = null;
 			GlobalVariables.isReloading = false;
 			TimeUtils.Paused = false;
 			GlobalVariables.pauseMenuActive = false;
-			Directory.Delete(saves, true);
 		}
 
 		[Fact]
@@ -75,6 +76,37 @@ namespace Game.Tests.JobsPlay
 
 			Assert.Equal(checkpointActive, loaded.Contains("Level 1"));
 			Assert.Equal(checkpointActive, GlobalVariables.isReloading);
+		}
+
+		// Menu pressed while a skippable cutscene plays: the pause menu offers the skip, and Yes
+		// jumps the cutscene to its end, its later events applied.
+		[Fact]
+		public void SkippingACutsceneFromThePauseMenuStillAppliesItsLaterEvents()
+		{
+			GameObject gate = new GameObject("Gate");
+			USSequencer cutscene = new GameObject("Cutscene").AddComponent<USSequencer>();
+			cutscene.Duration = 10f;
+			GameObject timeline = new GameObject("Timeline");
+			timeline.transform.parent = cutscene.transform;
+			timeline.AddComponent<USTimelineContainer>();
+			GameObject hideObject = new GameObject("Hide");
+			hideObject.transform.parent = timeline.transform;
+			SetRandomObjectActiveSequenceEvent hide = hideObject.AddComponent<SetRandomObjectActiveSequenceEvent>();
+			hide.objects = new[] { new SetRandomObjectActiveSequenceEvent.ObjectData { gameObject = gate } };
+			hide.activate = false;
+			hide.FireTime = 8f;
+			level.skippableSequences = new[] { new LevelController.SkippableCutscene { keySequence = cutscene, secondarySequences = new USSequencer[0], stopChannels = new VoiceOverChannelType[0] } };
+			cutscene.Play();
+			PlayerLoop.RunFrames(10);
+
+			// What the level's Update does on a Menu press (the level never reaches Ready here).
+			typeof(LevelController).GetMethod("PrepareSequenceForPause", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(level, null);
+			level.ShowMenu();
+			Assert.Equal("CutsceneSkip", PauseMenu.Instance.transform.Find("titleTxt").GetComponent<Text>().text);
+
+			PauseMenu.Instance.OnSkipYesBtnClick();
+			Assert.True(PlayerLoop.RunUntil(() => !cutscene.IsPlaying, 60));
+			Assert.False(gate.activeSelf);
 		}
 	}
 }

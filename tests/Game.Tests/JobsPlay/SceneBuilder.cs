@@ -190,5 +190,13 @@ namespace Game.Tests.JobsPlay
 			Directory.CreateDirectory(path);
 			return path;
 		}
+
+		// The end of a test run on such a folder: the stand-in's loop and paths reset, the folder gone.
+		public static void CleanUp(string path)
+		{
+			UnityEngine.StandIn.PlayerLoop.Reset();
+			if (Directory.Exists(path))
+				Directory.Delete(path, true);
+		}
 	}
 }

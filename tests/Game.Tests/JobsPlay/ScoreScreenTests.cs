@@ -22,10 +22,9 @@ namespace Game.Tests.JobsPlay
 		public void Dispose()
 		{
 			GameStatics.ResetTime();
-			PlayerLoop.Reset();
+			SceneBuilder.CleanUp(saves);
 			GlobalVariables.gameSession = null;
 			GlobalVariables.CurrentLevelInfo = null;
-			Directory.Delete(saves, true);
 		}
 
 		LevelController StartLevel(Action<ScoreScreenUI> scoreScreen = null)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Game.Tests.JobsPlay;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -15,7 +16,7 @@ public class AchievementTests : IDisposable
 		{ ""ID"": ""executioner"", ""Description"": ""X"", ""TotalCount"": 10 }
 	]";
 
-	readonly string persistent = Path.Combine(Path.GetTempPath(), "achievement-tests-" + Guid.NewGuid().ToString("N"));
+	readonly string persistent = SceneBuilder.FreshDataPath();
 	readonly List<string> completed = new List<string>();
 
 	public AchievementTests()
@@ -28,11 +29,9 @@ public class AchievementTests : IDisposable
 	public void Dispose()
 	{
 		AchievementManager.OnComplete -= OnComplete;
-		PlayerLoop.Reset();
+		SceneBuilder.CleanUp(persistent);
 		SteamAPI.Shutdown();
 		GameStatics.ClearAchievementManagers();
-		if (Directory.Exists(persistent))
-			Directory.Delete(persistent, true);
 	}
 
 	void OnComplete(UserProfile profile, Achievement achievement)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Game.Tests.JobsPlay;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -9,22 +10,19 @@ using Xunit;
 // screen sends it and read back as the extras menu reads it; and the local board's file.
 public class LeaderboardTests : IDisposable
 {
-	readonly string persistent = Path.Combine(Path.GetTempPath(), "leaderboard-tests-" + Guid.NewGuid().ToString("N"));
+	readonly string persistent = SceneBuilder.FreshDataPath();
 
 	public LeaderboardTests()
 	{
 		PlayerLoop.Reset();
 		SteamAPI.Shutdown();
 		Application.persistentDataPath = persistent;
-		Directory.CreateDirectory(persistent);
 	}
 
 	public void Dispose()
 	{
-		PlayerLoop.Reset();
+		SceneBuilder.CleanUp(persistent);
 		SteamAPI.Shutdown();
-		if (Directory.Exists(persistent))
-			Directory.Delete(persistent, true);
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Game.Tests.JobsPlay;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -9,7 +10,7 @@ using Xunit;
 // back in the next run as Startup loads them (Steam cloud "UserData"), and PlayerPrefs2's file form.
 public class ProfileTests : IDisposable
 {
-	readonly string persistent = Path.Combine(Path.GetTempPath(), "profile-tests-" + Guid.NewGuid().ToString("N"));
+	readonly string persistent = SceneBuilder.FreshDataPath();
 
 	public ProfileTests()
 	{
@@ -18,10 +19,8 @@ public class ProfileTests : IDisposable
 
 	public void Dispose()
 	{
-		PlayerLoop.Reset();
+		SceneBuilder.CleanUp(persistent);
 		SteamAPI.Shutdown();
-		if (Directory.Exists(persistent))
-			Directory.Delete(persistent, true);
 	}
 
 	// As Startup: Steam, LoadAll, then the primary user signed in and loaded from the cloud.

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using DarkTonic.MasterAudio;
+using Game.Tests.JobsPlay;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -12,7 +13,7 @@ namespace Game.Tests.JobsWorld
 	// AudioStreamManager hold for their time only.
 	public class AudioTests : IDisposable
 	{
-		readonly string persistent = Path.Combine(Path.GetTempPath(), "jobsworld-" + Guid.NewGuid().ToString("N"));
+		readonly string persistent = SceneBuilder.FreshDataPath();
 		readonly float musicVolume = GlobalVariables.musicVolume;
 		readonly float sfxVolume = GlobalVariables.sfxVolume;
 		readonly SystemLanguage language = LanguageUtils.CurrentLanguage;
@@ -20,7 +21,6 @@ namespace Game.Tests.JobsWorld
 		public AudioTests()
 		{
 			PlayerLoop.Reset();
-			Directory.CreateDirectory(persistent);
 			Application.persistentDataPath = persistent;
 		}
 
@@ -31,8 +31,7 @@ namespace Game.Tests.JobsWorld
 			LanguageUtils.CurrentLanguage = language;
 			MasterAudio.PlaylistMasterVolume = 1f;
 			PersistentAudioSettings.MusicVolume = 1f;
-			PlayerLoop.Reset();
-			Directory.Delete(persistent, true);
+			SceneBuilder.CleanUp(persistent);
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Game.Tests.JobsPlay;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -11,12 +12,11 @@ namespace Game.Tests.JobsWorld
 	// no first-commit code calls it) restores health; a weapon rack hands over a new weapon.
 	public class HeroTests : IDisposable
 	{
-		readonly string persistent = Path.Combine(Path.GetTempPath(), "jobsworld-" + Guid.NewGuid().ToString("N"));
+		readonly string persistent = SceneBuilder.FreshDataPath();
 
 		public HeroTests()
 		{
 			PlayerLoop.Reset();
-			Directory.CreateDirectory(persistent);
 			Application.persistentDataPath = persistent;
 		}
 
@@ -24,8 +24,7 @@ namespace Game.Tests.JobsWorld
 		{
 			Levels.EndSlowdowns();
 			GlobalVariables.friendlyFire = FriendlyFireOption.Off;
-			PlayerLoop.Reset();
-			Directory.Delete(persistent, true);
+			SceneBuilder.CleanUp(persistent);
 		}
 
 		static Pickup MakePickup(PickupType type)

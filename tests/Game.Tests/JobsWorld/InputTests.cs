@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Game.Tests.JobsPlay;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -11,19 +12,17 @@ namespace Game.Tests.JobsWorld
 	// profile keys and come back when the mappings are loaded again.
 	public class InputTests : IDisposable
 	{
-		readonly string persistent = Path.Combine(Path.GetTempPath(), "jobsworld-" + Guid.NewGuid().ToString("N"));
+		readonly string persistent = SceneBuilder.FreshDataPath();
 
 		public InputTests()
 		{
 			PlayerLoop.Reset();
-			Directory.CreateDirectory(persistent);
 			Application.persistentDataPath = persistent;
 		}
 
 		public void Dispose()
 		{
-			PlayerLoop.Reset();
-			Directory.Delete(persistent, true);
+			SceneBuilder.CleanUp(persistent);
 		}
 
 		[Fact]

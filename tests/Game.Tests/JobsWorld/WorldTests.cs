@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Game.Tests.JobsPlay;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -11,20 +12,18 @@ namespace Game.Tests.JobsWorld
 	// The physics engine's OnTriggerEnter call is made by the test.
 	public class WorldTests : IDisposable
 	{
-		readonly string persistent = Path.Combine(Path.GetTempPath(), "jobsworld-" + Guid.NewGuid().ToString("N"));
+		readonly string persistent = SceneBuilder.FreshDataPath();
 
 		public WorldTests()
 		{
 			PlayerLoop.Reset();
-			Directory.CreateDirectory(persistent);
 			Application.persistentDataPath = persistent;
 		}
 
 		public void Dispose()
 		{
 			Levels.EndSlowdowns();
-			PlayerLoop.Reset();
-			Directory.Delete(persistent, true);
+			SceneBuilder.CleanUp(persistent);
 		}
 
 		static TriggerZone Zone(string name)

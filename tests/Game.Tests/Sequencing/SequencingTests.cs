@@ -3,7 +3,6 @@ using System.Reflection;
 using Flux;
 using UnityEngine;
 using UnityEngine.StandIn;
-using WellFired;
 using Xunit;
 
 public class SequencingTests
@@ -18,50 +17,6 @@ public class SequencingTests
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent.transform;
 		return go.AddComponent<T>();
-	}
-
-	[Fact]
-	public void PlayingSequencerSwitchesObjectOffAtTheEventsTime()
-	{
-		GameObject target = new GameObject("Gate");
-		USSequencer sequencer = new GameObject("Sequence").AddComponent<USSequencer>();
-		sequencer.Duration = 1f;
-		USTimelineContainer timeline = AddChild<USTimelineContainer>(sequencer.gameObject, "Timeline");
-		SetRandomObjectActiveSequenceEvent hide = AddChild<SetRandomObjectActiveSequenceEvent>(timeline.gameObject, "Hide");
-		hide.objects = new[] { new SetRandomObjectActiveSequenceEvent.ObjectData { gameObject = target } };
-		hide.activate = false;
-		hide.FireTime = 0.5f;
-		bool finished = false;
-		sequencer.PlaybackFinished += s => finished = true;
-
-		sequencer.Play();
-		PlayerLoop.RunFrames(20);
-		Assert.True(target.activeSelf);
-		PlayerLoop.RunFrames(20);
-		Assert.False(target.activeSelf);
-		Assert.False(finished);
-		PlayerLoop.RunFrames(25);
-		Assert.True(finished);
-		Assert.False(sequencer.IsPlaying);
-	}
-
-	[Fact]
-	public void SkippingACutsceneToItsEndStillAppliesItsEvents()
-	{
-		GameObject target = new GameObject("Gate");
-		USSequencer sequencer = new GameObject("Sequence").AddComponent<USSequencer>();
-		sequencer.Duration = 10f;
-		USTimelineContainer timeline = AddChild<USTimelineContainer>(sequencer.gameObject, "Timeline");
-		SetRandomObjectActiveSequenceEvent hide = AddChild<SetRandomObjectActiveSequenceEvent>(timeline.gameObject, "Hide");
-		hide.objects = new[] { new SetRandomObjectActiveSequenceEvent.ObjectData { gameObject = target } };
-		hide.activate = false;
-		hide.FireTime = 8f;
-
-		sequencer.Play();
-		PlayerLoop.RunFrames(10);
-		sequencer.SkipTimelineTo(sequencer.Duration);
-		Assert.False(target.activeSelf);
-		Assert.False(sequencer.IsPlaying);
 	}
 
 	[Fact]

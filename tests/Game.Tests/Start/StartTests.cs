@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Game.Tests.JobsPlay;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -8,7 +9,7 @@ using Xunit;
 
 public class StartTests : IDisposable
 {
-	readonly string saves = Path.Combine(Path.GetTempPath(), "StartTests", Path.GetRandomFileName());
+	readonly string saves = SceneBuilder.FreshDataPath();
 
 	public StartTests()
 	{
@@ -18,9 +19,7 @@ public class StartTests : IDisposable
 
 	public void Dispose()
 	{
-		PlayerLoop.Reset();
-		if (Directory.Exists(saves))
-			Directory.Delete(saves, true);
+		SceneBuilder.CleanUp(saves);
 	}
 
 	[Fact]

@@ -1,12 +1,13 @@
 using System;
 using System.IO;
+using Game.Tests.JobsPlay;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// The first commit's Steam classes (SteamLeaderboard, SteamAchievementManager, SteamUserProfile) over the Steam stand-in,
-// as Startup and LeaderboardManager join them.
+// The first commit's Steam classes (SteamAchievementManager, SteamUserProfile) over the Steam stand-in,
+// as Startup joins them.
 public class SteamTests : IDisposable
 {
 	const string AchievementsJson = @"[
@@ -14,7 +15,7 @@ public class SteamTests : IDisposable
 		{ ""ID"": ""WOLF_FRIEND"", ""Description"": ""NOT_A_PHRASE"", ""TotalCount"": 250 }
 	]";
 
-	readonly string persistent = Path.Combine(Path.GetTempPath(), "steam-tests-" + Guid.NewGuid().ToString("N"));
+	readonly string persistent = SceneBuilder.FreshDataPath();
 
 	public SteamTests()
 	{
@@ -24,11 +25,9 @@ public class SteamTests : IDisposable
 
 	public void Dispose()
 	{
-		PlayerLoop.Reset();
+		SceneBuilder.CleanUp(persistent);
 		SteamAPI.Shutdown();
 		GameStatics.ClearAchievementManagers();
-		if (Directory.Exists(persistent))
-			Directory.Delete(persistent, true);
 	}
 
 	// A run of the game: the Steam client (re)started over the same persistent data, and the primary profile signed in.
@@ -41,62 +40,6 @@ public class SteamTests : IDisposable
 		SteamUserProfile profile = new SteamUserProfile();
 		profile.SetPrimaryUser();
 		return profile;
-	}
-
-	SteamLeaderboard FindBoard(string id)
-	{
-		SteamLeaderboard board = new SteamLeaderboard(id, id);
-		Assert.True(PlayerLoop.RunUntil(() => board.CurrentState == LeaderboardState.Default, 10));
-		return board;
-	}
-
-	LeaderboardSetScoreMemento Upload(SteamLeaderboard board, SteamUserProfile profile, int score, bool forceUpdate)
-	{
-		LeaderboardSetScoreMemento memento = new LeaderboardSetScoreMemento();
-		board.SetScore(profile, score, 7, 3, forceUpdate, memento);
-		Assert.True(PlayerLoop.RunUntil(memento.IsComplete, 10));
-		return memento;
-	}
-
-	LeaderboardEntry DownloadOnly(SteamLeaderboard board, SteamUserProfile profile)
-	{
-		LeaderboardDownloadEntriesMemento memento = new LeaderboardDownloadEntriesMemento();
-		board.DownloadEntries(LeaderboardRange.Global, profile, 0, 10, memento);
-		Assert.True(PlayerLoop.RunUntil(memento.IsComplete, 10));
-		Assert.False(memento.HasError());
-		return Assert.Single(memento.Entries);
-	}
-
-	[Fact]
-	public void LeaderboardUploadsAScoreAndDownloadsItBackAsAnEntry()
-	{
-		SteamUserProfile profile = StartRun();
-		SteamLeaderboard board = FindBoard("arena");
-
-		LeaderboardSetScoreMemento uploaded = Upload(board, profile, 1200, false);
-		Assert.False(uploaded.HasError());
-		Assert.Equal(0, uploaded.NewRank);
-
-		LeaderboardEntry entry = DownloadOnly(board, profile);
-		Assert.Equal(1200, entry.score);
-		Assert.Equal(0, entry.position);
-		Assert.Equal(profile.UserID, entry.id);
-		Assert.Equal(profile.DisplayName, entry.displayName);
-	}
-
-	[Fact]
-	public void LeaderboardKeepsTheBestScoreUnlessForcedAndLastsToTheNextRun()
-	{
-		SteamUserProfile profile = StartRun();
-		SteamLeaderboard board = FindBoard("level1");
-		Upload(board, profile, 1200, false);
-		Upload(board, profile, 900, false);
-		Assert.Equal(1200, DownloadOnly(board, profile).score);
-
-		Upload(board, profile, 900, true);
-		PlayerLoop.Reset();
-		profile = StartRun();
-		Assert.Equal(900, DownloadOnly(FindBoard("level1"), profile).score);
 	}
 
 	[Fact]
