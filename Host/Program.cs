@@ -1,4 +1,4 @@
-// The start: does the Unity player's part (see README): the first scene with Startup, frames until the menu scene, then typed console lines.
+// The start: does the Unity player's part (see README): the first scene with Startup (and the prefab it loads), frames until the menu scene, then typed console lines.
 using System;
 using System.IO;
 using LunarPlugin;
@@ -22,12 +22,13 @@ public static class Program
 		return 0;
 	}
 
-	/// Sets the paths, builds the first scene (Startup and the Image and Text objects its fields name)
-	/// and runs frames until Startup has let the menu scene activate. dataPath stays the stand-in's
-	/// <repo>/Assets; the saves go to persistentDataPath.
+	/// Sets the paths, builds the first scene (Startup and the Image and Text objects its fields name,
+	/// and the CutsceneManager_Data prefab it loads) and runs frames until Startup has let the menu
+	/// scene activate. dataPath stays the stand-in's <repo>/Assets; the saves go to persistentDataPath.
 	public static bool StartGame(string persistentDataPath)
 	{
 		Application.persistentDataPath = persistentDataPath;
+		AddCutsceneManagerPrefab();
 		GameObject scene = new GameObject("Startup");
 		Startup startup = scene.AddComponent<Startup>();
 		startup.fader = Child<Image>(scene, "Fader");
@@ -52,6 +53,20 @@ public static class Program
 			Lunar.Output = null;
 		}
 		return output.ToString();
+	}
+
+	/// Resources/CutsceneManager_Data with what Startup's path looks up: the fade image, the skip
+	/// message, the canvas and the audio listener (no video players: the videos are not there).
+	static void AddCutsceneManagerPrefab()
+	{
+		GameObject prefab = new GameObject("CutsceneManager_Data");
+		prefab.SetActive(false);
+		CutsceneManager cutscenes = prefab.AddComponent<CutsceneManager>();
+		cutscenes.parentCanvas = prefab.AddComponent<Canvas>();
+		cutscenes.listener = prefab.AddComponent<AudioListener>();
+		cutscenes.fadeImage = Child<Image>(prefab, "Fade");
+		cutscenes.skipMessage = Child<CanvasGroup>(prefab, "SkipMessage");
+		AssetFiles.AddPrefab("CutsceneManager_Data", prefab);
 	}
 
 	static T Child<T>(GameObject parent, string name) where T : Component

@@ -225,8 +225,7 @@ public class CutsceneManager : SceneManagerResource<CutsceneManager> {
 			return listener != null;
 		}
 		set {
-			if (listener != null)
-				listener.enabled = value;
+			listener.enabled = value;
 		}
 	}
 
@@ -237,7 +236,7 @@ public class CutsceneManager : SceneManagerResource<CutsceneManager> {
 		set {
 			_canSkip = value;
 
-			if (gameObject.activeSelf && skipMessage != null) {
+			if (gameObject.activeSelf) {
 				skipMessage.gameObject.SetActive(value);
 			}
 		}

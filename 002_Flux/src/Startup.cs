@@ -474,8 +474,7 @@ public class Startup : MonoBehaviour
 		float videoStartTime = Time.realtimeSinceStartup;
 		FullscreenVideoPlayer.GlobalVolumeFactor = 0.0f;
 		SceneManagerResource<CutsceneManager>.Instance.CanSkip = false;
-		if (SceneManagerResource<CutsceneManager>.Instance.parentCanvas != null)
-			SceneManagerResource<CutsceneManager>.Instance.parentCanvas.sortingOrder = 5;
+		SceneManagerResource<CutsceneManager>.Instance.parentCanvas.sortingOrder = 5;
 		SceneManagerResource<CutsceneManager>.Instance.PlayVideo("Logo_Intros", true);
 		SceneManagerResource<CutsceneManager>.Instance.ListenerActive = false;
 

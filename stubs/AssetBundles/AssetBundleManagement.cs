@@ -1,5 +1,6 @@
 // Stand-in for the AssetBundleManager sample's AssetBundleManagement: bundles are folders under Assets/AssetBundleResources
-// ("res/data-bundle" -> Res/Data), assets are files in them, read the way Resources.Load reads them; async loads finish after a frame.
+// ("res/data-bundle" -> Res/Data), assets are files in them, read the way Resources.Load reads them, or prefabs registered with
+// AssetFiles.AddPrefab under their path below the root ("Res/PauseMenu_Data"); async loads finish after a frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -59,6 +60,15 @@ namespace AssetBundles
 			return AssetFiles.FindPath(Root, name, null);
 		}
 
+		/// A prefab in bundle "res/res-bundle" is registered under its path below the root folder: "Res/<assetName>".
+		static string PrefabPath(string bundleName, string assetName)
+		{
+			string folder = bundleName.EndsWith("-bundle") ? bundleName.Substring(0, bundleName.Length - "-bundle".Length) : bundleName;
+			int slash = folder.IndexOf('/');
+			folder = slash < 0 ? string.Empty : folder.Substring(slash + 1);
+			return folder.Length == 0 ? assetName : folder + "/" + assetName;
+		}
+
 		public static LoadOps.AssetBundleLoadOperation LoadAssetBundle(string assetBundleName, bool isLoadingAssetBundleManifest)
 		{
 			int count;
@@ -84,7 +94,9 @@ namespace AssetBundles
 		{
 			LoadAssetBundle(assetBundleName, false);
 			string folder = BundleFolder(assetBundleName);
-			asset = folder == null ? null : AssetFiles.Load(folder, assetName, type);
+			asset = AssetFiles.Prefab(PrefabPath(assetBundleName, assetName), type);
+			if (asset == null)
+				asset = folder == null ? null : AssetFiles.Load(folder, assetName, type);
 			Log("Loading " + assetName + " from " + assetBundleName + (asset == null ? ": not found" : ""));
 			return asset != null;
 		}

@@ -1,4 +1,5 @@
-// Stand-in for Rewired's Player: player 0 has the keyboard and mouse and reads each action from the Input axis of the same name; player n has joystick n.
+// Stand-in for Rewired's Player: player 0 has the keyboard and mouse and reads each action from the Input axis of the same name;
+// player n has joystick n and reads each action from its own Input axis, "Player<n+1>/<action>".
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -81,9 +82,10 @@ namespace Rewired
 			get { return true; }
 		}
 
+		/// Player 0 reads the Input axis named as the action ("Menu"); player n reads "Player<n+1>/<action>" ("Player2/Menu").
 		public float GetAxis(string actionName)
 		{
-			return id == 0 ? Input.GetAxis(actionName) : 0f;
+			return Input.GetAxis(id == 0 ? actionName : "Player" + (id + 1) + "/" + actionName);
 		}
 
 		// The stand-in Input does no smoothing, so the raw value is the same.

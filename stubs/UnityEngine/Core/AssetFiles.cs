@@ -16,10 +16,34 @@ namespace UnityEngine.StandIn
 		internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
 
 		/// No prefab files exist: a test or the Host builds one as an inactive GameObject and names it here
-		/// by its Resources path; Resources.Load returns it and its copies come out active, as a prefab's do.
+		/// by its Resources path (or, for an asset bundle, the path under the bundle root: "Res/PauseMenu_Data");
+		/// Resources and the asset bundles serve it, it survives scene loads and its copies come out active,
+		/// as a prefab's do.
 		public static void AddPrefab(string path, GameObject prefab)
 		{
 			prefabs[path] = prefab;
+		}
+
+		/// The prefab registered at path as the type asked for (the GameObject, or its component of that type), or null.
+		public static Object Prefab(string path, Type type)
+		{
+			GameObject prefab;
+			if (!prefabs.TryGetValue(path.Replace('\\', '/'), out prefab) || !prefab)
+				return null;
+			if (type == null || type.IsAssignableFrom(typeof(GameObject)))
+				return prefab;
+			return typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : null;
+		}
+
+		/// The paths of the registered prefabs at path or in the folder it names (and its subfolders).
+		internal static List<string> PrefabPaths(string path)
+		{
+			string folder = path.Replace('\\', '/').TrimEnd('/') + "/";
+			List<string> found = new List<string>();
+			foreach (string key in prefabs.Keys)
+				if (string.Equals(key + "/", folder, StringComparison.OrdinalIgnoreCase) || key.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
+					found.Add(key);
+			return found;
 		}
 
 		internal static bool IsPrefab(GameObject go)

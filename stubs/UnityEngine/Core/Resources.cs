@@ -1,4 +1,5 @@
-// Stand-in for Unity's Resources, TextAsset, ScriptableObject, Font and AssetBundle: assets are plain files under Assets/Resources.
+// Stand-in for Unity's Resources, TextAsset, ScriptableObject, Font and AssetBundle: assets are plain files under Assets/Resources
+// and the prefabs registered with AssetFiles.AddPrefab.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -91,10 +92,8 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
-			GameObject prefab;
-			if (AssetFiles.prefabs.TryGetValue(path, out prefab) && prefab && (systemTypeInstance == null || systemTypeInstance.IsAssignableFrom(typeof(GameObject))))
-				return prefab;
-			return AssetFiles.Load(Root, path, systemTypeInstance);
+			Object prefab = AssetFiles.Prefab(path, systemTypeInstance);
+			return (object)prefab != null ? prefab : AssetFiles.Load(Root, path, systemTypeInstance);
 		}
 
 		public static ResourceRequest LoadAsync(string path)
@@ -119,6 +118,12 @@ namespace UnityEngine
 		public static T[] LoadAll<T>(string path) where T : Object
 		{
 			List<T> list = new List<T>();
+			foreach (string prefabPath in AssetFiles.PrefabPaths(path))
+			{
+				T asset = AssetFiles.Prefab(prefabPath, typeof(T)) as T;
+				if ((object)asset != null)
+					list.Add(asset);
+			}
 			string dir = AssetFiles.FindPath(Root, path, null);
 			if (dir != null && Directory.Exists(dir))
 				foreach (string file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))

@@ -1,4 +1,4 @@
-// Stand-in for Unity's SceneManagement: scenes are empty; loading one destroys what is not DontDestroyOnLoad and raises sceneLoaded.
+// Stand-in for Unity's SceneManagement: scenes are empty; loading one destroys what is not DontDestroyOnLoad (nor a prefab asset) and raises sceneLoaded.
 using System;
 using UnityEngine.StandIn;
 
@@ -60,7 +60,7 @@ namespace UnityEngine.SceneManagement
 			if (mode == LoadSceneMode.Single)
 			{
 				foreach (GameObject go in Runtime.LiveGameObjects())
-					if ((object)go.transform.parentInternal == null && !go.dontDestroyOnLoad)
+					if ((object)go.transform.parentInternal == null && !go.dontDestroyOnLoad && !AssetFiles.IsPrefab(go))
 						Runtime.DestroyNow(go, true);
 				active = scene;
 				Time.m_LevelLoadTime = Time.time;

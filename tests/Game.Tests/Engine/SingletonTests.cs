@@ -59,5 +59,24 @@ namespace Game.Tests.Engine
 			PlayerLoop.RunFrames(3);
 			Assert.Equal(3, service.updates);
 		}
+
+		// Res/DifficultyPopup_Data comes from the bundles; the scene's copy goes with the scene,
+		// the prefab stays and serves the next scene a whole screen.
+		[Fact]
+		public void SceneManagerAssetBundleBuildsEachScenesScreenFromTheBundlePrefab()
+		{
+			AssetFiles.AddPrefab("Res/DifficultyPopup_Data", JobsPlay.SceneBuilder.Prefab<DifficultyPopup>("DifficultyPopup_Data", p => p.optionParent.gameObject.SetActive(false)).gameObject);
+			for (int i = 0; i < 2; i++)
+			{
+				DifficultyPopup popup = SceneManagerAssetBundle<DifficultyPopup>.Instance;
+				popup.Show(false);
+				PlayerLoop.RunFrames(2);
+				Assert.True(popup.optionParent.gameObject.activeSelf);
+
+				SceneManager.LoadScene("Level" + (i + 1));
+				PlayerLoop.Step();
+				Assert.True(popup == null);
+			}
+		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -8,7 +9,7 @@ using Xunit;
 namespace Game.Tests.JobsMenus
 {
 	// J12: character select: the hero clicked twice is the session's player 1, and Start goes to
-	// the first level on a new campaign, to the map once a later level is unlocked.
+	// the first level on a new campaign, to the map once a later level is unlocked; player 2 joins.
 	public class CharacterSelectTests : IDisposable
 	{
 		readonly string saves;
@@ -63,6 +64,22 @@ namespace Game.Tests.JobsMenus
 			Assert.Equal(1, session.numPlayers);
 			Assert.Equal(PlayerCharacter.Brennus, session.playerCharacters[0]);
 			Assert.Equal("Level 1", GlobalVariables.CurrentLevelInfo.levelName);
+		}
+
+		// Player 2's Menu (its own input, "Player2/Menu") joins it; player 1's does not.
+		[Fact]
+		public void Player2JoinsWithMenu()
+		{
+			CharacterSelectScreen screen = Screen();
+			new GameObject("EventSystem").AddComponent<EventSystem>();
+			PlayerLoop.RunFrames(2);
+			InputState.SetAxis("Menu", 1f);
+			PlayerLoop.RunFrames(2);
+			Assert.False(screen.playerStates[1].isJoined);
+
+			InputState.SetAxis("Player2/Menu", 1f);
+			PlayerLoop.RunFrames(2);
+			Assert.True(screen.playerStates[1].isJoined);
 		}
 
 		[Fact]
