@@ -23,12 +23,13 @@ public static class Program
 	}
 
 	/// Sets the paths, builds the first scene (Startup and the Image and Text objects its fields name,
-	/// and the CutsceneManager_Data prefab it loads) and runs frames until Startup has let the menu
+	/// and the CutsceneManager_Data and RewiredInputManager prefabs it loads) and runs frames until Startup has let the menu
 	/// scene activate. dataPath stays the stand-in's <repo>/Assets; the saves go to persistentDataPath.
 	public static bool StartGame(string persistentDataPath)
 	{
 		Application.persistentDataPath = persistentDataPath;
 		AddCutsceneManagerPrefab();
+		AddRewiredPrefab();
 		GameObject scene = new GameObject("Startup");
 		Startup startup = scene.AddComponent<Startup>();
 		startup.fader = Child<Image>(scene, "Fader");
@@ -67,6 +68,15 @@ public static class Program
 		cutscenes.fadeImage = Child<Image>(prefab, "Fade");
 		cutscenes.skipMessage = Child<CanvasGroup>(prefab, "SkipMessage");
 		AssetFiles.AddPrefab("CutsceneManager_Data", prefab);
+	}
+
+	/// Resources/RewiredInputManager: the input plug-in's manager object, which Startup and InputManager instantiate.
+	static void AddRewiredPrefab()
+	{
+		GameObject prefab = new GameObject("RewiredInputManager");
+		prefab.SetActive(false);
+		prefab.AddComponent<Rewired.InputManager>();
+		AssetFiles.AddPrefab("RewiredInputManager", prefab);
 	}
 
 	static T Child<T>(GameObject parent, string name) where T : Component
