@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Writes the weapon name into each player's profile under a key ending in that player's number, so
+/// Writes the weapon name into the game session under a key ending in each player's number, so
 /// a later restore can read it back.
 /// </summary>
 [CCommand("store_heavy_weapon", Description = "Sets the weapon stored as the player's last held weapon.")]
@@ -14,7 +14,7 @@ public class Cmd_StoreHeavyWeapon : CPlayModeCommand {
                 if (LevelController.Instance.players[i] != null && LevelController.Instance.players[i].userProfile != null) {
                     // The key here is player_weapon_ followed by the player number, for example
                     // player_weapon_1.
-                    LevelController.Instance.players[i].userProfile.SetString("player_weapon_" + LevelController.Instance.players[i].characterInput.playerNum, weaponName);
+                    GlobalVariables.gameSession.SetString("player_weapon_" + LevelController.Instance.players[i].characterInput.playerNum, weaponName);
                 }
             }
         }

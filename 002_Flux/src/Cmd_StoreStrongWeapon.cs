@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Writes the strong weapon name into each player's profile under a key of its own that ends in the
+/// Writes the strong weapon name into the game session under a key of its own that ends in the
 /// player number.
 /// </summary>
 [CCommand("store_strong_weapon", Description = "Sets the weapon stored as the player's last held weapon.")]
@@ -14,7 +14,7 @@ public class Cmd_StoreStrongWeapon : CPlayModeCommand {
                 if (LevelController.Instance.players[i] != null && LevelController.Instance.players[i].userProfile != null) {
                     // This uses the player_strong_weapon_ prefix, which keeps it apart from the
                     // key used by store_heavy_weapon.
-                    LevelController.Instance.players[i].userProfile.SetString("player_strong_weapon_" + LevelController.Instance.players[i].characterInput.playerNum, weaponName);
+                    GlobalVariables.gameSession.SetString("player_strong_weapon_" + LevelController.Instance.players[i].characterInput.playerNum, weaponName);
                 }
             }
         }

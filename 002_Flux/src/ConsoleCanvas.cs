@@ -1,3 +1,4 @@
+using LunarPlugin;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -12,6 +13,20 @@ public class ConsoleCanvas : MonoBehaviour
 	public InputField inputField;
 
 	private List<string> history = new List<string>();
+
+	void Awake()
+	{
+		inputField.onEndEdit.AddListener(OnLineEntered);
+	}
+
+	/// <summary>
+	/// Keeps the entered line in the history and runs it through the console.
+	/// </summary>
+	private void OnLineEntered(string line)
+	{
+		history.Add(line);
+		Lunar.Execute(line);
+	}
 
 	public List<string> GetHistory()
 	{

@@ -50,6 +50,7 @@ public class PauseMenu : SceneManagerAssetBundle<PauseMenu>
 		Weapons,
 		Media,
 		ConsoleOptions,
+		Debug,
 		Total,
 	}
 
@@ -1219,6 +1220,8 @@ public class PauseMenu : SceneManagerAssetBundle<PauseMenu>
 	{
 		if (!enabled || closing)
 			return;
+
+		StartCoroutine(DelayedShowPanel(PanelType.Debug));
 	}
 
 	IEnumerator DelayedSkipAndResume()

@@ -97,6 +97,11 @@ public class RewiredInputSensor : InputSensor
 			gamepadName = currentPlayer.controllers.Joysticks[0].name;
 			gamepadType = InputManager.GetGamepadType(gamepadName, null);
 		}
+
+		if (profile != null)
+		{
+			currentWolfCallBinding = (WolfCallBinding)profile.GetInt("Input_Preset_WolfCall_" + playerNum, (int)currentWolfCallBinding);
+		}
 		
 		// The base call comes last so it sees the gamepad fields already set.
 		base.LoadDefaultMappings(bindings, playerNum);

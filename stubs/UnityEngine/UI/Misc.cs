@@ -1,5 +1,7 @@
 // Stand-in for Unity's CanvasScaler, AspectRatioFitter, Mask, Dropdown and InputField (nothing is
-// drawn or laid out): the components and the values the game sets on them.
+// drawn or laid out): the components and the values the game sets on them. Nothing is typed into
+// an InputField here: whoever enters a line raises its onEndEdit with the line.
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -30,5 +32,16 @@ namespace UnityEngine.UI
 
 	public class InputField : Selectable
 	{
+		public class SubmitEvent : UnityEvent<string>
+		{
+		}
+
+		[SerializeField]
+		private SubmitEvent m_OnEndEdit = new SubmitEvent();
+
+		public SubmitEvent onEndEdit
+		{
+			get { return m_OnEndEdit; }
+		}
 	}
 }

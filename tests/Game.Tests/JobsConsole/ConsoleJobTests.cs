@@ -1,6 +1,8 @@
 // The console jobs J27-J34: one typed command each, through the first commit's command classes, asserting what it changed.
 using System;
 using System.IO;
+using Game.Tests.JobsPlay;
+using Game.Tests.JobsWorld;
 using LunarPlugin;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -47,21 +49,24 @@ public class ConsoleJobTests : IDisposable
 	static ConsolePopup OpenPopup()
 	{
 		GameObject root = new GameObject("ConsolePopup");
+		root.SetActive(false);
 		ConsolePopup popup = root.AddComponent<ConsolePopup>();
 		popup.console = Child<ConsoleCanvas>(root, "Console");
 		popup.childEventSystem = Child<EventSystem>(root, "EventSystem");
-		popup.consoleInput = Child<InputField>(root, "Input");
+		popup.consoleInput = popup.console.inputField = Child<InputField>(root, "Input");
 		popup.currentSelectedText = Child<Text>(root, "Selected");
+		root.SetActive(true);
 		popup.Show();
 		return popup;
 	}
 
 	[Fact]
-	public void J27_ReopenedConsoleGetsTheSelectionAndHistoryBackFromTheSession()
+	public void J27_AnEnteredLineRunsAndTheReopenedConsoleGetsItAndTheSelectionBackFromTheSession()
 	{
 		GlobalVariables.gameSession = new GameSession();
 		ConsolePopup first = OpenPopup();
-		first.console.GetHistory().Add("tgm");
+		first.console.inputField.onEndEdit.Invoke("tgm");
+		Assert.True(GlobalVariables.godMode);
 		ObjectCommandData.primarySelection = new GameObject("Gate");
 		first.Hide();
 		PlayerLoop.Step();
@@ -135,6 +140,23 @@ public class ConsoleJobTests : IDisposable
 
 		Assert.Equal(7, weapon.uses);
 		Assert.Equal("7", output.ToString().Trim());
+	}
+
+	[Fact]
+	public void J31_StoredHeavyWeaponIsRestoredIntoThePlayersHands()
+	{
+		HeroBrain hero = Heroes.Make("Hero", 0, Vector3.zero);
+		SceneBuilder.Add<LevelController>("LevelController").players = new[] { hero };
+		hero.userProfile = new SimulatedUserProfile("player");
+		GameObject trident = new GameObject("Trident");
+		trident.AddComponent<Weapon>().attackType = Weapon.AttackType.Heavy;
+		WeaponPrefabData.Instance.weaponPrefabs = new[] { trident };
+
+		Assert.True(Lunar.Execute("store_heavy_weapon Trident"));
+		Assert.True(Lunar.Execute("restore_weapons"));
+		PlayerLoop.RunFrames(2);
+
+		Assert.Equal("Trident(Clone)", hero.HeldWeapon.name);
 	}
 
 	[Fact]

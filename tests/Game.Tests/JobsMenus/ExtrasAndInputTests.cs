@@ -7,7 +7,8 @@ using Xunit;
 
 namespace Game.Tests.JobsMenus
 {
-	// J08: the controls page's wolf-call choice goes to every player's input and into profile 0;
+	// J08: the controls page's wolf-call choice goes to every player's input and into profile 0,
+	// and is every player's choice again after a restart;
 	// J09: the credits page lists the people of Data/credits under their categories.
 	public class ExtrasAndInputTests : IDisposable
 	{
@@ -43,6 +44,10 @@ namespace Game.Tests.JobsMenus
 			UserProfile profile = UserProfilesManager.Instance.GetProfile(0);
 			Assert.Equal((int)InputSensor.WolfCallBinding.SpecialOnly, profile.GetInt("Input_Preset_WolfCall_0", -1));
 			Assert.Equal((int)InputSensor.WolfCallBinding.SpecialOnly, profile.GetInt("Input_Preset_WolfCall_1", -1));
+
+			PlayerLoop.Reset();
+			Assert.True(Program.StartGame(saves));
+			Assert.Equal(InputSensor.WolfCallBinding.SpecialOnly, InputManager.Instance.GetSensor(1).CurrentWolfCallBinding);
 		}
 
 		[Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -11,7 +12,7 @@ namespace Game.Tests.JobsPlay
 {
 	// J17: the pause menu in a campaign level: the level's ShowMenu opens it in the state for the
 	// session (campaign, alive), Resume closes it and unpauses, Exit goes back to the menu scene;
-	// Checkpoint reloads the level only when a checkpoint is active.
+	// Checkpoint reloads the level only when a checkpoint is active; Debug opens the DebugMenu panel.
 	public class PauseMenuTests : IDisposable
 	{
 		readonly string saves = SceneBuilder.FreshDataPath();
@@ -38,6 +39,7 @@ namespace Game.Tests.JobsPlay
 			GlobalVariables.isReloading = false;
 			TimeUtils.Paused = false;
 			GlobalVariables.pauseMenuActive = false;
+			GlobalVariables.godMode = false;
 			Directory.Delete(saves, true);
 		}
 
@@ -57,6 +59,19 @@ namespace Game.Tests.JobsPlay
 			level.ShowMenu();
 			PauseMenu.Instance.OnExitBtnClick();
 			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == GlobalVariables.menuScene, 600));
+		}
+
+		[Fact]
+		public void TheDebugButtonShowsTheDebugMenuWithTheGodModeState()
+		{
+			new GameObject("EventSystem").AddComponent<EventSystem>().gameObject.AddComponent<MelrotoInputModule>();
+			GlobalVariables.godMode = true;
+			level.ShowMenu();
+			PauseMenu.Instance.OnDebugBtnClick();
+			PlayerLoop.RunFrames(2);
+
+			Assert.Equal(PauseMenu.PanelType.Debug, PauseMenu.Instance.CurrentPanel);
+			Assert.Equal("God Mode: On", PauseMenu.Instance.GetComponentInChildren<DebugMenu>().godTxt.text);
 		}
 
 		[Theory]

@@ -159,8 +159,8 @@ namespace Game.Tests.JobsPlay
 			return level;
 		}
 
-		// Res/PauseMenu_Data: one panel object a PanelType, and for each PauseState a set of
-		// buttons under the pause group with its title.
+		// Res/PauseMenu_Data: one panel object a PanelType (the Debug one a DebugMenu with its
+		// buttons), and for each PauseState a set of buttons under the pause group with its title.
 		static PauseMenu PauseMenuPrefab()
 		{
 			return Prefab<PauseMenu>("PauseMenu_Data", m =>
@@ -168,6 +168,9 @@ namespace Game.Tests.JobsPlay
 				List<GameObject> panels = new List<GameObject>();
 				for (int i = 0; i < (int)PauseMenu.PanelType.Total; i++)
 					panels.Add(Child(m.transform, ((PauseMenu.PanelType)i).ToString()).gameObject);
+				DebugMenu debug = panels[(int)PauseMenu.PanelType.Debug].AddComponent<DebugMenu>();
+				Fill(debug, 3);
+				Child(debug.contentGroup, "GodMode");
 				typeof(PauseMenu).GetField("panelGOs", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(m, panels);
 				Type setType = typeof(PauseMenu).GetNestedType("MenuSet", BindingFlags.NonPublic);
 				Array sets = Array.CreateInstance(setType, (int)PauseMenu.PauseState.Total);
