@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -13,7 +14,7 @@ namespace Game.Tests.JobsPlay
 {
 	// J17: the pause menu in a campaign level: the level's ShowMenu opens it in the state for the
 	// session (campaign, alive), Resume closes it and unpauses, Exit goes back to the menu scene;
-	// Checkpoint reloads the level only when a checkpoint is active.
+	// Checkpoint reloads the level only when a checkpoint is active; Debug opens the DebugMenu panel.
 	public class PauseMenuTests : IDisposable
 	{
 		readonly string saves = SceneBuilder.FreshDataPath();
@@ -40,6 +41,7 @@ namespace Game.Tests.JobsPlay
 			GlobalVariables.isReloading = false;
 			TimeUtils.Paused = false;
 			GlobalVariables.pauseMenuActive = false;
+			GlobalVariables.godMode = false;
 		}
 
 		[Fact]
@@ -58,6 +60,19 @@ namespace Game.Tests.JobsPlay
 			level.ShowMenu();
 			PauseMenu.Instance.OnExitBtnClick();
 			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == GlobalVariables.menuScene, 600));
+		}
+
+		[Fact]
+		public void TheDebugButtonShowsTheDebugMenuWithTheGodModeState()
+		{
+			new GameObject("EventSystem").AddComponent<EventSystem>().gameObject.AddComponent<MelrotoInputModule>();
+			GlobalVariables.godMode = true;
+			level.ShowMenu();
+			PauseMenu.Instance.OnDebugBtnClick();
+			PlayerLoop.RunFrames(2);
+
+			Assert.Equal(PauseMenu.PanelType.Debug, PauseMenu.Instance.CurrentPanel);
+			Assert.Equal("God Mode: On", PauseMenu.Instance.GetComponentInChildren<DebugMenu>().godTxt.text);
 		}
 
 		[Theory]
