@@ -9,12 +9,12 @@ using UnityEngine.UI;
 public partial class EnemyBrain : MonoBehaviour
 {
 	/// <summary>
-	/// What an enemy is doing with its body; None (also called Normal, Ready and Idle by the
-	/// brains) means it is free to act.
+	/// What an enemy is doing with its body. Navigating, the state the brain returns to after
+	/// every action, is the one in which it is free to walk, act and be hit; the brains also call
+	/// it None, Normal, Ready and Idle. Busy is a state of its own that the brains only test for.
 	/// </summary>
 	public enum ActionStatus
 	{
-		None,
 		Navigating,
 		Tweening,
 		Tweening2,
@@ -28,9 +28,11 @@ public partial class EnemyBrain : MonoBehaviour
 		Executing,
 		Dying,
 		Dead,
-		Normal = None,
-		Ready = None,
-		Idle = None,
+		Busy,
+		None = Navigating,
+		Normal = Navigating,
+		Ready = Navigating,
+		Idle = Navigating,
 	}
 
 	/// <summary>

@@ -411,7 +411,7 @@ public class KnifeThrowerBrain : EnemyBrain
             base.OnDamaged(source, damageData);
 
         // If they interrupted us or we're not busy, go back to normal!
-        if (source != gameObject && currentStatus != ActionStatus.None)
+        if (source != gameObject && currentStatus != ActionStatus.Busy)
         {
             soldierState = SoldierState.Resting;
             restTime = Random.Range(restMinCountdown, restMaxCountdown);

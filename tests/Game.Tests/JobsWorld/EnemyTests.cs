@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using Game.Tests.JobsPlay;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -8,17 +10,21 @@ using Xunit;
 
 namespace Game.Tests.JobsWorld
 {
-	// J21: an enemy as its prefab holds it takes a name from Resources/Names, joins the AI
-	// blackboard, and dies of a hero's hit.
+	// J21: enemies as a campaign level brings them in: its spawner instantiates the wave's
+	// legionaries (a prefab as it holds them), each takes a name from the Roman name lists
+	// (Resources/Names), joins the AI blackboard and walks toward the hero; a hero's hit lands on a
+	// walking enemy, and the level's KillEnemies handler kills the enemies it names.
 	public class EnemyTests : IDisposable
 	{
+		readonly string saves = SceneBuilder.FreshDataPath();
+		HeroBrain hero;
+
 		public EnemyTests()
 		{
 			PlayerLoop.Reset();
+			GameStatics.ClearAIBlackboard();
 			ForgetNames();
-			Application.dataPath = Path.Combine(Path.GetDirectoryName(Application.dataPath), "tests", "Game.Tests", "JobsWorld", "TestAssets");
-			// As the level does: the health and rage drops enemies may leave (none in these assets).
-			GlobalUtils.InitDropPrefabs();
+			Assert.True(Program.StartGame(saves));
 		}
 
 		public void Dispose()
@@ -26,17 +32,20 @@ namespace Game.Tests.JobsWorld
 			Levels.EndSlowdowns();
 			PlayerLoop.Reset();
 			ForgetNames();
+			GlobalVariables.gameSession = null;
+			GlobalVariables.CurrentLevelInfo = null;
 			GlobalVariables.healthChunkPrefabs = null;
 			GlobalVariables.rageChunkPrefabs = null;
+			Directory.Delete(saves, true);
 		}
 
-		// NameManager loads its lists once a run; a fresh one reads this test's lists.
+		// NameManager loads its lists once a run; a fresh one reads the shipped lists.
 		static void ForgetNames()
 		{
 			typeof(NameManager).GetField("inst", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		}
 
-		static EnemyBrain MakeEnemy(NameType nameType)
+		static GameObject Legionary()
 		{
 			GameObject go = WorldBuilder.Inactive("Legionary");
 			go.tag = "Enemy";
@@ -52,33 +61,109 @@ namespace Game.Tests.JobsWorld
 			brain.animatedObject = animated.transform;
 			brain.colorController = WorldBuilder.Add<SpineColorController>(animated);
 			brain.colorController.spineAnimation = skeleton;
-			brain.nameType = nameType;
+			brain.nameType = NameType.Roman;
 			animation.brain = brain;
 			animated.SetActive(true);
-			go.SetActive(true);
-			skeleton.Reset();
-			return brain;
+			return go;
+		}
+
+		// Level 1 as the map starts it, the hero in slot 0 at the origin, and a spawner whose one
+		// wave brings in the given number of legionaries at x = 8. The hero stands still (its brain
+		// and controller off): the enemies are under test.
+		List<EnemyBrain> StartLevelWithLegionaries(int count)
+		{
+			LevelManifest.LevelInfo info = new LevelManifest.LevelInfo { levelName = "Level 1", sceneName = "Level 1", introVideos = new string[0], outroVideos = new string[0], linkedNextLevelName = string.Empty };
+			SceneBuilder.Manifest(new List<LevelManifest.LevelInfo> { info }, new List<LevelManifest.ArenaInfo>());
+			CampaignSession session = CampaignSession.Create(false, false);
+			session.Init(UserProfilesManager.Instance.GetProfile(0));
+			GlobalVariables.gameSession = session;
+			GlobalVariables.CurrentLevelInfo = info;
+			LevelController level = SceneBuilder.StartLevel(info.sceneName, false);
+			// As the level's Start does past its preloads: the health and rage drops enemies may leave.
+			GlobalUtils.InitDropPrefabs();
+			SceneBuilder.Hero(level, 0, PlayerCharacter.Caradoc);
+			hero = Heroes.Make("Hero", 0, Vector3.zero);
+			hero.enabled = false;
+			hero.characterController.enabled = false;
+			level.players[0] = hero;
+
+			GameObject[] prefabs = new GameObject[count];
+			prefabs[0] = Legionary();
+			for (int i = 1; i < count; i++)
+				prefabs[i] = prefabs[0];
+			Transform point = new GameObject("SpawnPoint").transform;
+			point.position = new Vector3(8f, 0f, 0f);
+			WaveSpawnController.SpawnGroup group = new WaveSpawnController.SpawnGroup { prefabs = prefabs, customEvents = new WaveCustomEvent[0] };
+			CampaignSpawnController spawner = SceneBuilder.Add<CampaignSpawnController>("Spawner", s =>
+			{
+				s.spawnOnStart = true;
+				s.spawnPoints = new[] { point };
+				s.waves = new[] { new WaveSpawnController.SpawnWave { name = "Legionaries", minWave = -1, maxWave = -1, groups = new[] { group } } };
+			});
+			Assert.True(PlayerLoop.RunUntil(() => spawner.Spawned.Count == count, 900));
+			return spawner.Spawned.ConvertAll(v => v.GetComponent<EnemyBrain>());
+		}
+
+		// Hunting the hero: it heads for a spot within its reach on its own side of the hero.
+		static bool WalksTowardTheHero(EnemyBrain enemy)
+		{
+			return enemy.IsNavigating && enemy.Destination.x > 0f && enemy.Destination.x < enemy.transform.position.x;
+		}
+
+		static string[] NameList(NameType list)
+		{
+			return File.ReadAllLines(Path.Combine(Application.dataPath, "Resources", "Names", list + ".txt"));
 		}
 
 		[Fact]
-		public void AnEnemyIsNamedFromItsListsAndLeavesTheBlackboardWhenKilled()
+		public void ASpawnedEnemyIsNamedFromTheRomanNameLists()
 		{
-			Levels.MakeCameraSystem();
-			EnemyBrain enemy = MakeEnemy(NameType.Roman);
-			Assert.Equal("Julius Caesar", enemy.displayName);
-			Assert.Contains(enemy, AIBlackboard.Instance.Enemies);
-			PlayerLoop.RunFrames(2);
+			EnemyBrain enemy = StartLevelWithLegionaries(1)[0];
 
+			string[] name = enemy.displayName.Split(' ');
+			Assert.Equal(2, name.Length);
+			Assert.Contains(name[0], NameList(NameType.RomanNomen));
+			Assert.Contains(name[1], NameList(NameType.RomanCognomen));
+		}
+
+		[Fact]
+		public void AWalkingEnemyTakesAHitAndDiesOfAHeavyOne()
+		{
+			EnemyBrain enemy = StartLevelWithLegionaries(1)[0];
+			Assert.Contains(enemy, AIBlackboard.Instance.Enemies);
+			Assert.True(PlayerLoop.RunUntil(() => WalksTowardTheHero(enemy), 300));
+
+			enemy.OnDamaged(hero.gameObject, new DamageData { baseDamage = 35f, source = hero.gameObject });
+			Assert.Equal(65f, enemy.Vitals.Health);
+			Assert.Equal(100f, enemy.Vitals.maxHealth);
+			Assert.False(enemy.Vitals.IsDead);
+
+			// A hit counts once a frame from one source: the next one comes after the flinch.
+			PlayerLoop.RunFrames(60);
+			Assert.True(WalksTowardTheHero(enemy));
 			EnemyBrain killed = null;
 			enemy.OnKilled += e => killed = e;
-			GameObject hero = new GameObject("Hero");
-			hero.tag = "Player";
-			enemy.OnDamaged(hero, new DamageData { baseDamage = enemy.Vitals.maxHealth, source = hero });
+			enemy.OnDamaged(hero.gameObject, new DamageData { baseDamage = 1000f, source = hero.gameObject });
 			Assert.True(enemy.Vitals.IsDead);
 			Assert.Same(enemy, killed);
-			// It stays on the blackboard while it is knocked down; it would leave once it lies dead,
-			// which needs a nav mesh to land on (the stand-in has none).
-			Assert.Contains(enemy, AIBlackboard.Instance.Enemies);
+		}
+
+		[Fact]
+		public void TheKillEnemiesHandlerKillsTheEnemiesItNames()
+		{
+			List<EnemyBrain> enemies = StartLevelWithLegionaries(2);
+			Assert.True(PlayerLoop.RunUntil(() => WalksTowardTheHero(enemies[0]) && WalksTowardTheHero(enemies[1]), 300));
+			GameObject ambush = WorldBuilder.Inactive("Ambush");
+			TriggerBase trigger = WorldBuilder.Add<TriggerBase>(ambush);
+			KillEnemies handler = WorldBuilder.Add<KillEnemies>(ambush);
+			handler.trigger = trigger;
+			handler.enemies = new[] { enemies[0] };
+			ambush.SetActive(true);
+
+			trigger.ForceTrigger(hero.gameObject);
+			Assert.True(enemies[0].Vitals.IsDead);
+			Assert.False(enemies[1].Vitals.IsDead);
+			Assert.Equal(100f, enemies[1].Vitals.Health);
 		}
 	}
 }
