@@ -17,7 +17,7 @@ namespace UnityEngine.StandIn
 			pending.Add(op);
 		}
 
-		/// Runs one frame: pending loads, Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate, end of frame, then due Destroys.
+		/// Runs one frame: pending loads, Start, FixedUpdate, trigger messages, Update, coroutines, Invoke, LateUpdate, end of frame, then due Destroys.
 		public static void Step()
 		{
 			Time.Advance();
@@ -39,6 +39,7 @@ namespace UnityEngine.StandIn
 			}
 			Runtime.RunStarts();
 			Runtime.RunMessage("FixedUpdate");
+			Physics.RunTriggers();
 			Runtime.RunCoroutines(Coroutine.Wait.FixedUpdate);
 			Runtime.RunMessage("Update");
 			Runtime.RunCoroutines(Coroutine.Wait.Frame);

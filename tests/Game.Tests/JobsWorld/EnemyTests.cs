@@ -24,6 +24,7 @@ namespace Game.Tests.JobsWorld
 		public void Dispose()
 		{
 			Levels.EndSlowdowns();
+			GlobalVariables.pauseMenuActive = true;
 			PlayerLoop.Reset();
 			ForgetNames();
 			GlobalVariables.healthChunkPrefabs = null;
@@ -53,6 +54,13 @@ namespace Game.Tests.JobsWorld
 			brain.colorController = WorldBuilder.Add<SpineColorController>(animated);
 			brain.colorController.spineAnimation = skeleton;
 			brain.nameType = nameType;
+			// Its first attack reaches a metre to its right, on the DamageTrigger layer.
+			GameObject reach = WorldBuilder.Inactive("Attack1", go.transform);
+			AttackZone zone = WorldBuilder.Add<AttackZone>(reach);
+			zone.dir = Vector3.right;
+			zone.depth = 0.5f;
+			zone.offset = new Vector3(0.5f, 0f, 0f);
+			brain.attackActionData = new EnemyBrain.AttackActionData[] { new EnemyBrain.AttackActionData { name = "attack1", damage = 25f, attackZone = zone } };
 			animation.brain = brain;
 			animated.SetActive(true);
 			go.SetActive(true);
@@ -79,6 +87,40 @@ namespace Game.Tests.JobsWorld
 			// It stays on the blackboard while it is knocked down; it would leave once it lies dead,
 			// which needs a nav mesh to land on (the stand-in has none).
 			Assert.Contains(enemy, AIBlackboard.Instance.Enemies);
+		}
+
+		[Fact]
+		public void TheAttackPhaseHurtsTheHeroInReachAndNotTheOneBeyond()
+		{
+			Levels.MakeCameraSystem();
+			Levels.MakeFloor();
+			HeroBrain near = Heroes.Make("Near", 0, new Vector3(1.5f, 0f, 0f));
+			HeroBrain far = Heroes.Make("Far", 1, new Vector3(4f, 0f, 0f));
+			EnemyBrain enemy = MakeEnemy(NameType.Fixed);
+			PlayerLoop.RunFrames(2);
+
+			enemy.CurrentAttackData = enemy.FindAttackActionData("attack1");
+			// The attack animation's "attack" event (no skeleton files here to raise it).
+			enemy.OnAnimationEvent("attack1", "attack", 0, 0f);
+			Assert.Equal(75f, near.Vitals.Health);
+			Assert.Equal(100f, far.Vitals.Health);
+		}
+
+		[Fact]
+		public void AnEnemyHitByAHeroHuntsItDownAcrossTheFloor()
+		{
+			Levels.MakeCameraSystem();
+			Levels.MakeFloor();
+			HeroBrain hero = Heroes.Make("Hero", 0, new Vector3(8f, 0f, 0f));
+			EnemyBrain enemy = MakeEnemy(NameType.Fixed);
+			enemy.targetingType = EnemyBrain.TargetingType.LastDamagingPlayer;
+			// As the level's pool spawns it, into an unpaused game.
+			enemy.gameObject.BroadcastMessage("OnSpawned", SendMessageOptions.DontRequireReceiver);
+			GlobalVariables.pauseMenuActive = false;
+			PlayerLoop.RunFrames(2);
+
+			enemy.OnDamaged(hero.gameObject, new DamageData { baseDamage = 1f, source = hero.gameObject });
+			Assert.True(PlayerLoop.RunUntil(() => hero.transform.position.x - enemy.transform.position.x <= enemy.MaxAttackDistanceX, 600));
 		}
 	}
 }

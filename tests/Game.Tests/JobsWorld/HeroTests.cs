@@ -56,6 +56,18 @@ namespace Game.Tests.JobsWorld
 		}
 
 		[Fact]
+		public void AHeroPlacedOverAFloorLandsOnItsTopAndStandsThere()
+		{
+			Levels.MakeFloor();
+			HeroBrain hero = Heroes.Make("Hero", 0, new Vector3(2f, -0.3f, 1f));
+			PlayerLoop.RunFrames(60);
+
+			Assert.Equal(new Vector3(2f, 0f, 1f), hero.transform.position);
+			Assert.True(hero.characterController.IsGrounded());
+			Assert.Equal(CharacterState.IDLE, hero.characterController.State);
+		}
+
+		[Fact]
 		public void FriendlyFireSettingDecidesWhetherAnotherPlayerHurts()
 		{
 			HeroBrain hero = Heroes.Make("Hero", 0, Vector3.zero);

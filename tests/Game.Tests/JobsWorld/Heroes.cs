@@ -3,8 +3,9 @@ using UnityEngine;
 
 namespace Game.Tests.JobsWorld
 {
-	// A hero as its prefab holds it: the brain with its controller, input, vitals and Spine animation
-	// controller on one object, the child objects its fields name, and a body DamageZone ("Body").
+	// A hero as its prefab holds it: the brain with its controller, input, vitals, Spine animation
+	// controller and a kinematic body on one object, the child objects its fields name, and a body
+	// DamageZone ("Body") on the DamageTrigger layer.
 	static class Heroes
 	{
 		public static HeroBrain Make(string name, int playerNum, Vector3 position)
@@ -12,6 +13,7 @@ namespace Game.Tests.JobsWorld
 			GameObject go = WorldBuilder.Inactive(name);
 			go.tag = "Player";
 			go.transform.position = position;
+			go.AddComponent<Rigidbody>().isKinematic = true;
 			Vitals vitals = WorldBuilder.Add<Vitals>(go);
 			RaycastCharacterController controller = WorldBuilder.Add<RaycastCharacterController>(go);
 			HeroCharacterInput input = WorldBuilder.Add<HeroCharacterInput>(go);
@@ -29,6 +31,7 @@ namespace Game.Tests.JobsWorld
 			MeshRenderer overlapRenderer = overlap.AddComponent<MeshRenderer>();
 			GameObject grapple = WorldBuilder.Inactive("Grapple", go.transform);
 			GameObject body = WorldBuilder.Inactive("Body", go.transform);
+			body.layer = LayerMask.NameToLayer("DamageTrigger");
 			body.AddComponent<BoxCollider>();
 			WorldBuilder.Add<DamageZone>(body);
 

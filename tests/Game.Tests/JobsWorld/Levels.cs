@@ -27,6 +27,16 @@ namespace Game.Tests.JobsWorld
 			return cameras;
 		}
 
+		// The ground of a level: a box on the Default layer whose top is at y = 0.
+		public static BoxCollider MakeFloor()
+		{
+			GameObject floor = new GameObject("Floor");
+			floor.transform.position = new Vector3(0f, -0.5f, 0f);
+			BoxCollider box = floor.AddComponent<BoxCollider>();
+			box.size = new Vector3(100f, 1f, 20f);
+			return box;
+		}
+
 		// A death starts a slowdown of the game's time scales (static in TimeUtils); the level's
 		// ResetSlowdown puts them back, as a test's end must.
 		public static void EndSlowdowns()

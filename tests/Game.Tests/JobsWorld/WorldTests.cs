@@ -7,8 +7,9 @@ using Xunit;
 namespace Game.Tests.JobsWorld
 {
 	// J22: level scripting as a level scene joins it: trigger zones with filters feed an aggregate
-	// trigger whose handler writes a trigger property; a kill zone kills the hero who falls in.
-	// The physics engine's OnTriggerEnter call is made by the test.
+	// trigger whose handler writes a trigger property; a kill zone kills the hero who falls in (in
+	// these two the physics engine's OnTriggerEnter call is made by the test); a hero who walks into
+	// a zone gets it from the stand-in's physics and sets an unlock.
 	public class WorldTests : IDisposable
 	{
 		readonly string persistent = Path.Combine(Path.GetTempPath(), "jobsworld-" + Guid.NewGuid().ToString("N"));
@@ -23,6 +24,8 @@ namespace Game.Tests.JobsWorld
 		public void Dispose()
 		{
 			Levels.EndSlowdowns();
+			GlobalVariables.pauseMenuActive = true;
+			GameStatics.ClearUnlocks();
 			PlayerLoop.Reset();
 			Directory.Delete(persistent, true);
 		}
@@ -72,6 +75,31 @@ namespace Game.Tests.JobsWorld
 			Assert.Equal(1, profile.GetInt("__TRIGGER_PROPERTY_gate_opened", 0));
 			PlayerLoop.Step();
 			Assert.True(handler == null);
+		}
+
+		[Fact]
+		public void AHeroWalkingIntoATabletZoneUnlocksTheTablet()
+		{
+			Levels.MakeCameraSystem();
+			Levels.MakeFloor();
+			HeroBrain hero = Heroes.Make("Hero", 0, Vector3.zero);
+			GameObject go = WorldBuilder.Inactive("TabletZone");
+			go.transform.position = new Vector3(3f, 1f, 0f);
+			go.AddComponent<BoxCollider>().isTrigger = true;
+			TriggerZone zone = WorldBuilder.Add<TriggerZone>(go);
+			SetUnlock handler = WorldBuilder.Add<SetUnlock>(go);
+			handler.trigger = zone;
+			handler.key = "tablet_1_found";
+			go.SetActive(true);
+			UnlockManager.Instance.Init(Singleton<UserProfilesManager>.Instance.GetProfile(0));
+			PlayerLoop.RunFrames(30);
+			Assert.True(UnlockManager.Instance.IsLocked("tablet_1"));
+
+			// Unpaused as the level's start leaves the game, the hero walks right on the player's input.
+			GlobalVariables.pauseMenuActive = false;
+			InputState.SetAxis("Right", 1f);
+			Assert.True(PlayerLoop.RunUntil(() => !UnlockManager.Instance.IsLocked("tablet_1"), 300));
+			Assert.InRange(hero.transform.position.x, 1.5f, 2.5f);
 		}
 
 		[Fact]

@@ -1,10 +1,11 @@
-// Stand-in for Unity's colliders and collision reports (no physics engine): shapes and flags hold
-// their values; bounds follow from the transform.
+// Stand-in for Unity's colliders and collision reports (no physics engine): a collider is its world
+// bounds, which follow from the transform; Physics queries and trigger messages test those bounds.
 namespace UnityEngine
 {
 	public class Collider : Component
 	{
 		public bool enabled = true;
+		public bool isTrigger;
 		public PhysicMaterial sharedMaterial;
 
 		public PhysicMaterial material
@@ -16,6 +17,21 @@ namespace UnityEngine
 		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
 		public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
+
+		/// The Rigidbody on this object or the nearest parent, as the engine attaches a collider to one.
+		internal Rigidbody Body
+		{
+			get
+			{
+				for (Transform t = transform; (object)t != null; t = t.parent)
+				{
+					Rigidbody body = t.GetComponent<Rigidbody>();
+					if ((object)body != null)
+						return body;
+				}
+				return null;
+			}
+		}
 	}
 
 	public class BoxCollider : Collider
@@ -29,12 +45,13 @@ namespace UnityEngine
 			{
 				Vector3 s = Vector3.Scale(size, transform.lossyScale);
 				Vector3 half = s * 0.5f;
-				Bounds b = new Bounds(transform.TransformPoint(center), Vector3.zero);
+				Vector3 mid = transform.TransformPoint(center);
+				Bounds b = new Bounds(mid, Vector3.zero);
 				// the box's eight corners, turned with the transform
 				for (int i = 0; i < 8; i++)
 				{
 					Vector3 c = new Vector3((i & 1) == 0 ? -half.x : half.x, (i & 2) == 0 ? -half.y : half.y, (i & 4) == 0 ? -half.z : half.z);
-					b.Encapsulate(b.center + transform.rotation * c);
+					b.Encapsulate(mid + transform.rotation * c);
 				}
 				return b;
 			}
