@@ -85,7 +85,7 @@ namespace Game.Tests.JobsWorld
 			Assert.True(enemy.Vitals.IsDead);
 			Assert.Same(enemy, killed);
 			// It stays on the blackboard while it is knocked down; it would leave once it lies dead,
-			// which needs a nav mesh to land on (the stand-in has none).
+			// which needs a floor to land on (this scene has none).
 			Assert.Contains(enemy, AIBlackboard.Instance.Enemies);
 		}
 

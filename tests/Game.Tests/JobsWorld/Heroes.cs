@@ -5,7 +5,7 @@ namespace Game.Tests.JobsWorld
 {
 	// A hero as its prefab holds it: the brain with its controller, input, vitals, Spine animation
 	// controller and a kinematic body on one object, the child objects its fields name, and a body
-	// DamageZone ("Body") on the DamageTrigger layer.
+	// DamageZone ("Body"), a trigger on the DamageTrigger layer.
 	static class Heroes
 	{
 		public static HeroBrain Make(string name, int playerNum, Vector3 position)
@@ -32,7 +32,7 @@ namespace Game.Tests.JobsWorld
 			GameObject grapple = WorldBuilder.Inactive("Grapple", go.transform);
 			GameObject body = WorldBuilder.Inactive("Body", go.transform);
 			body.layer = LayerMask.NameToLayer("DamageTrigger");
-			body.AddComponent<BoxCollider>();
+			body.AddComponent<BoxCollider>().isTrigger = true;
 			WorldBuilder.Add<DamageZone>(body);
 
 			HeroBrain brain = WorldBuilder.Add<HeroBrain>(go);

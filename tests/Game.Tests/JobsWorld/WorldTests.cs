@@ -33,6 +33,8 @@ namespace Game.Tests.JobsWorld
 		static TriggerZone Zone(string name)
 		{
 			GameObject go = WorldBuilder.Inactive(name);
+			// Away from the hero: the test makes the calls.
+			go.transform.position = new Vector3(10f, 0f, 0f);
 			go.AddComponent<BoxCollider>();
 			TriggerZone zone = WorldBuilder.Add<TriggerZone>(go);
 			TagTriggerFilter filter = WorldBuilder.Add<TagTriggerFilter>(go);
@@ -95,8 +97,10 @@ namespace Game.Tests.JobsWorld
 			PlayerLoop.RunFrames(30);
 			Assert.True(UnlockManager.Instance.IsLocked("tablet_1"));
 
-			// Unpaused as the level's start leaves the game, the hero walks right on the player's input.
+			// Unpaused and free to move, as a running level leaves the game, the hero walks right on
+			// the player's input.
 			GlobalVariables.pauseMenuActive = false;
+			GlobalVariables.canMove = true;
 			InputState.SetAxis("Right", 1f);
 			Assert.True(PlayerLoop.RunUntil(() => !UnlockManager.Instance.IsLocked("tablet_1"), 300));
 			Assert.InRange(hero.transform.position.x, 1.5f, 2.5f);

@@ -171,8 +171,9 @@ namespace UnityEngine
 		/// One fixed step's trigger messages: a trigger and another collider whose bounds overlap, one
 		/// of them with a Rigidbody (on it or a parent), not on the same body and not on layers set to
 		/// ignore each other, get OnTriggerEnter the first step, OnTriggerStay while they stay, and
-		/// OnTriggerExit when they part. Each collider's object gets the message with the other
-		/// collider, and so does its body's object when the body is on a parent.
+		/// OnTriggerExit when they part (not when one is disabled or destroyed, as in the engine). Each
+		/// collider's object gets the message with the other collider, and so does its body's object
+		/// when the body is on a parent.
 		internal static void RunTriggers()
 		{
 			List<Collider> all = Colliders();
@@ -202,7 +203,7 @@ namespace UnityEngine
 			return aMin.x <= bMax.x && bMin.x <= aMax.x && aMin.y <= bMax.y && bMin.y <= aMax.y && aMin.z <= bMax.z && bMin.z <= aMax.z;
 		}
 
-		static bool Same(KeyValuePair<Collider, Collider> p, KeyValuePair<Collider, Collider> q) => ReferenceEquals(p.Key, q.Key) && ReferenceEquals(p.Value, q.Value);
+		static bool Same(KeyValuePair<Collider, Collider> p, KeyValuePair<Collider, Collider> q) => (ReferenceEquals(p.Key, q.Key) && ReferenceEquals(p.Value, q.Value)) || (ReferenceEquals(p.Key, q.Value) && ReferenceEquals(p.Value, q.Key));
 
 		static void SendTrigger(KeyValuePair<Collider, Collider> p, string message)
 		{
