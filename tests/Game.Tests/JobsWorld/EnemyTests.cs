@@ -13,7 +13,8 @@ namespace Game.Tests.JobsWorld
 	// J21: enemies as a campaign level brings them in: its spawner instantiates the wave's
 	// legionaries (a prefab as it holds them), each takes a name from the Roman name lists
 	// (Resources/Names), joins the AI blackboard and walks toward the hero; a hero's hit lands on a
-	// walking enemy, and the level's KillEnemies handler kills the enemies it names.
+	// walking enemy, and the level's KillEnemies handler kills the enemies it names. An enemy's
+	// attack phase hurts a hero in its reach, and an enemy hunts down the hero who hit it.
 	public class EnemyTests : IDisposable
 	{
 		readonly string saves = SceneBuilder.FreshDataPath();
@@ -30,6 +31,7 @@ namespace Game.Tests.JobsWorld
 		public void Dispose()
 		{
 			Levels.EndSlowdowns();
+			GlobalVariables.pauseMenuActive = true;
 			PlayerLoop.Reset();
 			ForgetNames();
 			GlobalVariables.gameSession = null;
@@ -65,6 +67,24 @@ namespace Game.Tests.JobsWorld
 			animation.brain = brain;
 			animated.SetActive(true);
 			return go;
+		}
+
+		// A legionary standing at the origin, its first attack reaching a metre to its right, on the
+		// DamageTrigger layer.
+		static EnemyBrain MakeEnemy(NameType nameType)
+		{
+			GameObject go = Legionary();
+			EnemyBrain brain = go.GetComponent<EnemyBrain>();
+			brain.nameType = nameType;
+			GameObject reach = WorldBuilder.Inactive("Attack1", go.transform);
+			AttackZone zone = WorldBuilder.Add<AttackZone>(reach);
+			zone.dir = Vector3.right;
+			zone.depth = 0.5f;
+			zone.offset = new Vector3(0.5f, 0f, 0f);
+			brain.attackActionData = new EnemyBrain.AttackActionData[] { new EnemyBrain.AttackActionData { name = "attack1", damage = 25f, attackZone = zone } };
+			go.SetActive(true);
+			brain.enemyAnimation.spineAnimation.Reset();
+			return brain;
 		}
 
 		// Level 1 as the map starts it, the hero in slot 0 at the origin, and a spawner whose one
@@ -164,6 +184,40 @@ namespace Game.Tests.JobsWorld
 			Assert.True(enemies[0].Vitals.IsDead);
 			Assert.False(enemies[1].Vitals.IsDead);
 			Assert.Equal(100f, enemies[1].Vitals.Health);
+		}
+
+		[Fact]
+		public void TheAttackPhaseHurtsTheHeroInReachAndNotTheOneBeyond()
+		{
+			Levels.MakeCameraSystem();
+			Levels.MakeFloor();
+			HeroBrain near = Heroes.Make("Near", 0, new Vector3(1.5f, 0f, 0f));
+			HeroBrain far = Heroes.Make("Far", 1, new Vector3(4f, 0f, 0f));
+			EnemyBrain enemy = MakeEnemy(NameType.Fixed);
+			PlayerLoop.RunFrames(2);
+
+			enemy.CurrentAttackData = enemy.FindAttackActionData("attack1");
+			// The attack animation's "attack" event (no skeleton files here to raise it).
+			enemy.OnAnimationEvent("attack1", "attack", 0, 0f);
+			Assert.Equal(75f, near.Vitals.Health);
+			Assert.Equal(100f, far.Vitals.Health);
+		}
+
+		[Fact]
+		public void AnEnemyHitByAHeroHuntsItDownAcrossTheFloor()
+		{
+			Levels.MakeCameraSystem();
+			Levels.MakeFloor();
+			HeroBrain hero = Heroes.Make("Hero", 0, new Vector3(8f, 0f, 0f));
+			EnemyBrain enemy = MakeEnemy(NameType.Fixed);
+			enemy.targetingType = EnemyBrain.TargetingType.LastDamagingPlayer;
+			// As the level's pool spawns it, into an unpaused game.
+			enemy.gameObject.BroadcastMessage("OnSpawned", SendMessageOptions.DontRequireReceiver);
+			GlobalVariables.pauseMenuActive = false;
+			PlayerLoop.RunFrames(2);
+
+			enemy.OnDamaged(hero.gameObject, new DamageData { baseDamage = 1f, source = hero.gameObject });
+			Assert.True(PlayerLoop.RunUntil(() => hero.transform.position.x - enemy.transform.position.x <= enemy.MaxAttackDistanceX, 600));
 		}
 	}
 }
