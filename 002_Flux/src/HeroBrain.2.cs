@@ -1,5 +1,6 @@
 using Spine;
 using System;
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.Assertions;
@@ -7,6 +8,243 @@ using UnityEngine.Serialization;
 
 public partial class HeroBrain : MonoBehaviour
 {
+	/// <summary>
+	/// Once a frame: a dead hero is handed to the level when respawnTime runs out; a hero under the
+	/// player's control starts the actions the buttons ask for (the wolf call, rage, a pickup, the
+	/// block, the strong or weapon attack, the punch chain or the jump punch), one a frame.
+	/// </summary>
+	private void Update()
+	{
+		float deltaTime = TimeUtils.GetDeltaTime(TimeScaleType.Player);
+		// A hero killed by a hit is marked dead here (a death zone marks it itself). The level
+		// counts the life once respawnTime has run out, unless a death zone cleared canRespawn to
+		// report the death itself (it sets canRespawn again when it respawns the hero).
+		if (this.vitals.IsDead && this.controlState != HeroBrain.ControlState.Dead)
+		{
+			this.NotifyDead();
+		}
+		if (this.controlState == HeroBrain.ControlState.Dead)
+		{
+			if (!this.canRespawn)
+			{
+				this.respawnTime = 0f;
+			}
+			else if (this.respawnTime > 0f)
+			{
+				this.respawnTime -= deltaTime;
+				if (this.respawnTime <= 0f)
+				{
+					LevelController.Instance.StartCoroutine(LevelController.Instance.DelayedPlayerDied(0f, this));
+				}
+			}
+			return;
+		}
+		if (this.blockPickupTime > 0f)
+		{
+			this.blockPickupTime -= deltaTime;
+		}
+		// A pickup kneels the hero for its clip.
+		if (this.controlState == HeroBrain.ControlState.Kneeling && !this.heroAnimation.IsPlaying())
+		{
+			this.controlState = HeroBrain.ControlState.Normal;
+		}
+		int direction = this.characterController.CurrentDirection;
+		if (direction != this.lastDirection)
+		{
+			if (this.resetAttackChainOnFlip)
+			{
+				this.punchCount = 0;
+			}
+			this.lastDirection = direction;
+		}
+		bool grounded = this.characterController.IsGrounded();
+		if (grounded)
+		{
+			this.jumpAttacked = false;
+		}
+		this.closestPickupObject = this.FindClosestPickup();
+
+		InputSensor sensor = this.characterInput.Sensor;
+		if (sensor == null || GlobalVariables.pauseMenuActive)
+		{
+			return;
+		}
+		// The block holds while the button does.
+		if (this.controlState == HeroBrain.ControlState.Blocking)
+		{
+			if (!sensor.GetActionActive(InputManager.ActionType.Block))
+			{
+				this.shieldBlock.isBlocking = false;
+				this.controlState = HeroBrain.ControlState.Normal;
+				this.characterInput.enabled = true;
+				this.heroAnimation.ForceLooped();
+			}
+			return;
+		}
+		if (this.controlState != HeroBrain.ControlState.Normal || !this.characterInput.enabled || this.characterInput.IsStunned)
+		{
+			return;
+		}
+		if (this.GetWolfCallThisFrame(sensor))
+		{
+			if (this.wolfCount > 0 || GlobalVariables.unlimitedWolfs)
+			{
+				base.StartCoroutine(this.DelayedSummonWolves());
+			}
+		}
+		else if (sensor.GetActionThisFrame(InputManager.ActionType.Rage) && this.vitals.IsRageFilled)
+		{
+			this.ForceRage(false, true);
+		}
+		else if (sensor.GetActionThisFrame(InputManager.ActionType.Interact) && this.closestPickupObject != null && this.blockPickupTime <= 0f && !this.IsRage && !this.IsHolding)
+		{
+			Weapon weapon = this.closestPickupObject.GetComponent<Weapon>();
+			if (weapon != null)
+			{
+				this.ForcePickup(weapon, true, true);
+			}
+			else
+			{
+				this.ForcePickup(this.closestPickupObject.GetComponent<Projectile>(), true, true);
+			}
+		}
+		else if (sensor.GetActionThisFrame(InputManager.ActionType.Block) && this.canBlock && this.shieldBlock != null && grounded)
+		{
+			// As a block is taken up again after a blocked attack (DelayedBreakBlock); blockTime
+			// starts the window for a perfect block.
+			this.characterInput.ResetMovement();
+			this.characterInput.enabled = false;
+			this.idleTime = 0f;
+			this.blockComboCount = 0;
+			this.blockTime = Time.time;
+			this.shieldBlock.isBlocking = true;
+			this.shieldBlock.blockTime = Time.time;
+			this.shieldBlock.blockingDirection = direction;
+			this.heroAnimation.Stop();
+			this.controlState = HeroBrain.ControlState.Blocking;
+		}
+		// A new attack waits for the current one to reach a phase that can be cut, or to end.
+		else if (this.currentAction == null || this.CanInterruptAttackPhase || !this.heroAnimation.IsPlaying(this.currentAction.animationName))
+		{
+			if (sensor.GetActionThisFrame(InputManager.ActionType.Attack2))
+			{
+				// A held weapon swings by its own animation, whose events drive the weapon; the
+				// weapon's hits find no action of the hero's.
+				if (this.heldWeapon != null)
+				{
+					this.currentAction = null;
+					this.heroAnimation.PlayOnce(this.GetWeaponAttackAnimation(this.heldWeapon), 0f, 1f, 0f);
+				}
+				else if (this.strongAttackActions.Length > 0)
+				{
+					this.StartAttackAction(this.strongAttackActions[0]);
+				}
+			}
+			else if (sensor.GetActionThisFrame(InputManager.ActionType.Attack1))
+			{
+				if (!grounded)
+				{
+					if (this.canJumpAttack && !this.jumpAttacked)
+					{
+						this.jumpAttacked = true;
+						this.StartAttackAction(this.jumpPunchAction);
+					}
+				}
+				else if (this.punchActions.Length > 0)
+				{
+					// The chain starts over after comboResetTime without a punch, and after its last
+					// punch.
+					if (Time.time - this.lastAttackTime > this.comboResetTime || this.punchCount >= Mathf.Min(this.maxAttackChainCount, this.punchActions.Length))
+					{
+						this.punchCount = 0;
+					}
+					this.StartAttackAction(this.punchActions[this.punchCount]);
+					this.punchCount++;
+					this.lastAttackTime = Time.time;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Starts an attack as DelayedBlockBash starts the bash; the animation's events then step its
+	/// phases, the Attack phase turns its zones on, and their hits reach OnAttackSuccess.
+	/// </summary>
+	private void StartAttackAction(HeroBrain.AttackAction action)
+	{
+		this.currentAction = action;
+		this.hasHit = false;
+		this.heroAnimation.TimeScale = 1f;
+		this.heroAnimation.enabled = true;
+		this.heroAnimation.PlayOnce(action.animationName, 0f, action.attackSpeed, 0f);
+		action.currentPhase = HeroBrain.AttackPhase.Warmup;
+		base.StartCoroutine(this.PlaySwipe(action));
+		if (!string.IsNullOrEmpty(action.voiceEffectGroupName) && UnityEngine.Random.value <= action.voiceEffectPlayChance)
+		{
+			DarkTonic.MasterAudio.MasterAudio.PlaySound3DAtTransformAndForget(action.voiceEffectGroupName, base.transform);
+		}
+		this.idleTime = 0f;
+	}
+
+	/// <summary>
+	/// The wolf call as the sensor binds it (the options page's choice): Special alone, or Special
+	/// with a second button (SpecialPlusOne: Jump or Attack1), or Block with Dash.
+	/// </summary>
+	private bool GetWolfCallThisFrame(InputSensor sensor)
+	{
+		switch (sensor.CurrentWolfCallBinding)
+		{
+			case InputSensor.WolfCallBinding.SpecialOnly:
+				return sensor.GetActionThisFrame(InputManager.ActionType.Special);
+			case InputSensor.WolfCallBinding.BlockAndDash:
+				return this.GetActionPairThisFrame(sensor, InputManager.ActionType.Block, InputManager.ActionType.Dash);
+			case InputSensor.WolfCallBinding.SpecialAndAttack:
+				return this.GetActionPairThisFrame(sensor, InputManager.ActionType.Special, InputManager.ActionType.Attack1);
+			case InputSensor.WolfCallBinding.SpecialAndJump:
+				return this.GetActionPairThisFrame(sensor, InputManager.ActionType.Special, InputManager.ActionType.Jump);
+			case InputSensor.WolfCallBinding.SpecialAndStrong:
+				return this.GetActionPairThisFrame(sensor, InputManager.ActionType.Special, InputManager.ActionType.Attack2);
+			default:
+				return this.GetActionPairThisFrame(sensor, InputManager.ActionType.Special, InputManager.ActionType.Jump) || this.GetActionPairThisFrame(sensor, InputManager.ActionType.Special, InputManager.ActionType.Attack1);
+		}
+	}
+
+	/// <summary>
+	/// Both buttons held, one of them pressed this frame, so either order of pressing counts.
+	/// </summary>
+	private bool GetActionPairThisFrame(InputSensor sensor, InputManager.ActionType first, InputManager.ActionType second)
+	{
+		return sensor.GetActionActive(first) && sensor.GetActionActive(second) && (sensor.GetActionThisFrame(first) || sensor.GetActionThisFrame(second));
+	}
+
+	/// <summary>
+	/// The nearest weapon or projectile the hero could pick up, within its own reach in x and z
+	/// (a Wulver takes no weapon). Weapons, projectiles and pickups show their prompt only to the
+	/// hero whose closest pickup they are.
+	/// </summary>
+	private Transform FindClosestPickup()
+	{
+		Transform closest = null;
+		float closestDistance = float.MaxValue;
+		List<Weapon> weapons = AIBlackboard.Instance.Weapons;
+		List<Projectile> projectiles = AIBlackboard.Instance.Projectiles;
+		for (int i = 0; i < weapons.Count + projectiles.Count; i++)
+		{
+			Component candidate = (i < weapons.Count) ? (Component)weapons[i] : projectiles[i - weapons.Count];
+			if (candidate == null || !candidate.gameObject.activeInHierarchy || !this.CanPickUp(candidate.gameObject) || (i < weapons.Count && GlobalUtils.IsWulver(this.playerCharacterType)))
+			{
+				continue;
+			}
+			Vector3 offset = candidate.transform.position - this.myTransform.position;
+			if (Mathf.Abs(offset.x) <= this.GetPickupMaxDistanceX(candidate.gameObject) && Mathf.Abs(offset.z) <= this.GetPickupMaxDistanceZ(candidate.gameObject) && offset.magnitude < closestDistance)
+			{
+				closest = candidate.transform;
+				closestDistance = offset.magnitude;
+			}
+		}
+		return closest;
+	}
+
 	private void LateUpdate()
 	{
 		if (this.controlState == HeroBrain.ControlState.Grappling && this.grappleTarget != null)

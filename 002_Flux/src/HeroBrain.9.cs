@@ -124,6 +124,11 @@ public partial class HeroBrain : MonoBehaviour
 
 	private void OnRageFilled(Vitals obj)
 	{
+		// The ready sound tells the player that the Rage button now starts rage.
+		if (!IsRage && !string.IsNullOrEmpty(rageReadySoundName))
+		{
+			DarkTonic.MasterAudio.MasterAudio.PlaySound3DAndForget(rageReadySoundName, base.transform);
+		}
 	}
 
 	private void OnEffectStateAdded(EffectStateType stateType)

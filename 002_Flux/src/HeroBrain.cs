@@ -703,6 +703,14 @@ public partial class HeroBrain : MonoBehaviour {
     }
 
     /// <summary>
+    /// Invoked by Start half a second in: takes the input component from the hero's own object
+    /// again.
+    /// </summary>
+    private void FindInput() {
+        characterInput = GetComponent<HeroCharacterInput>();
+    }
+
+    /// <summary>
     /// Collects the renderers again and returns every colour controller to its default colour.
     /// </summary>
     private void RefreshMaterials() {

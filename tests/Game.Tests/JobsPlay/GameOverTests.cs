@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
+using Game.Tests.JobsWorld;
 
 namespace Game.Tests.JobsPlay
 {
@@ -64,6 +65,28 @@ namespace Game.Tests.JobsPlay
 
 			popup.OnExitBtnClick();
 			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == GlobalVariables.menuScene, 600));
+		}
+
+		// A hero the level spawned, killed by an enemy's hit on its last life, loses it when its
+		// respawn time is up, and with continues left gets the continue prompt.
+		[Fact]
+		public void AHeroKilledOnItsLastLifeWithContinuesLeftGetsTheContinuePrompt()
+		{
+			LevelController level = SceneBuilder.StartCampaignLevel(true);
+			CampaignSession session = (CampaignSession)GlobalVariables.gameSession;
+			session.lives[0] = 1;
+			Heroes.Prefab(PlayerCharacter.Caradoc);
+			HeroBrain hero = Heroes.Spawn(level, PlayerCharacter.Caradoc);
+			GameObject continuePrompt = level.playerHUDs[0].continuePrompt;
+			PlayerLoop.RunFrames(2);
+
+			GameObject enemy = new GameObject("Enemy");
+			hero.OnDamaged(enemy, new DamageData { baseDamage = 1000f, source = enemy });
+			Assert.True(hero.Vitals.IsDead);
+			Assert.Equal(1, hero.Vitals.Lives);
+			Assert.True(PlayerLoop.RunUntil(() => continuePrompt.activeSelf, 300));
+			Assert.Equal(0, hero.Vitals.Lives);
+			Assert.Equal(session.continues[0].ToString() + "/3", level.playerHUDs[0].continueCountText.text);
 		}
 
 		// Continues are spent only in arcade: three of them run out there, never in the campaign;

@@ -140,7 +140,11 @@ namespace Game.Tests.JobsPlay
 		{
 			UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
 			UnityEngine.StandIn.PlayerLoop.Step();
-			Add<HUDController>("HUD", h => h.playerHUDs = new[] { Prefab<PlayerHUDController>("Player1HUD"), Prefab<PlayerHUDController>("Player2HUD") });
+			Add<HUDController>("HUD", h =>
+			{
+				h.playerHUDs = new[] { Prefab<PlayerHUDController>("Player1HUD", PlayerHUD), Prefab<PlayerHUDController>("Player2HUD", PlayerHUD) };
+				h.hitStreakCounter = new[] { Prefab<HitStreakCounter>("Player1HitStreak"), Prefab<HitStreakCounter>("Player2HitStreak") };
+			});
 			LoadingScreen.GetInstanceFromPrefab(Prefab<LoadingScreen>("LoadingScreen_Data").gameObject).gameObject.SetActive(true);
 			ScoreScreenUI.GetInstanceFromPrefab(Prefab<ScoreScreenUI>("ScoreScreenUI_Data", scoreScreen).gameObject).gameObject.SetActive(false);
 			PreloadManager.GetInstanceFromPrefab(Prefab<PreloadManager>("PreloadManager_Data").gameObject);
@@ -156,7 +160,32 @@ namespace Game.Tests.JobsPlay
 			});
 			LevelController level = Add<LevelController>("LevelController", c => { c.gameScene = scene; c.isArena = isArena; });
 			UnityEngine.StandIn.PlayerLoop.RunFrames(60);
+			// Skeletons build and advance as they do once the level has loaded (a map or character
+			// select screen before it holds them back).
+			Spine.Unity.SkeletonRenderer.waitForResetSignal = false;
+			Spine.Unity.SkeletonRenderer.updatesEnabled = true;
 			return level;
+		}
+
+		// A player's HUD fades its continue prompt in (hidden until then) through the prompt's
+		// CanvasGroup; its hero is the one the level hands it.
+		static void PlayerHUD(PlayerHUDController hud)
+		{
+			hud.continuePrompt.SetActive(false);
+			hud.continuePrompt.AddComponent<CanvasGroup>();
+			UnityEngine.Object.DestroyImmediate(hud.brain.gameObject);
+		}
+
+		// Level 1 of a story or arcade campaign as the map starts it.
+		public static LevelController StartCampaignLevel(bool arcade)
+		{
+			LevelManifest.LevelInfo info = new LevelManifest.LevelInfo { levelName = "Level 1", sceneName = "Level 1", introVideos = new string[0], outroVideos = new string[0], parTime = 120 };
+			Manifest(new List<LevelManifest.LevelInfo> { info }, new List<LevelManifest.ArenaInfo>());
+			CampaignSession session = CampaignSession.Create(arcade, false);
+			session.Init(UserProfilesManager.Instance.GetProfile(0));
+			GlobalVariables.gameSession = session;
+			GlobalVariables.CurrentLevelInfo = info;
+			return StartLevel(info.sceneName, false);
 		}
 
 		// Res/PauseMenu_Data: one panel object a PanelType, and for each PauseState a set of

@@ -47,7 +47,7 @@ namespace Game.Tests.JobsWorld
 			typeof(NameManager).GetField("inst", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		}
 
-		static GameObject Legionary()
+		internal static GameObject Legionary()
 		{
 			GameObject go = WorldBuilder.Inactive("Legionary");
 			go.tag = "Enemy";
@@ -64,8 +64,10 @@ namespace Game.Tests.JobsWorld
 			brain.colorController = WorldBuilder.Add<SpineColorController>(animated);
 			brain.colorController.spineAnimation = skeleton;
 			brain.nameType = NameType.Roman;
+			brain.damageZones = new[] { Heroes.Body(go.transform) };
 			animation.brain = brain;
 			animated.SetActive(true);
+			brain.damageZones[0].gameObject.SetActive(true);
 			return go;
 		}
 

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using Game.Tests.JobsPlay;
+using Spine;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -8,7 +10,8 @@ namespace Game.Tests.JobsWorld
 {
 	// J20: a hero's Vitals through the hero's own rules: a hit arrives as DamageData through
 	// HeroBrain.OnDamaged (friendly fire as set); a pickup (PickedUp, with the hero as source, as
-	// no first-commit code calls it) restores health; a weapon rack hands over a new weapon.
+	// no first-commit code calls it) restores health; a weapon rack hands over a new weapon. A hero
+	// the level spawned fights from the player's buttons.
 	public class HeroTests : IDisposable
 	{
 		readonly string persistent = Path.Combine(Path.GetTempPath(), "jobsworld-" + Guid.NewGuid().ToString("N"));
@@ -24,6 +27,8 @@ namespace Game.Tests.JobsWorld
 		{
 			Levels.EndSlowdowns();
 			GlobalVariables.friendlyFire = FriendlyFireOption.Off;
+			GlobalVariables.gameSession = null;
+			GlobalVariables.CurrentLevelInfo = null;
 			PlayerLoop.Reset();
 			Directory.Delete(persistent, true);
 		}
@@ -33,6 +38,89 @@ namespace Game.Tests.JobsWorld
 			Pickup pickup = new GameObject("Pickup").AddComponent<Pickup>();
 			pickup.pickupType = type;
 			return pickup;
+		}
+
+		// The booted game in a campaign level on a floor, the hero prefab (set up as given) spawned
+		// by the level and come to rest.
+		HeroBrain SpawnHero(Action<HeroBrain> setup = null)
+		{
+			Assert.True(Program.StartGame(persistent));
+			LevelController level = SceneBuilder.StartCampaignLevel(false);
+			Levels.MakeFloor();
+			HeroBrain prefab = Heroes.Prefab(PlayerCharacter.Caradoc);
+			if (setup != null)
+				setup(prefab);
+			HeroBrain hero = Heroes.Spawn(level, PlayerCharacter.Caradoc);
+			PlayerLoop.RunFrames(60);
+			return hero;
+		}
+
+		// The player presses a button for one frame, as the input devices report it.
+		static void Press(string action)
+		{
+			InputState.SetAxis(action, 1f);
+			PlayerLoop.Step();
+			InputState.SetAxis(action, 0f);
+			PlayerLoop.Step();
+		}
+
+		// Three punches of 10, their clips keying the phases as the hero's animations do; the Attack
+		// phase turns on the punch zone, which reaches a unit ahead of the hero.
+		static void Punches(HeroBrain prefab)
+		{
+			AttackZone zone = WorldBuilder.Add<AttackZone>(WorldBuilder.Inactive("PunchZone", prefab.animatedObject));
+			zone.dir = Vector3.right;
+			zone.depth = 0.5f;
+			zone.range = 1.5f;
+			prefab.attackZones = new[] { zone };
+			prefab.punchActions = new HeroBrain.AttackAction[3];
+			SkeletonData skeleton = prefab.heroAnimation.spineAnimation.skeletonDataAsset.GetSkeletonData(false);
+			for (int i = 0; i < 3; i++)
+			{
+				HeroBrain.AttackAction punch = WorldBuilder.Data<HeroBrain.AttackAction>();
+				punch.animationName = "Punch" + (i + 1);
+				punch.damage = 10f;
+				punch.attackZone = zone;
+				prefab.punchActions[i] = punch;
+				EventTimeline phases = new EventTimeline { Frames = new[] { 0f, 0.1f, 0.3f }, Events = new[] { Phase("warmup"), Phase("attack"), Phase("recovery") } };
+				skeleton.Animations.Add(new Spine.Animation(punch.animationName, new ExposedList<Timeline>(new Timeline[] { phases }), 0.5f));
+			}
+		}
+
+		static Spine.Event Phase(string phase)
+		{
+			return new Spine.Event { Data = new EventData { Name = "phase" }, String = phase };
+		}
+
+		[Fact]
+		public void ThreePressesOfAttack1RunThePunchChainAndTheEnemyInReachLosesHealth()
+		{
+			HeroBrain hero = SpawnHero(Punches);
+			GameObject legionary = EnemyTests.Legionary();
+			legionary.transform.position = hero.transform.position + Vector3.right;
+			legionary.SetActive(true);
+			EnemyBrain enemy = legionary.GetComponent<EnemyBrain>();
+			PlayerLoop.Step();
+
+			for (int i = 0; i < 3; i++)
+			{
+				Press("Attack1");
+				Assert.Same(hero.punchActions[i], hero.CurrentAction);
+				Assert.True(PlayerLoop.RunUntil(() => !hero.heroAnimation.IsPlaying(hero.punchActions[i].animationName), 60));
+			}
+			Assert.Equal(70f, enemy.Vitals.Health);
+		}
+
+		[Fact]
+		public void TheRageButtonStartsRageOnlyWithAFullBar()
+		{
+			HeroBrain hero = SpawnHero();
+			Press("Rage");
+			Assert.False(hero.IsRage);
+
+			hero.Vitals.Rage = hero.Vitals.maxRage;
+			Press("Rage");
+			Assert.True(hero.IsRage);
 		}
 
 		[Fact]

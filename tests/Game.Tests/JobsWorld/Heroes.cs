@@ -1,5 +1,6 @@
 using Spine.Unity;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace Game.Tests.JobsWorld
 {
@@ -9,6 +10,40 @@ namespace Game.Tests.JobsWorld
 	static class Heroes
 	{
 		public static HeroBrain Make(string name, int playerNum, Vector3 position)
+		{
+			HeroBrain brain = Build(name, playerNum, position);
+			brain.gameObject.SetActive(true);
+			brain.heroAnimation.spineAnimation.Reset();
+			return brain;
+		}
+
+		// The character's prefab (kept inactive) where LevelController.AddPlayer loads it, for the
+		// level to spawn.
+		public static HeroBrain Prefab(PlayerCharacter character)
+		{
+			HeroBrain brain = Build("PlayerCharacter-" + character, 0, Vector3.zero);
+			brain.playerCharacterType = character;
+			AssetFiles.AddPrefab("Characters/PlayerCharacter-" + character, brain.gameObject);
+			return brain;
+		}
+
+		// The level spawns the character's prefab in slot 0.
+		public static HeroBrain Spawn(LevelController level, PlayerCharacter character)
+		{
+			level.SpawnPlayer(0, character, true, Vector3.zero);
+			return level.players[0];
+		}
+
+		// A character's body DamageZone, on the layer attack zones search.
+		public static DamageZone Body(Transform character)
+		{
+			GameObject body = WorldBuilder.Inactive("Body", character);
+			body.layer = LayerMask.NameToLayer("DamageTrigger");
+			body.AddComponent<BoxCollider>();
+			return WorldBuilder.Add<DamageZone>(body);
+		}
+
+		static HeroBrain Build(string name, int playerNum, Vector3 position)
 		{
 			GameObject go = WorldBuilder.Inactive(name);
 			go.tag = "Player";
@@ -30,10 +65,7 @@ namespace Game.Tests.JobsWorld
 			GameObject overlap = WorldBuilder.Inactive("Overlap", go.transform);
 			MeshRenderer overlapRenderer = overlap.AddComponent<MeshRenderer>();
 			GameObject grapple = WorldBuilder.Inactive("Grapple", go.transform);
-			GameObject body = WorldBuilder.Inactive("Body", go.transform);
-			body.layer = LayerMask.NameToLayer("DamageTrigger");
-			body.AddComponent<BoxCollider>();
-			WorldBuilder.Add<DamageZone>(body);
+			GameObject body = Body(go.transform).gameObject;
 
 			HeroBrain brain = WorldBuilder.Add<HeroBrain>(go);
 			brain.characterController = controller;
@@ -48,8 +80,6 @@ namespace Game.Tests.JobsWorld
 			overlap.SetActive(true);
 			grapple.SetActive(true);
 			body.SetActive(true);
-			go.SetActive(true);
-			skeleton.Reset();
 			return brain;
 		}
 	}

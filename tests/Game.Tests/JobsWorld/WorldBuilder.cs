@@ -17,6 +17,14 @@ namespace Game.Tests.JobsWorld
 			return c;
 		}
 
+		// A [Serializable] class's object as such a file gives it.
+		public static T Data<T>() where T : new()
+		{
+			T o = new T();
+			Fill(o, 3);
+			return o;
+		}
+
 		public static GameObject Inactive(string name, Transform parent = null)
 		{
 			GameObject go = new GameObject(name);
