@@ -6,7 +6,7 @@ namespace Game.Tests.JobsWorld
 {
 	// A hero as its prefab holds it: the brain with its controller, input, vitals, Spine animation
 	// controller and a kinematic body on one object, the child objects its fields name, and a body
-	// DamageZone ("Body") on the DamageTrigger layer.
+	// DamageZone ("Body"), a trigger on the DamageTrigger layer.
 	static class Heroes
 	{
 		public static HeroBrain Make(string name, int playerNum, Vector3 position)
@@ -34,12 +34,12 @@ namespace Game.Tests.JobsWorld
 			return level.players[0];
 		}
 
-		// A character's body DamageZone, on the layer attack zones search.
+		// A character's body DamageZone, a trigger on the layer attack zones search.
 		public static DamageZone Body(Transform character)
 		{
 			GameObject body = WorldBuilder.Inactive("Body", character);
 			body.layer = LayerMask.NameToLayer("DamageTrigger");
-			body.AddComponent<BoxCollider>();
+			body.AddComponent<BoxCollider>().isTrigger = true;
 			return WorldBuilder.Add<DamageZone>(body);
 		}
 
