@@ -28,8 +28,6 @@ namespace Game.Tests.JobsPlay
 			PlayerLoop.Reset();
 			GlobalVariables.gameSession = null;
 			GlobalVariables.forceMainMenuState = -1;
-			// The arena holds the heroes still until its start (a static the next test would keep).
-			GlobalVariables.canMove = true;
 			Directory.Delete(saves, true);
 		}
 

@@ -25,8 +25,6 @@ namespace Game.Tests.JobsPlay
 		{
 			PlayerLoop.Reset();
 			GlobalVariables.gameSession = null;
-			// The arena holds the heroes still until its start (a static the next test would keep).
-			GlobalVariables.canMove = true;
 			Directory.Delete(saves, true);
 		}
 
