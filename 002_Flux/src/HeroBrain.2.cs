@@ -9,9 +9,11 @@ using UnityEngine.Serialization;
 public partial class HeroBrain : MonoBehaviour
 {
 	/// <summary>
-	/// Once a frame: a dead hero is handed to the level when respawnTime runs out; a hero under the
-	/// player's control starts the actions the buttons ask for (the wolf call, rage, a pickup, the
-	/// block, the strong or weapon attack, the punch chain or the jump punch), one a frame.
+	/// Once a frame: a dead hero is handed to the level when respawnTime runs out; otherwise the
+	/// timers the hero's work sets run (hit pause, rage, the combos, knockdown and floor, lunge,
+	/// pickup block), and a hero under the player's control starts the actions the buttons ask for
+	/// (the wolf call, rage, a pickup, the block, the strong or weapon attack, the punch chain or the
+	/// jump punch), one a frame.
 	/// </summary>
 	private void Update()
 	{
@@ -39,14 +41,120 @@ public partial class HeroBrain : MonoBehaviour
 			}
 			return;
 		}
+		// A hit pause holds the hero (and a clip stopped with it) until it runs out.
+		if (this.pauseTime > 0f)
+		{
+			this.pauseTime -= deltaTime;
+			if (this.pauseTime > 0f)
+			{
+				return;
+			}
+			this.heroAnimation.TimeScale = 1f;
+		}
+		// Rage lasts rageDuration (a rage pickup tops it up: RecalculateRageTime), the bar emptying
+		// with the time left. It ends when the time runs out or the bar is emptied
+		// (ClearRageSequenceEvent): rage, locked till then, may change again and the slowdown lock
+		// is let go.
+		if (this.rageTime > 0f)
+		{
+			this.rageTime -= deltaTime;
+			this.vitals.canChangeRage = true;
+			this.vitals.Rage = (this.rageTime > 0f && this.vitals.Rage > 0f) ? (this.vitals.maxRage * this.rageTime / this.rageDuration) : 0f;
+			this.vitals.canChangeRage = this.vitals.Rage <= 0f;
+			if (this.vitals.Rage <= 0f)
+			{
+				this.rageTime = 0f;
+				this.rageKillCount = 0;
+				this.freeRageMode = false;
+				SingletonResource<SlowdownManager>.Instance.SetSlowLockTime(0f);
+			}
+		}
+		// The hit combo ends comboResetTime after the last hit or kill (each sets comboTime back to
+		// comboResetTime), the kill combo killComboResetTime after it.
+		if (this.hitComboCount > 0 || this.killComboCount > 0)
+		{
+			this.comboTime -= deltaTime;
+			if (this.hitComboCount > 0 && this.comboTime <= 0f)
+			{
+				this.hitComboCount = 0;
+				if (this.OnHitComboReset != null)
+				{
+					this.OnHitComboReset();
+				}
+			}
+			if (this.killComboCount > 0 && this.comboTime <= this.comboResetTime - this.killComboResetTime)
+			{
+				this.killComboCount = 0;
+				if (this.OnKillComboReset != null)
+				{
+					this.OnKillComboReset();
+				}
+			}
+		}
+		this.timeSinceStandUp += deltaTime;
+		// A knocked-down hero flies (its controller carries it) for knockdownDuration until it lands
+		// (Floored), lies there for floorDuration, less for each button mashed, and gets up through
+		// its kneel clip, if it has one (Kneeling); it has no control until it is back to Normal.
+		if (this.controlState == HeroBrain.ControlState.Tweening)
+		{
+			this.knockdownDuration -= deltaTime;
+			if (this.knockdownDuration <= 0f && this.characterController.IsGrounded())
+			{
+				this.lungeTime = 0f;
+				this.floorTime = 0f;
+				this.controlState = HeroBrain.ControlState.Floored;
+			}
+		}
+		else if (this.controlState == HeroBrain.ControlState.Floored)
+		{
+			this.floorTime += deltaTime;
+			for (int i = 0; i < (int)InputManager.ActionType.LastAction && this.characterInput.Sensor != null; i++)
+			{
+				if (this.characterInput.Sensor.GetActionThisFrame((InputManager.ActionType)i))
+				{
+					this.floorTime += this.buttonMashFloorBonus;
+				}
+			}
+			if (this.floorTime >= this.floorDuration)
+			{
+				string kneelAnim = this.IsRage ? this.rageKneelAnimName : this.kneelAnimName;
+				this.heroAnimation.enabled = true;
+				for (int i = 0; i < this.damageZones.Length; i++)
+				{
+					this.damageZones[i].enabled = true;
+				}
+				this.timeSinceStandUp = 0f;
+				this.controlState = HeroBrain.ControlState.Kneeling;
+				if (string.IsNullOrEmpty(kneelAnim))
+				{
+					this.heroAnimation.ForceLooped();
+				}
+				else
+				{
+					this.heroAnimation.PlayOnce(kneelAnim, 0f, 1f, 0f);
+				}
+			}
+		}
+		if (this.IsKnockedDown)
+		{
+			this.characterInput.Stun(this.floorDuration);
+		}
+		// A lunge (an attack's, a hit's, a knockdown's) pushes the hero through its controller
+		// until lungeTime runs out.
+		if (this.lungeTime > 0f)
+		{
+			this.lungeTime -= deltaTime;
+		}
+		this.characterController.LungeVelocity = (this.lungeTime > 0f) ? new Vector3(this.lungeVelocity, 0f, this.lungeVelocityZ) : Vector3.zero;
 		if (this.blockPickupTime > 0f)
 		{
 			this.blockPickupTime -= deltaTime;
 		}
-		// A pickup kneels the hero for its clip.
+		// A pickup, or getting up, kneels the hero for its clip.
 		if (this.controlState == HeroBrain.ControlState.Kneeling && !this.heroAnimation.IsPlaying())
 		{
 			this.controlState = HeroBrain.ControlState.Normal;
+			this.characterInput.Stun(0f);
 		}
 		int direction = this.characterController.CurrentDirection;
 		if (direction != this.lastDirection)
@@ -96,10 +204,15 @@ public partial class HeroBrain : MonoBehaviour
 		{
 			this.ForceRage(false, true);
 		}
-		else if (sensor.GetActionThisFrame(InputManager.ActionType.Interact) && this.closestPickupObject != null && this.blockPickupTime <= 0f && !this.IsRage && !this.IsHolding)
+		else if (sensor.GetActionThisFrame(InputManager.ActionType.Interact) && this.closestPickupObject != null && this.blockPickupTime <= 0f && !this.IsRage && (!this.IsHolding || this.closestPickupObject.GetComponent<Pickup>() != null))
 		{
+			Pickup pickup = this.closestPickupObject.GetComponent<Pickup>();
 			Weapon weapon = this.closestPickupObject.GetComponent<Weapon>();
-			if (weapon != null)
+			if (pickup != null)
+			{
+				this.TakePickup(pickup);
+			}
+			else if (weapon != null)
 			{
 				this.ForcePickup(weapon, true, true);
 			}
@@ -218,9 +331,10 @@ public partial class HeroBrain : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The nearest weapon or projectile the hero could pick up, within its own reach in x and z
-	/// (a Wulver takes no weapon). Weapons, projectiles and pickups show their prompt only to the
-	/// hero whose closest pickup they are.
+	/// The nearest weapon, projectile or pickup the hero could pick up, within its reach in x and z
+	/// (a Wulver takes no weapon; a pickup that is not taken with a weapon in hand waits for free
+	/// hands). Weapons, projectiles and pickups show their prompt only to the hero whose closest
+	/// pickup they are.
 	/// </summary>
 	private Transform FindClosestPickup()
 	{
@@ -228,21 +342,56 @@ public partial class HeroBrain : MonoBehaviour
 		float closestDistance = float.MaxValue;
 		List<Weapon> weapons = AIBlackboard.Instance.Weapons;
 		List<Projectile> projectiles = AIBlackboard.Instance.Projectiles;
-		for (int i = 0; i < weapons.Count + projectiles.Count; i++)
+		List<Pickup> pickups = AIBlackboard.Instance.Pickups;
+		int holdableCount = weapons.Count + projectiles.Count;
+		for (int i = 0; i < holdableCount + pickups.Count; i++)
 		{
-			Component candidate = (i < weapons.Count) ? (Component)weapons[i] : projectiles[i - weapons.Count];
-			if (candidate == null || !candidate.gameObject.activeInHierarchy || !this.CanPickUp(candidate.gameObject) || (i < weapons.Count && GlobalUtils.IsWulver(this.playerCharacterType)))
+			Pickup pickup = (i < holdableCount) ? null : pickups[i - holdableCount];
+			Component candidate = (i < weapons.Count) ? (Component)weapons[i] : ((i < holdableCount) ? (Component)projectiles[i - weapons.Count] : pickup);
+			if (candidate == null || !candidate.gameObject.activeInHierarchy || ((pickup != null) ? (!pickup.CanPickUp || (this.IsHolding && !pickup.canPickUpWithWeapon)) : !this.CanPickUp(candidate.gameObject)) || (i < weapons.Count && GlobalUtils.IsWulver(this.playerCharacterType)))
 			{
 				continue;
 			}
 			Vector3 offset = candidate.transform.position - this.myTransform.position;
-			if (Mathf.Abs(offset.x) <= this.GetPickupMaxDistanceX(candidate.gameObject) && Mathf.Abs(offset.z) <= this.GetPickupMaxDistanceZ(candidate.gameObject) && offset.magnitude < closestDistance)
+			float maxDistanceX = (pickup != null) ? pickup.pickupMaxDistanceX : this.GetPickupMaxDistanceX(candidate.gameObject);
+			float maxDistanceZ = (pickup != null) ? pickup.pickupMaxDistanceZ : this.GetPickupMaxDistanceZ(candidate.gameObject);
+			if (Mathf.Abs(offset.x) <= maxDistanceX && Mathf.Abs(offset.z) <= maxDistanceZ && offset.magnitude < closestDistance)
 			{
 				closest = candidate.transform;
 				closestDistance = offset.magnitude;
 			}
 		}
 		return closest;
+	}
+
+	/// <summary>
+	/// Takes a health, rage, score or other pickup: the hero kneels for the pickup clip as for a
+	/// weapon (where the pickup plays it), the pickup gives what it holds, and it goes (back to its
+	/// pool) unless it stays after a pickup.
+	/// </summary>
+	private void TakePickup(Pickup pickup)
+	{
+		if (pickup.canPlayAnimation)
+		{
+			Spine.Animation anim = this.heroAnimation.spineAnimation.skeleton.Data.FindAnimation(this.pickUpAnimName);
+			float pickupTime = (anim != null) ? (anim.Duration / this.heroAnimation.AnimSpeedFactor) : 0.1f;
+			this.heroAnimation.enabled = true;
+			this.characterController.ForceSetCharacterState(CharacterState.IDLE, true);
+			this.heroAnimation.PlayOnce(this.pickUpAnimName, 0f, pickupTime / this.pickupStunTime);
+			this.controlState = HeroBrain.ControlState.Kneeling;
+		}
+		pickup.PickedUp(this);
+		if (pickup.destroyOnPickUp)
+		{
+			if (pickup.isPooled)
+			{
+				PathologicalGames.PoolManager.Pools[pickup.poolName].Despawn(pickup.transform);
+			}
+			else
+			{
+				UnityEngine.Object.Destroy(pickup.gameObject);
+			}
+		}
 	}
 
 	private void LateUpdate()

@@ -9,9 +9,10 @@ using Xunit;
 namespace Game.Tests.JobsWorld
 {
 	// J20: a hero's Vitals through the hero's own rules: a hit arrives as DamageData through
-	// HeroBrain.OnDamaged (friendly fire as set); a pickup (PickedUp, with the hero as source, as
-	// no first-commit code calls it) restores health; a weapon rack hands over a new weapon. A hero
-	// the level spawned fights from the player's buttons.
+	// HeroBrain.OnDamaged (friendly fire as set); a pickup (PickedUp, with the hero as source)
+	// restores health; a weapon rack hands over a new weapon. A hero the level spawned fights from
+	// the player's buttons, takes a pickup with Interact, gets up after a knockdown, and its rage
+	// and hit combo run out.
 	public class HeroTests : IDisposable
 	{
 		readonly string persistent = SceneBuilder.FreshDataPath();
@@ -110,7 +111,31 @@ namespace Game.Tests.JobsWorld
 		}
 
 		[Fact]
-		public void TheRageButtonStartsRageOnlyWithAFullBar()
+		public void TheHitComboEndsComboResetTimeAfterTheLastHitAndTheNextHitStartsANewOne()
+		{
+			HeroBrain hero = SpawnHero(Punches);
+			GameObject legionary = EnemyTests.Legionary();
+			legionary.transform.position = hero.transform.position + Vector3.right;
+			legionary.SetActive(true);
+			PlayerLoop.Step();
+			Press("Attack1");
+			Assert.True(PlayerLoop.RunUntil(() => hero.HitComboCount == 1, 60));
+			int resetFrames = (int)(hero.comboResetTime * 60f);
+			PlayerLoop.RunFrames(resetFrames - 10);
+			Assert.Equal(1, hero.HitComboCount);
+			PlayerLoop.RunFrames(20);
+			Assert.Equal(0, hero.HitComboCount);
+
+			Press("Attack1");
+			Assert.True(PlayerLoop.RunUntil(() => hero.HitComboCount == 1, 60));
+			Assert.Equal(80f, legionary.GetComponent<EnemyBrain>().Vitals.Health);
+			Assert.Equal(1, hero.Stats.MaxHitCombo);
+			// No hit on the hero (which also ends its combo) came between.
+			Assert.Equal(hero.Vitals.maxHealth, hero.Vitals.Health);
+		}
+
+		[Fact]
+		public void TheRageButtonStartsRageOnlyWithAFullBarAndRageEndsAfterRageDuration()
 		{
 			HeroBrain hero = SpawnHero();
 			Press("Rage");
@@ -119,6 +144,52 @@ namespace Game.Tests.JobsWorld
 			hero.Vitals.Rage = hero.Vitals.maxRage;
 			Press("Rage");
 			Assert.True(hero.IsRage);
+
+			// The bar empties with the time left; when it is out, rage is over and the bar fills again.
+			int halfFrames = (int)(hero.rageDuration * 30f);
+			PlayerLoop.RunFrames(halfFrames);
+			Assert.True(hero.IsRage);
+			Assert.InRange(hero.Vitals.Rage, 45f, 55f);
+			PlayerLoop.RunFrames(halfFrames + 2);
+			Assert.False(hero.IsRage);
+			Assert.Equal(0f, hero.Vitals.Rage);
+			hero.Vitals.Rage += 10f;
+			Assert.Equal(10f, hero.Vitals.Rage);
+		}
+
+		[Fact]
+		public void AKnockedDownHeroLandsGetsUpAfterItsFloorTimeAndCanAttackAgain()
+		{
+			HeroBrain hero = SpawnHero(Punches);
+			GameObject enemy = new GameObject("Enemy");
+			enemy.transform.position = hero.transform.position + Vector3.right;
+			DamageData knockdown = new DamageData { baseDamage = 10f, source = enemy, force = -Vector3.right * 2f };
+			knockdown.SetDamageEffectFlag(DamageEffectFlags.Knockdown, true);
+			hero.OnDamaged(enemy, knockdown);
+			Assert.Equal(HeroBrain.ControlState.Tweening, hero.CurrentState);
+
+			Assert.True(PlayerLoop.RunUntil(() => hero.CurrentState == HeroBrain.ControlState.Floored, 300));
+			Assert.True(hero.characterController.IsGrounded());
+			Press("Attack1");
+			Assert.Null(hero.CurrentAction);
+			Assert.True(PlayerLoop.RunUntil(() => hero.CurrentState == HeroBrain.ControlState.Normal, (int)(hero.floorDuration * 60f) + 2));
+			Press("Attack1");
+			Assert.Same(hero.punchActions[0], hero.CurrentAction);
+		}
+
+		[Fact]
+		public void InteractTakesAHealthPickupInReachAndItRestoresHealth()
+		{
+			HeroBrain hero = SpawnHero();
+			hero.Vitals.Health = 40f;
+			Pickup pickup = MakePickup(PickupType.Health);
+			pickup.transform.position = hero.transform.position + Vector3.right * 0.5f;
+			PlayerLoop.RunFrames((int)(pickup.spawnCooldown * 60f) + 2);
+			Assert.Same(pickup.gameObject, hero.ClosestPickupObject);
+
+			Press("Interact");
+			Assert.Equal(hero.Vitals.maxHealth, hero.Vitals.Health);
+			Assert.True(pickup == null);
 		}
 
 		[Fact]
