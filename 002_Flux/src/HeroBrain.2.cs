@@ -200,7 +200,7 @@ public partial class HeroBrain : MonoBehaviour
 				base.StartCoroutine(this.DelayedSummonWolves());
 			}
 		}
-		else if (sensor.GetActionThisFrame(InputManager.ActionType.Rage) && this.vitals.IsRageFilled)
+		else if (sensor.GetActionThisFrame(InputManager.ActionType.Rage) && (this.vitals.IsRageFilled || GlobalVariables.unlimitedRage))
 		{
 			this.ForceRage(false, true);
 		}

@@ -10,7 +10,7 @@ public partial class HeroBrain : MonoBehaviour
 {
    public void OnDamaged(GameObject source, DamageData damageData)
    {
-       if (source != this.gameObject && vitals.canDamage)
+       if (source != this.gameObject && vitals.canDamage && !GlobalVariables.godMode)
        {
 
            bool sourceInvincible = false;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Game.Tests.JobsPlay;
+using LunarPlugin;
 using Spine;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -27,6 +28,8 @@ namespace Game.Tests.JobsWorld
 		{
 			Levels.EndSlowdowns();
 			GlobalVariables.friendlyFire = FriendlyFireOption.Off;
+			GlobalVariables.godMode = false;
+			GlobalVariables.unlimitedRage = false;
 			GlobalVariables.gameSession = null;
 			GlobalVariables.CurrentLevelInfo = null;
 			SceneBuilder.CleanUp(persistent);
@@ -155,6 +158,22 @@ namespace Game.Tests.JobsWorld
 			Assert.Equal(0f, hero.Vitals.Rage);
 			hero.Vitals.Rage += 10f;
 			Assert.Equal(10f, hero.Vitals.Rage);
+		}
+
+		// J28: the console's god mode keeps a hit from taking health; unlimited rage starts rage on an
+		// empty bar.
+		[Fact]
+		public void TgmKeepsTheHerosHealthAndTurLetsRageStartOnAnEmptyBar()
+		{
+			HeroBrain hero = SpawnHero();
+			Assert.True(Lunar.Execute("tgm"));
+			GameObject enemy = new GameObject("Enemy");
+			hero.OnDamaged(enemy, new DamageData { baseDamage = 40f, source = enemy });
+			Assert.Equal(hero.Vitals.maxHealth, hero.Vitals.Health);
+
+			Assert.True(Lunar.Execute("tur"));
+			Press("Rage");
+			Assert.True(hero.IsRage);
 		}
 
 		[Fact]
