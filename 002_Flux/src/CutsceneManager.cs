@@ -343,8 +343,8 @@ public class CutsceneManager : SceneManagerResource<CutsceneManager> {
     private void NotifyVideoPlaying(string name) {
 		Debug.Log("Playing video: " + name);
 
-		// The dialog name for a video is "Video_" plus the video name; NotifyVideoStopped builds
-		// the same name so that it stops only that dialog.
+		// The dialog for a video is "Video_" plus the video name, which FindDialog looks up as
+		// "LOC_Video_..."; NotifyVideoStopped compares with that name so that it stops only that dialog.
 		StartCoroutine(TriggerDialog("Video_" + name));
 
 		if (OnVideoPlaying != null) {
@@ -353,7 +353,7 @@ public class CutsceneManager : SceneManagerResource<CutsceneManager> {
 	}
 
 	private void NotifyVideoStopped(string name, bool skipped) {
-		string dialogName = "Video_" + name;
+		string dialogName = "LOC_Video_" + name;
 		if (SceneManagerResource<DialogSystem>.Exists) {
             if (SceneManagerResource<DialogSystem>.Instance.CurrentDialog != null) {
                 if (SceneManagerResource<DialogSystem>.Instance.CurrentDialog.name == dialogName) {

@@ -27,7 +27,7 @@ public class DestroyWeaponsSequenceEvent : USEventBase
                     player.ForceDropWeapon();
                     GameObject.Destroy(obj);
                 }
-                if (player.HeldStrongWeapon != null)
+                if (destroyStrongWeapon && player.HeldStrongWeapon != null)
                 {
                     GameObject obj = player.HeldStrongWeapon.gameObject;
                     player.ForceDropStrongWeapon();
@@ -38,7 +38,7 @@ public class DestroyWeaponsSequenceEvent : USEventBase
     }
 
     /// <summary>
-    /// Not read in FireEvent; strong weapons are destroyed regardless of this flag.
+    /// When false, FireEvent leaves the players' strong weapons alone.
     /// </summary>
     public bool destroyStrongWeapon = true;
                             

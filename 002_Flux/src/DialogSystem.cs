@@ -142,12 +142,12 @@ public class DialogSystem : SceneManagerResource<DialogSystem> {
 
 	public bool CanSkip {
 		get {
-			// A line can only be skipped once it has started and its definition allows skipping.
-			// Note the delay test below returns false once minSkipDelay has already elapsed.
+			// A line can only be skipped once it has started, its definition allows skipping and
+			// minSkipDelay has elapsed.
 			if (_currentLine >= 0 && _currentDialog != null && _currentLine < _currentDialog.lines.Count && _currentDialog.lines[_currentLine].canSkip) {
 				// Check min skip delay
 				DialogDefinition.DialogTargetLine targetLine = _currentDialog.lines[_currentLine].GetTargetLine(_currentCharacter);
-				if (targetLine.minSkipDelay > 0 && targetLine.minSkipDelay < lastLineTime) {
+				if (targetLine.minSkipDelay > 0 && lastLineTime < targetLine.minSkipDelay) {
 					return false;
 				}
 				return true;

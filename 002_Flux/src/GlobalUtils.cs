@@ -399,6 +399,7 @@ public static class GlobalUtils
         GlobalVariables.voiceVolume = profile.GetFloat("Audio_Voice_Volume", GlobalVariables.voiceVolume);        
         GlobalVariables.darkenDeadEnemies = profile.GetBool("Gameplay_Tint_Enemies", GlobalVariables.darkenDeadEnemies);
         GlobalVariables.showCaptions = profile.GetBool("Gameplay_Show_Captions", GlobalVariables.showCaptions);
+        Singleton<VibrationManager>.Instance.SetVibrationEnabled(profile.GetBool("Gameplay_Vibration", Singleton<VibrationManager>.Instance.VibrationEnabled));
         GlobalVariables.environmentDetail = (GameOption)profile.GetInt("Video_Environment_Quality", (int)GlobalVariables.environmentDetail);
         GlobalVariables.textureQuality = (GameOption)profile.GetInt("Video_Texture_Quality", (int)GlobalVariables.textureQuality);
         GlobalVariables.antiAliasing = (GameOption)profile.GetInt("Video_Anti_Aliasing", (int)GlobalVariables.antiAliasing);

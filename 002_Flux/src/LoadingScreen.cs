@@ -556,6 +556,7 @@ public class LoadingScreen : SceneManagerResource<LoadingScreen>
     private void ShowContent()
     {
         groupContent.gameObject.SetActive(true);
+        loadingWarningObject.SetActive(showLoadingTimeWarning);
 
         // Resets the title to the logo first, so an unknown scene (such as an arena) shows the
         // logo instead of a stale title.

@@ -392,12 +392,13 @@ public class MapScreenNew : MonoBehaviour
         {
             if (introSequence != null)
             {
-                // The sequencer path sets only the prompt and reticule when playback finishes. It
-                // never sets mapState to Browse, enables the event system or clears inTransition.
+                // When playback finishes the map unlocks as on the other paths.
                 introSequence.PlaybackFinished += delegate (USSequencer sequence)
                 {
-                    menuPrompt.gameObject.SetActive(true);
-                    selectReticule.gameObject.SetActive(true);
+                    eventSystem.enabled = true;
+                    mapState = MapScreenNew.MapState.Browse;
+                    inTransition = false;
+                    OnIntroComplete();
                 };
                 introSequence.Play();
                 menuPrompt.gameObject.SetActive(false);

@@ -379,6 +379,7 @@ public class SubMenuOptionsVideo : MainMenuSubMenu, IPausePanel
         }
 
         GlobalVariables.environmentDetail = environmentQuality;
+        GlobalUtils.UpdateEnvironmentDetail();
 
         GameOption antiAliasingQuality = GameOption.High;
         if (ddAntiAliasing.CurrentIndex == 2)

@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using Game.Tests.JobsMenus;
+using Game.Tests.JobsPlay;
 using RenderHeads.Media.AVProVideo;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -66,6 +68,7 @@ public class CutsceneJobTests : IDisposable
 		screen.levelLabelText = Child<Text>(prefab, "LevelLabel");
 		screen.titleText = Child<Text>(prefab, "Title");
 		screen.tipText = Child<Text>(prefab, "Tip");
+		screen.loadingWarningObject = Child<Text>(prefab, "LoadingWarning").gameObject;
 		SceneManagerResource<LoadingScreen>.GetInstanceFromPrefab(prefab).gameObject.SetActive(true);
 	}
 
@@ -104,6 +107,22 @@ public class CutsceneJobTests : IDisposable
 
 		Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == GlobalConstants.VideoScene, 10));
 		Assert.Equal(new[] { "Level1_Intro2", "Level1_Intro3" }, GlobalVariables.videoPlaybackQueue);
+	}
+
+	// A video's subtitles, the dialog "Video_<name>" (found as LOC_Video_<name>), show while it plays and stop at its end.
+	[Fact]
+	public void J26_AVideosSubtitlesStopWhenTheVideoEnds()
+	{
+		DialogTests.Dialog("Dialog/Shared", "LOC_Video_Level1_Intro", new DialogDefinition.DialogLine { defaultLine = new DialogDefinition.DialogTargetLine { text = "Long ago" } });
+		MenuScene.Prefab<DialogSystem>("DialogSystem_Data", DialogTests.CentreLine);
+		DialogSystem dialogs = SceneManagerResource<DialogSystem>.Instance;
+		dialogs.Init(string.Empty);
+		CutsceneManager cutscenes = CutsceneManagerFromPrefab();
+
+		Assert.True(cutscenes.PlayVideos(new[] { "Level1_Intro" }));
+		Assert.True(PlayerLoop.RunUntil(() => dialogs.CurrentDialog != null, 30));
+		Assert.True(PlayerLoop.RunUntil(() => !cutscenes.IsPlaying, 120));
+		Assert.False(dialogs.IsPlaying);
 	}
 
 	[Fact]

@@ -1,6 +1,7 @@
 // J23 and J24: a level trigger whose handler plays a uSequencer or Flux sequence, and the sequence's event changing the level.
 using System.Reflection;
 using Flux;
+using Game.Tests.JobsWorld;
 using UnityEngine;
 using UnityEngine.StandIn;
 using WellFired;
@@ -11,6 +12,7 @@ public class SequenceJobTests
 	public SequenceJobTests()
 	{
 		PlayerLoop.Reset();
+		GameStatics.ClearAIBlackboard();
 	}
 
 	// The handler subscribes to its trigger in Awake, so, as in a scene, the trigger is set before it wakes.
@@ -53,6 +55,55 @@ public class SequenceJobTests
 		PlayerLoop.RunFrames(30);
 		Assert.True(gate.activeSelf);
 		Assert.True(PlayerLoop.RunUntil(() => !gate.activeSelf, 60));
+	}
+
+	// With destroyStrongWeapon off, "Destroy Weapons" takes the hero's weapon in hand and leaves the holstered one.
+	[Fact]
+	public void J23_DestroyWeaponsCanLeaveTheStrongWeapon()
+	{
+		HeroBrain hero = Heroes.Make("Hero", 0, Vector3.zero);
+		PlayerLoop.RunFrames(2);
+		Weapon sword = new GameObject("Sword").AddComponent<Weapon>();
+		sword.attackType = Weapon.AttackType.OneHanded;
+		Weapon axe = new GameObject("Axe").AddComponent<Weapon>();
+		axe.attackType = Weapon.AttackType.Heavy;
+		hero.ForcePickup(sword, false, false);
+		hero.ForcePickup(axe, false, false);
+		USSequencer sequencer = new GameObject("Disarm").AddComponent<USSequencer>();
+		sequencer.Duration = 1f;
+		GameObject eventObject = new GameObject("Destroy");
+		eventObject.transform.parent = sequencer.transform;
+		DestroyWeaponsSequenceEvent destroy = eventObject.AddComponent<DestroyWeaponsSequenceEvent>();
+		destroy.destroyStrongWeapon = false;
+
+		sequencer.Play();
+		PlayerLoop.RunFrames(5);
+
+		Assert.True(axe == null);
+		Assert.Same(sword, hero.HeldStrongWeapon);
+	}
+
+	// "Set Follow Targets to Players" makes the cameras follow the players in place of what they followed.
+	[Fact]
+	public void J24_FluxSetFollowTargetsToPlayersPointsTheCamerasAtThePlayers()
+	{
+		LockedCameraFollow follow = Levels.MakeCameraSystem().CameraFollows[0];
+		follow.AddFollowObject(new GameObject("Gate").transform);
+		GameObject player = new GameObject("Player");
+		AIBlackboard.Instance.AddPlayer(player);
+		FSequence sequence = new GameObject("Flux").AddComponent<FSequence>();
+		sequence.FrameRate = 60;
+		sequence.Length = 60;
+		GameObject eventObject = new GameObject("FollowPlayers");
+		eventObject.transform.parent = sequence.transform;
+		CameraFollowTargetPlayersFluxEvent toPlayers = eventObject.AddComponent<CameraFollowTargetPlayersFluxEvent>();
+		toPlayers.Start = 10;
+		toPlayers.End = 11;
+
+		sequence.Play();
+		PlayerLoop.RunFrames(20);
+
+		Assert.Same(player.transform, Assert.Single(follow._FollowObjects));
 	}
 
 	[Fact]

@@ -53,7 +53,16 @@ public class LoadingScreenTests : IDisposable
 		screen.levelLabelText = Child<Text>(screen.groupContent.gameObject, "LevelLabel");
 		screen.titleText = Child<Text>(screen.groupContent.gameObject, "Title");
 		screen.tipText = Child<Text>(screen.groupContent.gameObject, "Tip");
+		screen.loadingWarningObject = Child<Text>(screen.groupContent.gameObject, "LoadingWarning").gameObject;
+		screen.loadingWarningObject.SetActive(false);
 		AssetFiles.AddPrefab("LoadingScreen_Data", prefab);
+	}
+
+	static void Manifest()
+	{
+		LevelManifest.LevelInfo level = new LevelManifest.LevelInfo { levelName = "The Forest", sceneName = "Level1", loadingImage = "Loading/forest_bg", introVideos = new string[0], outroVideos = new string[0] };
+		typeof(LevelManifest).GetField("levelList", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(LevelManifest.Instance, new List<LevelManifest.LevelInfo> { level });
+		typeof(LevelManifest).GetField("arenaList", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(LevelManifest.Instance, new List<LevelManifest.ArenaInfo>());
 	}
 
 	static T Child<T>(GameObject parent, string name) where T : Component
@@ -66,9 +75,7 @@ public class LoadingScreenTests : IDisposable
 	[Fact]
 	public void LoadSceneTriggerGoesThroughEmptySceneShowingLevelBackgroundAndTip()
 	{
-		LevelManifest.LevelInfo level = new LevelManifest.LevelInfo { levelName = "The Forest", sceneName = "Level1", loadingImage = "Loading/forest_bg", introVideos = new string[0], outroVideos = new string[0] };
-		typeof(LevelManifest).GetField("levelList", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(LevelManifest.Instance, new List<LevelManifest.LevelInfo> { level });
-		typeof(LevelManifest).GetField("arenaList", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(LevelManifest.Instance, new List<LevelManifest.ArenaInfo>());
+		Manifest();
 		Sprite forest = Sprite.Create(new Texture2D(4, 4, TextureFormat.RGBA32, false), new Rect(0, 0, 4, 4), Vector2.zero);
 		forest.name = "forest_bg";
 		SpriteReferenceManager backgrounds = new GameObject("LoadingScreensReferenceManager").AddComponent<SpriteReferenceManager>();
@@ -100,5 +107,19 @@ public class LoadingScreenTests : IDisposable
 		Assert.True(PlayerLoop.RunUntil(() => screen == null, 300));
 		Assert.False(SceneManagerResource<LoadingScreen>.Exists);
 		Assert.Equal(new[] { "Empty", "Level1" }, loaded);
+	}
+
+	// A load that its caller flags as long (character select, the map) shows the loading-time warning with the content.
+	[Fact]
+	public void ALoadFlaggedAsLongShowsTheLoadingTimeWarning()
+	{
+		Manifest();
+		AddLoadingScreenPrefab();
+		LoadingScreen screen = SceneManagerResource<LoadingScreen>.Instance;
+		screen.showLoadingTimeWarning = true;
+		screen.LoadLevel("Level1");
+
+		Assert.True(PlayerLoop.RunUntil(() => screen.groupContent.gameObject.activeSelf, 300));
+		Assert.True(screen.loadingWarningObject.activeSelf);
 	}
 }

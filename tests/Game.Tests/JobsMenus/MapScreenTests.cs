@@ -24,17 +24,21 @@ namespace Game.Tests.JobsMenus
 			MenuScene.Clear(saves);
 		}
 
-		[Fact]
-		public void ClickingTheFirstLevelsMarkerAndStartLoadsTheLevel()
+		// The map scene with three level markers; without an intro sequence the camera-in is a
+		// half-second tween.
+		static MapScreenNew OpenMap(bool introSequence)
 		{
 			CampaignSession session = CampaignSession.Create(false, false);
 			session.Init(UserProfilesManager.Instance.GetProfile(0));
 			GlobalVariables.gameSession = session;
 			SceneManager.LoadScene(GlobalConstants.MapScene);
 			PlayerLoop.Step();
-			MapScreenNew map = MenuScene.Add<MapScreenNew>("MapScreen", m =>
+			return MenuScene.Add<MapScreenNew>("MapScreen", m =>
 			{
-				m.introSequence = null;
+				if (introSequence)
+					m.introSequence.Duration = 0.5f;
+				else
+					m.introSequence = null;
 				m.introTime = 0.5f;
 				m.scrollRect.gameObject.AddComponent<DragDispatcher>();
 				ButtonFlash flash = m.selectButton.gameObject.AddComponent<ButtonFlash>();
@@ -45,6 +49,12 @@ namespace Game.Tests.JobsMenus
 				for (int i = 0; i < levels.Length; i++)
 					m.levelMarkers[i] = MenuScene.Add<LevelMapPoint>("Marker" + i, p => { p.levelName = levels[i]; p.mapPointType = MapPointType.Level; p.targetColorGraphic = p.gameObject.AddComponent<Image>(); }, m.poiParent);
 			});
+		}
+
+		[Fact]
+		public void ClickingTheFirstLevelsMarkerAndStartLoadsTheLevel()
+		{
+			MapScreenNew map = OpenMap(false);
 			PlayerLoop.RunFrames(120);
 
 			map.OnMapMarkerClicked(map.levelMarkers[0]);
@@ -53,6 +63,20 @@ namespace Game.Tests.JobsMenus
 
 			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Level1", 600));
 			Assert.Equal("Level 1", GlobalVariables.CurrentLevelInfo.levelName);
+		}
+
+		// The intro sequence's end hands the map to the player as the camera-in tween's end does.
+		[Fact]
+		public void AfterTheIntroSequenceTheMapTakesClicks()
+		{
+			MapScreenNew map = OpenMap(true);
+			PlayerLoop.RunFrames(60);
+
+			map.OnMapMarkerClicked(map.levelMarkers[0]);
+			PlayerLoop.RunFrames(120);
+			map.OnStartClick();
+
+			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Level1", 600));
 		}
 	}
 }

@@ -70,5 +70,33 @@ namespace Game.Tests.JobsMenus
 			Assert.Equal(GameOption.Medium, GlobalVariables.antiAliasing);
 			Assert.Equal(1, QualitySettings.vSyncCount);
 		}
+
+		// A lower environment detail takes effect at once; vibration turned off stays off at the next start.
+		[Fact]
+		public void EnvironmentDetailAppliesAtOnceAndVibrationOffIsReadBackAtTheNextStart()
+		{
+			MenuManager menu = MenuScene.Add<MenuManager>("Options");
+			SubMenuOptionsConsole console = MenuScene.Add<SubMenuOptionsConsole>("Console", p => p.parent = menu, menu.transform);
+			SubMenuOptionsVideo video = MenuScene.Add<SubMenuOptionsVideo>("Video", p => p.parent = menu, menu.transform);
+			menu.states.AddRange(new UIState[] { console, video });
+			video.ddEnvironmentDetail.SetItems(new string[] { "Low", "Medium", "High" });
+			console.vibration.onValueChanged.AddListener(v => console.OnVibrationChanged());
+			EnvironmentDetailObject statue = new GameObject("Statue").AddComponent<EnvironmentDetailObject>();
+			statue.minDetailSetting = GameOption.Medium;
+			PlayerLoop.RunFrames(2);
+
+			menu.GotoState(console);
+			PlayerLoop.RunFrames(2);
+			console.vibration.isOn = false;
+			menu.GotoState(video);
+			PlayerLoop.RunFrames(2);
+			video.ddEnvironmentDetail.CurrentIndex = 0;
+			video.ApplySettings();
+			Assert.False(statue.gameObject.activeSelf);
+
+			PlayerLoop.Reset();
+			Assert.True(Program.StartGame(saves));
+			Assert.False(Singleton<VibrationManager>.Instance.VibrationEnabled);
+		}
 	}
 }

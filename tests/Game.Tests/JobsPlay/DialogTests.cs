@@ -17,26 +17,42 @@ namespace Game.Tests.JobsPlay
 
 		public void Dispose()
 		{
+			GlobalVariables.pauseMenuActive = true;
 			PlayerLoop.Reset();
+		}
+
+		// A centred dialog prefab with one line, at Resources/<path>/<id>.
+		internal static DialogDefinition Dialog(string path, string id, DialogDefinition.DialogLine line)
+		{
+			GameObject prefab = new GameObject(id);
+			prefab.SetActive(false);
+			DialogDefinition dialog = prefab.AddComponent<DialogDefinition>();
+			dialog.id = id;
+			dialog.centered = true;
+			dialog.lines.Add(line);
+			AssetFiles.AddPrefab(path + "/" + id, prefab);
+			return dialog;
+		}
+
+		// The centre renderer's line prefab: its texts, and the group it fades on its own object.
+		internal static void CentreLine(DialogSystem d)
+		{
+			UnityEngine.Object.DestroyImmediate(d.centerDialogRenderer.dialogLinePrefab.gameObject);
+			d.centerDialogRenderer.dialogLinePrefab = MenuScene.Add<DialogLineUI>("DialogLine", l => l.canvasGroup = l.gameObject.AddComponent<CanvasGroup>(), d.centerDialogRenderer.transform);
+		}
+
+		static DialogSystem MakeDialogSystem()
+		{
+			DialogSystem dialogs = MenuScene.Add<DialogSystem>("DialogSystem", CentreLine);
+			PlayerLoop.Step();
+			return dialogs;
 		}
 
 		[Fact]
 		public void InitFindsTheLevelsDialogAndPlayDialogShowsItsLine()
 		{
-			GameObject prefab = new GameObject("LOC_Intro");
-			prefab.SetActive(false);
-			DialogDefinition intro = prefab.AddComponent<DialogDefinition>();
-			intro.id = "LOC_Intro";
-			intro.centered = true;
-			intro.lines.Add(new DialogDefinition.DialogLine { defaultLine = new DialogDefinition.DialogTargetLine { text = "Wolves at the gate" } });
-			AssetFiles.AddPrefab("Dialog/Level1/LOC_Intro", prefab);
-			// The centre renderer's line prefab: its texts, and the group it fades on its own object.
-			DialogSystem dialogs = MenuScene.Add<DialogSystem>("DialogSystem", d =>
-			{
-				UnityEngine.Object.DestroyImmediate(d.centerDialogRenderer.dialogLinePrefab.gameObject);
-				d.centerDialogRenderer.dialogLinePrefab = MenuScene.Add<DialogLineUI>("DialogLine", l => l.canvasGroup = l.gameObject.AddComponent<CanvasGroup>(), d.centerDialogRenderer.transform);
-			});
-			PlayerLoop.Step();
+			DialogDefinition intro = Dialog("Dialog/Level1", "LOC_Intro", new DialogDefinition.DialogLine { defaultLine = new DialogDefinition.DialogTargetLine { text = "Wolves at the gate" } });
+			DialogSystem dialogs = MakeDialogSystem();
 
 			dialogs.Init("Level1");
 			dialogs.PlayDialog("Intro");
@@ -45,6 +61,24 @@ namespace Game.Tests.JobsPlay
 			Assert.Same(intro, dialogs.CurrentDialog);
 			Assert.True(dialogs.IsPlaying);
 			Assert.Equal("*Wolves at the gate", dialogs.centerDialogRenderer.GetComponentInChildren<DialogLineUI>().dialogText.text);
+		}
+
+		// A new line's default minSkipDelay (half a second) must pass before the player may skip it.
+		[Fact]
+		public void ALineCanBeSkippedOnlyAfterItsMinimumDelay()
+		{
+			DialogDefinition.DialogTargetLine text = DialogDefinition.CreateTargetLine();
+			text.text = "Hold the line";
+			Dialog("Dialog/Level1", "LOC_Hold", new DialogDefinition.DialogLine { canSkip = true, defaultLine = text });
+			DialogSystem dialogs = MakeDialogSystem();
+			GlobalVariables.pauseMenuActive = false; // as in a running level
+
+			dialogs.Init("Level1");
+			dialogs.PlayDialog("Hold");
+			PlayerLoop.RunFrames(10);
+			Assert.False(dialogs.CanSkip);
+			PlayerLoop.RunFrames(30);
+			Assert.True(dialogs.CanSkip);
 		}
 	}
 }

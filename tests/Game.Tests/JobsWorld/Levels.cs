@@ -3,7 +3,8 @@ using UnityEngine;
 namespace Game.Tests.JobsWorld
 {
 	// The camera rig a level scene holds: CameraSystem with its three tk2d cameras (background,
-	// oblique battlefield, foreground), their extra cameras and render callbacks, and the scene image.
+	// oblique battlefield, foreground), their extra cameras and render callbacks, the scene image,
+	// and the battlefield camera's follow.
 	static class Levels
 	{
 		public static CameraSystem MakeCameraSystem()
@@ -23,6 +24,10 @@ namespace Game.Tests.JobsWorld
 			cameras.shakeTarget.SetParent(go.transform, false);
 			cameras.obliqueFocalPoint = new GameObject("FocalPoint").transform;
 			cameras.obliqueFocalPoint.SetParent(go.transform, false);
+			// The follow that moves the battlefield camera after its targets (none until given).
+			LockedCameraFollow follow = cameras.obliqueCamera.gameObject.AddComponent<LockedCameraFollow>();
+			follow.startupFollowObjects = new Transform[0];
+			follow.collisionLayers = new string[0];
 			go.SetActive(true);
 			return cameras;
 		}
