@@ -58,6 +58,7 @@ public class BossWaveCustomEvent : WaveCustomEvent {
 		Coroutine subRoutine = null;
 		if (selectedBrain != null)
 		{
+			subRoutine = StartCoroutine(StopMovement());
 			// Let a bit of time elapse
 			yield return new WaitForSeconds(1f);
 			

@@ -429,6 +429,20 @@ public partial class EnemyBrain : MonoBehaviour
     }
 
     /// <summary>
+    /// The flames go out after 2.5 s of enemy time, the burn's colour flicker lifetime.
+    /// </summary>
+    protected System.Collections.IEnumerator DelayedDisableFireEffects()
+    {
+        float time = 0f;
+        while (time < 2.5f)
+        {
+            time += TimeUtils.GetDeltaTime(currentTimeScaleType);
+            yield return null;
+        }
+        burningObject.gameObject.SetActive(false);
+    }
+
+    /// <summary>
     /// After the delay (enemy time) the knockdown animation plays from startTime at the given
     /// speed; the animation controller is then switched off so the looped pass cannot replace the
     /// pose while the enemy flies and lies. Standing up switches it on again.

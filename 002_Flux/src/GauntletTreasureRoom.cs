@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using DarkTonic.MasterAudio;
+using PathologicalGames;
 using UnityEngine;
 
 /// <summary>
@@ -40,9 +41,18 @@ public class GauntletTreasureRoom : MonoBehaviour
     /// </summary>
     private void OnReset()
     {
-        for (int i = 0; i < AIBlackboard.Instance.Pickups.Count; i++)
+        // Backwards, since a pooled pickup leaves the list as soon as it is despawned.
+        for (int i = AIBlackboard.Instance.Pickups.Count - 1; i >= 0; i--)
         {
-            Destroy(AIBlackboard.Instance.Pickups[i]);
+            Pickup pickup = AIBlackboard.Instance.Pickups[i];
+            if (pickup.isPooled)
+            {
+                PoolManager.Pools[pickup.poolName].Despawn(pickup.transform);
+            }
+            else
+            {
+                Destroy(pickup.gameObject);
+            }
         }
     }
 

@@ -341,9 +341,7 @@ public class HUDController : MonoBehaviour
 			Vector2 baseHeight = Vector2.zero;
 			currentBlackBarFactor = Mathf.Clamp01(currentBlackBarFactor);
 			
-			// The hidden upper bar is placed at minus its height here, while Start and Update
-			// place it at plus its height.
-			upperBarRect.SetY( Mathf.Lerp( -upperBarRect.sizeDelta.y, 0.0f, currentBlackBarFactor ) );
+			upperBarRect.SetY( Mathf.Lerp( upperBarRect.sizeDelta.y, 0.0f, currentBlackBarFactor ) );
 			lowerBarRect.SetY( Mathf.Lerp( -lowerBarRect.sizeDelta.y, 0.0f, currentBlackBarFactor ) );
 		}
 	}

@@ -429,6 +429,7 @@ public class PauseMenu : SceneManagerAssetBundle<PauseMenu>
 					AnimateDivider(pauseBtn, 0.1f + (0.03f * b));
 				}
 
+				buttons[b].onClick.RemoveListener (OnButtonClick);
 				buttons[b].onClick.AddListener (OnButtonClick);
 			}
 

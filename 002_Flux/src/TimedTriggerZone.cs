@@ -55,8 +55,8 @@ public class TimedTriggerZone : TriggerZone
 		{
 			return;
 		}
-		// Every object past activationTime calls Trigger on each frame; fireOnce and hasFired in
-		// the base class decide whether it fires again.
+		// An object past activationTime fires once and drops its timer; it is re-armed when it
+		// enters again.
 		foreach (KeyValuePair<GameObject, TriggerState> state in states)
 		{
 			TriggerState value = state.Value;
@@ -64,6 +64,7 @@ public class TimedTriggerZone : TriggerZone
 			if (value.time >= activationTime)
 			{
 				Trigger(value.go, null);
+				stateRemovals.Add(value.go);
 			}
 		}
 		// Removals are applied after the loop because a dictionary cannot be modified while it is

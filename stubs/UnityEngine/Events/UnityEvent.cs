@@ -10,6 +10,8 @@ namespace UnityEngine.Events
 
 		public void AddListener(UnityAction call) { m_Calls.Add(call); }
 
+		public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
+
 		public void Invoke()
 		{
 			foreach (var call in m_Calls.ToArray())

@@ -36,8 +36,8 @@ namespace Game.Tests.JobsPlay
 			return new WaveSpawnController.SpawnWave { name = name, minWave = minWave, maxWave = maxWave, groups = new[] { group } };
 		}
 
-		[Fact]
-		public void ClearingAWaveStartsTheNextWithAWaveAllowedForIt()
+		// An arena session's level scene, player 0 added.
+		static LevelController StartArena()
 		{
 			ArenaSession session = ArenaSession.Create();
 			session.Init(UserProfilesManager.Instance.GetProfile(0));
@@ -46,6 +46,13 @@ namespace Game.Tests.JobsPlay
 			SceneBuilder.Manifest(new List<LevelManifest.LevelInfo>(), new List<LevelManifest.ArenaInfo> { new LevelManifest.ArenaInfo { arenaName = "Arena", sceneName = "Arena 1", introVideos = new string[0], outroVideos = new string[0] } });
 			LevelController level = SceneBuilder.StartLevel("Arena 1", true);
 			level.AddPlayer(0, PlayerCharacter.Caradoc);
+			return level;
+		}
+
+		[Fact]
+		public void ClearingAWaveStartsTheNextWithAWaveAllowedForIt()
+		{
+			LevelController level = StartArena();
 
 			GameObject enemy = new GameObject("Enemy-Spearman");
 			enemy.SetActive(false);
@@ -81,6 +88,43 @@ namespace Game.Tests.JobsPlay
 			level.OnScoreContinue();
 			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == GlobalVariables.menuScene, 600));
 			Assert.Equal(1, GlobalVariables.forceMainMenuState);
+		}
+
+		// A boss wave's event holds the arena's enemies still while the boss's intro plays, and lets
+		// them go once it is over.
+		[Fact]
+		public void ABossWaveHoldsTheEnemiesStillThroughTheBossIntro()
+		{
+			// The scene's DialogSystem (Res/DialogSystem_Data), which plays the boss's intro.
+			AssetFiles.AddPrefab("DialogSystem_Data", SceneBuilder.Prefab<DialogSystem>("DialogSystem_Data").gameObject);
+			StartArena();
+			WaveSpawnController.SpawnWave wave = Wave("boss", -1, -1, Game.Tests.JobsWorld.EnemyTests.Legionary());
+			GameObject template = new GameObject("BossIntro");
+			template.SetActive(false);
+			BossWaveCustomEvent intro = template.AddComponent<BossWaveCustomEvent>();
+			intro.bossType = EnemyType.KnifeThrower;
+			wave.groups[0].customEvents = new WaveCustomEvent[] { intro };
+			Vitals dummy = new GameObject("KillToStart").AddComponent<Vitals>();
+			ArenaSpawnController arena = SceneBuilder.Add<ArenaSpawnController>("ArenaSpawner", a =>
+			{
+				a.startingVitals = new[] { dummy };
+				a.spawnPoints = new[] { new GameObject("SpawnLeft").transform };
+				a.waves = new[] { wave };
+			});
+			PlayerLoop.RunFrames(30);
+			dummy.Health = 0;
+			dummy.Lives = 0;
+			Assert.True(PlayerLoop.RunUntil(() => arena.Spawned.Count == 2, 600));
+			EnemyBrain boss = arena.Spawned[0].GetComponent<EnemyBrain>();
+			PlayerLoop.RunFrames(12);
+
+			boss.SetWaypoint(new Vector3(5f, 0f, 0f));
+			PlayerLoop.Step();
+			Assert.False(boss.IsMoving);
+			PlayerLoop.RunFrames(180);
+			boss.SetWaypoint(new Vector3(5f, 0f, 0f));
+			PlayerLoop.Step();
+			Assert.True(boss.IsMoving);
 		}
 	}
 }

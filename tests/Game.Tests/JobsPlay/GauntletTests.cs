@@ -79,5 +79,29 @@ namespace Game.Tests.JobsPlay
 			Assert.Equal(1, GlobalVariables.LastWaveNumber);
 			Assert.Equal("2", waveText.text);
 		}
+
+		// The controller sends OnReset to the area it leaves: a treasure area then clears the
+		// pickups left in the level, a placed one destroyed, a pooled coin despawned.
+		[Fact]
+		public void LeavingATreasureAreaClearsTheLeftPickups()
+		{
+			GameObject area = new GameObject("Treasure");
+			area.AddComponent<GauntletTreasureRoom>().maxTime = 1000f;
+			Pickup pouch = new GameObject("Pouch").AddComponent<Pickup>();
+			GameObject coin = new GameObject("Coin");
+			coin.SetActive(false);
+			Pickup coinPickup = coin.AddComponent<Pickup>();
+			coinPickup.isPooled = true;
+			coinPickup.poolName = "ScorePickups";
+			Transform spawned = new GameObject("ScorePickups").AddComponent<PathologicalGames.SpawnPool>().Spawn(coin, Vector3.zero, Quaternion.identity);
+			PlayerLoop.RunFrames(2);
+			Assert.Equal(2, AIBlackboard.Instance.Pickups.Count);
+
+			area.SendMessage("OnReset", SendMessageOptions.DontRequireReceiver);
+			PlayerLoop.Step();
+			Assert.True(pouch.gameObject == null);
+			Assert.False(spawned.gameObject.activeSelf);
+			Assert.Empty(AIBlackboard.Instance.Pickups);
+		}
 	}
 }

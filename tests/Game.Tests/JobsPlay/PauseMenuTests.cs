@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -60,6 +61,25 @@ namespace Game.Tests.JobsPlay
 			level.ShowMenu();
 			PauseMenu.Instance.OnExitBtnClick();
 			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == GlobalVariables.menuScene, 600));
+		}
+
+		// Paused a second time, a click on a pause button still plays the confirm sound once.
+		[Fact]
+		public void AClickPlaysTheConfirmSoundOnceAfterPausingAgain()
+		{
+			MasterAudio audio = new GameObject("MasterAudio").AddComponent<MasterAudio>();
+			PauseMenu.Instance.nextSoundName = "Menu Accept";
+			level.ShowMenu();
+			PauseMenu.Instance.OnResumeGame();
+			Assert.True(PlayerLoop.RunUntil(() => !TimeUtils.Paused, 60));
+			level.ShowMenu();
+
+			// The state's first button: Show puts it right after the group's first child.
+			LayoutGroup group = (LayoutGroup)typeof(PauseMenu).GetField("pauseGroup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(PauseMenu.Instance);
+			group.transform.GetChild(1).GetComponent<Button>().onClick.Invoke();
+			// The stand-in keeps one voice a sound playing at once.
+			Dictionary<string, List<SoundGroupVariation>> groups = (Dictionary<string, List<SoundGroupVariation>>)typeof(MasterAudio).GetField("groups", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(audio);
+			Assert.Single(groups["Menu Accept"]);
 		}
 
 		[Fact]

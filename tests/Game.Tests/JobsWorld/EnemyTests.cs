@@ -221,5 +221,22 @@ namespace Game.Tests.JobsWorld
 			enemy.OnDamaged(hero.gameObject, new DamageData { baseDamage = 1f, source = hero.gameObject });
 			Assert.True(PlayerLoop.RunUntil(() => hero.transform.position.x - enemy.transform.position.x <= enemy.MaxAttackDistanceX, 600));
 		}
+
+		// A fire hazard's hit (its OnHazardHit message) sets the enemy's flames on; they go out
+		// once the burn has run (2.5 s).
+		[Fact]
+		public void AnEnemySetOnFireStopsBurningAfterTheBurn()
+		{
+			EnemyBrain enemy = MakeEnemy(NameType.Fixed);
+			enemy.burningObject = WorldBuilder.Inactive("Flames", enemy.transform).transform;
+			PlayerLoop.RunFrames(2);
+
+			enemy.SendMessage("OnHazardHit", Hazard.HazardType.Burning);
+			Assert.True(enemy.burningObject.gameObject.activeSelf);
+			PlayerLoop.RunFrames(140);
+			Assert.True(enemy.burningObject.gameObject.activeSelf);
+			PlayerLoop.RunFrames(20);
+			Assert.False(enemy.burningObject.gameObject.activeSelf);
+		}
 	}
 }

@@ -105,6 +105,46 @@ namespace Game.Tests.JobsWorld
 			Assert.InRange(hero.transform.position.x, 1.5f, 2.5f);
 		}
 
+		// A repeatable timed zone fires once a stay, after its activation time, and again only after
+		// the object enters anew.
+		[Fact]
+		public void ARepeatableTimedZoneFiresOnceAStay()
+		{
+			TimedTriggerZone zone = WorldBuilder.Add<TimedTriggerZone>(new GameObject("Altar"));
+			zone.fireOnce = false;
+			zone.activationTime = 0.5f;
+			int fired = 0;
+			zone.OnTriggered += (trigger, other, args) => fired++;
+			Collider crate = new GameObject("Crate").AddComponent<BoxCollider>();
+
+			zone.OnTriggerEnter(crate);
+			PlayerLoop.RunFrames(60);
+			Assert.Equal(1, fired);
+			zone.OnTriggerEnter(crate);
+			PlayerLoop.RunFrames(60);
+			Assert.Equal(2, fired);
+		}
+
+		// A level trigger's BlackBars handler with animate off snaps the bars off screen: the upper
+		// one above the top edge, the lower one below the bottom.
+		[Fact]
+		public void TheBlackBarsHandlerSnapsBothBarsOffScreen()
+		{
+			HUDController hud = SceneBuilder.Add<HUDController>("HUD");
+			hud.parentCanvasRect.sizeDelta = new Vector2(1920f, 1080f);
+			PlayerLoop.RunFrames(90);
+			TriggerBase trigger = new GameObject("Outro").AddComponent<TriggerBase>();
+			BlackBars bars = WorldBuilder.Add<BlackBars>(WorldBuilder.Inactive("HideBars"));
+			bars.trigger = trigger;
+			bars.active = false;
+			bars.animate = false;
+			bars.gameObject.SetActive(true);
+
+			trigger.ForceTrigger(null);
+			Assert.Equal(150f, hud.UpperBarPosition);
+			Assert.Equal(150f, hud.LowerBarPosition);
+		}
+
 		[Fact]
 		public void AKillZoneKillsAHeroWhoseBodyEntersIt()
 		{
