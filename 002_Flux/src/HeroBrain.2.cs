@@ -20,7 +20,7 @@ public partial class HeroBrain : MonoBehaviour
 		float deltaTime = TimeUtils.GetDeltaTime(TimeScaleType.Player);
 		// A hero killed by a hit is marked dead here (a death zone marks it itself). The level
 		// counts the life once respawnTime has run out, unless a death zone cleared canRespawn to
-		// report the death itself (it sets canRespawn again when it respawns the hero).
+		// report the death itself (a respawn or a continue sets canRespawn again).
 		if (this.vitals.IsDead && this.controlState != HeroBrain.ControlState.Dead)
 		{
 			this.NotifyDead();
@@ -711,6 +711,7 @@ public partial class HeroBrain : MonoBehaviour
 		{
 			this.respawnTime = 2f;
 			this.timeSinceStandUp = 0f;
+			this.canRespawn = true;
 		}
 		this.heroAnimation.enabled = true;
 		this.heroAnimation.ForceLooped();

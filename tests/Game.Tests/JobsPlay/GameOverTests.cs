@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
@@ -86,6 +87,35 @@ namespace Game.Tests.JobsPlay
 			Assert.True(PlayerLoop.RunUntil(() => continuePrompt.activeSelf, 300));
 			Assert.Equal(0, hero.Vitals.Lives);
 			Assert.Equal(session.continues[0].ToString() + "/3", level.playerHUDs[0].continueCountText.text);
+		}
+
+		// A pit (a death zone that lets the hit kill) on the last life gives the continue prompt;
+		// after a continue, a hit that kills the hero on its last life again gives it again.
+		[Fact]
+		public void AHeroContinuedAfterAPitIsCountedDeadWhenItNextDies()
+		{
+			LevelController level = SceneBuilder.StartCampaignLevel(true);
+			((CampaignSession)GlobalVariables.gameSession).lives[0] = 1;
+			Heroes.Prefab(PlayerCharacter.Caradoc);
+			HeroBrain hero = Heroes.Spawn(level, PlayerCharacter.Caradoc);
+			GameObject continuePrompt = level.playerHUDs[0].continuePrompt;
+			GameObject pit = new GameObject("Pit");
+			pit.transform.position = hero.transform.position;
+			pit.AddComponent<BoxCollider>().isTrigger = true;
+			pit.AddComponent<DeathZone>().killInstantly = false;
+			Assert.True(PlayerLoop.RunUntil(() => continuePrompt.activeSelf, 300));
+			UnityEngine.Object.Destroy(pit);
+
+			// What Menu at the prompt calls once the level has loaded (the test level stops loading
+			// at its LevelMessage preload).
+			typeof(LevelController).GetMethod("ContinuePlayer", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(level, new object[] { 0 });
+			Assert.True(PlayerLoop.RunUntil(() => !continuePrompt.activeSelf, 300));
+			Assert.False(hero.Vitals.IsDead);
+			hero.Vitals.Lives = 1;
+			level.SetLives(0, 1);
+			GameObject enemy = new GameObject("Enemy");
+			hero.OnDamaged(enemy, new DamageData { baseDamage = 1000f, source = enemy });
+			Assert.True(PlayerLoop.RunUntil(() => continuePrompt.activeSelf, 600));
 		}
 
 		// Continues are spent only in arcade: three of them run out there, never in the campaign;
