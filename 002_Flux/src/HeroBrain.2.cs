@@ -171,6 +171,14 @@ public partial class HeroBrain : MonoBehaviour
 			this.jumpAttacked = false;
 		}
 		this.closestPickupObject = this.FindClosestPickup();
+		// A score pickup set to autoPickUp is taken as soon as it is the closest in reach, without
+		// Interact; the next closest is then looked for.
+		ScorePickup autoPickup = (this.closestPickupObject != null) ? this.closestPickupObject.GetComponent<ScorePickup>() : null;
+		if (autoPickup != null && autoPickup.autoPickUp)
+		{
+			this.TakePickup(autoPickup);
+			this.closestPickupObject = this.FindClosestPickup();
+		}
 
 		InputSensor sensor = this.characterInput.Sensor;
 		if (sensor == null || GlobalVariables.pauseMenuActive)

@@ -211,6 +211,28 @@ namespace Game.Tests.JobsWorld
 			Assert.True(pickup == null);
 		}
 
+		// Of two score pickups in reach, the closer, set to autoPickUp, is taken without a button
+		// and gives its score; the other, not set, stays.
+		[Fact]
+		public void AScorePickupSetToAutoPickUpIsTakenInReachWithoutInteract()
+		{
+			HeroBrain hero = SpawnHero();
+			int score = hero.Stats.CurrentScore;
+			ScorePickup[] pickups = new ScorePickup[2];
+			for (int i = 0; i < 2; i++)
+			{
+				pickups[i] = new GameObject("Pouch").AddComponent<ScorePickup>();
+				pickups[i].autoPickUp = i == 0;
+				pickups[i].spawnCoins = false;
+				pickups[i].minScore = pickups[i].maxScore = 15;
+				pickups[i].transform.position = hero.transform.position + Vector3.right * (0.3f + 0.3f * i);
+			}
+			PlayerLoop.RunFrames((int)(pickups[0].spawnCooldown * 60f) + 2);
+			Assert.True(pickups[0] == null);
+			Assert.Equal(score + 15, hero.Stats.CurrentScore);
+			Assert.Same(pickups[1].gameObject, hero.ClosestPickupObject);
+		}
+
 		[Fact]
 		public void AnEnemyHitLowersHealthAndHealthPickupsRestoreIt()
 		{
