@@ -40,6 +40,7 @@ public class ActivateCheckpoint : TriggerHandler
 			{
 				session.SetInt("checkpoint_score_" + (i+1), LevelController.Instance.players[i].Stats.CurrentScore);
 			}
+			session.SetInt("secrets", session.secretsFound);
 
 			if (showCheckpointMessage)
             {

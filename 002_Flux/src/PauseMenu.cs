@@ -492,8 +492,8 @@ public class PauseMenu : SceneManagerAssetBundle<PauseMenu>
 
 		if (loadingTips.Count > 0)
 		{
-			// Shows the tip at index 0, whatever nextTip currently holds.
-			tipText.text = "<color=\"#FFFFFF\">TIP: </color>" + loadingTips[0].LoadDescription();
+			// Shows the tip at nextTip, the one the Prev/Next buttons stand at.
+			tipText.text = "<color=\"#FFFFFF\">TIP: </color>" + loadingTips[nextTip].LoadDescription();
 			tipText.SetLayoutDirty();
 		}
 	}
@@ -636,10 +636,8 @@ public class PauseMenu : SceneManagerAssetBundle<PauseMenu>
 		// tips
 		if (loadingTips.Count > 0)
 		{
-			// Shows the tip before nextTip and wraps to the last one, so with 5 tips and nextTip 0
-			// it shows index 4.
-			int tipIndex = nextTip == 0 ? (loadingTips.Count - 1) : nextTip - 1;
-			tipText.text = "<color=\"#FFFFFF\">TIP: </color>" + loadingTips[tipIndex].LoadDescription();
+			// Shows the tip at nextTip, as Show does.
+			tipText.text = "<color=\"#FFFFFF\">TIP: </color>" + loadingTips[nextTip].LoadDescription();
 		}
 	}
 

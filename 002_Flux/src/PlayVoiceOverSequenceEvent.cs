@@ -32,9 +32,8 @@ public class PlayVoiceOverSequenceEvent : USEventBase {
 
     public override void FireEvent() {
         if (VoiceOverPlayer.Instance != null) {
-            // The check looks at the Dialog channel, but the stop applies to the configured
-            // channel.
-            if (interruptChannel && VoiceOverPlayer.Instance.IsPlaying(VoiceOverChannelType.Dialog)) {
+            // Stops what already plays on this event's channel.
+            if (interruptChannel && VoiceOverPlayer.Instance.IsPlaying(channelType)) {
                 VoiceOverPlayer.Instance.Stop(channelType);
             }
             if (loadFromResources) {

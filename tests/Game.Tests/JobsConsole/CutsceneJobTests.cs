@@ -1,4 +1,4 @@
-// J25 and J26: the video scene playing the queued cutscenes then moving on, and a voice-over trigger played to its end.
+// J25 and J26: the video scene playing the queued cutscenes then moving on, a voice-over trigger played to its end, and a voice-over event interrupting its channel.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
+using WellFired;
 using Xunit;
 
 public class CutsceneJobTests : IDisposable
@@ -150,5 +151,25 @@ public class CutsceneJobTests : IDisposable
 		Assert.False(complete.HasFired);
 		Assert.True(PlayerLoop.RunUntil(() => complete.HasFired, 60));
 		Assert.False(voiceOver.IsPlaying(VoiceOverChannelType.Dialog));
+	}
+
+	// An event set to interrupt its channel stops the narration playing there before it plays its own.
+	[Fact]
+	public void J26_AnInterruptingVoiceOverEventStopsTheNarrationPlaying()
+	{
+		VoiceOverPlayer voiceOver = new GameObject("VoiceOverPlayer").AddComponent<VoiceOverPlayer>();
+		voiceOver.Play(AudioClip.Create("VO_Old", 441000, 1, 44100, false), VoiceOverChannelType.Narration);
+		USSequencer sequencer = new GameObject("Narration").AddComponent<USSequencer>();
+		sequencer.Duration = 1f;
+		PlayVoiceOverSequenceEvent play = new GameObject("Play").AddComponent<PlayVoiceOverSequenceEvent>();
+		play.transform.parent = sequencer.transform;
+		play.channelType = VoiceOverChannelType.Narration;
+		play.interruptChannel = true;
+		play.loadFromResources = false;
+		play.clip = AudioClip.Create("VO_New", 441000, 1, 44100, false);
+
+		sequencer.Play();
+		PlayerLoop.RunFrames(2);
+		Assert.DoesNotContain(voiceOver.GetComponents<AudioSource>(), source => source.isPlaying && source.clip.name == "VO_Old");
 	}
 }

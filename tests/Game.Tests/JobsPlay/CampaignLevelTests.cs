@@ -4,6 +4,7 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
+using WellFired;
 using Xunit;
 
 namespace Game.Tests.JobsPlay
@@ -105,6 +106,31 @@ namespace Game.Tests.JobsPlay
 			UserProfile profile = UserProfilesManager.Instance.GetProfile(0);
 			Assert.Equal(5, profile.GetInt("CAMPAIGN_PROGRESS", 0));
 			Assert.False(((CampaignSession)GlobalVariables.gameSession).shouldShowMapProgress);
+		}
+
+		// Secrets found before a checkpoint a trigger zone reached come back when the level restarts at it.
+		[Fact]
+		public void SecretsFoundBeforeATriggeredCheckpointAreRestoredAtIt()
+		{
+			LevelController level = SceneBuilder.StartCampaignLevel(false);
+			CampaignSession session = (CampaignSession)GlobalVariables.gameSession;
+			level.NotifySecretFound(false, false);
+			TriggerBase zone = new GameObject("Zone").AddComponent<TriggerBase>();
+			GameObject handler = new GameObject("Checkpoint");
+			handler.SetActive(false);
+			ActivateCheckpoint checkpoint = handler.AddComponent<ActivateCheckpoint>();
+			checkpoint.trigger = zone;
+			checkpoint.showCheckpointMessage = false;
+			handler.SetActive(true);
+			zone.ForceTrigger(null);
+
+			session.StartLevel(GlobalVariables.CurrentLevelInfo);
+			USSequencer restart = new GameObject("Restart").AddComponent<USSequencer>();
+			restart.Duration = 1f;
+			new GameObject("Restore").AddComponent<RestoreCheckpointScoreSequenceEvent>().transform.parent = restart.transform;
+			restart.Play();
+			PlayerLoop.RunFrames(2);
+			Assert.Equal(1, session.secretsFound);
 		}
 	}
 }

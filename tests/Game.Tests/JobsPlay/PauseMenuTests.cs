@@ -113,6 +113,23 @@ namespace Game.Tests.JobsPlay
 			Assert.Equal(checkpointActive, GlobalVariables.isReloading);
 		}
 
+		// The tip paged to stays shown when the menu opens again and after a language change.
+		[Fact]
+		public void ThePagedTipStaysShownOnPausingAgainAndOnALanguageChange()
+		{
+			level.ShowMenu();
+			Text tip = PauseMenu.Instance.transform.Find("tipText").GetComponent<Text>();
+			PauseMenu.Instance.OnNextTipBtnClick();
+			string paged = tip.text;
+			PauseMenu.Instance.OnResumeGame();
+			Assert.True(PlayerLoop.RunUntil(() => !TimeUtils.Paused, 60));
+
+			level.ShowMenu();
+			Assert.Equal(paged, tip.text);
+			PauseMenu.Instance.TriggerTranslationUpdate();
+			Assert.Equal(paged, tip.text);
+		}
+
 		// Menu pressed while a skippable cutscene plays: the pause menu offers the skip, and Yes
 		// jumps the cutscene to its end, its later events applied.
 		[Fact]
