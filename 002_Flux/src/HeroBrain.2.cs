@@ -150,6 +150,28 @@ public partial class HeroBrain : MonoBehaviour
 		{
 			this.blockPickupTime -= deltaTime;
 		}
+		// The flames go out when the burn runs out, the speech bubble is destroyed when its time
+		// does, and the weak-knockdown window closes.
+		if (this.burningTime > 0f)
+		{
+			this.burningTime -= deltaTime;
+			if (this.burningTime <= 0f)
+			{
+				this.burningObject.SetActive(false);
+			}
+		}
+		if (this.speechBubbleTime > 0f)
+		{
+			this.speechBubbleTime -= deltaTime;
+			if (this.speechBubbleTime <= 0f)
+			{
+				UnityEngine.Object.Destroy(this.speechBubble);
+			}
+		}
+		if (this.knockdownWeakTime > 0f)
+		{
+			this.knockdownWeakTime -= deltaTime;
+		}
 		// A pickup, or getting up, kneels the hero for its clip.
 		if (this.controlState == HeroBrain.ControlState.Kneeling && !this.heroAnimation.IsPlaying())
 		{

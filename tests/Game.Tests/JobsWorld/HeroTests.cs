@@ -196,6 +196,48 @@ namespace Game.Tests.JobsWorld
 			Assert.Same(hero.punchActions[0], hero.CurrentAction);
 		}
 
+		// A weak-knockdown hit opens a 0.75 s window: another such hit within it knocks the hero
+		// down, one after it has closed only opens it again.
+		[Fact]
+		public void AWeakKnockdownHitKnocksTheHeroDownOnlyWithinTheWindowOfTheLastOne()
+		{
+			HeroBrain hero = SpawnHero();
+			GameObject enemy = new GameObject("Enemy");
+			DamageData weak = new DamageData { baseDamage = 1f, source = enemy };
+			weak.SetDamageEffectFlag(DamageEffectFlags.KnockdownWeak, true);
+			hero.OnDamaged(enemy, weak);
+			PlayerLoop.RunFrames(50);
+			hero.OnDamaged(enemy, weak);
+			Assert.Equal(HeroBrain.ControlState.Normal, hero.CurrentState);
+			PlayerLoop.RunFrames(10);
+			hero.OnDamaged(enemy, weak);
+			Assert.Equal(HeroBrain.ControlState.Tweening, hero.CurrentState);
+		}
+
+		// A fire hit sets the hero's flames on, which go out after the burn (2.5 s); a speech
+		// bubble hung over its head is destroyed after 2 s.
+		[Fact]
+		public void TheHerosFlamesGoOutAfterTheBurnAndItsSpeechBubbleAfterTwoSeconds()
+		{
+			HeroBrain hero = Heroes.Make("Hero", 0, Vector3.zero);
+			hero.burningObject = WorldBuilder.Inactive("Flames", hero.transform);
+			hero.headHoverRoot = new GameObject("Head").transform;
+			PlayerLoop.RunFrames(10);
+			// The hidden bubble Start hangs on the hero would keep a new one from showing.
+			UnityEngine.Object.Destroy(hero.animatedObject.Find("SpeechBubble(Clone)").gameObject);
+			PlayerLoop.Step();
+
+			hero.SendMessage("OnHazardHit", Hazard.HazardType.Burning);
+			hero.ShowAndDestroySpeechBubble();
+			Assert.True(hero.burningObject.activeSelf);
+			Assert.Equal(1, hero.headHoverRoot.childCount);
+			PlayerLoop.RunFrames(125);
+			Assert.Equal(0, hero.headHoverRoot.childCount);
+			Assert.True(hero.burningObject.activeSelf);
+			PlayerLoop.RunFrames(30);
+			Assert.False(hero.burningObject.activeSelf);
+		}
+
 		[Fact]
 		public void InteractTakesAHealthPickupInReachAndItRestoresHealth()
 		{
