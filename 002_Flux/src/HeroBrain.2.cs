@@ -177,7 +177,8 @@ public partial class HeroBrain : MonoBehaviour
 		{
 			return;
 		}
-		// The block holds while the button does.
+		// The block holds while the button does; Attack1 bashes with the shield, blockBashCooldown
+		// after the last bash at the soonest, the hero still blocking.
 		if (this.controlState == HeroBrain.ControlState.Blocking)
 		{
 			if (!sensor.GetActionActive(InputManager.ActionType.Block))
@@ -186,6 +187,12 @@ public partial class HeroBrain : MonoBehaviour
 				this.controlState = HeroBrain.ControlState.Normal;
 				this.characterInput.enabled = true;
 				this.heroAnimation.ForceLooped();
+			}
+			else if (sensor.GetActionThisFrame(InputManager.ActionType.Attack1) && Time.time - this.blockBashTime >= this.blockBashCooldown)
+			{
+				this.blockBashTime = Time.time;
+				this.currentAction = null;
+				base.StartCoroutine(this.DelayedBlockBash(0f));
 			}
 			return;
 		}
@@ -239,6 +246,9 @@ public partial class HeroBrain : MonoBehaviour
 		// A new attack waits for the current one to reach a phase that can be cut, or to end.
 		else if (this.currentAction == null || this.CanInterruptAttackPhase || !this.heroAnimation.IsPlaying(this.currentAction.animationName))
 		{
+			// In rage the punch and strong chains come from the rage attacks.
+			HeroBrain.AttackAction[] punches = this.IsRage ? this.rageAttack1Actions : this.punchActions;
+			HeroBrain.AttackAction[] strongAttacks = this.IsRage ? this.rageAttack2Actions : this.strongAttackActions;
 			if (sensor.GetActionThisFrame(InputManager.ActionType.Attack2))
 			{
 				// A held weapon swings by its own animation, whose events drive the weapon; the
@@ -248,9 +258,9 @@ public partial class HeroBrain : MonoBehaviour
 					this.currentAction = null;
 					this.heroAnimation.PlayOnce(this.GetWeaponAttackAnimation(this.heldWeapon), 0f, 1f, 0f);
 				}
-				else if (this.strongAttackActions.Length > 0)
+				else if (strongAttacks.Length > 0)
 				{
-					this.StartAttackAction(this.strongAttackActions[0]);
+					this.StartAttackAction(strongAttacks[0]);
 				}
 			}
 			else if (sensor.GetActionThisFrame(InputManager.ActionType.Attack1))
@@ -263,15 +273,15 @@ public partial class HeroBrain : MonoBehaviour
 						this.StartAttackAction(this.jumpPunchAction);
 					}
 				}
-				else if (this.punchActions.Length > 0)
+				else if (punches.Length > 0)
 				{
 					// The chain starts over after comboResetTime without a punch, and after its last
 					// punch.
-					if (Time.time - this.lastAttackTime > this.comboResetTime || this.punchCount >= Mathf.Min(this.maxAttackChainCount, this.punchActions.Length))
+					if (Time.time - this.lastAttackTime > this.comboResetTime || this.punchCount >= Mathf.Min(this.maxAttackChainCount, punches.Length))
 					{
 						this.punchCount = 0;
 					}
-					this.StartAttackAction(this.punchActions[this.punchCount]);
+					this.StartAttackAction(punches[this.punchCount]);
 					this.punchCount++;
 					this.lastAttackTime = Time.time;
 				}

@@ -176,6 +176,54 @@ namespace Game.Tests.JobsWorld
 			Assert.True(hero.IsRage);
 		}
 
+		// An attack of the hero's whose clip keys its phases as the punches' do.
+		static HeroBrain.AttackAction Clip(HeroBrain prefab, HeroBrain.AttackAction action, string name)
+		{
+			action.animationName = name;
+			EventTimeline phases = new EventTimeline { Frames = new[] { 0f, 0.1f, 0.3f }, Events = new[] { Phase("warmup"), Phase("attack"), Phase("recovery") } };
+			prefab.heroAnimation.spineAnimation.skeletonDataAsset.GetSkeletonData(false).Animations.Add(new Spine.Animation(name, new ExposedList<Timeline>(new Timeline[] { phases }), 0.5f));
+			return action;
+		}
+
+		// Attack1 while blocking bashes with the shield, the hero still blocking; a second press
+		// within blockBashCooldown starts no new bash.
+		[Fact]
+		public void Attack1WhileBlockingBashesWithTheShieldAtMostOnceABlockBashCooldown()
+		{
+			HeroBrain hero = SpawnHero(prefab =>
+			{
+				WorldBuilder.Add<ShieldBlock>(prefab.gameObject);
+				Clip(prefab, prefab.blockBashAction, "BlockBash");
+			});
+			InputState.SetAxis("Block", 1f);
+			PlayerLoop.Step();
+			Press("Attack1");
+			Assert.Same(hero.blockBashAction, hero.CurrentAction);
+			Assert.Equal(HeroBrain.ControlState.Blocking, hero.CurrentState);
+			Assert.True(PlayerLoop.RunUntil(() => hero.blockBashAction.currentPhase == HeroBrain.AttackPhase.Attack, 10));
+			Press("Attack1");
+			Assert.Equal(HeroBrain.AttackPhase.Attack, hero.blockBashAction.currentPhase);
+		}
+
+		// In rage Attack1 runs the rage punch chain and Attack2 the rage strong attack.
+		[Fact]
+		public void InRageAttack1AndAttack2RunTheRageAttacks()
+		{
+			HeroBrain hero = SpawnHero(prefab =>
+			{
+				Punches(prefab);
+				prefab.rageAttack1Actions = new[] { Clip(prefab, WorldBuilder.Data<HeroBrain.AttackAction>(), "RagePunch") };
+				prefab.rageAttack2Actions = new[] { Clip(prefab, WorldBuilder.Data<HeroBrain.AttackAction>(), "RageStrong") };
+			});
+			hero.Vitals.Rage = hero.Vitals.maxRage;
+			Press("Rage");
+			Press("Attack1");
+			Assert.Same(hero.rageAttack1Actions[0], hero.CurrentAction);
+			Assert.True(PlayerLoop.RunUntil(() => !hero.heroAnimation.IsPlaying("RagePunch"), 60));
+			Press("Attack2");
+			Assert.Same(hero.rageAttack2Actions[0], hero.CurrentAction);
+		}
+
 		[Fact]
 		public void AKnockedDownHeroLandsGetsUpAfterItsFloorTimeAndCanAttackAgain()
 		{
