@@ -382,7 +382,7 @@ public partial class HeroBrain : MonoBehaviour
             this.heroAnimation.enabled = true;
             this.heroAnimation.PlayOnce(this.currentAction.animationName, 0f, 1f, 0f);
             this.currentAction.currentPhase = HeroBrain.AttackPhase.Warmup;
-            this.PlaySwipe(this.currentAction);
+            base.StartCoroutine(this.PlaySwipe(this.currentAction));
             ShakeEffect.Shake(this.animatedObject.gameObject, Vector3.right * 0.5f, 12f, 0.3f, 0f,
                 ShakeEffect.ShakeTarget.Position);
             if (!string.IsNullOrEmpty(this.currentAction.voiceEffectGroupName) &&

@@ -11,9 +11,10 @@ public partial class HeroBrain : MonoBehaviour
 	/// <summary>
 	/// Once a frame: a dead hero is handed to the level when respawnTime runs out; otherwise the
 	/// timers the hero's work sets run (hit pause, rage, the combos, knockdown and floor, lunge,
-	/// pickup block), and a hero under the player's control starts the actions the buttons ask for
-	/// (the wolf call, rage, a pickup, the block, the strong or weapon attack, the punch chain or the
-	/// jump punch), one a frame.
+	/// pickup block, burn, speech bubble, weak-knockdown window), a score pickup set to autoPickUp
+	/// in reach is taken, and a hero under the player's control starts the actions the buttons ask
+	/// for (the block bash, the wolf call, rage, a pickup, the block, the strong or weapon attack,
+	/// the punch chain or the jump punch, from the rage attacks in rage), one a frame.
 	/// </summary>
 	private void Update()
 	{

@@ -185,8 +185,8 @@ namespace Game.Tests.JobsWorld
 			return action;
 		}
 
-		// Attack1 while blocking bashes with the shield, the hero still blocking; a second press
-		// within blockBashCooldown starts no new bash.
+		// Attack1 while blocking bashes with the shield (its swipe shows), the hero still blocking;
+		// a second press within blockBashCooldown starts no new bash.
 		[Fact]
 		public void Attack1WhileBlockingBashesWithTheShieldAtMostOnceABlockBashCooldown()
 		{
@@ -194,12 +194,14 @@ namespace Game.Tests.JobsWorld
 			{
 				WorldBuilder.Add<ShieldBlock>(prefab.gameObject);
 				Clip(prefab, prefab.blockBashAction, "BlockBash");
+				prefab.blockBashAction.swipeAnims = new[] { new SpriteEffectAnimation { animator = WorldBuilder.Add<tk2dSpriteAnimator>(WorldBuilder.Inactive("BashSwipe", prefab.animatedObject)) } };
 			});
 			InputState.SetAxis("Block", 1f);
 			PlayerLoop.Step();
 			Press("Attack1");
 			Assert.Same(hero.blockBashAction, hero.CurrentAction);
 			Assert.Equal(HeroBrain.ControlState.Blocking, hero.CurrentState);
+			Assert.True(hero.blockBashAction.swipeAnims[0].animator.gameObject.activeSelf);
 			Assert.True(PlayerLoop.RunUntil(() => hero.blockBashAction.currentPhase == HeroBrain.AttackPhase.Attack, 10));
 			Press("Attack1");
 			Assert.Equal(HeroBrain.AttackPhase.Attack, hero.blockBashAction.currentPhase);
