@@ -12,8 +12,9 @@ namespace Game.Tests.JobsWorld
 	// J20: a hero's Vitals through the hero's own rules: a hit arrives as DamageData through
 	// HeroBrain.OnDamaged (friendly fire as set); a pickup (PickedUp, with the hero as source)
 	// restores health; a weapon rack hands over a new weapon. A hero the level spawned fights from
-	// the player's buttons, takes a pickup with Interact, gets up after a knockdown, and its rage
-	// and hit combo run out.
+	// the player's buttons (the rage attacks in rage, the bash while blocking), takes a pickup with
+	// Interact (a score pickup set to autoPickUp without it), gets up after a knockdown, and its
+	// rage, hit combo, burn, speech bubble and weak-knockdown window run out.
 	public class HeroTests : IDisposable
 	{
 		readonly string persistent = SceneBuilder.FreshDataPath();
