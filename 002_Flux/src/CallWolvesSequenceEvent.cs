@@ -53,8 +53,7 @@ public class CallWolvesSequenceEvent : PlayerTargetSequenceEvent
             HeroBrain hero = target.GetComponent<HeroBrain>();
             if (hero != null && playSummonSoundOnEnd && !string.IsNullOrEmpty(hero.summonWolvesSoundGroupName))
             {
-                // Plays at this event's transform, not at the hero.
-                MasterAudio.PlaySound3DAndForget(hero.summonWolvesSoundGroupName, transform);
+                MasterAudio.PlaySound3DAndForget(hero.summonWolvesSoundGroupName, hero.transform);
             }
         }
 

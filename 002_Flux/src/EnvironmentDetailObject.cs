@@ -28,12 +28,7 @@ public class EnvironmentDetailObject : MonoBehaviour
 	public void UpdateDetail()
 	{
 		var detailCfg = GlobalVariables.environmentDetail;
-		// Active only when the detail setting lies within min..max inclusive. It is only ever
-		// turned off here, never turned back on.
-		if (detailCfg < minDetailSetting ||
-			detailCfg > maxDetailSetting)
-		{
-			gameObject.SetActive(false);
-		}
+		// Active only when the detail setting lies within min..max inclusive.
+		gameObject.SetActive(detailCfg >= minDetailSetting && detailCfg <= maxDetailSetting);
 	}
 }

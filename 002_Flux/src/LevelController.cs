@@ -4322,8 +4322,6 @@ public class LevelController : MonoBehaviour
         CampaignSession campaignSession = GlobalVariables.gameSession as CampaignSession;
 
         campaignSession.OnContinueUsed(playerNum);
-        // A continue resets both session life counts to 3, not only the continuing player's.
-        campaignSession.lives = new List<int>() { 3, 3 };
         lives[playerNum] = 3;
 
         HeroBrain enlivened = null;

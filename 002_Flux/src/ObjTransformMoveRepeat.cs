@@ -24,12 +24,12 @@ public class ObjTransformMoveRepeat : MonoBehaviour {
 	}
 	
 	void OnMoveComplete() {
-		Vector3 pos = transform.localPosition;
+		Vector3 pos = obj.transform.localPosition;
 
 		// Jumps back to the spawn point and starts again, giving an endless loop.
 		pos.x = spawnPoint;
 		
-		transform.localPosition = pos;
+		obj.transform.localPosition = pos;
 		
 		StartMovement();
 	}
@@ -37,8 +37,8 @@ public class ObjTransformMoveRepeat : MonoBehaviour {
 	void StartMovement()
 	{
 		// A non-positive speed falls back to a one second tween. Duration is distance over speed:
-		// 158.8 units at speed 10 takes 15.88 s. The tween moves gameObject, not obj.
-		LeanTween.moveLocalX (gameObject, endPoint, speed > 0.0f ? Mathf.Abs(endPoint - spawnPoint) / speed : 1.0f).setEase(easeType).setOnComplete(() => {
+		// 158.8 units at speed 10 takes 15.88 s.
+		LeanTween.moveLocalX (obj, endPoint, speed > 0.0f ? Mathf.Abs(endPoint - spawnPoint) / speed : 1.0f).setEase(easeType).setOnComplete(() => {
 			OnMoveComplete();
 		});
 	}

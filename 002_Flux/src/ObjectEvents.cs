@@ -99,13 +99,12 @@ public class MoveToSequenceEvent : PlayerTargetSequenceEvent
 			// Stored so that StopEvent and UndoEvent can restore the world position.
 			origPosition = target.transform.position;
 			Vector3 destination = useTarget ? targetObj.position : targetPosition;
-			// Axes with their change flag off keep the world position, even when the destination
-			// is written to localPosition.
+			// Axes with their change flag off keep their value in the space written to.
 			if (useLocalPosition)
 			{
-				target.transform.localPosition = new Vector3(changeX ? destination.x : origPosition.x,
-				                                             changeY ? destination.y : origPosition.y,
-				                                             changeZ ? destination.z : origPosition.z);
+				target.transform.localPosition = new Vector3(changeX ? destination.x : target.transform.localPosition.x,
+				                                             changeY ? destination.y : target.transform.localPosition.y,
+				                                             changeZ ? destination.z : target.transform.localPosition.z);
 			}
 			else 
 			{

@@ -38,9 +38,8 @@ public class RandomDeck
             {
                 if (lastVal >= 0 && lastVal == nums[0])
                 {
-                    // Upper bound Count-1 excludes the last slot and can pick 0 itself, in which
-                    // case the repeat stays. For example, with 2 cards the index is always 0.
-                    int index = Random.Range(0, nums.Count - 1);
+                    // Swaps the first card with any later one (the upper bound is exclusive).
+                    int index = Random.Range(1, nums.Count);
                     int temp = nums[0];
                     nums[0] = nums[index];
                     nums[index] = temp;

@@ -166,8 +166,7 @@ public class SequenceCharacterBrain : BackgroundCharacterBrain
 	{
 		currentWaypoint++;
 
-		// Wrapping to 0 happens whether or not loop is set.
-		if(currentWaypoint >= waypoints.Length)
+		if(loop && currentWaypoint >= waypoints.Length)
 		{
 			// Start over for looping wait lines
 			currentWaypoint = 0;

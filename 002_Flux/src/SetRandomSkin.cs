@@ -34,9 +34,9 @@ public class SetRandomSkin : MonoBehaviour {
 			
 			hasSetSkin = true;
 			
-			// Value times length minus one then floored, so the last skin is only chosen when
-			// Value is exactly 1; with 4 skins and Value 0.5, index is 1.
-			int index = Mathf.FloorToInt(randomDeck.Value * (skins.Length - 1));
+			// Value times length, floored (Value 1 stays on the last skin), so the skins share the
+			// deck's cards about equally; with 4 skins and Value 0.5, index is 2.
+			int index = Mathf.Min(Mathf.FloorToInt(randomDeck.Value * skins.Length), skins.Length - 1);
 			skeletonAnimation.skeleton.SetSkin(skins[index]);
 			
 			if(forceUpdateAllSkeletonSkins) {

@@ -52,7 +52,7 @@ public class SmoothObjectFollow : MonoBehaviour
 					Vitals vi = followObjects[i].GetComponent<Vitals>();
 					if (null == vi || vi.Lives > 0)
 					{
-						totalPos.x += followObjects[i].position.y;
+						totalPos.x += followObjects[i].position.x;
 						totalPos.z += followObjects[i].position.z;
 						count++;
 					}

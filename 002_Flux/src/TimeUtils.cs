@@ -193,9 +193,9 @@ public class TimeUtils
         if (type == TimeScaleType.Unscaled)
             return UnityEngine.Time.unscaledDeltaTime;
 
-        // Global uses unscaled delta times the Global slot, which stays 1, so it gives real time;
-        // others multiply Unity's scaled delta, e.g. 0.016 × 0.5 timeScale × 0.5 slot = 0.004.
-        return Paused ? 0 : (type == TimeScaleType.Global ? UnityEngine.Time.unscaledDeltaTime : UnityEngine.Time.deltaTime) * timeScales[(int)type];
+        // Unity's scaled delta times the slot, which stays 1 for Global, e.g. 0.016 × 0.5 timeScale
+        // × 0.5 slot = 0.004.
+        return Paused ? 0 : UnityEngine.Time.deltaTime * timeScales[(int)type];
     }
 
     public static float GetFixedDeltaTime(TimeScaleType type)

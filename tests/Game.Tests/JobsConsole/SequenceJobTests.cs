@@ -1,6 +1,8 @@
 // J23 and J24: a level trigger whose handler plays a uSequencer or Flux sequence, and the sequence's event changing the level.
 using System.Reflection;
+using DarkTonic.MasterAudio;
 using Flux;
+using Game.Tests.JobsPlay;
 using Game.Tests.JobsWorld;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -81,6 +83,58 @@ public class SequenceJobTests
 
 		Assert.True(axe == null);
 		Assert.Same(sword, hero.HeldStrongWeapon);
+	}
+
+	// A one-second uSequencer holding one event, aimed at target.
+	static T OneEvent<T>(GameObject target) where T : PlayerTargetSequenceEvent
+	{
+		USSequencer sequencer = new GameObject("Sequence").AddComponent<USSequencer>();
+		sequencer.Duration = 1f;
+		GameObject eventObject = new GameObject(typeof(T).Name);
+		eventObject.transform.parent = sequencer.transform;
+		T e = eventObject.AddComponent<T>();
+		e.targetType = PlayerTargetSequenceEvent.TargetType.Reference;
+		e.referenceObj = target;
+		return e;
+	}
+
+	// "Move To" in local space keeps a parented target's local value on the axes it leaves.
+	[Fact]
+	public void J23_MoveToInLocalSpaceKeepsTheAxesItLeavesInPlace()
+	{
+		Transform cart = new GameObject("Cart").transform;
+		cart.position = new Vector3(10f, 5f, 0f);
+		GameObject rider = new GameObject("Rider");
+		rider.transform.SetParent(cart, false);
+		rider.transform.localPosition = new Vector3(0f, 1f, 0f);
+		MoveToSequenceEvent move = OneEvent<MoveToSequenceEvent>(rider);
+		move.useLocalPosition = true;
+		move.targetPosition = new Vector3(2f, 0f, 0f);
+		move.changeY = move.changeZ = false;
+
+		move.transform.parent.GetComponent<USSequencer>().Play();
+		PlayerLoop.RunFrames(5);
+
+		Assert.Equal(new Vector3(2f, 1f, 0f), rider.transform.localPosition);
+	}
+
+	// "Call Wolves" plays the hero's summon sound at the hero as it ends.
+	[Fact]
+	public void J23_CallWolvesPlaysTheSummonSoundAtTheHero()
+	{
+		new GameObject("MasterAudio").AddComponent<MasterAudio>();
+		Levels.MakeCameraSystem();
+		SceneBuilder.Add<LevelController>("LevelController");
+		HeroBrain hero = Heroes.Make("Hero", 0, Vector3.zero);
+		hero.summonWolvesSoundGroupName = "Howl";
+		CallWolvesSequenceEvent call = OneEvent<CallWolvesSequenceEvent>(hero.gameObject);
+		call.Duration = 0.5f;
+		call.slowAnimationOnEnd = false;
+
+		call.transform.parent.GetComponent<USSequencer>().Play();
+		PlayerLoop.RunFrames(40);
+
+		Assert.True(MasterAudio.IsSoundGroupPlaying("Howl", hero.transform));
 	}
 
 	// "Set Follow Targets to Players" makes the cameras follow the players in place of what they followed.

@@ -71,7 +71,7 @@ namespace Game.Tests.JobsMenus
 			Assert.Equal(1, QualitySettings.vSyncCount);
 		}
 
-		// A lower environment detail takes effect at once; vibration turned off stays off at the next start.
+		// A lower or higher environment detail takes effect at once; vibration turned off stays off at the next start.
 		[Fact]
 		public void EnvironmentDetailAppliesAtOnceAndVibrationOffIsReadBackAtTheNextStart()
 		{
@@ -93,6 +93,9 @@ namespace Game.Tests.JobsMenus
 			video.ddEnvironmentDetail.CurrentIndex = 0;
 			video.ApplySettings();
 			Assert.False(statue.gameObject.activeSelf);
+			video.ddEnvironmentDetail.CurrentIndex = 2;
+			video.ApplySettings();
+			Assert.True(statue.gameObject.activeSelf);
 
 			PlayerLoop.Reset();
 			Assert.True(Program.StartGame(saves));

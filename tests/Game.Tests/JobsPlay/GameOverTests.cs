@@ -118,6 +118,20 @@ namespace Game.Tests.JobsPlay
 			Assert.True(PlayerLoop.RunUntil(() => continuePrompt.activeSelf, 600));
 		}
 
+		// In two-player arcade a continue refills the continuing player's lives, not the partner's.
+		[Fact]
+		public void AContinueLeavesThePartnersLives()
+		{
+			LevelController level = SceneBuilder.StartCampaignLevel(true);
+			CampaignSession session = (CampaignSession)GlobalVariables.gameSession;
+			Heroes.Prefab(PlayerCharacter.Caradoc);
+			Heroes.Spawn(level, PlayerCharacter.Caradoc);
+			session.lives[1] = 1;
+
+			typeof(LevelController).GetMethod("ContinuePlayer", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(level, new object[] { 0 });
+			Assert.Equal(new List<int> { 3, 1 }, session.lives);
+		}
+
 		// Continues are spent only in arcade: three of them run out there, never in the campaign;
 		// lives refill to 3 either way.
 		[Theory]

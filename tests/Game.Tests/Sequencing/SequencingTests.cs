@@ -61,4 +61,24 @@ public class SequencingTests
 		// At x = 0 the completion callback put it back at the spawn point and set off again.
 		Assert.InRange(cloud.transform.localPosition.x, 9f, 10f);
 	}
+
+	[Fact]
+	public void LeanTweenMoveRepeatMovesItsObjNotItself()
+	{
+		GameObject mover = new GameObject("Mover");
+		mover.SetActive(false);
+		ObjTransformMoveRepeat repeat = mover.AddComponent<ObjTransformMoveRepeat>();
+		repeat.obj = new GameObject("Cloud");
+		repeat.obj.transform.localPosition = new Vector3(10f, 0f, 0f);
+		repeat.spawnPoint = 10f;
+		repeat.endPoint = 0f;
+		repeat.speed = 10f;
+		mover.SetActive(true);
+
+		PlayerLoop.RunFrames(31);
+		Assert.InRange(repeat.obj.transform.localPosition.x, 4.4f, 5.6f);
+		PlayerLoop.RunFrames(32);
+		Assert.InRange(repeat.obj.transform.localPosition.x, 9f, 10f);
+		Assert.Equal(0f, mover.transform.localPosition.x);
+	}
 }
