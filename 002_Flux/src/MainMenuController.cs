@@ -186,9 +186,7 @@ public class MainMenuController : MonoBehaviour
         if (currentState != MenuState.Outro && currentState != MenuState.Loading)
         {
             sceneToLoad = campaignScene;
-            // Campaign goes straight to Loading and never runs the Outro sequence or loads
-            // sceneToLoad itself.
-            currentState = MenuState.Loading;
+            currentState = MenuState.Outro;
         }
     }
 

@@ -259,11 +259,10 @@ public class MapScreenNew : MonoBehaviour
         if (transitionMode == TransitionMode.LevelComplete)
         {
             // If the level at progress was already completed, a replay is shown as a plain return
-            // and not the level-complete pan. When progress is past the last marker, this check
-            // indexes levelMarkers[progress] anyway.
+            // and not the level-complete pan; so is progress past the last marker.
             if (campaignSession.progress >= levelMarkers.Length || levelMarkers[campaignSession.progress].gameObject.activeSelf)
             {
-                if (levelMarkers[campaignSession.progress].IsCompleted)
+                if (campaignSession.progress >= levelMarkers.Length || levelMarkers[campaignSession.progress].IsCompleted)
                 {
                     transitionMode = TransitionMode.ReturnFromLevel;
                 }

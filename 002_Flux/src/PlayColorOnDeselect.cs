@@ -12,15 +12,14 @@ public class PlayColorOnDeselect : MonoBehaviour, IDeselectHandler {
 	public bool useDelay = true;
 
 	/// <summary>
-	/// useDelay is ignored here; delay always applies. Tweens on deselect are not cancelled, so
-	/// fast changes can overlap.
+	/// Tweens on deselect are not cancelled, so fast changes can overlap.
 	/// </summary>
 	public void OnDeselect(BaseEventData eventData) {
 		Graphic graphic = (source == null) ? GetComponent<Graphic>() : source;
 		if (graphic != null) {
             LeanTween.value(graphic.gameObject, (Color val) => {
                 graphic.color = val;
-            }, from, to, time).setDelay(delay).setIgnoreTimeScale(true);
+            }, from, to, time).setDelay(useDelay ? delay : 0f).setIgnoreTimeScale(true);
         }
     } 
 }

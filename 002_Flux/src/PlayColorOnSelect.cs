@@ -12,15 +12,14 @@ public class PlayColorOnSelect : MonoBehaviour, ISelectHandler {
 	public bool useDelay = true;
 
 	/// <summary>
-	/// useDelay is ignored here; delay always applies. Tweens on select are not cancelled, so fast
-	/// changes can overlap.
+	/// Tweens on select are not cancelled, so fast changes can overlap.
 	/// </summary>
 	public void OnSelect(BaseEventData eventData) {
 		Graphic graphic = (source == null) ? GetComponent<Graphic>() : source;
 		if (graphic != null) {
             LeanTween.value(graphic.gameObject, (Color val) => {
                 graphic.color = val;
-            }, from, to, time).setDelay(delay).setIgnoreTimeScale(true);
+            }, from, to, time).setDelay(useDelay ? delay : 0f).setIgnoreTimeScale(true);
         }
     } 
 }

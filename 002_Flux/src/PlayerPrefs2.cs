@@ -300,15 +300,13 @@ public class PlayerPrefs2 {
     public void DeleteKey(string key)
     {
         this.playerPrefsHashtable.Remove(key);
+        this.hashTableChanged = true;
     }
 
-    /// <summary>
-    /// Neither DeleteKey nor DeleteAll marks the table changed, so Flush skips them unless some Set
-    /// also happens.
-    /// </summary>
     public void DeleteAll()
     {
         this.playerPrefsHashtable.Clear();
+        this.hashTableChanged = true;
     }
 
     public byte[] Serialize()

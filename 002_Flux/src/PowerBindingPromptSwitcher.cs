@@ -2,9 +2,8 @@ using UnityEngine;
 
 public class PowerBindingPromptSwitcher : MonoBehaviour
 {
-	private void Start()
+	private void Awake()
 	{
-		// Set in Start, so if the object is enabled before Start, the first OnEnable does nothing.
 		this.ap = base.GetComponent<ActionImage>();
 	}
 

@@ -489,17 +489,16 @@ public class ScoreLeaderboardPanel : MonoBehaviour
 			}
 		}
 
-		// lastRank becomes the count of ranks shown; a full page leaves it at 0 and then 1.
+		// lastRank becomes the rank of the last entry shown, counted from 1.
 		int lastRank = 0;
 
-		if (leaderboardItems.Count < entriesPerPage && leaderboardItems.Count > 0)
+		if (leaderboardItems.Count > 0)
 		{
 			lastRank = entries[leaderboardItems.Count - 1].position;
 		}
 
 		lastRank++;
 
-		// A full page only counts as the last page when the board holds a single entry or none.
 		if (lastRank >= currentLeaderboard.EntryCount)
 		{
 			lastPage = true;

@@ -271,9 +271,9 @@ public class ScoreScreenNameEntry : MonoBehaviour
     }
 
     /// <summary>
-    /// The first click from a letter slot only makes the end button blink, and selected stays
-    /// unchanged. OnFinished fires only when the end button already has focus, so submitting always
-    /// takes a second confirm.
+    /// The first click from a letter slot moves focus to the end button and makes it blink.
+    /// OnFinished fires only when the end button already has focus, so submitting always takes a
+    /// second confirm.
     /// </summary>
     public void OnEndClicked()
     {
@@ -281,6 +281,7 @@ public class ScoreScreenNameEntry : MonoBehaviour
 
         if (selected != 3)
         {
+            selected = 3;
             letter1.GetComponent<TextAlphaTweener>().enabled = false;
             letter1.SetAlpha(1);
             letter2.GetComponent<TextAlphaTweener>().enabled = false;

@@ -210,7 +210,7 @@ public class TabletPopup : SceneManagerAssetBundle<TabletPopup>
 
             tutorialPanels.dividerGlow.SetAlpha(0f);
             LeanTween.value(gameObject, (float val) => {
-                tutorialPanels.dividerShadow.SetAlpha(val);
+                tutorialPanels.dividerGlow.SetAlpha(val);
             }, 0f, 1f, 0.25f * 0.4f).setIgnoreTimeScale(true).setDelay(0.4f);
             LeanTween.value(gameObject, (float val) => {
                 tutorialPanels.dividerGlow.SetAlpha(val);

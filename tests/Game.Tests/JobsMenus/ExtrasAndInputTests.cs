@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests.JobsMenus
 {
 	// J08: the controls page's wolf-call choice goes to every player's input and into profile 0,
-	// and is every player's choice again after a restart;
+	// and is every player's choice again after a restart; a power-attack prompt follows the binding;
 	// J09: the credits page lists the people of Data/credits under their categories.
 	public class ExtrasAndInputTests : IDisposable
 	{
@@ -48,6 +48,15 @@ namespace Game.Tests.JobsMenus
 			PlayerLoop.Reset();
 			Assert.True(Program.StartGame(saves));
 			Assert.Equal(InputSensor.WolfCallBinding.SpecialOnly, InputManager.Instance.GetSensor(1).CurrentWolfCallBinding);
+		}
+
+		// A power-attack prompt shows the player's binding the first time it is shown.
+		[Fact]
+		public void APowerAttackPromptShowsTheBoundButtonWhenFirstShown()
+		{
+			Assert.Equal(InputSensor.PowerAttackBinding.AttackAndJump, InputManager.Instance.GetSensor(0).CurrentPowerAttackBinding);
+			ActionImage prompt = MenuScene.Add<ActionImage>("PowerAttackPrompt", a => a.gameObject.AddComponent<PowerBindingPromptSwitcher>());
+			Assert.Equal(InputManager.ActionType.Jump, prompt.action);
 		}
 
 		[Fact]

@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests.JobsMenus
 {
 	// J03 and J04: the press-start screen hands over to the main menu; the main menu's state
-	// manager, its idle timer, and the older panel menu's arena button.
+	// manager, its idle timer, and the older panel menu's arena and campaign buttons.
 	public class FrontMenuTests : IDisposable
 	{
 		readonly string saves;
@@ -68,15 +68,20 @@ namespace Game.Tests.JobsMenus
 			Assert.Same(menu.states[1], menu.ActiveState);
 		}
 
-		[Fact]
-		public void TheOlderPanelMenusArenaButtonLoadsTheArenaScene()
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void TheOlderPanelMenusArenaAndCampaignButtonsLoadTheirScenes(bool campaign)
 		{
 			new GameObject("StartupDataLoader").AddComponent<StartupDataLoader>();
-			MainMenuController controller = MenuScene.Add<MainMenuController>("MainMenuController", c => { c.arenaScene = "Arena1"; c.playSequences = false; c.playLoadSequence = null; });
+			MainMenuController controller = MenuScene.Add<MainMenuController>("MainMenuController", c => { c.arenaScene = "Arena1"; c.campaignScene = "Level1"; c.playSequences = false; c.playLoadSequence = null; });
 			PlayerLoop.RunFrames(2);
 			Assert.True(controller.mainPanel.activeSelf);
-			controller.OnArenaClick();
-			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Arena1", 10));
+			if (campaign)
+				controller.OnCampaignClick();
+			else
+				controller.OnArenaClick();
+			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == (campaign ? "Level1" : "Arena1"), 10));
 		}
 	}
 }

@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests.JobsMenus
 {
 	// J10: the tablets gallery lists the found tablets of the notes data, and opening one marks it
-	// read in profile 0's save.
+	// read in profile 0's save; a tutorial card's reveal.
 	public class GalleryTests : IDisposable
 	{
 		readonly string saves;
@@ -22,6 +22,7 @@ namespace Game.Tests.JobsMenus
 		public void Dispose()
 		{
 			MenuScene.Clear(saves);
+			GameStatics.ClearUnlocks();
 		}
 
 		[Fact]
@@ -48,6 +49,22 @@ namespace Game.Tests.JobsMenus
 
 			UserProfilesManager.Instance.LoadAll();
 			Assert.True(UserProfilesManager.Instance.GetProfile(0).GetBool(NoteManager.ReadPrefix + "tablet_1", false));
+		}
+
+		// A tutorial card's divider glow fades in at 0.4 s (and out at about 1.07 s).
+		[Fact]
+		public void ATutorialCardsDividerGlowFadesIn()
+		{
+			NoteManager.Init("[{\"ID\": \"tutorial_rage\", \"Type\": \"Tip\", \"Title\": \"TUTORIAL_RAGE\", \"Tags\": \"tutorial\"}]");
+			TabletPopup popup = SceneManagerAssetBundle<TabletPopup>.GetInstanceFromPrefab(MenuScene.Prefab<TabletPopup>("Res/TabletPopup_Data", p =>
+			{
+				p.closeButton.gameObject.AddComponent<Button>();
+				foreach (Graphic g in new Graphic[] { p.tutorialPanels.background, p.tutorialPanels.titleText, p.tutorialPanels.subtitleText, p.tutorialPanels.closeText })
+					g.gameObject.AddComponent<ScreenAlphaReveal>();
+			}).gameObject);
+			popup.OpenTabletIndex("tutorial_rage");
+			PlayerLoop.RunFrames(40);
+			Assert.Equal(1f, popup.tutorialPanels.dividerGlow.color.a);
 		}
 	}
 }

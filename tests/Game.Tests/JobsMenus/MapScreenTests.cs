@@ -78,5 +78,19 @@ namespace Game.Tests.JobsMenus
 
 			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Level1", 600));
 		}
+
+		// Back from the last level with progress past the last marker: a plain return to its marker.
+		[Fact]
+		public void ReturningFromTheLastLevelCentresTheMapOnItsMarker()
+		{
+			MapScreenNew map = OpenMap(false);
+			CampaignSession session = (CampaignSession)GlobalVariables.gameSession;
+			session.progress = 3;
+			session.shouldShowMapProgress = true;
+			GlobalVariables.CurrentLevelInfo = LevelManifest.Instance.GetLevelFromName("Level 3");
+			map.levelMarkers[2].transform.localPosition = new Vector3(300f, 0f, 0f);
+			PlayerLoop.RunFrames(2);
+			Assert.Equal(-300f, map.mapChild.localPosition.x);
+		}
 	}
 }

@@ -8,7 +8,8 @@ using Xunit;
 namespace Game.Tests.JobsPlay
 {
 	// J18: the score screen's data for a finished campaign level: the base score and the time
-	// (against parTime), life, hit combo, kill combo, wolf and secret bonuses.
+	// (against parTime), life, hit combo, kill combo, wolf and secret bonuses; the name entry and
+	// the leaderboard panel's pages.
 	public class ScoreScreenTests : IDisposable
 	{
 		readonly string saves = SceneBuilder.FreshDataPath();
@@ -120,6 +121,45 @@ namespace Game.Tests.JobsPlay
 
 			Assert.Equal(secondsLeft, time.value);
 			Assert.Equal(secondsLeft * 10000f / 120f, time.points, 3);
+		}
+
+		// A click on End from a letter slot gives End the focus; a second click submits the name.
+		[Fact]
+		public void TwoClicksOnEndSubmitTheName()
+		{
+			LevelController level = StartLevel();
+			SceneBuilder.Hero(level, 0, PlayerCharacter.Caradoc);
+			ScoreInitialPanel panel = SceneBuilder.Add<ScoreInitialPanel>("Initials", p =>
+			{
+				foreach (ScoreScreenNameEntry e in new[] { p.entry1, p.entry2 })
+				{
+					foreach (UnityEngine.UI.Text letter in new[] { e.letter1, e.letter2, e.letter3 })
+						letter.gameObject.AddComponent<TextAlphaTweener>();
+					e.endObject.AddComponent<CanvasGroupAlphaTweener>();
+					e.endObject.AddComponent<CanvasGroup>();
+				}
+			});
+			panel.Show();
+			panel.entry1.OnEndClicked();
+			panel.entry1.OnEndClicked();
+			Assert.True(panel.NamesComplete);
+		}
+
+		// A fresh local board holds 100 entries; on its full last page (91-100) Next is refused.
+		[Fact]
+		public void NextIsRefusedOnAFullLastLeaderboardPage()
+		{
+			StartLevel();
+			ScoreLeaderboardPanel panel = SceneBuilder.Add<ScoreLeaderboardPanel>("Leaderboard", p => p.leaderboardItem = SceneBuilder.Prefab<ScoreScreenLeaderboardItem>("Row", r =>
+			{
+				foreach (UnityEngine.UI.Text text in new[] { r.rankText, r.scoreText, r.nameText })
+					text.gameObject.AddComponent<ScreenAlphaReveal>();
+			}).gameObject);
+			panel.Show(new LocalLeaderboard("Level 1", "level1"), 95, -1);
+			PlayerLoop.RunFrames(150);
+			panel.OnNextClick();
+			PlayerLoop.RunFrames(30);
+			Assert.Equal("91.", panel.listParent.GetComponentInChildren<ScoreScreenLeaderboardItem>().rankText.text);
 		}
 	}
 }

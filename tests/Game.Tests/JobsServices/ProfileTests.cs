@@ -90,4 +90,22 @@ public class ProfileTests : IDisposable
 		Assert.False(loaded.Pref.LoadFromBytes(new byte[] { 1, 2, 3, 4, 0, 0, 0, 0 }));
 		Assert.False(loaded.HasKey("Name"));
 	}
+
+	// A key deleted from a profile loaded from its file stays deleted once saved.
+	[Fact]
+	public void AKeyDeletedFromALoadedProfileIsGoneAfterTheNextLoad()
+	{
+		Application.persistentDataPath = persistent;
+		SimulatedUserProfile profile = new SimulatedUserProfile("guest");
+		profile.SetString("Name", "ANN");
+		profile.Save();
+		SimulatedUserProfile loaded = new SimulatedUserProfile("guest");
+		loaded.Load();
+		loaded.DeleteKey("Name");
+		loaded.Save();
+
+		SimulatedUserProfile reloaded = new SimulatedUserProfile("guest");
+		reloaded.Load();
+		Assert.False(reloaded.HasKey("Name"));
+	}
 }

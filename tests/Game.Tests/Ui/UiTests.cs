@@ -42,5 +42,28 @@ namespace Game.Tests.Ui
 			Assert.False(sound.interactable);
 			Assert.True(video.interactable);
 		}
+
+		// A button's colour tweens on select and on deselect start at once when useDelay is off.
+		[Fact]
+		public void ColourTweensOnSelectAndDeselectSkipTheDelayWhenUseDelayIsOff()
+		{
+			new GameObject("EventSystem").AddComponent<EventSystem>();
+			Button button = new GameObject("Button").AddComponent<Button>();
+			Image image = button.gameObject.AddComponent<Image>();
+			PlayColorOnSelect onSelect = button.gameObject.AddComponent<PlayColorOnSelect>();
+			PlayColorOnDeselect onDeselect = button.gameObject.AddComponent<PlayColorOnDeselect>();
+			onSelect.to = Color.red;
+			onDeselect.to = Color.blue;
+			onSelect.time = onDeselect.time = 0.1f;
+			onSelect.delay = onDeselect.delay = 5f;
+			onSelect.useDelay = onDeselect.useDelay = false;
+
+			button.Select();
+			PlayerLoop.RunFrames(30);
+			Assert.Equal(Color.red, image.color);
+			new GameObject("Other").AddComponent<Button>().Select();
+			PlayerLoop.RunFrames(30);
+			Assert.Equal(Color.blue, image.color);
+		}
 	}
 }
