@@ -741,15 +741,14 @@ public partial class HeroBrain : MonoBehaviour
             VoiceOverPlayer.Instance.Stop(VoiceOverChannelType.Utterance);
         }
 
-        // Removes the old caption before making a new one, so at most one caption follows the
-        // hero. utteranceLine changes only when captions are on.
+        // Removes the old caption before making a new one, so at most one caption follows the hero.
         SingletonResource<PromptManager>.Instance.DestroyPrompt(this.utterancePromptId);
+        this.utteranceLine = line;
         if (GlobalVariables.showCaptions)
         {
             this.utterancePromptId =
                 SingletonResource<PromptManager>.Instance.CreateCaptionPrompt(this, line.Text,
                     Vector3.forward * -0.1f, line.GetLineAutoDuration(), line.translationText);
-            this.utteranceLine = line;
         }
 
         // Voice playback does not depend on the caption setting.

@@ -480,8 +480,8 @@ public partial class HeroBrain : MonoBehaviour
                     currentAction.attackZone.gameObject.SetActive(false);
             }
 
-            // Hits taken while dashing cancel the dash. The factor value is set here but not read
-            // later in this method.
+            // Hits taken while dashing cancel the dash; a knockdown taken while dashing carries the
+            // hero 1.5 times as far.
             float factor = 1.0f;
             if (characterInput.IsDashing || currentAction == dashAction)
             {
@@ -705,7 +705,7 @@ public partial class HeroBrain : MonoBehaviour
                 // Both boosts are applied after knockdownDuration is computed, so the stored
                 // duration reflects the unboosted arc.
                 upVelocity *= 1.25f; // velocity always needs to be much higher since you start offscreen and fall to your final position
-                xVelocity *= 1.5f;
+                xVelocity *= factor;
                 jumpAttackCount = 0;
                 characterInput.CancelDash();
                 characterInput.CancelJump();

@@ -23,9 +23,8 @@ public partial class HeroBrain : MonoBehaviour
                 }
             }
 
-            // Player targets are dropped under the same two options. This makes the NoDamage test
-            // below true only when this check is changed.
-            if (GlobalVariables.friendlyFire == FriendlyFireOption.Off || GlobalVariables.friendlyFire == FriendlyFireOption.NoDamage)
+            // Player targets are dropped under Off only; under NoDamage the hit goes on below.
+            if (GlobalVariables.friendlyFire == FriendlyFireOption.Off)
             {
                 if (source.CompareTag("Player"))
                 {

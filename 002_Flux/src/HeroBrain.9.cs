@@ -749,8 +749,7 @@ public partial class HeroBrain : MonoBehaviour
 			speechBubble.transform.parent = headHoverRoot;
 			speechBubble.transform.localPosition = Vector3.zero;
 			speechBubble.transform.localRotation = Quaternion.identity;
-			// The speech bubble timer is always 2 s; the destroyDelay argument is not read here.
-			speechBubbleTime = 2f;
+			speechBubbleTime = destroyDelay;
 		}
 	}
 

@@ -578,8 +578,8 @@ public partial class HeroBrain : MonoBehaviour {
 
     /// <summary>
     /// This runs as a coroutine, so the part that walks the hero in during the intro spreads over
-    /// several frames. isInitialized is set only at the very end, after the speech bubble and
-    /// damage sources are ready.
+    /// several frames. isInitialized is set only at the very end, after the damage sources are
+    /// ready.
     /// </summary>
     private IEnumerator Start() {
         // Platform settings override the inspector values, and each current value is passed as the
@@ -641,14 +641,6 @@ public partial class HeroBrain : MonoBehaviour {
         // The shadow plane is aligned again after every branch. In the walk-in branch, this lines
         // it up with wherever the hero stands once the waits are over.
         AlignShadowPlane();
-
-        // The speech bubble is parented to the animated object so that it follows the hero's
-        // animation. It starts hidden.
-        speechBubble = (GameObject)UnityEngine.Object.Instantiate(speechBubblePrefab);
-        speechBubble.transform.parent = animatedObject;
-        speechBubble.transform.localPosition = Vector3.zero;
-        speechBubble.transform.localEulerAngles = Vector3.zero;
-        speechBubble.SetActiveRecursively(false);
 
         // The damage sources are assigned here rather than in Awake, alongside the other late
         // setup. Any damage applied before Start finishes therefore has no source.

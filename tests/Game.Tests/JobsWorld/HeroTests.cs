@@ -31,6 +31,7 @@ namespace Game.Tests.JobsWorld
 			GlobalVariables.friendlyFire = FriendlyFireOption.Off;
 			GlobalVariables.godMode = false;
 			GlobalVariables.unlimitedRage = false;
+			GlobalVariables.showCaptions = true;
 			GlobalVariables.gameSession = null;
 			GlobalVariables.CurrentLevelInfo = null;
 			SceneBuilder.CleanUp(persistent);
@@ -247,6 +248,30 @@ namespace Game.Tests.JobsWorld
 			Assert.Same(hero.punchActions[0], hero.CurrentAction);
 		}
 
+		// A knockdown taken while dashing carries the hero 1.5 times as fast as one taken standing.
+		[Fact]
+		public void AKnockdownTakenWhileDashingCarriesTheHeroHalfAgainAsFast()
+		{
+			HeroBrain hero = SpawnHero();
+			GameObject enemy = new GameObject("Enemy");
+			float[] speed = new float[2];
+			for (int i = 0; i < 2; i++)
+			{
+				InputState.SetAxis("Right", i);
+				InputState.SetAxis("Dash", i);
+				PlayerLoop.RunFrames(5);
+				Assert.Equal(i == 1, hero.characterInput.IsDashing);
+				DamageData knockdown = new DamageData { baseDamage = 1f, source = enemy, force = -Vector3.right * 2f };
+				knockdown.SetDamageEffectFlag(DamageEffectFlags.Knockdown, true);
+				hero.OnDamaged(enemy, knockdown);
+				speed[i] = hero.characterController.LungeVelocity.x;
+				InputState.SetAxis("Right", 0f);
+				InputState.SetAxis("Dash", 0f);
+				Assert.True(PlayerLoop.RunUntil(() => hero.CurrentState == HeroBrain.ControlState.Normal, 300));
+			}
+			Assert.Equal(1.5f, speed[1] / speed[0], 3);
+		}
+
 		// A weak-knockdown hit opens a 0.75 s window: another such hit within it knocks the hero
 		// down, one after it has closed only opens it again.
 		[Fact]
@@ -265,28 +290,52 @@ namespace Game.Tests.JobsWorld
 			Assert.Equal(HeroBrain.ControlState.Tweening, hero.CurrentState);
 		}
 
-		// A fire hit sets the hero's flames on, which go out after the burn (2.5 s); a speech
-		// bubble hung over its head is destroyed after 2 s.
+		// A fire hit sets the hero's flames on, which go out after the burn (2.5 s); a level's Show
+		// Speech Prompt hangs a bubble over its head for the duration asked (3 s).
 		[Fact]
-		public void TheHerosFlamesGoOutAfterTheBurnAndItsSpeechBubbleAfterTwoSeconds()
+		public void TheHerosFlamesGoOutAfterTheBurnAndASpeechPromptsBubbleAfterItsDuration()
 		{
 			HeroBrain hero = Heroes.Make("Hero", 0, Vector3.zero);
 			hero.burningObject = WorldBuilder.Inactive("Flames", hero.transform);
 			hero.headHoverRoot = new GameObject("Head").transform;
+			GameObject go = WorldBuilder.Inactive("PromptZone");
+			TriggerZone zone = WorldBuilder.Add<TriggerZone>(go);
+			ShowSpeechPrompt prompt = WorldBuilder.Add<ShowSpeechPrompt>(go);
+			prompt.trigger = zone;
+			prompt.target = hero.gameObject;
+			prompt.duration = 3f;
+			go.SetActive(true);
 			PlayerLoop.RunFrames(10);
-			// The hidden bubble Start hangs on the hero would keep a new one from showing.
-			UnityEngine.Object.Destroy(hero.animatedObject.Find("SpeechBubble(Clone)").gameObject);
-			PlayerLoop.Step();
 
 			hero.SendMessage("OnHazardHit", Hazard.HazardType.Burning);
-			hero.ShowAndDestroySpeechBubble();
+			zone.OnTriggerEnter(hero.transform.Find("Body").GetComponent<Collider>());
 			Assert.True(hero.burningObject.activeSelf);
 			Assert.Equal(1, hero.headHoverRoot.childCount);
-			PlayerLoop.RunFrames(125);
-			Assert.Equal(0, hero.headHoverRoot.childCount);
-			Assert.True(hero.burningObject.activeSelf);
-			PlayerLoop.RunFrames(30);
+			PlayerLoop.RunFrames(155);
 			Assert.False(hero.burningObject.activeSelf);
+			Assert.Equal(1, hero.headHoverRoot.childCount);
+			PlayerLoop.RunFrames(30);
+			Assert.Equal(0, hero.headHoverRoot.childCount);
+		}
+
+		// With captions off, a level's Force Player Utterance set to interrupt stops the voice of
+		// the hero's line before (the stand-in loads no voice clip: the test starts that voice).
+		[Fact]
+		public void WithCaptionsOffAnInterruptingLineStopsTheVoiceOfTheLineBefore()
+		{
+			HeroBrain hero = SpawnHero();
+			VoiceOverPlayer voiceOver = new GameObject("VoiceOverPlayer").AddComponent<VoiceOverPlayer>();
+			GlobalVariables.showCaptions = false;
+			ForcePlayerUtterance handler = WorldBuilder.Add<ForcePlayerUtterance>(new GameObject("Utterance"));
+			handler.canInterrupt = true;
+			handler.line = ScriptableObject.CreateInstance<UtteranceLine>();
+			handler.line.voiceOverName = "VO_Caradoc_01";
+			handler.HandleTrigger(hero.gameObject, null);
+			voiceOver.Play(AudioClip.Create("VO_Caradoc_01", 441000, 1, 44100, false), VoiceOverChannelType.Utterance);
+
+			handler.line = ScriptableObject.CreateInstance<UtteranceLine>();
+			handler.HandleTrigger(hero.gameObject, null);
+			Assert.False(voiceOver.IsPlaying(VoiceOverChannelType.Utterance));
 		}
 
 		[Fact]
@@ -372,6 +421,41 @@ namespace Game.Tests.JobsWorld
 			GlobalVariables.friendlyFire = FriendlyFireOption.Normal;
 			hero.OnDamaged(other.gameObject, new DamageData { baseDamage = 30f, source = other.gameObject, canMultiHit = true });
 			Assert.Equal(70f, hero.Vitals.Health);
+		}
+
+		// Under friendly fire NoDamage an axe swing that lands on another player takes no health
+		// but wears the axe.
+		[Fact]
+		public void UnderNoDamageAnAxeSwingOnAnotherPlayerTakesNoHealthButWearsTheAxe()
+		{
+			HeroBrain hero = SpawnHero(prefab =>
+			{
+				prefab.heavyWeaponAttackAnimName = "AxeSwing";
+				EventTimeline events = new EventTimeline { Frames = new[] { 0.05f, 0.1f }, Events = new[] { Phase("heavyweapon_startswing"), Phase("heavyweapon_attack") } };
+				prefab.heroAnimation.spineAnimation.skeletonDataAsset.GetSkeletonData(false).Animations.Add(new Spine.Animation("AxeSwing", new ExposedList<Timeline>(new Timeline[] { events }), 0.5f));
+			});
+			HeroBrain other = Heroes.Make("Other", 1, hero.transform.position + Vector3.right);
+			GameObject axePrefab = WorldBuilder.Inactive("Axe");
+			Weapon axe = WorldBuilder.Add<Weapon>(axePrefab);
+			axe.attackType = Weapon.AttackType.Heavy;
+			axe.attackZone = WorldBuilder.Add<AttackZone>(WorldBuilder.Inactive("AxeZone", axePrefab.transform));
+			axe.attackZone.dir = Vector3.right;
+			axe.attackZone.depth = 0.5f;
+			axe.attackZone.range = 1.5f;
+			axePrefab.SetActive(true);
+			WeaponPickup rack = WorldBuilder.Add<WeaponPickup>(WorldBuilder.Inactive("Rack"));
+			rack.spawnPrefab = axePrefab;
+			rack.gameObject.SetActive(true);
+			PlayerLoop.RunFrames(2);
+			rack.PickedUp(hero);
+			PlayerLoop.RunFrames(2);
+			int uses = hero.HeldWeapon.uses;
+
+			GlobalVariables.friendlyFire = FriendlyFireOption.NoDamage;
+			Press("Attack2");
+			PlayerLoop.RunFrames(30);
+			Assert.Equal(uses - 1, hero.HeldWeapon.uses);
+			Assert.Equal(other.Vitals.maxHealth, other.Vitals.Health);
 		}
 
 		[Fact]
