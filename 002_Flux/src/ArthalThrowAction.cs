@@ -105,10 +105,10 @@ public class ArthalThrowAction : QueuedAction
             }
             else
             {
-                // targetPos takes the boss's own X and Y with Z set to 0, so the boss is sent
-                // toward depth 0 rather than toward the target. The action ends right away after
-                // giving this move order.
-                Vector3 targetPos = Vector3.zero;
+                // targetPos takes the boss's own X and Y at the target's depth, so the boss
+                // lines up with the target. The action ends right away after giving this move
+                // order.
+                Vector3 targetPos = brain.Target.position;
                 targetPos.x = brain.transform.position.x;
                 targetPos.y = brain.transform.position.y;
                 if(CameraSystem.Instance != null)

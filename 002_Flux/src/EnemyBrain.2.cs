@@ -1094,8 +1094,7 @@ public partial class EnemyBrain : MonoBehaviour {
 				bool foundNav = NavUtils.Cast(dp + Vector3.up * ht, dp - Vector3.up * 10, fallGroundMask, 0.1f, out navPos);
 				if(!foundNav) {
 					if(NavUtils.Cast(dp + Vector3.up * ht, dp - Vector3.up * 10, fallGroundMask, 0.3f, out navPos)) {
-						// This reuses tweenVelocity, not fallingVelocity, for the direction test.
-						Vector2 vitalsVelocity = new Vector2(tweenVelocity.x, tweenVelocity.z);
+						Vector2 vitalsVelocity = new Vector2(fallingVelocity.x, fallingVelocity.z);
 						Vector2 dir = new Vector2(navPos.x - dp.x, navPos.z - dp.z);
 						
 						float dot = Vector2.Dot(vitalsVelocity.normalized, dir.normalized);

@@ -573,16 +573,12 @@ public class RomanAuxiliaryCenturionBrain : EnemyBrain {
                 else {
                   FaceTarget();
                   currentActions.Add(new PounceAction(this, pounceActionData, pounceDistance, false));
+                  soldierState = SoldierState.Attack;
                 }
                 rushTime = 0.0f;
                 
                 AIBlackboard.Instance.UpdateCooldown(AICooldownType.Pounce);
-                
-                // This overrides the Rushing state set above, so the update for Rushing is never
-                // reached from this path. A state-based rush exists only through the Blocking
-                // branch.
-                soldierState = SoldierState.Attack;
-              } else if (reinforcementTime >= reinforcementCooldown && vitals.Lives > vitals.maxHealth * 0.5f) {
+              } else if (reinforcementTime >= reinforcementCooldown && vitals.Health > vitals.maxHealth * 0.5f) {
                 Vector3 pos =
                     transform.position + (Direction >= 0 ? Vector3.right : -Vector3.right)
                     * arrowTargetJumpDist;

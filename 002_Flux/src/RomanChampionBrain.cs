@@ -691,9 +691,6 @@ public class RomanChampionBrain : EnemyBrain
                             lungeCount = 0;
                             // A far target that is lined up in depth is reached with a forward
                             // juke followed by a lunge. Otherwise a charged pounce is queued.
-                            // Rushing is set only after the juke branch, so JukeAndLunge is always
-                            // overwritten here and the juke animation plays while in the Rushing
-                            // state.
                             if (zDist <= maxAttackDistanceZ * 1.25f && xDist > pounceDistance)
                             {
                                 FaceTarget();
@@ -706,8 +703,8 @@ public class RomanChampionBrain : EnemyBrain
                                 alwaysFaceTarget = false;
                                 rushAttackAction.charged = true;
                                 currentActions.Add(new PounceAction(this, rushAttackAction, pounceDistance, true));
+                                soldierState = SoldierState.Rushing;
                             }
-                            soldierState = SoldierState.Rushing;
                         }
                         else if (slamAttackTime >= slamAttackCooldown)
                         {
@@ -766,8 +763,8 @@ public class RomanChampionBrain : EnemyBrain
                             alwaysFaceTarget = false;
                             rushAttackAction.charged = true;
                             currentActions.Add(new PounceAction(this, rushAttackAction, pounceDistance, true));
+                            soldierState = SoldierState.Rushing;
                         }
-                        soldierState = SoldierState.Rushing;
                     }
                     else
                     {

@@ -1511,10 +1511,10 @@ public class RomanLegionnaireBrain : EnemyBrain
 				shieldBlock.DamageDurability(num2);
 			}
 			// The block breaks from a break-block hit or empty durability; the shield is dropped
-			// only when both hold.
+			// once durability is spent.
 			if (flag3 && (damageData.BreakBlock || shieldBlock.Durability <= 0f))
 			{
-				StartCoroutine(DelayedBreakBlock(shieldBlock.Durability <= 0f && damageData.BreakBlock, damageData.force));
+				StartCoroutine(DelayedBreakBlock(shieldBlock.Durability <= 0f, damageData.force));
 			}
 			// A hit during a grapple may start a break attempt, resolved after grappleBreakDelay
 			// in Update.

@@ -344,7 +344,7 @@ public class RomanLegionnaireCenturionBrain : EnemyBrain
                         if (Random.value < blockingChance && (Time.time - lastBlockCheckTime) > 1f)
                         {
                             enemyAnimation.blocking = true;
-                            blockTime = blockingDuration;
+                            blockTime = 0f;
                             lastBlockTime = Time.time;
                             soldierState = SoldierState.Blocking;
                             if (shieldBlock != null)
@@ -583,7 +583,7 @@ public class RomanLegionnaireCenturionBrain : EnemyBrain
                         GlobalVariables.Difficulty != GameOption.Low)
                     {
                         enemyAnimation.blocking = true;
-                        blockTime = blockingDuration;
+                        blockTime = 0f;
                         lastBlockTime = Time.time;
                         soldierState = SoldierState.Blocking;
                         if (shieldBlock != null)
@@ -798,8 +798,6 @@ public class RomanLegionnaireCenturionBrain : EnemyBrain
                 alwaysFaceTarget = true;
                 moveLockTime = 0.1f;
 
-                // blockTime counts up from zero or from the preset value. Starting a block at
-                // blockingDuration makes it end on the next tick unless a blocked hit rewinds it.
                 if (blockTime >= blockingDuration)
                 {
                     if (Random.value < 0.5f && dz <= maxAttackDistanceZ && dx <= MaxAttackDistanceX + 1f)
@@ -1347,7 +1345,7 @@ public class RomanLegionnaireCenturionBrain : EnemyBrain
                 InterruptAll();
                 FaceTarget();
                 enemyAnimation.blocking = true;
-                blockTime = blockingDuration;
+                blockTime = 0f;
                 lastBlockTime = Time.time;
                 soldierState = SoldierState.Blocking;
                 enemyAnimation.ForceLooped();

@@ -14,7 +14,9 @@ namespace Game.Tests.JobsWorld
 	// legionaries (a prefab as it holds them), each takes a name from the Roman name lists
 	// (Resources/Names), joins the AI blackboard and walks toward the hero; a hero's hit lands on a
 	// walking enemy, and the level's KillEnemies handler kills the enemies it names. An enemy's
-	// attack phase hurts a hero in its reach, and an enemy hunts down the hero who hit it.
+	// attack phase hurts a hero in its reach, and an enemy hunts down the hero who hit it. A leap
+	// on screen stops at the ground's end; the bosses and Roman soldiers line up throws, juke, rush,
+	// call arrows, block and lose their shields as their brains choose.
 	public class EnemyTests : IDisposable
 	{
 		readonly string saves = SceneBuilder.FreshDataPath();
@@ -49,6 +51,11 @@ namespace Game.Tests.JobsWorld
 
 		internal static GameObject Legionary()
 		{
+			return Legionary<EnemyBrain>();
+		}
+
+		internal static GameObject Legionary<T>() where T : EnemyBrain
+		{
 			GameObject go = WorldBuilder.Inactive("Legionary");
 			go.tag = "Enemy";
 			Vitals vitals = WorldBuilder.Add<Vitals>(go);
@@ -58,7 +65,7 @@ namespace Game.Tests.JobsWorld
 			EnemySpineAnimationController animation = WorldBuilder.Add<EnemySpineAnimationController>(go);
 			animation.spineAnimation = skeleton;
 			animation.vitals = vitals;
-			EnemyBrain brain = WorldBuilder.Add<EnemyBrain>(go);
+			EnemyBrain brain = WorldBuilder.Add<T>(go);
 			brain.enemyAnimation = animation;
 			brain.animatedObject = animated.transform;
 			brain.colorController = WorldBuilder.Add<SpineColorController>(animated);
@@ -75,8 +82,13 @@ namespace Game.Tests.JobsWorld
 		// DamageTrigger layer.
 		static EnemyBrain MakeEnemy(NameType nameType)
 		{
-			GameObject go = Legionary();
-			EnemyBrain brain = go.GetComponent<EnemyBrain>();
+			return MakeEnemy<EnemyBrain>(nameType);
+		}
+
+		static T MakeEnemy<T>(NameType nameType, Action<T> setup = null) where T : EnemyBrain
+		{
+			GameObject go = Legionary<T>();
+			T brain = go.GetComponent<T>();
 			brain.nameType = nameType;
 			GameObject reach = WorldBuilder.Inactive("Attack1", go.transform);
 			AttackZone zone = WorldBuilder.Add<AttackZone>(reach);
@@ -84,31 +96,16 @@ namespace Game.Tests.JobsWorld
 			zone.depth = 0.5f;
 			zone.offset = new Vector3(0.5f, 0f, 0f);
 			brain.attackActionData = new EnemyBrain.AttackActionData[] { new EnemyBrain.AttackActionData { name = "attack1", damage = 25f, attackZone = zone } };
+			setup?.Invoke(brain);
 			go.SetActive(true);
 			brain.enemyAnimation.spineAnimation.Reset();
 			return brain;
 		}
 
-		// Level 1 as the map starts it, the hero in slot 0 at the origin, and a spawner whose one
-		// wave brings in the given number of legionaries at x = 8. The hero stands still (its brain
-		// and controller off): the enemies are under test.
+		// The level, and a spawner whose one wave brings in the given number of legionaries at x = 8.
 		List<EnemyBrain> StartLevelWithLegionaries(int count)
 		{
-			LevelManifest.LevelInfo info = new LevelManifest.LevelInfo { levelName = "Level 1", sceneName = "Level 1", introVideos = new string[0], outroVideos = new string[0], linkedNextLevelName = string.Empty };
-			SceneBuilder.Manifest(new List<LevelManifest.LevelInfo> { info }, new List<LevelManifest.ArenaInfo>());
-			CampaignSession session = CampaignSession.Create(false, false);
-			session.Init(UserProfilesManager.Instance.GetProfile(0));
-			GlobalVariables.gameSession = session;
-			GlobalVariables.CurrentLevelInfo = info;
-			LevelController level = SceneBuilder.StartLevel(info.sceneName, false);
-			// As the level's Start does past its preloads: the health and rage drops enemies may leave.
-			GlobalUtils.InitDropPrefabs();
-			SceneBuilder.Hero(level, 0, PlayerCharacter.Caradoc);
-			hero = Heroes.Make("Hero", 0, Vector3.zero);
-			hero.enabled = false;
-			hero.characterController.enabled = false;
-			level.players[0] = hero;
-
+			StartLevel();
 			GameObject[] prefabs = new GameObject[count];
 			prefabs[0] = Legionary();
 			for (int i = 1; i < count; i++)
@@ -124,6 +121,26 @@ namespace Game.Tests.JobsWorld
 			});
 			Assert.True(PlayerLoop.RunUntil(() => spawner.Spawned.Count == count, 900));
 			return spawner.Spawned.ConvertAll(v => v.GetComponent<EnemyBrain>());
+		}
+
+		// Level 1 as the map starts it, the hero in slot 0 at the origin. The hero stands still (its
+		// brain and controller off): the enemies are under test.
+		void StartLevel()
+		{
+			LevelManifest.LevelInfo info = new LevelManifest.LevelInfo { levelName = "Level 1", sceneName = "Level 1", introVideos = new string[0], outroVideos = new string[0], linkedNextLevelName = string.Empty };
+			SceneBuilder.Manifest(new List<LevelManifest.LevelInfo> { info }, new List<LevelManifest.ArenaInfo>());
+			CampaignSession session = CampaignSession.Create(false, false);
+			session.Init(UserProfilesManager.Instance.GetProfile(0));
+			GlobalVariables.gameSession = session;
+			GlobalVariables.CurrentLevelInfo = info;
+			LevelController level = SceneBuilder.StartLevel(info.sceneName, false);
+			// As the level's Start does past its preloads: the health and rage drops enemies may leave.
+			GlobalUtils.InitDropPrefabs();
+			SceneBuilder.Hero(level, 0, PlayerCharacter.Caradoc);
+			hero = Heroes.Make("Hero", 0, Vector3.zero);
+			hero.enabled = false;
+			hero.characterController.enabled = false;
+			level.players[0] = hero;
 		}
 
 		// Hunting the hero: it heads for a spot within its reach on its own side of the hero.
@@ -237,6 +254,163 @@ namespace Game.Tests.JobsWorld
 			Assert.True(enemy.burningObject.gameObject.activeSelf);
 			PlayerLoop.RunFrames(20);
 			Assert.False(enemy.burningObject.gameObject.activeSelf);
+		}
+
+		// Leaping on screen from the camera's left edge at 0.4 a frame, it passes the ledge's end
+		// (0.95 in) between 0.8 and 1.2: with the ground behind its way, it holds over its last
+		// footing and lands there.
+		[Fact]
+		public void ALeapPastTheLedgesEndLandsOnItsLastFooting()
+		{
+			Levels.MakeCameraSystem();
+			float start = CameraSystem.Instance.GetCameraBounds(-1f).x;
+			BoxCollider ledge = new GameObject("Ledge").AddComponent<BoxCollider>();
+			ledge.transform.position = new Vector3(start - 0.55f, -0.5f, 0f);
+			ledge.size = new Vector3(3f, 1f, 20f);
+			EnemyBrain enemy = MakeEnemy(NameType.Fixed);
+			enemy.transform.position = new Vector3(start - 0.5f, 0f, 0f);
+			GlobalVariables.pauseMenuActive = false;
+			PlayerLoop.RunFrames(2);
+
+			enemy.LeapOnScreen(24f, 2f, -1f);
+			PlayerLoop.Step();
+			Assert.True(PlayerLoop.RunUntil(() => enemy.CurrentStatus != EnemyBrain.ActionStatus.Leaping, 120));
+			Assert.Equal(start + 0.8f, enemy.transform.position.x, 3);
+		}
+
+		// A boss of the given kind at x on the hero's floor in the started level, spawned as the
+		// level's pool spawns it; it stands where it is (no walking) and its plain attack waits.
+		static T Boss<T>(float x, Action<T> setup) where T : EnemyBrain
+		{
+			Levels.MakeFloor();
+			T boss = MakeEnemy<T>(NameType.Fixed, b =>
+			{
+				b.transform.position = new Vector3(x, 0f, 0f);
+				b.walkSpeed = b.runSpeed = 0f;
+				b.attackCooldown = 100f;
+				setup(b);
+			});
+			boss.gameObject.BroadcastMessage("OnSpawned", SendMessageOptions.DontRequireReceiver);
+			GlobalVariables.pauseMenuActive = false;
+			return boss;
+		}
+
+		// Resting with its axe ready and the hero out of its depth, Arthal is sent straight across
+		// to the hero's depth to line up the throw.
+		[Fact]
+		public void ArthalOutOfDepthIsSentToTheHerosDepthToThrow()
+		{
+			StartLevel();
+			hero.transform.position = new Vector3(0f, 0f, 3f);
+			ArthalBrain arthal = Boss<ArthalBrain>(4f, c =>
+			{
+				c.axeThrowCooldown = 0f;
+				c.enragedWalkSpeed = c.enragedRunSpeed = 0f;
+			});
+			Assert.True(PlayerLoop.RunUntil(() => arthal.Destination == new Vector3(4f, 0f, 3f), 120));
+		}
+
+		// A champion that has just answered a grab (its grapple-break attack) or rested jukes forward
+		// at a hero beyond its pounce distance, then pounces; on Low no rush chains into another.
+		[Fact]
+		public void TheChampionsForwardJukeAfterAnAttackOrARestLaunchesItsPounce()
+		{
+			StartLevel();
+			GlobalVariables.gameSession.difficulty = GameOption.Low;
+			EnemyBrain.AttackActionData rush = null;
+			RomanChampionBrain champion = Boss<RomanChampionBrain>(3f, c =>
+			{
+				rush = new EnemyBrain.AttackActionData { name = "rush", attackZone = c.attackActionData[0].attackZone };
+				c.attackActionData = new[] { c.attackActionData[0], rush };
+				c.grappleBreakAttackName = "attack1";
+				c.rushAttackName = "rush";
+				c.rushAttackCooldown = 0f;
+				c.pounceDistance = 2f;
+				c.restMinCountdown = c.restMaxCountdown = 3f;
+			});
+			PlayerLoop.RunFrames(2);
+
+			champion.PreGrapple(hero);
+			Assert.True(PlayerLoop.RunUntil(() => champion.CurrentAttackData == rush, 150));
+			Assert.True(PlayerLoop.RunUntil(() => champion.CurrentAttackData == null, 120));
+			Assert.True(PlayerLoop.RunUntil(() => champion.CurrentAttackData == rush, 400));
+		}
+
+		// Alone with the hero, the auxiliary centurion guards once, then from its rest rushes (no
+		// guard rush within 4 of the hero) or, at full health, calls its arrows.
+		[Fact]
+		public void TheAuxiliaryCenturionRushesFromRest()
+		{
+			StartLevel();
+			RomanAuxiliaryCenturionBrain centurion = Boss<RomanAuxiliaryCenturionBrain>(3f, c =>
+			{
+				WorldBuilder.Add<ShieldBlock>(c.gameObject);
+				c.pounceAttackName = c.rushAttackName = "attack1";
+				c.rushCooldown = 0f;
+				c.reinforcementCooldown = 1000f;
+				c.blockingDuration = 0.05f;
+			});
+			Assert.True(PlayerLoop.RunUntil(() => centurion.IsRushing, 300));
+		}
+
+		[Fact]
+		public void TheAuxiliaryCenturionCallsArrowsFromRest()
+		{
+			StartLevel();
+			ProjectileSpawner volley = new GameObject("Volley").AddComponent<ProjectileSpawner>();
+			volley.targetType = ProjectileSpawner.TargetType.Explicit;
+			RomanAuxiliaryCenturionBrain centurion = Boss<RomanAuxiliaryCenturionBrain>(2f, c =>
+			{
+				WorldBuilder.Add<ShieldBlock>(c.gameObject);
+				c.arrowSpawnerPrefab = volley.gameObject;
+				c.rushCooldown = 1000f;
+				c.reinforcementCooldown = 0f;
+				c.blockingDuration = 0.05f;
+			});
+			Assert.True(PlayerLoop.RunUntil(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<ProjectileSpawner>(), s => s.overrideSource == centurion.gameObject), 300));
+		}
+
+		// A normal hit that spends the raised shield's durability breaks the block and drops it.
+		[Fact]
+		public void ALegionnaireDropsItsShieldOnceABlockWearsItOut()
+		{
+			StartLevel();
+			GameObject dropped = WorldBuilder.Inactive("DroppedShield");
+			WorldBuilder.Add<DismemberDespawner>(dropped);
+			ShieldBlock shield = null;
+			RomanLegionnaireBrain legionnaire = Boss<RomanLegionnaireBrain>(2f, c =>
+			{
+				shield = WorldBuilder.Add<ShieldBlock>(c.gameObject);
+				shield.maxDurability = 1f;
+				shield.dropPrefab = dropped;
+				c.hasPilum = false;
+			});
+			Assert.True(PlayerLoop.RunUntil(() => shield.isBlocking, 60));
+
+			legionnaire.OnDamaged(hero.gameObject, new DamageData { baseDamage = 5f, source = hero.gameObject });
+			PlayerLoop.RunFrames(2);
+			// The drop prefab and the shield dropped from it.
+			Assert.Equal(2, Resources.FindObjectsOfTypeAll(typeof(DismemberDespawner)).Length);
+		}
+
+		// Blocking from its rest, the legionnaire centurion holds the shield up for blockingDuration.
+		[Fact]
+		public void TheLegionnaireCenturionsBlockLastsItsDuration()
+		{
+			StartLevel();
+			RomanLegionnaireCenturionBrain centurion = Boss<RomanLegionnaireCenturionBrain>(4f, c =>
+			{
+				WorldBuilder.Add<ShieldBlock>(c.gameObject);
+				c.pounceAttackName = c.slideDashAttackName = "attack1";
+				c.blockingChance = 1f;
+				c.circleChance = 0f;
+				c.callArrowsCooldown = 1000f;
+				c.blockingDuration = 1f;
+			});
+			Assert.True(PlayerLoop.RunUntil(() => centurion.CurrentState == RomanLegionnaireCenturionBrain.SoldierState.Blocking, 120));
+			PlayerLoop.RunFrames(50);
+			Assert.Equal(RomanLegionnaireCenturionBrain.SoldierState.Blocking, centurion.CurrentState);
+			Assert.True(PlayerLoop.RunUntil(() => centurion.CurrentState != RomanLegionnaireCenturionBrain.SoldierState.Blocking, 20));
 		}
 	}
 }
