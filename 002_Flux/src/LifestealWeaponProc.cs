@@ -44,9 +44,7 @@ public class LifestealWeaponProc : WeaponProc
 		{
 			// Example: damage 10 and factor 0.5 heal 5; the add is not capped here at maxHealth.
 			float healAmount = weapon.damage * lifestealFactor;
-			// procd starts true and is never cleared, so effects play even when the source is at
-			// full health.
-			bool procd = true;
+			bool procd = false;
 			HeroBrain sourceBrain = source.GetComponent<HeroBrain>();
 			if (sourceBrain != null)
 			{

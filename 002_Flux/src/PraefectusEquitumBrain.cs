@@ -1402,10 +1402,13 @@ public class PraefectusEquitumBrain : EnemyBrain
 		//Extra wait to give time for ground explosion effects
 		yield return null;
 		
-		// Only forward zones are cleared here; back zones stay as left by the loop.
 		for(int i = 0; i < forwardSlamAttackZones.Length; i++)
 		{
 			forwardSlamAttackZones[i].gameObject.SetActive(false);
+		}
+		for(int i = 0; i < backSlamAttackZones.Length; i++)
+		{
+			backSlamAttackZones[i].gameObject.SetActive(false);
 		}
 	}
 	

@@ -22,9 +22,6 @@ public class SlamLineWeaponProc : SlamWeaponProc
 	
 	public override void Slam(HeroBrain heroBrain, Weapon weapon)
 	{
-		// Cleared before the line starts so targets added since the last slam do not carry over
-		// into this one.
-		hitTargets.Clear();
 		// The direction is rotated by the animated object, so a line authored as Vector3.right
 		// runs the way the hero faces.
 		StartCoroutine(CreateSlamLine(heroBrain, weapon, heroBrain.animatedObject.rotation * slamLineDir.normalized, 0.15f));		
@@ -140,6 +137,7 @@ public class SlamLineWeaponProc : SlamWeaponProc
 			firstSlam = false;
 			yield return new WaitForSeconds(delay);
 		}
+		hitTargets.Clear();
         // A use is spent only if something was hit and the weapon was not used in this or the
         // previous frame; the weapon is dropped once uses reach zero.
         if (hasHit && Mathf.Abs(weapon.LastFrameUsed - Time.frameCount) > 1)

@@ -717,6 +717,7 @@ public class TribalArcherChampionBrain : EnemyBrain
 					else if (attackTime >= AttackCooldown)
 					{
 						AttackActionData shootAction = FindAttackActionData("shoot");
+						soldierState = SoldierState.Attack;
 						// At or beyond the normal shot's range it shoots; nearer it either hops
 						// back then shoots or starts a combo.
 						if (distanceX >= shootAction.maxAttackDistanceX)
@@ -738,9 +739,6 @@ public class TribalArcherChampionBrain : EnemyBrain
 							alwaysFaceTarget = false;
 							currentActions.Add(new ForceComboAction(this));
 						}
-						// Overrides the HopThenShoot state set above, so the hop branch only plays
-						// the hop animation here.
-						soldierState = SoldierState.Attack;
 						attackTime = 0f;
 						attackActionCount = 0;
 					}

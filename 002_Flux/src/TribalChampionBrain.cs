@@ -491,8 +491,6 @@ public class TribalChampionBrain : EnemyBrain
 				if (this.currentActions.Count == 0)
 				{
 					// On the last life it chains up to two combos while the target stays close.
-					// comboCount is never reset in this file, so this only happens while the total
-					// number of combos is still under two.
 					if (this.vitals.Lives == 1 && this.comboCount < 2 && num < this.MaxAttackDistanceX + 2f && num2 <= this.maxAttackDistanceZ * 1.5f)
 					{
 						this.attackTime = 0f;
@@ -503,6 +501,7 @@ public class TribalChampionBrain : EnemyBrain
 					else
 					{
 						this.turnReactionTime = 0f;
+						this.comboCount = 0;
 						this.soldierState = TribalChampionBrain.SoldierState.Resting;
 						this.restTime = UnityEngine.Random.Range(this.restMinCountdown, this.restMaxCountdown);
 					}
@@ -580,7 +579,7 @@ public class TribalChampionBrain : EnemyBrain
 						this.StopMoving(0.25f);
 						this.FaceTarget();
 						// A slam or uppercut is only chosen when the shared special cooldown has
-						// passed, and the cooldown is not reset here. Otherwise "attack4" is used
+						// passed, and restarts it. Otherwise "attack4" is used
 						// when in range. If neither is chosen, the state stays Staggering with a
 						// rest of 0 and this branch runs again next update.
 						if (AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Special) >= 10f)
@@ -594,6 +593,7 @@ public class TribalChampionBrain : EnemyBrain
 								this.currentActions.Add(new SingleAttackAction(this, this.counterAttackAction, false));
 							}
 							this.counterAttackTime = 0f;
+							AIBlackboard.Instance.UpdateCooldown(AICooldownType.Special);
 							this.soldierState = TribalChampionBrain.SoldierState.Countering;
 						}
 						else
