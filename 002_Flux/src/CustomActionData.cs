@@ -54,9 +54,8 @@ public class CustomActionData : MonoBehaviour {
 
                     if (diff < actionData.limitActionTime)
                     {
-                        // A throttled component returns from the whole method, so components after
-                        // it in the array are not run on this call either.
-                        return;
+                        // Only this component is throttled; the others that match still run.
+                        continue;
                     }
                     else
                     {

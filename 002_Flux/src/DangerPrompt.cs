@@ -38,10 +38,10 @@ public class DangerPrompt : MonoBehaviour {
     }
 
     /// <summary>
-    /// Reset for pooled reuse. The threshold field is not reset here, so a reused prompt does not
-    /// fade in again.
+    /// Reset for pooled reuse, so a reused prompt fades in again as a new one does.
     /// </summary>
     private void OnSpawned() {
+        threshold = 0f;
         for (int i = 0; i < images.Length; i++) {
             thresholdMats[i].SetFloat("_Strength", 0f);
         }

@@ -94,8 +94,8 @@ public class Destructible : MonoBehaviour
 	{
 		bool isAccepted = true;
 
-		// player only attacks do damage
-		if (source.CompareTag("Enemy") || !damageData.CanHitDestructible)
+		// player only attacks do damage, and a broken destructible takes no more hits
+		if (isDead || source.CompareTag("Enemy") || !damageData.CanHitDestructible)
 			isAccepted = false;
 
 		// check if the player is using an attack that can hit this
@@ -138,8 +138,7 @@ public class Destructible : MonoBehaviour
 			ShakeEffect.Bounce(HUDController.Instance.shakeTarget, mag * 10f, cameraBounceDuration, 0f, ShakeEffect.ShakeTarget.Position);
 		}
 
-		// The hit reaching maxHits breaks the object; later hits keep calling Break, since isDead
-		// is not checked here.
+		// The hit reaching maxHits breaks the object.
 		if (currentHit >= maxHits)
 			ProcessHit(source, damageData, true);
 		else
@@ -208,6 +207,8 @@ public class Destructible : MonoBehaviour
 	// destroy this Destructible and all it's damage zones
 	public void Break(GameObject source, bool useSpawnPoint = true)
 	{
+		// set before the event, so its handlers see this destructible as dead
+		isDead = true;
 		// fire the event
 		if (OnDestroyed != null)
 			OnDestroyed(source);
@@ -261,9 +262,6 @@ public class Destructible : MonoBehaviour
 		if (spawnedCoinCount > 0)
 			SpawnCoins(spawnedCoinCount, useSpawnPoint);
 
-		// Set after drops and coins spawn, so OnExplosion can still re-enter Break while an event
-		// handler runs.
-		isDead = true;
 		if (secretOnDeath)
 		{
 			LevelController.Instance.NotifySecretFound(true, true);

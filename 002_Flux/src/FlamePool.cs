@@ -206,8 +206,7 @@ public class FlamePool : MonoBehaviour
             // offset.
             raycastPos.x += Random.Range(-varianceX, varianceX);
             raycastPos.z += Random.Range(-varianceZ, varianceZ);
-            // Spreads use startingHazardPrefab; spreadHazardPrefab is not referenced here.
-            GameObject spawnObj = GameObject.Instantiate(startingHazardPrefab, raycastPos, Quaternion.identity);
+            GameObject spawnObj = GameObject.Instantiate(spreadHazardPrefab, raycastPos, Quaternion.identity);
             CustomActionData.CreateAllActionEffects(spawnObj, CustomActionData.ActionDataType.Spawn, ActionEffectData.TriggerTime.Start, spawnObj.transform, Vector3.zero, Vector3.zero);
             currentHazards.Add(spawnObj);
             oldHazardPositions.Add(raycastPos);

@@ -149,9 +149,9 @@ public class HazardSpawnTriggerZone : MonoBehaviour
                 {
                     Transform t = triggers[Random.Range(0, triggers.Count)].transform;
                     Vector3 p = Vector3.zero;
-                    // Only half of the attempts place a hazard, and only when the downward cast
+                    // An attempt places a hazard with spawnChance, and only when the downward cast
                     // from 1 above to 5 below the target hits.
-                    if (Random.value < 0.5f && NavUtils.Cast(t.position + Vector3.up, t.position - Vector3.up * 5f, int.MaxValue, 1f, out p))
+                    if (Random.value < spawnChance && NavUtils.Cast(t.position + Vector3.up, t.position - Vector3.up * 5f, int.MaxValue, 1f, out p))
                     {
                         if (showDangerPrompt)
                         {

@@ -1,6 +1,6 @@
 using WellFired;
 
-// Plays sequence(s) on every hit once the minimum hit count is reached
+// Plays sequence(s) once, on the hit that reaches the minimum hit count
 public class IndestructiblePlaySequenceOnce : IndestructibleDamageListener
 {
     public USSequencer[] sequences;
@@ -16,13 +16,13 @@ public class IndestructiblePlaySequenceOnce : IndestructibleDamageListener
     {                            
         // The count keeps rising with every hit and is never reset here.
         currentHit++;
-        // With hasSpawned left false, this plays the sequences on every hit from minHits onward.
         if (!hasSpawned && currentHit >= minHits)
         {
             for (int i = 0; i < sequences.Length; i++)
             {
                 sequences[i].Play();
             }
+            hasSpawned = true;
         }
     }   
 }

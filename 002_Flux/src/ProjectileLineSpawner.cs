@@ -18,9 +18,9 @@ public class ProjectileLineSpawner : ProjectileSpawner
 
 	IEnumerator ShootAllArrows(Vector3 vel, float flightTime, float zoffset)
 	{
-		// Spreads the arrows over angleOffset in the XY plane. With 3 arrows and 45 degrees the
-		// step is 15, giving -22.5, -7.5 and 7.5; the far edge is never reached.
-		float rotPerArrow = angleOffset/(float)arrowCount;
+		// Spreads the arrows over angleOffset in the XY plane, edge to edge. With 3 arrows and 45
+		// degrees the step is 22.5, giving -22.5, 0 and 22.5.
+		float rotPerArrow = angleOffset/(float)Mathf.Max(1, arrowCount - 1);
 		for(int i = 0;i < arrowCount;i++)
 		{
 			if(i > 0)

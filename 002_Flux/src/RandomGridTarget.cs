@@ -69,9 +69,9 @@ public class RandomGridTarget : MonoBehaviour
 						for (float z = projectileSpawner.transform.position.z - zDepth*0.5f; z < projectileSpawner.transform.position.z + zDepth*0.5f; z += gridSpaceZ) {
 							
 							RaycastHit hit;
-							// Rays start at this object's height, not the spawner's, and skip
-							// layer 2, the Ignore Raycast layer.
-							if (Physics.Raycast(new Vector3(x,transform.position.y,z),-Vector3.up,out hit, 100, ~(1<<2))) { // 2 : "Ignore Raycast" layer
+							// Rays start at the spawner's height and skip layer 2, the Ignore
+							// Raycast layer.
+							if (Physics.Raycast(new Vector3(x,projectileSpawner.transform.position.y,z),-Vector3.up,out hit, 100, ~(1<<2))) { // 2 : "Ignore Raycast" layer
 								Vector3 pt = Vector3.zero;
 								// A point is kept only if the navigation cast also finds ground
 								// within 1 above and 5 below it.

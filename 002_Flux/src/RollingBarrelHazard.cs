@@ -127,9 +127,7 @@ public class RollingBarrelHazard : Hazard
 		if(currentState == State.Falling) {
 			float deltaTime = TimeUtils.GetDeltaTime(timeScaleType);
 			Vector3 newVel = velocity + gravity * deltaTime;
-			// The cap applies only when terminalVelocity is positive; the default of -20 leaves
-			// the fall uncapped.
-			if(terminalVelocity > 0 && newVel.y < -terminalVelocity) newVel.y = -terminalVelocity;
+			if(newVel.y < terminalVelocity) newVel.y = terminalVelocity;
 			velocity = newVel;
 			Vector3 projectedVelocity = velocity;
 			transform.Translate(projectedVelocity * deltaTime, Space.World);

@@ -447,8 +447,9 @@ public class WaveSpawnController : SpawnController
 			return -1;
 		}
 
-		// Always sizes for two extra players, whatever the real player count.
-		int maxPreloads = wave.groups[groupIndex].extraSpawnsPerAddedPlayer * 2 + wave.groups[groupIndex].prefabs.Length;
+		// Sized with the player scaling Spawn uses, for the session's players (the level has not
+		// spawned them yet).
+		int maxPreloads = (GlobalVariables.LocalPlayerCount > 1 ? wave.groups[groupIndex].extraSpawnsPerAddedPlayer * GlobalVariables.LocalPlayerCount : 0) + wave.groups[groupIndex].prefabs.Length;
 		for (int i = 0; i < maxPreloads; ++i)
 		{
 			GameObject prefab = (i < wave.groups[groupIndex].prefabs.Length ? wave.groups[groupIndex].prefabs[i] : wave.groups[groupIndex].prefabs[UnityEngine.Random.Range(0, wave.groups[groupIndex].prefabs.Length)]);

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Keeps weapon pickups topped up. Whenever the matching weapons are at or below minWeaponCount, it
-/// spawns one every frame.
+/// Keeps weapon pickups topped up. Whenever the matching weapons are below minWeaponCount, it spawns
+/// one every frame.
 /// </summary>
 public class WeaponSpawner : MonoBehaviour
 {
@@ -30,8 +30,7 @@ public class WeaponSpawner : MonoBehaviour
             }
         }
 
-        // Because the test is <=, a minimum of 1 keeps spawning until two matching weapons exist.
-        if (weaponCount <= minWeaponCount)
+        if (weaponCount < minWeaponCount)
         {
             SpawnNewWeapon();
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Game.Tests.JobsPlay;
 using Spine.Unity;
@@ -94,6 +95,21 @@ namespace Game.Tests.JobsWorld
 		// and controller off): the enemies are under test.
 		List<EnemyBrain> StartLevelWithLegionaries(int count)
 		{
+			StartLevel1();
+			GameObject[] prefabs = new GameObject[count];
+			prefabs[0] = Legionary();
+			for (int i = 1; i < count; i++)
+				prefabs[i] = prefabs[0];
+			return SpawnWave(false, Group(prefabs));
+		}
+
+		static WaveSpawnController.SpawnGroup Group(params GameObject[] prefabs)
+		{
+			return new WaveSpawnController.SpawnGroup { prefabs = prefabs, customEvents = new WaveCustomEvent[0] };
+		}
+
+		void StartLevel1()
+		{
 			LevelManifest.LevelInfo info = new LevelManifest.LevelInfo { levelName = "Level 1", sceneName = "Level 1", introVideos = new string[0], outroVideos = new string[0], linkedNextLevelName = string.Empty };
 			SceneBuilder.Manifest(new List<LevelManifest.LevelInfo> { info }, new List<LevelManifest.ArenaInfo>());
 			CampaignSession session = CampaignSession.Create(false, false);
@@ -108,20 +124,26 @@ namespace Game.Tests.JobsWorld
 			hero.enabled = false;
 			hero.characterController.enabled = false;
 			level.players[0] = hero;
+		}
 
-			GameObject[] prefabs = new GameObject[count];
-			prefabs[0] = Legionary();
-			for (int i = 1; i < count; i++)
-				prefabs[i] = prefabs[0];
+		// The wave's groups, preloaded first as the level's loading does if asked.
+		static List<EnemyBrain> SpawnWave(bool preload, params WaveSpawnController.SpawnGroup[] groups)
+		{
 			Transform point = new GameObject("SpawnPoint").transform;
 			point.position = new Vector3(8f, 0f, 0f);
-			WaveSpawnController.SpawnGroup group = new WaveSpawnController.SpawnGroup { prefabs = prefabs, customEvents = new WaveCustomEvent[0] };
 			CampaignSpawnController spawner = SceneBuilder.Add<CampaignSpawnController>("Spawner", s =>
 			{
 				s.spawnOnStart = true;
 				s.spawnPoints = new[] { point };
-				s.waves = new[] { new WaveSpawnController.SpawnWave { name = "Legionaries", minWave = -1, maxWave = -1, groups = new[] { group } } };
+				s.waves = new[] { new WaveSpawnController.SpawnWave { name = "Legionaries", minWave = -1, maxWave = -1, groups = groups } };
 			});
+			if (preload)
+			{
+				WaveSpawnController.SpawnWave wave = spawner.PreloadWave(0);
+				for (int group = 0; group >= 0; )
+					group = spawner.PreloadWaveGroup(wave, group, null);
+			}
+			int count = groups.Sum(g => g.prefabs.Length);
 			Assert.True(PlayerLoop.RunUntil(() => spawner.Spawned.Count == count, 900));
 			return spawner.Spawned.ConvertAll(v => v.GetComponent<EnemyBrain>());
 		}
@@ -146,6 +168,18 @@ namespace Game.Tests.JobsWorld
 			Assert.Equal(2, name.Length);
 			Assert.Contains(name[0], NameList(NameType.RomanNomen));
 			Assert.Contains(name[1], NameList(NameType.RomanCognomen));
+		}
+
+		// In single player a preloaded wave holds each group's own enemies and no extras, so the
+		// second group brings in its own.
+		[Fact]
+		public void EachGroupOfAPreloadedWaveBringsInItsOwnEnemies()
+		{
+			StartLevel1();
+			GameObject archer = Legionary();
+			archer.name = "Archer";
+			List<EnemyBrain> enemies = SpawnWave(true, Group(Legionary()), Group(archer));
+			Assert.Equal("Archer(Clone)", enemies[1].name);
 		}
 
 		[Fact]
