@@ -9,12 +9,18 @@ using UnityEngine.StandIn;
 using WellFired;
 using Xunit;
 
-public class SequenceJobTests
+public class SequenceJobTests : System.IDisposable
 {
 	public SequenceJobTests()
 	{
 		PlayerLoop.Reset();
 		GameStatics.ClearAIBlackboard();
+	}
+
+	// A level controller woken here starts a campaign session.
+	public void Dispose()
+	{
+		GlobalVariables.gameSession = null;
 	}
 
 	// The handler subscribes to its trigger in Awake, so, as in a scene, the trigger is set before it wakes.

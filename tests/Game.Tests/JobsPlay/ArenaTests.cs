@@ -27,6 +27,7 @@ namespace Game.Tests.JobsPlay
 		{
 			SceneBuilder.CleanUp(saves);
 			GlobalVariables.gameSession = null;
+			GlobalVariables.canMove = true;
 			GlobalVariables.forceMainMenuState = -1;
 		}
 

@@ -25,6 +25,7 @@ namespace Game.Tests.JobsPlay
 		{
 			SceneBuilder.CleanUp(saves);
 			GlobalVariables.gameSession = null;
+			GlobalVariables.canMove = true;
 		}
 
 		static GauntletController.GauntletArea Area(string name, int minWave, GameObject enemy)
