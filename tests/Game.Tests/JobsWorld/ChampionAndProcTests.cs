@@ -47,33 +47,19 @@ namespace Game.Tests.JobsWorld
 		// and the event it raises at 0.1 s of its 0.5 s.
 		static T Champion<T>(Vector3 position, Action<T> setup, params string[] anims) where T : EnemyBrain
 		{
-			GameObject go = WorldBuilder.Inactive(typeof(T).Name);
-			go.tag = "Enemy";
+			GameObject go = EnemyTests.Legionary<T>();
+			go.name = typeof(T).Name;
 			go.transform.position = position;
-			Vitals vitals = WorldBuilder.Add<Vitals>(go);
-			GameObject animated = WorldBuilder.Inactive("Animated", go.transform);
-			SkeletonAnimation skeleton = WorldBuilder.Add<SkeletonAnimation>(animated);
-			skeleton.skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+			T brain = go.GetComponent<T>();
+			brain.nameType = NameType.Fixed;
+			SkeletonAnimation skeleton = brain.enemyAnimation.spineAnimation;
 			SkeletonData data = skeleton.skeletonDataAsset.GetSkeletonData(false);
 			for (int i = 0; i < anims.Length; i += 2)
 			{
 				EventTimeline events = new EventTimeline { Frames = new[] { 0.1f }, Events = new[] { new Spine.Event { Data = new EventData { Name = "event" }, String = anims[i + 1] } } };
 				data.Animations.Add(new Spine.Animation(anims[i], new ExposedList<Timeline>(new Timeline[] { events }), 0.5f));
 			}
-			EnemySpineAnimationController animation = WorldBuilder.Add<EnemySpineAnimationController>(go);
-			animation.spineAnimation = skeleton;
-			animation.vitals = vitals;
-			T brain = WorldBuilder.Add<T>(go);
-			brain.enemyAnimation = animation;
-			brain.animatedObject = animated.transform;
-			brain.colorController = WorldBuilder.Add<SpineColorController>(animated);
-			brain.colorController.spineAnimation = skeleton;
-			brain.nameType = NameType.Fixed;
-			brain.damageZones = new[] { Heroes.Body(go.transform) };
-			animation.brain = brain;
 			setup(brain);
-			animated.SetActive(true);
-			brain.damageZones[0].gameObject.SetActive(true);
 			go.SetActive(true);
 			skeleton.Reset();
 			go.BroadcastMessage("OnSpawned", SendMessageOptions.DontRequireReceiver);
