@@ -45,25 +45,9 @@ public class SequencingTests
 		Assert.True(sequence.IsFinished);
 	}
 
+	// The mover moves its obj (here another object) and leaves itself in place.
 	[Fact]
 	public void LeanTweenMoveReachesTheEndAndItsCallbackStartsTheNextPass()
-	{
-		GameObject cloud = new GameObject("Cloud");
-		cloud.transform.localPosition = new Vector3(10f, 0f, 0f);
-		ObjTransformMoveRepeat mover = cloud.AddComponent<ObjTransformMoveRepeat>();
-		mover.spawnPoint = 10f;
-		mover.endPoint = 0f;
-		mover.speed = 10f;
-
-		PlayerLoop.RunFrames(31);
-		Assert.InRange(cloud.transform.localPosition.x, 4.4f, 5.6f);
-		PlayerLoop.RunFrames(32);
-		// At x = 0 the completion callback put it back at the spawn point and set off again.
-		Assert.InRange(cloud.transform.localPosition.x, 9f, 10f);
-	}
-
-	[Fact]
-	public void LeanTweenMoveRepeatMovesItsObjNotItself()
 	{
 		GameObject mover = new GameObject("Mover");
 		mover.SetActive(false);
@@ -78,6 +62,7 @@ public class SequencingTests
 		PlayerLoop.RunFrames(31);
 		Assert.InRange(repeat.obj.transform.localPosition.x, 4.4f, 5.6f);
 		PlayerLoop.RunFrames(32);
+		// At x = 0 the completion callback put it back at the spawn point and set off again.
 		Assert.InRange(repeat.obj.transform.localPosition.x, 9f, 10f);
 		Assert.Equal(0f, mover.transform.localPosition.x);
 	}
