@@ -179,11 +179,10 @@ public class LanguageUtils
                 Debug.LogError("The language: \"" + value.ToString() + "\" [" + LanguageCodes[(int)value] + "] is not supported. Defaulting to English");
                 value = SystemLanguage.English;
             }
-            // selectedLanguage changes only here. Because currentLanguage starts as English,
-            // choosing English first leaves selectedLanguage Unknown, so DetectLanguage keeps
-            // following the system language.
+            // selectedLanguage changes only here, and is recorded even when the value matches
+            // currentLanguage, so an explicit choice of English is kept by DetectLanguage.
+            selectedLanguage = value;
             if (currentLanguage != value) {
-                selectedLanguage = value;
                 currentLanguage = value;
                 // Phrases are not reloaded here. Listeners are notified only after the first
                 // successful load, and only when the language actually changes.
@@ -393,6 +392,9 @@ public class LanguageUtils
     {
         if (!loaded) {
             LoadPhrases();
+        }
+        if (phrases == null) {
+            return DefaultText;
         }
         // Indexes phrases by the enum value, so the loaded file needs at least (int)id + 1 lines.
         return phrases[(int)id];

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -29,6 +30,17 @@ namespace Game.Tests.Engine
 			Assert.Equal("text of COMMON_OFF", LanguageUtils.GetTranslation("COMMON_OFF", "Off"));
 			Assert.Equal("Exit map?\nYou will lose progress.", LanguageUtils.GetTranslation(PhraseID.MAP_CONFIRM_EXIT));
 			Assert.Equal("*Nope", LanguageUtils.GetTranslation("NO_SUCH_PHRASE", "Nope"));
+		}
+
+		// On a Japanese device, English picked before the phrases are first loaded stays the language.
+		[Fact]
+		public void EnglishChosenBeforeTheFirstLoadIsKeptOnAJapaneseDevice()
+		{
+			Application.systemLanguage = SystemLanguage.Japanese;
+			LanguageUtils.CurrentLanguage = SystemLanguage.English;
+
+			Assert.Equal("Checkpoint Reached", LanguageUtils.GetTranslation(PhraseID.CHECKPOINT_ACTIVATE));
+			Assert.Equal(SystemLanguage.English, LanguageUtils.CurrentLanguage);
 		}
 	}
 }
