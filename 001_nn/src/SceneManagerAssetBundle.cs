@@ -133,9 +133,8 @@ public class SceneManagerAssetBundle<T> : MonoBehaviour where T : MonoBehaviour
 		}
 		if (forceInstantiate) {
 			if (_instance != null) {
-				// This destroys only the T component, not its GameObject, so the old object stays
-				// in the scene.
-				UnityEngine.Object.Destroy(_instance);
+				// This destroys the old GameObject together with the T component.
+				UnityEngine.Object.Destroy(_instance.gameObject);
 				_instance = null;
 			}
 			GameObject newsingleton = null;

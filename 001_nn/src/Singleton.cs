@@ -74,10 +74,13 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 
     public void OnDestroy()
     {
-		// Any destroyed instance, including a duplicate or one lost to a scene unload, sets this
-		// for good, and Instance returns null from then on.
+		// A destroyed instance reads as null, so Instance finds or creates a new one.
+    }
+
+	// Once the application quits, Instance returns null instead of creating new objects.
+	private void OnApplicationQuit() {
 		applicationIsQuitting = true;
-    }	
+	}
 }
 
 /// <summary>
@@ -215,9 +218,8 @@ public class SingletonAssetBundle<T> : MonoBehaviour where T : MonoBehaviour
 		}
 		if (forceInstantiate) {
 			if (_instance != null) {
-				// This destroys only the T component. The old GameObject and its DontDestroyOnLoad
-				// stay.
-				UnityEngine.Object.Destroy(_instance);
+				// This destroys the old GameObject together with the T component.
+				UnityEngine.Object.Destroy(_instance.gameObject);
 				_instance = null;
 			}
 			GameObject newsingleton = null;

@@ -49,6 +49,19 @@ namespace Game.Tests.Engine
 			Assert.Same(first, PlainSingletonService.Instance);
 		}
 
+		// A copy placed in a scene goes with that scene; the next call then makes a persistent one.
+		[Fact]
+		public void SingletonFoundInASceneIsReplacedAfterThatSceneGoes()
+		{
+			PlainSingletonService placed = new GameObject("Services").AddComponent<PlainSingletonService>();
+			Assert.Same(placed, PlainSingletonService.Instance);
+
+			SceneManager.LoadScene("OtherScene");
+			PlayerLoop.Step();
+			Assert.True(placed == null);
+			Assert.True(PlainSingletonService.Instance != null);
+		}
+
 		[Fact]
 		public void SingletonResourceFallsBackToANewObjectWithoutAPrefab()
 		{
