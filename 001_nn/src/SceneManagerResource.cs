@@ -127,9 +127,8 @@ public class SceneManagerResource<T> : MonoBehaviour where T : MonoBehaviour
 		}
 		if (forceInstantiate) {
 			if (_instance != null) {
-				// This destroys only the component, so a new GameObject is added beside the old
-				// one.
-				UnityEngine.Object.Destroy(_instance);
+				// This destroys the old GameObject together with the component.
+				UnityEngine.Object.Destroy(_instance.gameObject);
 				_instance = null;
 			}
 			GameObject newsingleton = null;

@@ -146,7 +146,7 @@ public class SingletonResource<T> : MonoBehaviour where T : MonoBehaviour
 		}
 		if (forceInstantiate) {
 			if (_instance != null) {
-				UnityEngine.Object.Destroy(_instance);
+				UnityEngine.Object.Destroy(_instance.gameObject);
 				_instance = null;
 			}
 			GameObject newsingleton = null;
