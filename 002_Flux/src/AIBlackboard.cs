@@ -305,8 +305,10 @@ public class AIBlackboard
 	{
 		players.Clear();
 		enemies.Clear();
+		allies.Clear();
 		hazards.Clear();
         weapons.Clear();
+        projectiles.Clear();
         pickups.Clear();
         impalers.Clear();
         interactives.Clear();
