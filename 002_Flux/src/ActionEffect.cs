@@ -116,7 +116,12 @@ public class ActionEffect : MonoBehaviour {
 
             if (effectData.attachToParent && target != null)
             {
-                FollowWithOffset follower = spawned.gameObject.AddComponent<FollowWithOffset>();
+                FollowWithOffset follower = spawned.GetComponent<FollowWithOffset>();
+
+                if (follower == null)
+                {
+                    follower = spawned.gameObject.AddComponent<FollowWithOffset>();
+                }
 
                 follower.target = target;
                 follower.localOffset = effectData.offsetPosition;
