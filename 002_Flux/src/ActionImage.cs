@@ -23,7 +23,7 @@ public class ActionImage : MonoBehaviour
 
 	/// <summary>
 	/// Shared by all instances and loaded from Resources once, on the first Awake that finds at
-	/// least one sensor.
+	/// least one sensor or the first Update that needs it.
 	/// </summary>
 	private static PromptSpriteData spriteData = null;
 
@@ -77,6 +77,11 @@ public class ActionImage : MonoBehaviour
 			string buttonPromptId = PromptManager.GetButtonPromptId(action, SingletonResource<InputManager>.Instance.GetSensor(forceSensorNum ? forcedSensor : 0), forceInputType, inputType);
 			if (buttonPromptId != lastButtonId)
 			{
+				if (spriteData == null)
+				{
+					GameObject gameObject = (GameObject)Resources.Load("PromptSpriteData");
+					spriteData = gameObject.GetComponent<PromptSpriteData>();
+				}
 				image.texture = spriteData.GetButtonPrompt(buttonPromptId);
 				lastButtonId = buttonPromptId;
 			}
