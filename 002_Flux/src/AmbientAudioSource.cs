@@ -12,7 +12,7 @@ public class AmbientAudioSource : MonoBehaviour
 	
 	public float Volume
 	{
-		get { return source.volume; }
+		get { return GlobalVariables.sfxVolume > 0.0f ? source.volume / GlobalVariables.sfxVolume : source.volume; }
 		set
 		{
 			// Scaled by the global effects volume; a result of zero deactivates the object, which

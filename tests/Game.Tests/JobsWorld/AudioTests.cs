@@ -59,6 +59,30 @@ namespace Game.Tests.JobsWorld
 			Assert.True(PlayerLoop.RunUntil(() => music == null, 10));
 		}
 
+		// An ambient zone fades its source up to full volume, which the effects volume scales.
+		[Fact]
+		public void AnAmbientZoneFadesItsSourceUpToTheEffectsVolume()
+		{
+			GlobalVariables.sfxVolume = 0.5f;
+			AmbientAudioSource ambient = WorldBuilder.Add<AmbientAudioSource>(WorldBuilder.Inactive("Birds"));
+			ambient.source = ambient.gameObject.AddComponent<AudioSource>();
+			GameObject go = WorldBuilder.Inactive("Forest");
+			go.AddComponent<BoxCollider>().isTrigger = true;
+			go.GetComponent<BoxCollider>().size = new Vector3(10f, 10f, 10f);
+			AmbientSoundZone zone = WorldBuilder.Add<AmbientSoundZone>(go);
+			zone.tagFilter = "Player";
+			zone.ambientSources = new[] { ambient };
+			go.SetActive(true);
+			ambient.gameObject.SetActive(true);
+			GameObject walker = new GameObject("Walker");
+			walker.tag = "Player";
+			walker.AddComponent<BoxCollider>();
+			walker.AddComponent<Rigidbody>();
+
+			PlayerLoop.RunFrames(120);
+			Assert.Equal(0.5f, ambient.source.volume);
+		}
+
 		[Fact]
 		public void ATimedVolumeRequestHoldsForItsTimeThenLapses()
 		{
