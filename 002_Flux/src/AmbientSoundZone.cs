@@ -229,9 +229,9 @@ public class AmbientSoundZone : MonoBehaviour
             }
             else if (fadeType == FadeType.QuadraticDistance)
             {
-                // The squared distance is divided by the unsquared width, so distance 3 in a box
-                // 10 wide gives 0.1.
-                targetVolume = Mathf.Lerp(1, 0, (closestDistance * closestDistance) / boxCollider.bounds.size.x);
+                // The squared distance is divided by the squared width, so distance 3 in a box
+                // 10 wide gives 0.91.
+                targetVolume = Mathf.Lerp(1, 0, (closestDistance * closestDistance) / (boxCollider.bounds.size.x * boxCollider.bounds.size.x));
             }
         }
 
