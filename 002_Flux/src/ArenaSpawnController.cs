@@ -137,9 +137,9 @@ public class ArenaSpawnController : WaveSpawnController
         
         // Hides the wave number while the pause menu is open and brings it back afterwards, but
         // never before the first wave starts.
-        if (GlobalVariables.pauseMenuActive && waveNumberObject.activeSelf)
+        if (waveNumberObject != null && GlobalVariables.pauseMenuActive && waveNumberObject.activeSelf)
             waveNumberObject.SetActive(false);
-        else if (!GlobalVariables.pauseMenuActive && !waveNumberObject.activeSelf && currentState != ControllerState.Idle)
+        else if (waveNumberObject != null && !GlobalVariables.pauseMenuActive && !waveNumberObject.activeSelf && currentState != ControllerState.Idle)
             waveNumberObject.SetActive(true);
 
         switch (currentState)
@@ -148,7 +148,7 @@ public class ArenaSpawnController : WaveSpawnController
         // signal to start; with no starting vitals set it starts at once.
         case ControllerState.Idle:
             {
-                if (startingVitals != null)
+                if (startingVitals != null && startingVitals.Length > 0)
                 {
                     for (int i = 0; i < startingVitals.Length; ++i)
                     {
@@ -516,7 +516,7 @@ public class ArenaSpawnController : WaveSpawnController
         {
             for (int i = 0; i < LevelController.Instance.PlayerCount; ++i)
             {
-                AchievementManager a = AchievementManager.GetInstance(LevelController.Instance.players[i].userProfile);
+                AchievementManager a = LevelController.Instance.players[i] != null ? AchievementManager.GetInstance(LevelController.Instance.players[i].userProfile) : null;
                 
                 if (a != null)
                 {

@@ -91,6 +91,26 @@ namespace Game.Tests.JobsPlay
 			Assert.Equal(1, GlobalVariables.forceMainMenuState);
 		}
 
+		// An arena set up with no kill-to-start enemy (an empty list, as the inspector leaves it) and
+		// no wave number object starts its first wave at once.
+		[Fact]
+		public void AnArenaWithNoStartingEnemyStartsAtOnce()
+		{
+			StartArena();
+			GameObject enemy = new GameObject("Enemy-Spearman");
+			enemy.SetActive(false);
+			enemy.AddComponent<Vitals>().maxHealth = 10;
+			ArenaSpawnController arena = SceneBuilder.Add<ArenaSpawnController>("ArenaSpawner", a =>
+			{
+				a.startingVitals = new Vitals[0];
+				a.waveNumberObject = null;
+				a.spawnPoints = new[] { new GameObject("SpawnLeft").transform };
+				a.waves = new[] { Wave("first", -1, -1, enemy) };
+			});
+
+			Assert.True(PlayerLoop.RunUntil(() => arena.Spawned.Count == 2, 600));
+		}
+
 		// A boss wave's event holds the arena's enemies still while the boss's intro plays, and lets
 		// them go once it is over.
 		[Fact]
