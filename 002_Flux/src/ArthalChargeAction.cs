@@ -68,10 +68,30 @@ public class ArthalChargeAction : QueuedAction
 
     public override void Tick(float deltaTime)
     {
-        // A dazed or dead boss, or one with no target, ends the action on the spot. Sounds and the
-        // attack zone are not cleaned up on this path.
+        // A dazed or dead boss, or one with no target, ends the action on the spot. Once the rush
+        // has started, sounds and the attack zone are cleaned up on this path first.
         if(brain.IsDazed || brain.Vitals.IsDead || brain.Target == null)
         {
+            if(currentState == ActionState.Starting || currentState == ActionState.Charging)
+            {
+                if(rushSoundRslt != null)
+                {
+                    rushSoundRslt.ActingVariation.Stop();
+                    rushSoundRslt = null;
+                }
+                if(voiceSoundRslt != null)
+                {
+                    voiceSoundRslt.ActingVariation.Stop();
+                    voiceSoundRslt = null;
+                }
+                if(brain.CurrentAttackData != null)
+                {
+                    brain.CurrentAttackData.attackZone.gameObject.SetActive(false);
+                    brain.CurrentAttackData = null;
+                }
+                brain.SendMessage("ResetRoundTimer", SendMessageOptions.DontRequireReceiver);
+                brain.SendMessage("OnChargeComplete", falling, SendMessageOptions.DontRequireReceiver);
+            }
             complete = true;
             return;
         }
