@@ -135,8 +135,8 @@ public class AttackAction : QueuedAction
 							lungeRatio = 1.0f;
 
 						// Defaults to 0.2 s and is shortened by attackSpeed. A zero attackSpeed
-						// would divide by zero here.
-						float lungeDuration = ((attackData.lungeDuration > 0) ? attackData.lungeDuration : 0.2f) / attackData.attackSpeed;
+						// counts as 1, as in StartAttack.
+						float lungeDuration = ((attackData.lungeDuration > 0) ? attackData.lungeDuration : 0.2f) / ((attackData.attackSpeed > 0) ? attackData.attackSpeed : 1.0f);
 						float speed = (attackData.maxLungeDistance * lungeRatio) / lungeDuration;
 						if (brain.Direction < 0)
 							speed = -speed;
@@ -219,7 +219,8 @@ public class AttackAction : QueuedAction
 		if (started && brain.enemyAnimation.IsPlaying(animName))
 		{
 			brain.enemyAnimation.Stop(animName);
-			attackData.attackZone.gameObject.SetActive(false);
+			if (attackData != null && attackData.attackZone != null)
+				attackData.attackZone.gameObject.SetActive(false);
 			complete = true;
 		}
 	}

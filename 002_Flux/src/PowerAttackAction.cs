@@ -112,7 +112,7 @@ public class PowerAttackAction : QueuedAction
                             }
                             // Faster attacks shorten the push; a missing lungeDuration falls back
                             // to 0.2 seconds, so at attackSpeed 2 the push lasts 0.1.
-                            float forceTime = (attackData.lungeDuration > 0.0f ? attackData.lungeDuration : 0.2f) / attackData.attackSpeed;
+                            float forceTime = (attackData.lungeDuration > 0.0f ? attackData.lungeDuration : 0.2f) / (attackData.attackSpeed > 0f ? attackData.attackSpeed : 1f);
                             // Speed is distance over time, so the push covers maxLungeDistance
                             // times percent within forceTime.
                             float force = attackData.maxLungeDistance * percent / forceTime;

@@ -235,6 +235,28 @@ namespace Game.Tests.JobsWorld
 			Assert.Equal(100f, enemies[1].Vitals.Health);
 		}
 
+		// An attack whose data leaves attackSpeed at 0 swings at speed 1 and lunges as at speed 1:
+		// its full 2-unit lunge over the default 0.2 s (in frame steps, a little more).
+		[Fact]
+		public void AnAttackAtSpeedZeroLungesAsAtSpeedOne()
+		{
+			EnemyBrain enemy = MakeEnemy<EnemyBrain>(NameType.Fixed, e =>
+			{
+				EnemyBrain.AttackActionData data = e.attackActionData[0];
+				data.animName = "attack1";
+				data.attackSpeed = 0f;
+				data.maxLungeDistance = 2f;
+				data.forceFullLunge = true;
+			});
+			enemy.Target = Heroes.Make("Hero", 0, new Vector3(5f, 0f, 0f)).transform;
+			AttackAction attack = new AttackAction(enemy, false, true);
+			// The first tick starts the swing, the next its lunge.
+			attack.Tick(0f);
+			attack.Tick(0f);
+			PlayerLoop.RunFrames(20);
+			Assert.InRange(enemy.transform.position.x, 2f, 2.2f);
+		}
+
 		[Fact]
 		public void TheAttackPhaseHurtsTheHeroInReachAndNotTheOneBeyond()
 		{
