@@ -10,7 +10,7 @@ public class AudioBusVolumeManager : MonoBehaviour
 	public string[] managedBusNames;
 	public float updateRate;
 	private float currentTime;
-	private float lastVolume = 0;
+	private float lastVolume = float.MinValue;
 	private bool isPaused = false;
 	public float baseVolumeFactor = 1.0f;
 
