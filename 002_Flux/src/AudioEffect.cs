@@ -77,15 +77,15 @@ public class AudioEffect : MonoBehaviour
 	private static GameObject lastObject = null;
 
 	/// <summary>
-	/// Caches the component list of the last object so repeated calls on one object skip the child
-	/// search.
+	/// Records the component list of the last object; the child search runs on every call so added or
+	/// destroyed effects are seen.
 	/// </summary>
 	public static void PlaySound(GameObject go, AudioEffectType effectType, float? pitchOverride = null)
 	{
 		AudioEffect[] effects = null;
 		if(go == lastObject)
 		{
-			effects = lastEffects;
+			effects = go.GetComponentsInChildren<AudioEffect>();
 		}
 		else
 		{
