@@ -150,7 +150,7 @@ public class BackgroundCharacterSpineAnimationController : AnimationController
 
             if (loopedAnim != null)
             {
-                loopedAnim.TimeScale = walkSpeedMultiplier * animSpeedFactor;
+                loopedAnim.TimeScale = walkSpeedMultiplier * animSpeedFactor * playSpeed;
             }
         }
         else if (brain != null && speed > brain.walkSpeed && !string.IsNullOrEmpty(runAnimName))
@@ -164,7 +164,7 @@ public class BackgroundCharacterSpineAnimationController : AnimationController
 
             if (loopedAnim != null)
             {
-                loopedAnim.TimeScale = runSpeedMultiplier * animSpeedFactor;
+                loopedAnim.TimeScale = runSpeedMultiplier * animSpeedFactor * playSpeed;
             }
         }
         else if (!string.IsNullOrEmpty(idleAnimName))
