@@ -69,7 +69,7 @@ public class BackgroundGlow : ModifiedShadow
                 // The upper bound is exclusive, so endCharIdx itself is not measured. Example: a
                 // line starting at 0 with the next at 10 gets endCharIdx 9 and measures characters
                 // 0 to 8. If the range is empty, the bounds keep float.MaxValue and
-                // float.MinValue.
+                // float.MinValue and the line gets no glow.
                 for (int c = startCharIdx; c < endCharIdx; c++)
                 {
                     for (int v = 0; v < 6; v++)
@@ -82,6 +82,8 @@ public class BackgroundGlow : ModifiedShadow
                         maxY = Mathf.Max(maxY, verts[(c * 6) + v].position.y);
                     }
                 }
+                if (minX > maxX)
+                    continue;
                 // Grow by effectDistance on each side, then shift by effectOffset. Example: glyphs
                 // from x 10 to 50, effectDistance.x 4 and effectOffset.x 2 give minX 8 and maxX
                 // 56.
