@@ -16,6 +16,7 @@ public class BloodPoolParent : MonoBehaviour {
     public float bloodPoolGrowDelay;
 
     Transform bloodPool;
+    bool bloodPoolSpawned;
 
     new Rigidbody rigidbody;
 
@@ -29,9 +30,10 @@ public class BloodPoolParent : MonoBehaviour {
 
     void Update()
     {
-        // bloodPool == null keeps this to one pool, and one death sound, per object.
-        if (bloodPoolPrefab != null && bloodPoolRoot != null && rigidbody.IsSleeping() && GlobalVariables.bloodEnabled && bloodPool == null)
+        // bloodPoolSpawned keeps this to one pool, and one death sound, per object.
+        if (bloodPoolPrefab != null && bloodPoolRoot != null && rigidbody.IsSleeping() && GlobalVariables.bloodEnabled && !bloodPoolSpawned)
         {
+            bloodPoolSpawned = true;
             AudioEffect.PlaySound(gameObject, AudioEffect.AudioEffectType.Death);
 
             SpawnBloodPool();
