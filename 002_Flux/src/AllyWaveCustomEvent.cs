@@ -35,6 +35,8 @@ public class AllyWaveCustomEvent : WaveCustomEvent {
 	}
 
 	IEnumerator Start () {
+		if ( parentController == null )
+			yield break;
 		parentController.OnWaveEnd += OnWaveEnd;
 		if ( firstSpawnDelay > 0f ) {
 			yield return new WaitForSeconds( firstSpawnDelay );
@@ -101,7 +103,8 @@ public class AllyWaveCustomEvent : WaveCustomEvent {
 	}
 	
 	void OnDestroy () {
-		parentController.OnWaveEnd -= OnWaveEnd;
+		if ( parentController != null )
+			parentController.OnWaveEnd -= OnWaveEnd;
 		// Removes any allies still alive, so they do not outlive the wave.
 		for ( int i = 0; i < spawned.Count; ++i ) {
 			if ( spawned[i] != null ) {

@@ -58,6 +58,8 @@ public class BombBarrageWaveCustomEvent : WaveCustomEvent {
 	IEnumerator Start() {
 		// Hooked first so that the wave ending during the wait still destroys this object and the
 		// barrage.
+		if (parentController == null)
+			yield break;
 		parentController.OnWaveEnd += OnWaveEnd;
 		
 		yield return new WaitForSeconds(UnityEngine.Random.Range(minWaitTime, maxWaitTime));
@@ -82,7 +84,8 @@ public class BombBarrageWaveCustomEvent : WaveCustomEvent {
 	}
 
 	void OnDestroy() {
-		parentController.OnWaveEnd -= OnWaveEnd;
+		if (parentController != null)
+			parentController.OnWaveEnd -= OnWaveEnd;
 
 		if (barrageSpawner != null)
 			GameObject.Destroy(barrageSpawner);

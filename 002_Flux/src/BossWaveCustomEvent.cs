@@ -37,6 +37,8 @@ public class BossWaveCustomEvent : WaveCustomEvent {
 	}
 
 	IEnumerator Start() {
+		if (parentController == null)
+			yield break;
 		parentController.OnWaveEnd += OnWaveEnd;
 		// Short wait so the wave's enemies are in Spawned before the search.
 		yield return new WaitForSeconds(0.1f);
@@ -74,7 +76,8 @@ public class BossWaveCustomEvent : WaveCustomEvent {
 	}
 
 	void OnDestroy() {
-		parentController.OnWaveEnd -= OnWaveEnd;
+		if (parentController != null)
+			parentController.OnWaveEnd -= OnWaveEnd;
 	}
 
 	protected void OnWaveEnd(int waveNum)

@@ -60,6 +60,8 @@ public class CivilianWaveCustomEvent : WaveCustomEvent {
 	}
 
 	IEnumerator Start() {
+		if (parentController == null)
+			yield break;
 		parentController.OnWaveEnd += OnWaveEnd;
 		for (int i = 0; i < civilianCount; ++i)
 		{
@@ -100,7 +102,8 @@ public class CivilianWaveCustomEvent : WaveCustomEvent {
 	}
 
 	void OnDestroy() {
-		parentController.OnWaveEnd -= OnWaveEnd;
+		if (parentController != null)
+			parentController.OnWaveEnd -= OnWaveEnd;
 
 		for (int i = 0; i < spawned.Count; ++i)
 		{
