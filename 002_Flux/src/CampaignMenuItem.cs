@@ -85,8 +85,8 @@ public class CampaignMenuItem : MonoBehaviour
                     // Current progress along the normal-to-selected path, so a reversed tween
                     // resumes where the last one stopped. Example: 30 units from normal on a 100
                     // unit path gives 0.3, tweened back to 0. If selected and normal positions are
-                    // equal this divides by zero.
-                    float diff = Vector2.Distance(movingImages[i].image.GetComponent<RectTransform>().anchoredPosition, movingImages[i].normalPosition) / Vector2.Distance(movingImages[i].selectedPosition, movingImages[i].normalPosition);
+                    // equal the progress is read from the scale instead.
+                    float diff = GetProgress(movingImages[i]);
                     // A 0.01 second tween during forceUpdate is effectively a snap.
                     MoveImage(movingImages[i], diff, 0, forceUpdate ? 0.01f : animationSpeed);
                 }
@@ -106,7 +106,7 @@ public class CampaignMenuItem : MonoBehaviour
                 LeanTween.cancel(this.gameObject);
                 for (int i = 0; i < movingImages.Length; i++)
                 {
-                    float diff = Vector2.Distance(movingImages[i].image.GetComponent<RectTransform>().anchoredPosition, movingImages[i].normalPosition) / Vector2.Distance(movingImages[i].selectedPosition, movingImages[i].normalPosition);
+                    float diff = GetProgress(movingImages[i]);
                     MoveImage(movingImages[i], diff, 1, forceUpdate ? 0.01f : animationSpeed);
                 }
                 isSelected = true;
@@ -152,5 +152,17 @@ public class CampaignMenuItem : MonoBehaviour
             tempRt.localScale = Vector3.Lerp(movingImage.normalScale, movingImage.selectedScale, val);
         }, from, to, time).setEase(LeanTweenType.easeInQuad).setOnUpdateParam(rt);
         
+    }
+
+    private static float GetProgress(MovingImage movingImage)
+    {
+        RectTransform rt = movingImage.image.GetComponent<RectTransform>();
+        float path = Vector2.Distance(movingImage.selectedPosition, movingImage.normalPosition);
+        if (path > 0f)
+        {
+            return Vector2.Distance(rt.anchoredPosition, movingImage.normalPosition) / path;
+        }
+        float scalePath = Vector3.Distance(movingImage.selectedScale, movingImage.normalScale);
+        return scalePath > 0f ? Vector3.Distance(rt.localScale, movingImage.normalScale) / scalePath : 0f;
     }
 }
