@@ -135,7 +135,8 @@ public class CampaignSession : GameSession
                 profile.SetInt("CHARACTER_SELECTION_0", (int)playerCharacters[0]);
             if (playerCharacters.Count > 1 && GlobalUtils.IsValidCharacter(playerCharacters[1]))
                 profile.SetInt("CHARACTER_SELECTION_1", (int)playerCharacters[1]);
-            profile.SetInt("CAMPAIGN_PROGRESS", progress);
+            if (!isBeast)
+                profile.SetInt("CAMPAIGN_PROGRESS", progress);
             profile.SetInt(PrefDifficulty, (int)difficulty);
             profile.Save();
         }
@@ -170,7 +171,8 @@ public class CampaignSession : GameSession
         // Save some things
         if (ShouldSave() && profile != null)
         {
-            profile.SetInt("CAMPAIGN_PROGRESS", progress);
+            if (!isBeast)
+                profile.SetInt("CAMPAIGN_PROGRESS", progress);
             profile.Save();
         }
 

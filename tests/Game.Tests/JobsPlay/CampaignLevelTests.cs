@@ -39,9 +39,9 @@ namespace Game.Tests.JobsPlay
 
 		// Plays levels[index] as the map screen starts it, finishes it and continues from the score
 		// screen; returns the scene loaded next.
-		string PlayAndFinish(int index)
+		string PlayAndFinish(int index, bool beast = false)
 		{
-			CampaignSession session = CampaignSession.Create(false, false);
+			CampaignSession session = CampaignSession.Create(false, beast);
 			session.Init(UserProfilesManager.Instance.GetProfile(0));
 			GlobalVariables.gameSession = session;
 			GlobalVariables.CurrentLevelInfo = levels[index];
@@ -106,6 +106,19 @@ namespace Game.Tests.JobsPlay
 			UserProfile profile = UserProfilesManager.Instance.GetProfile(0);
 			Assert.Equal(5, profile.GetInt("CAMPAIGN_PROGRESS", 0));
 			Assert.False(((CampaignSession)GlobalVariables.gameSession).shouldShowMapProgress);
+		}
+
+		// A beast run starts from the first level; playing it leaves the campaign progress saved
+		// in the profile as it was.
+		[Fact]
+		public void ABeastRunKeepsTheSavedCampaignProgress()
+		{
+			UserProfilesManager.Instance.GetProfile(0).SetInt("CAMPAIGN_PROGRESS", 5);
+
+			PlayAndFinish(0, true);
+
+			Assert.Equal(1, ((CampaignSession)GlobalVariables.gameSession).progress);
+			Assert.Equal(5, UserProfilesManager.Instance.GetProfile(0).GetInt("CAMPAIGN_PROGRESS", 0));
 		}
 
 		// Secrets found before a checkpoint a trigger zone reached come back when the level restarts at it.
