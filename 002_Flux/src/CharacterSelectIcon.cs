@@ -34,12 +34,23 @@ public class CharacterSelectIcon : MonoBehaviour
 
 	public bool isLocked;
 
+	private bool started;
+
 	private void Start()
 	{
 		UpdateSelectionState();
-		// The subscription is removed in OnDisable, so disabling and re-enabling the icon leaves
-		// it unsubscribed until a new Start.
+		// The subscription is removed in OnDisable and added back in OnEnable after Start has run.
 		SceneManager<CharacterSelectScreen>.Instance.OnPlayerSelectionChanged += HandlePlayerSelectionChanged;
+		started = true;
+	}
+
+	private void OnEnable()
+	{
+		if (started)
+		{
+			UpdateSelectionState();
+			SceneManager<CharacterSelectScreen>.Instance.OnPlayerSelectionChanged += HandlePlayerSelectionChanged;
+		}
 	}
 
 	/// <summary>
