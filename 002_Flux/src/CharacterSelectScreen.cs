@@ -303,7 +303,7 @@ public class CharacterSelectScreen : SceneManager<CharacterSelectScreen>
 		}
 		else
 		{
-			if (!playerStates[0].isSelected)
+			if (!playerStates[0].isSelected && !(playerStates[1].isJoined && playerStates[1].isSelected && newIndex == playerStates[1].selectionIndex))
 			{
 				mouseSelectCooldown = 0.25f;
 
@@ -479,7 +479,7 @@ public class CharacterSelectScreen : SceneManager<CharacterSelectScreen>
 							Singleton<VibrationManager>.Instance.PlayVibration(VibrationType.HardClick, VibrationMask.LAST_ACTIVE);
 						}
 					}
-					else if (sensor.GetActionThisFrame(InputManager.ActionType.Cancel) || SingletonResource<InputManager>.Instance.GetNonCollidingKeyDown(KeyCode.Escape, 0, InputManager.ActionType.Menu))
+					else if (sensor.GetActionThisFrame(InputManager.ActionType.Cancel) || (playerStates[playerNum].IsMainPlayer && SingletonResource<InputManager>.Instance.GetNonCollidingKeyDown(KeyCode.Escape, 0, InputManager.ActionType.Menu)))
 					{
 						if (!SceneManagerResource<LoadingScreen>.Exists)
 						{
@@ -547,7 +547,7 @@ public class CharacterSelectScreen : SceneManager<CharacterSelectScreen>
 							continue;
 						}
 					}
-					else if (sensor.GetActionThisFrame(InputManager.ActionType.Cancel) || SingletonResource<InputManager>.Instance.GetNonCollidingKeyDown(KeyCode.Escape, 0, InputManager.ActionType.Menu))
+					else if (sensor.GetActionThisFrame(InputManager.ActionType.Cancel) || (playerStates[playerNum].IsMainPlayer && SingletonResource<InputManager>.Instance.GetNonCollidingKeyDown(KeyCode.Escape, 0, InputManager.ActionType.Menu)))
 					{
 						if ((Time.time - playerStates[playerNum].lastSelectTime) > 0.25f && !SceneManagerResource<LoadingScreen>.Exists)
 						{

@@ -82,6 +82,26 @@ namespace Game.Tests.JobsMenus
 			Assert.True(screen.playerStates[1].isJoined);
 		}
 
+		// Escape is player 1's key: it takes back player 1's choice and leaves player 2 joined.
+		[Fact]
+		public void Player1sEscapeLeavesPlayer2Joined()
+		{
+			CharacterSelectScreen screen = Screen();
+			new GameObject("EventSystem").AddComponent<EventSystem>();
+			InputState.SetAxis("Player2/Menu", 1f);
+			PlayerLoop.RunFrames(2);
+			screen.OnCharacterButtonClick((int)PlayerCharacter.Brennus);
+			PlayerLoop.RunFrames(30);
+			screen.OnCharacterButtonClick((int)PlayerCharacter.Brennus);
+			PlayerLoop.RunFrames(30);
+			Assert.True(screen.playerStates[0].isSelected && screen.playerStates[1].isJoined);
+
+			InputState.SetKey(KeyCode.Escape, true);
+			PlayerLoop.RunFrames(2);
+			Assert.False(screen.playerStates[0].isSelected);
+			Assert.True(screen.playerStates[1].isJoined);
+		}
+
 		[Fact]
 		public void OnceALaterLevelIsUnlockedStartGoesToTheMap()
 		{
