@@ -26,9 +26,9 @@ public class ChargeAndCooldownMetaGroupSpawnPolicy : MetaGroupSpawnPolicy
 
     private float GetCurrentTime()
     {
-        // Level time is used while a level is running; otherwise real time since startup is used,
-        // so the two kinds of timestamp can mix.
-        return LevelController.Instance == null ? Time.realtimeSinceStartup : LevelController.Instance.LevelTime;
+        // Real time since startup is always used, so every stored timestamp shares one clock
+        // across levels and menus.
+        return Time.realtimeSinceStartup;
     }
 
     private void UpdateChargeTimes(out List<float> times)
