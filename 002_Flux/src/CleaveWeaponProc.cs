@@ -129,6 +129,8 @@ public class CleaveWeaponProc : WeaponProc
 		Vector3 centerOffset = Vector3.zero;
 		HeroBrain heroBrain = weapon.HoldingHero;
 		Transform followTarget = (heroBrain == null) ? source.transform : heroBrain.centerOfMass.transform;
+		Transform effectOrigin = (heroBrain == null) ? source.transform : heroBrain.animatedObject;
+		bool facingRight = (heroBrain != null) ? heroBrain.characterController.CurrentDirection >= 0 : target.transform.position.x >= source.transform.position.x;
 		if (heroBrain == null)
 		{
 			centerOffset += (Vector3.up * 1.5f);
@@ -154,13 +156,12 @@ public class CleaveWeaponProc : WeaponProc
 
 		if ( string.IsNullOrEmpty(cleaveEffectName) == false)
 		{
-			// heroBrain is used here and in the ground loop without a null check, so this path
-			// expects the weapon to be held by a hero.
+			// Without a holding hero, the source transform anchors this effect and the ground loop.
 			NamedActionData.CreateAllActionEffects(
 				gameObject,
 				cleaveEffectName,
 				ActionEffectData.TriggerTime.Start,
-				heroBrain.animatedObject
+				effectOrigin
 				);
 		}
 
@@ -173,7 +174,7 @@ public class CleaveWeaponProc : WeaponProc
 		{
 			// Each ground effect steps further ahead in the facing direction. Example: offset 1.0,
 			// interval offset 0.5, three effects land at 1.0, 1.5 and 2.0.
-			Vector3 testPos = heroBrain.animatedObject.position + ((heroBrain.characterController.CurrentDirection >= 0) ? Vector3.right : -Vector3.right) * (groundEffectOffset + groundEffectIntervalOffset * i);
+			Vector3 testPos = effectOrigin.position + (facingRight ? Vector3.right : -Vector3.right) * (groundEffectOffset + groundEffectIntervalOffset * i);
 			Vector3 foundPos = Vector3.zero;
 
 			// A ground effect is placed only where a nav position lies within 0.5 of the test
@@ -181,7 +182,7 @@ public class CleaveWeaponProc : WeaponProc
 			if (NavUtils.GetNearestPosition(testPos, 0.5f, int.MaxValue, out foundPos))
 			{
 				groundEffectTarget.position = foundPos;
-				groundEffectTarget.rotation = heroBrain.animatedObject.rotation;
+				groundEffectTarget.rotation = effectOrigin.rotation;
 				
 				NamedActionData.CreateAllActionEffects(
 					gameObject,
