@@ -40,6 +40,10 @@ public class Cmd_ListSimulatedSpawnChances : CPlayModeCommand
 				{
 					++count;
 				}
+				else
+				{
+					count = 1;
+				}
 				
 				prefab_counts[ prefab ] = count;
 			}
