@@ -18,6 +18,12 @@ public class Cmd_SelectStrongWeapon : CPlayModeCommand
 		HeroBrain hero = ObjectCommandData.primarySelection.GetComponent<HeroBrain>();
 		if ( hero != null )
 		{
+			if ( hero.HeldStrongWeapon == null )
+			{
+				PrintError( "Selected player holds no strong weapon." );
+				return;
+			}
+
 			// Replaces the hero selection with its strong weapon; select_player is needed to
 			// reselect the hero.
 			ObjectCommandData.primarySelection = hero.HeldStrongWeapon.gameObject;
