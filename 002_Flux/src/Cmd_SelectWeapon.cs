@@ -18,6 +18,12 @@ public class Cmd_SelectWeapon : CPlayModeCommand
 		HeroBrain hero = ObjectCommandData.primarySelection.GetComponent<HeroBrain>();
 		if ( hero != null )
 		{
+			if ( hero.HeldWeapon == null && hero.HeldProjectile == null )
+			{
+				PrintError( "Selected player is not holding a weapon." );
+				return;
+			}
+
 			// A hero with no HeldWeapon gets its HeldProjectile selected instead.
 			ObjectCommandData.primarySelection = ( hero.HeldWeapon == null ) ? hero.HeldProjectile.gameObject : hero.HeldWeapon.gameObject;
 

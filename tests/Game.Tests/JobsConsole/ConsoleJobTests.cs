@@ -128,6 +128,19 @@ public class ConsoleJobTests : IDisposable
 	}
 
 	[Fact]
+	public void J30_SelectWeaponAndSelectStrongWeaponReportAnEmptyHandedPlayerAndKeepTheSelection()
+	{
+		HeroBrain hero = Heroes.Make("Hero", 0, Vector3.zero);
+		ObjectCommandData.primarySelection = hero.gameObject;
+
+		Assert.True(Lunar.Execute("select_weapon"));
+		Assert.True(Lunar.Execute("select_strong_weapon"));
+
+		Assert.Same(hero.gameObject, ObjectCommandData.primarySelection);
+		Assert.Equal("error: Selected player is not holding a weapon." + Environment.NewLine + "error: Selected player holds no strong weapon.", output.ToString().Trim());
+	}
+
+	[Fact]
 	public void J31_SetUsesChangesTheSelectedWeaponsUses()
 	{
 		Weapon weapon = new GameObject("Axe").AddComponent<Weapon>();
