@@ -211,7 +211,10 @@ public class ConsoleRemapPopup : SceneManagerAssetBundle<ConsoleRemapPopup>
 		authoritativeValues[playerSpinner.CurrentIndex * ConfigurableOptions] = mappingSpinner.CurrentIndex;
 
 		UpdateMappingImage();
-		UpdateInteractPickupLabels(sensor);
+		if (sensor != null)
+		{
+			UpdateInteractPickupLabels(sensor);
+		}
 
 		// Prevents massive spam in this function when holding buttons down
 		frameDelay = 3;
@@ -311,7 +314,11 @@ public class ConsoleRemapPopup : SceneManagerAssetBundle<ConsoleRemapPopup>
 
 		UpdateMappingImage();
 
-		UpdateInteractPickupLabels(SingletonResource<InputManager>.Instance.GetSensor(playerSpinner.CurrentIndex));
+		InputSensor shownSensor = SingletonResource<InputManager>.Instance.GetSensor(playerSpinner.CurrentIndex);
+		if (shownSensor != null)
+		{
+			UpdateInteractPickupLabels(shownSensor);
+		}
 
 		StartCoroutine(DelayedSelectDefaultOption());
 	}
