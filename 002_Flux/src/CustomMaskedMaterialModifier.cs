@@ -10,6 +10,8 @@ public class CustomMaskedMaterialModifier : MonoBehaviour, IMaterialModifier
 {
     public Material   sourceMaterial     = null;
     string[]          shaderKeywords     = null;
+    Material          modifiedMaterial   = null;
+    Material          modifiedBase       = null;
 
     public Material GetModifiedMaterial(Material baseMaterial)
     {
@@ -27,10 +29,34 @@ public class CustomMaskedMaterialModifier : MonoBehaviour, IMaterialModifier
 
         // If sourceMaterial is null, shaderKeywords stays null here and CopyPropertiesFromMaterial
         // receives null.
-        baseMaterial.shaderKeywords = shaderKeywords;
-        baseMaterial.CopyPropertiesFromMaterial(sourceMaterial);
+        if (modifiedMaterial == null || modifiedBase != baseMaterial)
+        {
+            ReleaseMaterial();
+            modifiedMaterial = new Material(baseMaterial);
+            modifiedMaterial.hideFlags = HideFlags.HideAndDontSave;
+            modifiedBase = baseMaterial;
+        }
+        modifiedMaterial.shaderKeywords = shaderKeywords;
+        modifiedMaterial.CopyPropertiesFromMaterial(sourceMaterial);
 
-        return baseMaterial;
+        return modifiedMaterial;
+    }
+
+    void ReleaseMaterial()
+    {
+        if (modifiedMaterial != null)
+        {
+            if (Application.isPlaying)
+                Destroy(modifiedMaterial);
+            else
+                DestroyImmediate(modifiedMaterial);
+            modifiedMaterial = null;
+        }
+    }
+
+    void OnDestroy()
+    {
+        ReleaseMaterial();
     }
 
     void Update()
