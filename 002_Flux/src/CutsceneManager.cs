@@ -140,7 +140,8 @@ public class CutsceneManager : SceneManagerResource<CutsceneManager> {
 
 			string actualPath = videoName;
 			Debug.Log ("Trying to play \"" + actualPath + "\"");
-			if (!currentPlayer.PlayVideo(actualPath) && allowFallback) {
+			bool started = currentPlayer.PlayVideo(actualPath);
+			if (!started && allowFallback) {
 				// Use fallback player if the other one won't play the video
 				currentPlayer.gameObject.SetActive(false);
 				currentPlayer = fallbackPlayer;
@@ -153,7 +154,7 @@ public class CutsceneManager : SceneManagerResource<CutsceneManager> {
 
 				Debug.LogWarning("Failed to play video with normal player; falling back to unity player");
 			} else {
-				play = true;
+				play = started;
 			}
 
 			if (play) {
