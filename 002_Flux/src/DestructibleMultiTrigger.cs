@@ -28,8 +28,11 @@ public class DestructibleMultiTrigger : TriggerBase
     {
         for (int i = 0; i < destructibles.Length; i++)
         {
-            // Entries are not null-checked here, so an empty slot throws in Awake.
-            destructibles[i].OnDestroyed += OnDestructibleDestroyed;
+            // Empty slots are skipped.
+            if (destructibles[i] != null)
+            {
+                destructibles[i].OnDestroyed += OnDestructibleDestroyed;
+            }
         }
     }
 

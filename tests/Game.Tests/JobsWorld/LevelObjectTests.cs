@@ -140,6 +140,20 @@ namespace Game.Tests.JobsWorld
 			Assert.True(all.HasFired);
 		}
 
+		// An empty slot in a multi trigger's list is left out: breaking the crate listed after it
+		// fires the trigger.
+		[Fact]
+		public void AMultiTriggerWithAnEmptySlotFiresOnTheCratesAfterIt()
+		{
+			Destructible crate = Crate("Crate");
+			DestructibleMultiTrigger all = MultiTrigger(DestructibleMultiTrigger.TriggerType.All, null, crate);
+			GameObject hero = new GameObject("Hero");
+			hero.tag = "Player";
+
+			crate.GetComponentInChildren<DamageZone>().NotifyDamage(hero, new DamageData { damageEffectFlags = (int)DamageEffectFlags.HitDestructible });
+			Assert.True(all.HasFired);
+		}
+
 		[Fact]
 		public void AnIndestructiblePlaysItsOnceSequencesOnce()
 		{
