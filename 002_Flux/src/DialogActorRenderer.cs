@@ -212,9 +212,9 @@ public class DialogActorRenderer : MonoBehaviour
                 _isAnimating = true;
 
                 LTDescr tween = LeanTween.moveLocal(dialogLines[i].gameObject, targets[i].localPosition, 0.5f).setEase(LeanTweenType.easeInOutQuad);
-                // Only the newest line's tween clears IsAnimating; all tweens share the same 0.5 s
-                // duration.
-                if (i == 0)
+                // The newest line's tween clears IsAnimating, or every older line's tween when the
+                // newest slot is blank; all tweens share the same 0.5 s duration.
+                if (i == 0 || dialogLines[0] == null)
                 {
                     tween.setOnComplete(OnAnimationComplete);
                 }
@@ -245,11 +245,23 @@ public class DialogActorRenderer : MonoBehaviour
 
     /// <summary>
     /// Snaps every line to its target and ends any typing; cancelling on this object also stops
-    /// portrait and alpha fades.
+    /// portrait and alpha fades, so their end values are set here.
     /// </summary>
     public void Skip()
     {
         LeanTween.cancel(gameObject);
+
+        // A portrait only ever fades in (it is hidden at once), so one part shown is shown whole.
+        if (profileImage.color.a > 0.0f)
+            profileImage.SetAlpha(1.0f);
+
+        if (dialogLines.Count > 0)
+        {
+            if (dialogLines[0] != null)
+                dialogLines[0].canvasGroup.alpha = 1.0f;
+            if (dialogLines[dialogLines.Count - 1] != null)
+                dialogLines[dialogLines.Count - 1].canvasGroup.alpha = 0.0f;
+        }
 
         for (int i = 0; i < dialogLines.Count; i++)
         {

@@ -63,6 +63,53 @@ namespace Game.Tests.JobsPlay
 			Assert.Equal("*Wolves at the gate", dialogs.centerDialogRenderer.GetComponentInChildren<DialogLineUI>().dialogText.text);
 		}
 
+		// A side renderer's line prefab (as the centre's) and its three slots.
+		static void SideLines(DialogActorRenderer r)
+		{
+			UnityEngine.Object.DestroyImmediate(r.dialogLinePrefab.gameObject);
+			r.dialogLinePrefab = MenuScene.Add<DialogLineUI>("DialogLine", l => l.canvasGroup = l.gameObject.AddComponent<CanvasGroup>(), r.transform);
+			r.targets = new Transform[3];
+			for (int i = 0; i < 3; i++)
+			{
+				r.targets[i] = new GameObject("Slot" + i).transform;
+				r.targets[i].SetParent(r.transform, false);
+			}
+		}
+
+		static DialogDefinition.DialogLine Line(string text, bool onLeft)
+		{
+			return new DialogDefinition.DialogLine { canSkip = true, onLeft = onLeft, defaultLine = new DialogDefinition.DialogTargetLine { text = text } };
+		}
+
+		// Speakers take turns (the silent side is cleared each line); once the lines have moved,
+		// one press shows the next line.
+		[Fact]
+		public void WhenSpeakersTakeTurnsOnePressShowsTheNextLineOnceTheLinesHaveMoved()
+		{
+			DialogDefinition dialog = Dialog("Dialog/Level1", "LOC_Talk", Line("Who goes there", true));
+			dialog.centered = false;
+			dialog.lines.Add(Line("A friend", false));
+			dialog.lines.Add(Line("Pass, friend", true));
+			MenuScene.Add<EnemyHUDManager>("EnemyHUDManager");
+			DialogSystem dialogs = MenuScene.Add<DialogSystem>("DialogSystem", d =>
+			{
+				CentreLine(d);
+				SideLines(d.leftDialogRenderer);
+				SideLines(d.rightDialogRenderer);
+			});
+			PlayerLoop.Step();
+
+			dialogs.Init("Level1");
+			dialogs.PlayDialog("Talk");
+			PlayerLoop.RunFrames(60);
+			dialogs.IncrementLine();
+			PlayerLoop.RunFrames(60);
+			dialogs.IncrementLine();
+			PlayerLoop.RunFrames(60);
+
+			Assert.Contains(dialogs.leftDialogRenderer.GetComponentsInChildren<DialogLineUI>(), l => l.dialogText.text == "*Pass, friend");
+		}
+
 		// A new line's default minSkipDelay (half a second) must pass before the player may skip it.
 		[Fact]
 		public void ALineCanBeSkippedOnlyAfterItsMinimumDelay()
