@@ -97,6 +97,9 @@ public class DialogCenterRenderer : MonoBehaviour
 			newVisual.alpha = newAlpha;
 		}
 
+		while (dialogLines.Count > 1 && dialogLines[1] == null)
+			dialogLines.RemoveAt(1);
+
 		if (dialogLines.Count > 1 && dialogLines[1] != null)
 		{
 			CanvasGroup oldVisual = dialogLines[1].GetComponent<CanvasGroup>();

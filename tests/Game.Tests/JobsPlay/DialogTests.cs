@@ -63,6 +63,28 @@ namespace Game.Tests.JobsPlay
 			Assert.Equal("*Wolves at the gate", dialogs.centerDialogRenderer.GetComponentInChildren<DialogLineUI>().dialogText.text);
 		}
 
+		// A blank line fades the line before it out; a next line that comes before that fade ends
+		// still lets it fade out.
+		[Fact]
+		public void ALineFadingOutBehindABlankLineFadesOutWhenTheNextLineComes()
+		{
+			DialogDefinition dialog = Dialog("Dialog/Level1", "LOC_Gate", new DialogDefinition.DialogLine { defaultLine = new DialogDefinition.DialogTargetLine { text = "Wolves at the gate" } });
+			dialog.lines.Add(new DialogDefinition.DialogLine { blankLine = true, defaultLine = new DialogDefinition.DialogTargetLine() });
+			dialog.lines.Add(new DialogDefinition.DialogLine { defaultLine = new DialogDefinition.DialogTargetLine { text = "Hold the line" } });
+			DialogSystem dialogs = MakeDialogSystem();
+
+			dialogs.Init("Level1");
+			dialogs.PlayDialog("Gate");
+			PlayerLoop.RunFrames(60);
+			DialogLineUI first = dialogs.centerDialogRenderer.GetComponentInChildren<DialogLineUI>();
+			dialogs.IncrementLine();
+			PlayerLoop.RunFrames(5);
+			dialogs.IncrementLine();
+			PlayerLoop.RunFrames(60);
+
+			Assert.False(first.gameObject.activeSelf);
+		}
+
 		// A side renderer's line prefab (as the centre's) and its three slots.
 		static void SideLines(DialogActorRenderer r)
 		{
