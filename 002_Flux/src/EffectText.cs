@@ -102,9 +102,9 @@ public class EffectText : Text {
 		rect.Clear();
 		float pixel = 1 / canvas.scaleFactor;
 
-		// One rect per character of text, reading vertices i*4 to i*4+3. Rich-text tags and
-		// characters that produce no quad shift this pairing.
-		for (int i = 0; i < text.Length; i++) {	// put each character into a CharacterInfo object
+		// One rect per character of text while vertices remain, reading vertices i*4 to i*4+3.
+		// Rich-text tags and characters that produce no quad shift this pairing.
+		for (int i = 0; i < text.Length && i * 4 + 3 < toFill.currentVertCount; i++) {	// put each character into a CharacterInfo object
 			
 			Vector2 min = new Vector2(float.MaxValue, float.MaxValue);
 			Vector2 max = new Vector2(float.MinValue, float.MinValue);
