@@ -1391,7 +1391,7 @@ public partial class EnemyBrain : MonoBehaviour {
 		
 		if(!restrictToCamera && restrictToCameraAfterInBounds) {
 			Vector3 pos = myTransform.position;
-			if(pos.x >= bounds.x || pos.x <= bounds.y) {
+			if(pos.x >= bounds.x && pos.x <= bounds.y) {
 				//only set restrictToCamera if we are actually in range
 				restrictToCamera = true;
 			}
@@ -1401,7 +1401,7 @@ public partial class EnemyBrain : MonoBehaviour {
 		// every player about it once and starts its encounter line.
 		if(!wasOnScreen && !vitals.IsDead && currentStatus == ActionStatus.Navigating && LevelController.Instance.LevelTime > 10f) {
 			Vector3 pos = myTransform.position;
-			if(pos.x >= bounds.x || pos.x <= bounds.y) {
+			if(pos.x >= bounds.x && pos.x <= bounds.y) {
 				wasOnScreen = true;
 
 				for(int i = 0; i < LevelController.Instance.PlayerCount; i++) {

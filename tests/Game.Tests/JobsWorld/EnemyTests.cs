@@ -330,6 +330,23 @@ namespace Game.Tests.JobsWorld
 			Assert.Equal(start + 0.8f, enemy.transform.position.x, 3);
 		}
 
+		// Held to the camera only once in view: far off to the right of a camera whose follow stops
+		// at x = 0, it is left where it stands rather than pulled in toward the camera.
+		[Fact]
+		public void AnEnemyHeldToTheCameraOnceInViewIsLeftAloneFarOffScreen()
+		{
+			Levels.MakeCameraSystem().CameraFollows[0].maxX = 0f;
+			float far = CameraSystem.Instance.GetCameraBounds(-1f).y + 20f;
+			EnemyBrain enemy = MakeEnemy<EnemyBrain>(NameType.Fixed, e =>
+			{
+				e.transform.position = new Vector3(far, 0f, 0f);
+				e.restrictToCameraAfterInBounds = true;
+			});
+			GlobalVariables.pauseMenuActive = false;
+			PlayerLoop.RunFrames(10);
+			Assert.Equal(far, enemy.transform.position.x, 3);
+		}
+
 		// A boss of the given kind at x on the hero's floor in the started level, spawned as the
 		// level's pool spawns it; it stands where it is (no walking) and its plain attack waits.
 		static T Boss<T>(float x, Action<T> setup) where T : EnemyBrain
