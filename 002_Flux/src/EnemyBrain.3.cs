@@ -27,10 +27,10 @@ public partial class EnemyBrain : MonoBehaviour
                 this.target = null;
                 for (int i = 0; i < LevelController.Instance.PlayerCount; i++)
                 {
-                    // A null player slot yields null vitals and is skipped. The slot's gameObject
-                    // is still read in the condition below.
+                    // A null player slot yields null vitals and is skipped. The vitals check comes
+                    // first, so the slot's gameObject is read only for a non-null slot.
                     Vitals playerVitals = (!(LevelController.Instance.players[i] == null)) ? LevelController.Instance.players[i].Vitals : null;
-                    if (LevelController.Instance.players[i].gameObject.activeSelf && !(playerVitals == null) && !playerVitals.IsDead)
+                    if (!(playerVitals == null) && LevelController.Instance.players[i].gameObject.activeSelf && !playerVitals.IsDead)
                     {
                         float distance = Vector3.Distance(AIBlackboard.Instance.Players[i].transform.position, this.myTransform.position);
                         if (this.target == null || distance < closestDistance)
@@ -637,10 +637,7 @@ public partial class EnemyBrain : MonoBehaviour
                 return this.lastTargetEnemyBrain;
             }
             this.lastTargetEnemyBrain = this.target.GetComponent<EnemyBrain>();
-            if (this.lastTargetEnemyBrain == null)
-            {
-                this.lastTargetHeroBrain = this.target.GetComponent<HeroBrain>();
-            }
+            this.lastTargetHeroBrain = (this.lastTargetEnemyBrain == null) ? this.target.GetComponent<HeroBrain>() : null;
             this.lastTargetTransform = this.target;
             return this.lastTargetEnemyBrain;
         }

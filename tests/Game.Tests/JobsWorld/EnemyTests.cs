@@ -217,6 +217,20 @@ namespace Game.Tests.JobsWorld
 			Assert.Same(enemy, killed);
 		}
 
+		// With a player's slot left empty (as a despawn leaves it), an enemy looking for the
+		// closest player passes over the slot and, at its next look (2 s on), keeps the hero who
+		// hit it.
+		[Fact]
+		public void AnEnemyHitByAHeroKeepsItsTargetPastAnEmptyPlayerSlot()
+		{
+			StartLevel();
+			LevelController.Instance.players[0] = null;
+			EnemyBrain enemy = SpawnWave(false, Group(Legionary()))[0];
+			enemy.OnDamaged(hero.gameObject, new DamageData { baseDamage = 1f, source = hero.gameObject });
+			PlayerLoop.RunFrames(150);
+			Assert.Same(hero.transform, enemy.Target);
+		}
+
 		[Fact]
 		public void TheKillEnemiesHandlerKillsTheEnemiesItNames()
 		{
