@@ -87,8 +87,14 @@ public class EnemyHUDManager : SceneManager<EnemyHUDManager>
         }
 
         // Frees slots until there is room for one more, evicting the oldest non-boss panel first.
+        // When every panel shown is a boss's, the enemy gets no panel.
         while (controllers.Count >= MaxEnemies)
         {
+            if (BossCount >= controllers.Count)
+            {
+                return;
+            }
+
             // Boss HUDs should be cycled, placing them further from the center
             if (controllers[0].isBoss)
             {
@@ -184,6 +190,11 @@ public class EnemyHUDManager : SceneManager<EnemyHUDManager>
 
         while (controllers.Count >= MaxEnemies)
         {
+            if (BossCount >= controllers.Count)
+            {
+                return;
+            }
+
             // Boss HUDs should be cycled, placing them further from the center
             if (controllers[0].isBoss)
             {

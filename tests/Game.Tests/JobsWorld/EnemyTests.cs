@@ -271,6 +271,30 @@ namespace Game.Tests.JobsWorld
 			Assert.InRange(enemy.transform.position.x, 2f, 2.2f);
 		}
 
+		// The enemy HUD shows at most four panels and evicts only non-boss ones: with four bosses'
+		// panels up, a new enemy (as a watchtower adds its vitals) gets none.
+		[Fact]
+		public void AnEnemyJoiningFourBossPanelsGetsNoPanel()
+		{
+			EnemyHUDManager hud = WorldBuilder.Add<EnemyHUDManager>(WorldBuilder.Inactive("EnemyHUD"));
+			hud.enemyPositions = new Transform[EnemyHUDManager.MaxEnemies];
+			hud.bossPositions = new Transform[EnemyHUDManager.MaxEnemies];
+			for (int i = 0; i < EnemyHUDManager.MaxEnemies; i++)
+			{
+				hud.enemyPositions[i] = new GameObject("EnemySlot").transform;
+				hud.bossPositions[i] = new GameObject("BossSlot").transform;
+			}
+			hud.gameObject.SetActive(true);
+			EnemyHUDController bossPanel = new GameObject("BossPanel").AddComponent<EnemyHUDController>();
+			bossPanel.isBoss = true;
+
+			for (int i = 0; i < EnemyHUDManager.MaxEnemies; i++)
+				hud.AddEnemy(new GameObject("Boss").AddComponent<Vitals>(), bossPanel.gameObject);
+			hud.AddEnemy(new GameObject("Watchtower").AddComponent<Vitals>(), new GameObject("Panel").AddComponent<EnemyHUDController>().gameObject);
+			Assert.Equal(EnemyHUDManager.MaxEnemies, hud.BossCount);
+			Assert.Equal(EnemyHUDManager.MaxEnemies, hud.ControllerCount);
+		}
+
 		[Fact]
 		public void TheAttackPhaseHurtsTheHeroInReachAndNotTheOneBeyond()
 		{
