@@ -182,7 +182,7 @@ public class EnemySpineAnimationController : AnimationController {
 					changedTo = loopedAnim.Animation.Name;
 				}
 			}
-		} else if (brain.IsFalling && !string.IsNullOrEmpty(fallingAnimName)) {
+		} else if (brain != null && brain.IsFalling && !string.IsNullOrEmpty(fallingAnimName)) {
 			if (loopedAnim == null || loopedAnim.Animation.Name != fallingAnimName) {
 				loopedAnim = spineAnimation.state.SetAnimation (0, fallingAnimName, /* loop */ true);
 				loopedAnim.TimeScale = animSpeedFactor;
@@ -203,7 +203,7 @@ public class EnemySpineAnimationController : AnimationController {
 				loopedAnim.TimeScale = animSpeedFactor;
 			}
         } 
-		else if (Mathf.Abs(speed - (brain.speedBoost * brain.runSpeed)) > Mathf.Abs(speed - (brain.speedBoost * brain.walkSpeed))) {
+		else if (brain != null && Mathf.Abs(speed - (brain.speedBoost * brain.runSpeed)) > Mathf.Abs(speed - (brain.speedBoost * brain.walkSpeed))) {
 			string anim = walkAnimName;
 			if (blocking && !string.IsNullOrEmpty(blockWalkAnimName)) {
 				anim = blockWalkAnimName;
@@ -226,7 +226,7 @@ public class EnemySpineAnimationController : AnimationController {
                 loopedAnim.TimeScale = brain.speedBoost * walkSpeedMultiplier * animSpeedFactor * frac;
             }
         } 
-		else if (speed > brain.speedBoost * brain.walkSpeed && !string.IsNullOrEmpty(runAnimName)) {
+		else if (brain != null && speed > brain.speedBoost * brain.walkSpeed && !string.IsNullOrEmpty(runAnimName)) {
 			if (loopedAnim == null || loopedAnim.Animation.Name != runAnimName)
             {
                 loopedAnim = spineAnimation.state.SetAnimation(0, runAnimName, /* loop */ true);

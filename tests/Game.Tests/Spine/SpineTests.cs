@@ -60,5 +60,21 @@ namespace Game.Tests.SpineParts
 			Assert.InRange(completedAt, 0.51f, 0.54f);
 			Assert.True(Time.time > completedAt);
 		}
+
+		// An enemy's animation with no brain (a prop or an actor in a scene) loops its idle clip.
+		[Fact]
+		public void AnEnemysAnimationWithoutABrainLoopsItsIdle()
+		{
+			GameObject go = new GameObject("Actor");
+			SkeletonAnimation skeletonAnimation = go.AddComponent<SkeletonAnimation>();
+			skeletonAnimation.skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+			skeletonAnimation.Reset();
+			EnemySpineAnimationController animation = go.AddComponent<EnemySpineAnimationController>();
+			animation.spineAnimation = skeletonAnimation;
+			animation.vitals = go.AddComponent<Vitals>();
+
+			PlayerLoop.Step();
+			Assert.Equal("Idle", skeletonAnimation.state.GetCurrent(0).Animation.Name);
+		}
 	}
 }
