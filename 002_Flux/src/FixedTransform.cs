@@ -13,8 +13,8 @@ public class FixedTransform : MonoBehaviour {
         transform.rotation = Quaternion.Euler(globalRotation);
         Vector3 offset = parentTransform.position - childTransform.position;
         offset -= globalOffset;
-        // Translate defaults to Space.Self, so the offset is applied along the axes of the
-        // rotation set just above.
-        transform.Translate(offset);
+        // Translate is given Space.World, so the offset is applied along world axes, not the
+        // axes of the rotation set just above.
+        transform.Translate(offset, Space.World);
 	}
 }
