@@ -22,8 +22,9 @@ public class FixedTransformWithLean : MonoBehaviour {
 	void Update () {
         Vector3 offset = parentTransform.position - childTransform.position;
         offset -= globalOffset;
-        // Translate defaults to Space.Self, so the offset follows this object's current rotation.
-        transform.Translate(offset);
+        // The offset is in world space, so it is applied in Space.World regardless of this
+        // object's rotation.
+        transform.Translate(offset, Space.World);
 
         Vector3 newPos = transform.position;
         Vector3 deltaMove = (newPos - lastPos);
