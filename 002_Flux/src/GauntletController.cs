@@ -108,7 +108,7 @@ public class GauntletController : SpawnController
         if (!started)
         {
             // With no starting enemies, the waves begin on the first frame.
-            if (startingVitals == null)
+            if (startingVitals == null || startingVitals.Length == 0)
             {
                 started = true;
             }

@@ -81,6 +81,31 @@ namespace Game.Tests.JobsPlay
 			Assert.Equal("2", waveText.text);
 		}
 
+		// A gauntlet set up with no starting enemy (an empty list, as the inspector leaves it) opens
+		// its first area at once.
+		[Fact]
+		public void AGauntletWithNoStartingEnemyStartsAtOnce()
+		{
+			ArenaSession session = ArenaSession.Create();
+			session.Init(UserProfilesManager.Instance.GetProfile(0));
+			GlobalVariables.gameSession = session;
+			GlobalVariables.CurrentLevelInfo = null;
+			SceneBuilder.Manifest(new List<LevelManifest.LevelInfo>(), new List<LevelManifest.ArenaInfo> { new LevelManifest.ArenaInfo { arenaName = "Gauntlet", sceneName = "Arena 2", introVideos = new string[0], outroVideos = new string[0] } });
+			SceneBuilder.StartLevel("Arena 2", true).AddPlayer(0, PlayerCharacter.Caradoc);
+			GameObject enemy = new GameObject("Enemy-Tribesman");
+			enemy.SetActive(false);
+			enemy.AddComponent<Vitals>().maxHealth = 10;
+			enemy.AddComponent<EnemyBrain>();
+			GauntletController gauntlet = SceneBuilder.Add<GauntletController>("Gauntlet", g =>
+			{
+				g.startingVitals = new Vitals[0];
+				g.areas = new[] { Area("Forest", -1, enemy) };
+				g.areaTransitionSequence = null;
+			});
+
+			Assert.True(PlayerLoop.RunUntil(() => gauntlet.SpawnedEnemies.Count == 2, 600));
+		}
+
 		// The controller sends OnReset to the area it leaves: a treasure area then clears the
 		// pickups left in the level, a placed one destroyed, a pooled coin despawned.
 		[Fact]
