@@ -353,6 +353,7 @@ public class Hazard : MonoBehaviour
                             damageData.knockdownSpeed = knockdownSpeed;
 
 							bool alreadyAddedKnockback = false;
+							damageData.SetDamageEffectFlag(DamageEffectFlags.KnockbackBlock, false);
 							bool hitBlock = false;
 							ShieldBlock shieldBlock = damageZone.source.GetComponent<ShieldBlock>();
 							// With canBlockBehind and an active block the hit becomes a knockback
