@@ -483,7 +483,7 @@ public partial class HeroBrain : MonoBehaviour
 		}
 
 		// For normal held weapons, when the attack animation ends, make the attack end.
-		else if (heldWeapon != null && name == GetWeaponAttackAnimation(heldWeapon))
+		if (heldWeapon != null && name == GetWeaponAttackAnimation(heldWeapon))
 			heldWeapon.EndSwing();
 	}
 }
