@@ -914,8 +914,9 @@ public partial class HeroBrain : MonoBehaviour
                             //counter attack impact effects
                             if (currentAction == counterAttackAction || currentAction == counterAttack2Action)
                             {
-                                // This assumes the counter attack target is an enemy.
-                                ShakeEffect.Shake(enemyBrain.animatedObject.gameObject, Vector3.right, 12.0f, 0.25f, 0.0f, ShakeEffect.ShakeTarget.Position);
+                                // The target only shakes when it is an enemy.
+                                if (enemyBrain != null)
+                                    ShakeEffect.Shake(enemyBrain.animatedObject.gameObject, Vector3.right, 12.0f, 0.25f, 0.0f, ShakeEffect.ShakeTarget.Position);
                                 ShakeEffect.Shake(animatedObject.gameObject, Vector3.right, 12.0f, 0.25f, 0.0f, ShakeEffect.ShakeTarget.Position);
 
                                 for (int i = 0; i < perfectBlockAttackSoundNames.Length; i++)
