@@ -225,9 +225,9 @@ public class HeroSpineAnimationController : AnimationController
 				|| characterController.State == CharacterState.DOUBLE_JUMPING)
 				&& !string.IsNullOrEmpty(jumpingAnimName))
 			{
-				// In rage, jumping uses rageJumpingAnimName even if it is empty; only
-				// jumpingAnimName is checked for emptiness.
-				string animName = brain.IsRage ? rageJumpingAnimName : jumpingAnimName;
+				// In rage, jumping uses rageJumpingAnimName when it is set; otherwise it uses
+				// jumpingAnimName.
+				string animName = brain.IsRage && !string.IsNullOrEmpty(rageJumpingAnimName) ? rageJumpingAnimName : jumpingAnimName;
 				if (brain.HeldWeapon != null && !string.IsNullOrEmpty(weaponJumpAnimName))
 					animName = weaponJumpAnimName;
 				if (loopedAnim.Animation.Name != animName)
@@ -243,7 +243,7 @@ public class HeroSpineAnimationController : AnimationController
 			else if (characterController.State == CharacterState.FALLING
 				&& !string.IsNullOrEmpty(fallingAnimName))
 			{
-				string animName = brain.IsRage ? rageFallingAnimName : fallingAnimName;
+				string animName = brain.IsRage && !string.IsNullOrEmpty(rageFallingAnimName) ? rageFallingAnimName : fallingAnimName;
 				if (brain.HeldWeapon != null && !string.IsNullOrEmpty(weaponFallingAnimName))
 					animName = weaponFallingAnimName;
 				if (loopedAnim.Animation.Name != animName)
@@ -258,10 +258,9 @@ public class HeroSpineAnimationController : AnimationController
 				(characterController.State == CharacterState.RUNNING || movementSpeedOverride > 0.5f || Mathf.Abs(brain.characterInput.x) >= 0.9f)
 				&& !string.IsNullOrEmpty(runAnimName))
 			{
-				string animName = brain.IsRage ? rageRunAnimName : runAnimName;
-				// A held weapon uses the walk clip for running too, with no check that its name is
-				// set.
-				if (brain.HeldWeapon != null)
+				string animName = brain.IsRage && !string.IsNullOrEmpty(rageRunAnimName) ? rageRunAnimName : runAnimName;
+				// A held weapon uses the walk clip for running too, when its name is set.
+				if (brain.HeldWeapon != null && !string.IsNullOrEmpty(weaponWalkAnimName))
 					animName = weaponWalkAnimName;
 				if (loopedAnim.Animation.Name != animName)
 				{
@@ -282,8 +281,8 @@ public class HeroSpineAnimationController : AnimationController
 				(characterController.State == CharacterState.WALKING || (movementSpeedOverride > 0.0f && movementSpeedOverride <= 0.5f) || (Mathf.Abs(brain.characterInput.x) > 0.1f && Mathf.Abs(brain.characterInput.x) < 0.9f))
 				&& !string.IsNullOrEmpty(walkAnimName))
 			{
-				string animName = brain.IsRage ? rageWalkAnimName : walkAnimName;
-				if (brain.HeldWeapon != null)
+				string animName = brain.IsRage && !string.IsNullOrEmpty(rageWalkAnimName) ? rageWalkAnimName : walkAnimName;
+				if (brain.HeldWeapon != null && !string.IsNullOrEmpty(weaponWalkAnimName))
 					animName = weaponWalkAnimName;
 				else if (brain.IsProjectileOverhead)
                     animName = overheadWalkAnimName;
@@ -304,7 +303,7 @@ public class HeroSpineAnimationController : AnimationController
 			}
 			else if (movementFactor == 0 && movementSpeedOverride == 0)
 			{
-                string animName = brain.IsRage ? rageIdleAnimName : idleAnimName;
+                string animName = brain.IsRage && !string.IsNullOrEmpty(rageIdleAnimName) ? rageIdleAnimName : idleAnimName;
                 if (brain.HeldWeapon != null)
                     animName = weaponIdleAnimName;
                 else if (brain.IsProjectileOverhead)
