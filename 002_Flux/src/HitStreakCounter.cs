@@ -428,18 +428,19 @@ public class HitStreakCounter : MonoBehaviour
 		bloodSplatIndex %= bloodSplats.Length;
 
 		var currSplatIndex = bloodSplatIndex;
+		LeanTween.cancel(bloodSplats[currSplatIndex].image.gameObject);
 		bloodSplats[currSplatIndex].image.gameObject.SetActive(true);
 		bloodSplats[currSplatIndex].material.SetColor("_Color", splatColor);
 		bloodSplats[currSplatIndex].material.SetFloat("_Strength", 0.0f);
 
 		LeanTween.cancel(txtKillCount.gameObject);
-		LeanTween.value(txtKillCount.gameObject, (float val) => {
+		LeanTween.value(bloodSplats[currSplatIndex].image.gameObject, (float val) => {
 			bloodSplats[currSplatIndex].material.SetFloat("_Strength", val);
 		}, 0.0f, 1.0f, splatThreshTime).setOnComplete(() =>
 		{
-			// This fade is keyed to the skull object, so the LeanTween.cancel on txtKillCount in
-			// the next kill does not stop it, and the splat still turns off.
-			LeanTween.value(skullSprite.gameObject, (float val) => {
+			// The splat's tweens are keyed to its image, so the LeanTween.cancel on txtKillCount
+			// or the skull in the next kill does not stop them, and the splat still turns off.
+			LeanTween.value(bloodSplats[currSplatIndex].image.gameObject, (float val) => {
 				bloodSplats[currSplatIndex].material.SetColor("_Color", Color.Lerp(splatColor, new Color(splatColor.r, splatColor.g, splatColor.b, 0.0f), val));
 			}, 0.0f, 1.0f, splatFadeTime).setOnComplete(() =>
 			{
