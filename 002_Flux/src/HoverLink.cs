@@ -10,7 +10,7 @@ public class HoverLink : MonoBehaviour, IPointerEnterHandler {
 	public bool selectOnHover = true;
 	
 	public virtual void OnPointerEnter(PointerEventData data) {
-		if(targetSelectable != null) {
+		if(selectOnHover && targetSelectable != null) {
 			EventSystem.current.SetSelectedGameObject(targetSelectable.gameObject);
 		}
 	}
