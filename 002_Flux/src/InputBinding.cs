@@ -1,6 +1,7 @@
 using Rewired;
 using System;
 using System.IO;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using UnityEngine;
@@ -159,7 +160,7 @@ public class InputBinding
 					if (index < deadZoneCenters.Length)
 					{
 						var value = 0f;
-						if (float.TryParse(parts[1], out value))
+						if (float.TryParse(parts[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
 						{
 							deadZoneCenters[index] = value;
 						}
@@ -175,7 +176,7 @@ public class InputBinding
 					if (index < axisMins.Length)
 					{
 						var value = 0f;
-						if (float.TryParse(parts[1], out value))
+						if (float.TryParse(parts[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
 						{
 							axisMins[index] = value;
 						}
@@ -189,7 +190,7 @@ public class InputBinding
 					if (index < axisMaxes.Length)
 					{
 						var value = 0f;
-						if (float.TryParse(parts[1], out value))
+						if (float.TryParse(parts[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
 						{
 							axisMaxes[index] = value;
 						}
@@ -252,8 +253,8 @@ public class InputBinding
 						InputManager.ActionType type = (InputManager.ActionType)Enum.Parse(typeof(InputManager.ActionType), parts[0]);
 						InputManager.ActionMapping mapping = null;
 
-						// A value matching none of these prefixes leaves mapping null, which is
-						// still stored and replaces any earlier binding for the action.
+						// A value matching none of these prefixes leaves mapping null, and the
+						// line is then ignored, keeping any earlier binding for the action.
 						if (parts[1].StartsWith("button"))
 						{
 							int button = 0;
@@ -285,7 +286,10 @@ public class InputBinding
 							mapping = InputManager.ActionMapping.CreateMouseMapping(button);
 						}
 
-						if (alt)
+						if (mapping == null)
+						{
+						}
+						else if (alt)
 						{
 							// A later line for the same action overwrites the earlier one rather
 							// than adding a second binding.
