@@ -514,7 +514,7 @@ public class InputSensor
     {
         // The key is built from the field gamepadName, not the name parameter; the parameter is
         // only passed on in the recursion.
-        string text = gamepadName;
+        string text = gamepadName.Trim();
         text = EscapeGamepadName(text);
 
         string text2 = string.Concat("" + actionType, "_", playerNum, "_", text, "_key_", isAlt ? "alt" : string.Empty);
