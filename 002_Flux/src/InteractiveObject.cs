@@ -235,9 +235,9 @@ public class InteractiveObject : MonoBehaviour
             {
                 Transform player = AIBlackboard.Instance.Players[i].transform;
                 // If player is standing in pickup box start pickup routine
-                if (Mathf.Abs(player.position.x - transform.position.x) <= pickupMaxDistanceX)
+                if (Mathf.Abs(player.position.x - (transform.position.x + offset.x)) <= pickupMaxDistanceX)
                 {
-                    if (Mathf.Abs(player.position.z - transform.position.z) <= pickupMaxDistanceZ)
+                    if (Mathf.Abs(player.position.z - (transform.position.z + offset.z)) <= pickupMaxDistanceZ)
                     {
                         inRange = true;
                         pickupTargetPlayer = player;
