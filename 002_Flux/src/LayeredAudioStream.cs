@@ -22,6 +22,10 @@ public class LayeredAudioStream : MonoBehaviour
 	/// </summary>
 	private List<string> activeLayerTags = new List<string>();
 
+	private Dictionary<LayeredAudioObject.Layer, Coroutine> layerFades = new Dictionary<LayeredAudioObject.Layer, Coroutine>();
+
+	private HashSet<LayeredAudioObject.Layer> fadingOutLayers = new HashSet<LayeredAudioObject.Layer>();
+
 	public enum LayerState
 	{
 		Intro,
@@ -123,8 +127,8 @@ public class LayeredAudioStream : MonoBehaviour
 
 	/// <summary>
 	/// Brings in layers matching the tag. An empty or null tag selects the untagged layers. A fade
-	/// starts only for sources at zero volume, so calling again during a fade-in does not restart
-	/// it.
+	/// starts only for sources at zero volume or fading out, so calling again during a fade-in does
+	/// not restart it; a running fade-out is cancelled.
 	/// </summary>
 	public void StartLayer(string tag, float fadeTime = 0f)
 	{
@@ -161,13 +165,15 @@ public class LayeredAudioStream : MonoBehaviour
 				}
 				if (fadeTime > 0f)
 				{
-					if (array[i].source.volume <= 0f)
+					if (array[i].source.volume <= 0f || fadingOutLayers.Contains(array[i]))
 					{
-						StartCoroutine(FadeLayer(array[i], true, fadeTime));
+						CancelFade(array[i]);
+						layerFades[array[i]] = StartCoroutine(FadeLayer(array[i], true, fadeTime));
 					}
 				}
 				else
 				{
+					CancelFade(array[i]);
 					// Layer volume is always this product of four factors. For example, 0.8 * 0.5
 					// * 1 * 0.75 gives 0.3.
 					array[i].source.volume = audioObject.defaultVolume * array[i].defaultVolume * SingletonResource<AudioStreamManager>.Instance.TotalVolume * GlobalVariables.musicVolume;
@@ -194,6 +200,8 @@ public class LayeredAudioStream : MonoBehaviour
 	public void Stop(float fadeTime = 0f)
 	{
 		StopAllCoroutines();
+		layerFades.Clear();
+		fadingOutLayers.Clear();
 		activeLayerTags.Clear();
 		if (audioObject != null)
 		{
@@ -202,8 +210,8 @@ public class LayeredAudioStream : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Inverse of StartLayer's tag match. An immediate stop also clears isFading, so UpdateVolume
-	/// can manage the layer again.
+	/// Inverse of StartLayer's tag match. An immediate stop cancels a running fade and clears
+	/// isFading, so UpdateVolume can manage the layer again.
 	/// </summary>
 	public void StopLayer(string tag, float fadeTime = 0f)
 	{
@@ -238,9 +246,12 @@ public class LayeredAudioStream : MonoBehaviour
 			}
 			if (fadeTime > 0f)
 			{
-				StartCoroutine(FadeLayer(layer, false, fadeTime));
+				CancelFade(layer);
+				fadingOutLayers.Add(layer);
+				layerFades[layer] = StartCoroutine(FadeLayer(layer, false, fadeTime));
 				continue;
 			}
+			CancelFade(layer);
 			layer.source.volume = 0f;
 			layer.isFading = false;
 		}
@@ -315,6 +326,20 @@ public class LayeredAudioStream : MonoBehaviour
 		}
 		layer.isFading = false;
 		source.volume = targetVolume;
+		layerFades.Remove(layer);
+		fadingOutLayers.Remove(layer);
+	}
+
+	private void CancelFade(LayeredAudioObject.Layer layer)
+	{
+		Coroutine fade;
+		if (layerFades.TryGetValue(layer, out fade))
+		{
+			StopCoroutine(fade);
+			layerFades.Remove(layer);
+		}
+		fadingOutLayers.Remove(layer);
+		layer.isFading = false;
 	}
 
 	/// <summary>
@@ -394,8 +419,8 @@ public class LayeredAudioStream : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Reapplies the volume formula to playing, non-fading layers that are untagged or have an
-	/// active tag. Call it after a music or total volume change.
+	/// Reapplies the volume formula to playing, non-fading layers that are untagged, tagged "base"
+	/// or have an active tag. Call it after a music or total volume change.
 	/// </summary>
 	public void UpdateVolume()
 	{
@@ -405,21 +430,21 @@ public class LayeredAudioStream : MonoBehaviour
 		}
 		for (int i = 0; i < audioObject.introLayers.Length; i++)
 		{
-			if (audioObject.introLayers[i].source != null && audioObject.introLayers[i].source.isPlaying && !audioObject.introLayers[i].isFading && (audioObject.introLayers[i].tags.Length == 0 || audioObject.introLayers[i].HasTag(activeLayerTags)))
+			if (audioObject.introLayers[i].source != null && audioObject.introLayers[i].source.isPlaying && !audioObject.introLayers[i].isFading && (audioObject.introLayers[i].tags.Length == 0 || audioObject.introLayers[i].HasTag("base") || audioObject.introLayers[i].HasTag(activeLayerTags)))
 			{
 				audioObject.introLayers[i].source.volume = audioObject.defaultVolume * audioObject.introLayers[i].defaultVolume * SingletonResource<AudioStreamManager>.Instance.TotalVolume * GlobalVariables.musicVolume;
 			}
 		}
 		for (int j = 0; j < audioObject.loopedLayers.Length; j++)
 		{
-			if (audioObject.loopedLayers[j].source != null && audioObject.loopedLayers[j].source.isPlaying && !audioObject.loopedLayers[j].isFading && (audioObject.loopedLayers[j].tags.Length == 0 || audioObject.loopedLayers[j].HasTag(activeLayerTags)))
+			if (audioObject.loopedLayers[j].source != null && audioObject.loopedLayers[j].source.isPlaying && !audioObject.loopedLayers[j].isFading && (audioObject.loopedLayers[j].tags.Length == 0 || audioObject.loopedLayers[j].HasTag("base") || audioObject.loopedLayers[j].HasTag(activeLayerTags)))
 			{
 				audioObject.loopedLayers[j].source.volume = audioObject.defaultVolume * audioObject.loopedLayers[j].defaultVolume * SingletonResource<AudioStreamManager>.Instance.TotalVolume * GlobalVariables.musicVolume;
 			}
 		}
 		for (int k = 0; k < audioObject.outroLayers.Length; k++)
 		{
-			if (audioObject.outroLayers[k].source != null && audioObject.outroLayers[k].source.isPlaying && !audioObject.outroLayers[k].isFading && (audioObject.outroLayers[k].tags.Length == 0 || audioObject.outroLayers[k].HasTag(activeLayerTags)))
+			if (audioObject.outroLayers[k].source != null && audioObject.outroLayers[k].source.isPlaying && !audioObject.outroLayers[k].isFading && (audioObject.outroLayers[k].tags.Length == 0 || audioObject.outroLayers[k].HasTag("base") || audioObject.outroLayers[k].HasTag(activeLayerTags)))
 			{
 				audioObject.outroLayers[k].source.volume = audioObject.defaultVolume * audioObject.outroLayers[k].defaultVolume * SingletonResource<AudioStreamManager>.Instance.TotalVolume * GlobalVariables.musicVolume;
 			}
@@ -535,7 +560,7 @@ public class LayeredAudioStream : MonoBehaviour
 					source.volume = ((fadeTime > 0f) ? 0f : (obj.defaultVolume * array[i].defaultVolume * SingletonResource<AudioStreamManager>.Instance.TotalVolume * GlobalVariables.musicVolume));
 					if (fadeTime > 0f)
 					{
-						StartCoroutine(FadeLayer(array[i], true, fadeTime));
+						layerFades[array[i]] = StartCoroutine(FadeLayer(array[i], true, fadeTime));
 					}
 				}
 			}

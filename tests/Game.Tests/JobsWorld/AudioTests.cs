@@ -83,6 +83,51 @@ namespace Game.Tests.JobsWorld
 			Assert.Equal(0.5f, ambient.source.volume);
 		}
 
+		static LayeredAudioObject.Layer Layer(params string[] tags)
+		{
+			return new LayeredAudioObject.Layer { tags = tags, clip = AudioClip.Create("Layer", 44100 * 60, 2, 44100, false) };
+		}
+
+		static LayeredAudioStream Song(params LayeredAudioObject.Layer[] loop)
+		{
+			LayeredAudioObject song = ScriptableObject.CreateInstance<LayeredAudioObject>();
+			song.introLayers = new LayeredAudioObject.Layer[0];
+			song.loopedLayers = loop;
+			song.outroLayers = new LayeredAudioObject.Layer[0];
+			LayeredAudioStream stream = new GameObject("Stream").AddComponent<LayeredAudioStream>();
+			stream.Play(song);
+			return stream;
+		}
+
+		// A layer stopped at once while it fades in stays silent.
+		[Fact]
+		public void ALayerStoppedDuringItsFadeInStaysSilent()
+		{
+			GlobalVariables.musicVolume = 1f;
+			LayeredAudioObject.Layer drums = Layer("drums");
+			LayeredAudioStream stream = Song(Layer(), drums);
+			stream.StartLayer("drums", 1f);
+			PlayerLoop.RunFrames(20);
+			stream.StopLayer("drums");
+			PlayerLoop.RunFrames(60);
+			Assert.Equal(0f, drums.source.volume);
+		}
+
+		// A layer started again while it fades out ends at full volume.
+		[Fact]
+		public void ALayerStartedDuringItsFadeOutEndsAudible()
+		{
+			GlobalVariables.musicVolume = 1f;
+			LayeredAudioObject.Layer drums = Layer("drums");
+			LayeredAudioStream stream = Song(Layer(), drums);
+			stream.StartLayer("drums");
+			stream.StopLayer("drums", 1f);
+			PlayerLoop.RunFrames(20);
+			stream.StartLayer("drums", 0.5f);
+			PlayerLoop.RunFrames(90);
+			Assert.Equal(1f, drums.source.volume);
+		}
+
 		[Fact]
 		public void ATimedVolumeRequestHoldsForItsTimeThenLapses()
 		{
