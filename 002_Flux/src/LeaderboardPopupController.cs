@@ -50,6 +50,7 @@ public class LeaderboardPopupController : MonoBehaviour {
 				0, 
 				10, 
 				memento);
+			StartCoroutine(WaitForEntries(memento));
 		}
 
 		// Puts gamepad and keyboard focus on the back button, so this needs an active EventSystem.
