@@ -2568,15 +2568,15 @@ public class LevelController : MonoBehaviour
             {
                 bool anyActivePlayer = false;
                 CampaignSession campaign = GlobalVariables.gameSession as CampaignSession;
-                // Loops over PlayerCount, not the array length, and keeps only the result of the
-                // last index it checks other than pos.
+                // Loops over PlayerCount, not the array length, and stops at the first index other
+                // than pos that still has lives or an arcade continue.
                 for (int i = 0; i < PlayerCount; i++)
                 {
                     if (i != pos)
                     {
                         anyActivePlayer = GetLives(i) > 0 || (campaign != null && campaign.isArcade && campaign.CanContinue(i));
                     }
-                    if (!anyActivePlayer)
+                    if (anyActivePlayer)
                     {
                         break;
                     }
