@@ -94,6 +94,10 @@ public class LoadingScreen : SceneManagerResource<LoadingScreen>
         }
 
         loadingTips = trimmedLoadingTips;
+        if(nextTip >= loadingTips.Count)
+        {
+            nextTip = 0;
+        }
 
         if(tipText != null && loadingTips.Count > 0)
         {
@@ -332,6 +336,10 @@ public class LoadingScreen : SceneManagerResource<LoadingScreen>
             }
 
             loadingTips = trimmedLoadingTips;
+            if(nextTip >= loadingTips.Count)
+            {
+                nextTip = 0;
+            }
         }
 
         if(loadingTips.Count > 0)
@@ -447,9 +455,9 @@ public class LoadingScreen : SceneManagerResource<LoadingScreen>
                 {
                     yield return null;
                 } while(!loadOp.IsDone());
-            }
 
-            tk2dSystem.RefreshInstance(loadOp.GetAsset<tk2dSystem>());
+                tk2dSystem.RefreshInstance(loadOp.GetAsset<tk2dSystem>());
+            }
             Debug.Log("Refreshing tk2d system: " + (Time.realtimeSinceStartup - startTime));
         }
 
