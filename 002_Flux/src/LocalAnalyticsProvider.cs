@@ -63,7 +63,7 @@ public class LocalAnalyticsProvider : AnalyticsProvider
                         break;
                     case AnalyticsEventType.LevelComplete:
                         writer.Write(evt.levelNumber);
-                        writer.Write("(" + evt.intValue2 + "),");
+                        writer.Write("(" + evt.intValue1 + "),");
                         writer.Write(evt.intValue2);
                         // A negative intValue3 means the optional last field is omitted.
                         if (evt.intValue3 >= 0)
