@@ -52,8 +52,9 @@ public class MapLevelInfoPopup : MonoBehaviour
 		int highScore = Singleton<UserProfilesManager>.Instance.GetProfile(0).GetInt("level_high_score_" + level_key, -1);
 		int highGrade = Singleton<UserProfilesManager>.Instance.GetProfile(0).GetInt("level_high_grade_" + level_key, -1);
 
-		// Casting a non-campaign session gives null and throws when isArcade is read.
-		bool arcadeMode = GlobalVariables.gameSession != null && (GlobalVariables.gameSession as CampaignSession).isArcade;
+		// Only a campaign session can be in arcade mode.
+		CampaignSession campaignSession = GlobalVariables.gameSession as CampaignSession;
+		bool arcadeMode = campaignSession != null && campaignSession.isArcade;
 
 		string highScoreLabel = LanguageUtils.GetTranslation("MAP_HIGHEST_SCORE", "Highest Score:");
 		scoreText.text = (highScore > 0 && !arcadeMode) ? string.Format("{0}  <color=#FDE4C2FF>{1:N0}</color>", highScoreLabel, highScore) : string.Format("{0}  <color=#FDE4C2FF>-</color>", highScoreLabel);
