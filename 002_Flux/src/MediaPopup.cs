@@ -231,6 +231,9 @@ public class MediaPopup : SceneManagerResource<MediaPopup>
             // Stops any pending image load or video start so an older request cannot overwrite
             // this one.
             StopAllCoroutines();
+            if (currentPlayer != null && OnVideoEnd != null)
+                OnVideoEnd();
+            currentPlayer = null;
             if (!string.IsNullOrEmpty(note.mediaName))
                 StartCoroutine(LoadImage(note.mediaName));
         }

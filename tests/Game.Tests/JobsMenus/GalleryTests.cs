@@ -51,6 +51,25 @@ namespace Game.Tests.JobsMenus
 			Assert.True(UserProfilesManager.Instance.GetProfile(0).GetBool(NoteManager.ReadPrefix + "tablet_1", false));
 		}
 
+		// Paging on from a video to a picture leaves the viewer open on the picture.
+		[Fact]
+		public void TheMediaViewerStaysOpenOnAPicturePagedToFromAVideo()
+		{
+			NoteManager.Init("[{\"ID\": \"art_1\", \"Type\": \"ConceptArt\", \"Title\": \"art_1\"}, {\"ID\": \"video_1\", \"Type\": \"Cutscene\", \"Title\": \"video_1\"}, {\"ID\": \"art_2\", \"Type\": \"ConceptArt\", \"Title\": \"art_2\"}]");
+			MenuScene.Prefab<MediaPopup>("MediaPopup_Data", p =>
+			{
+				p.gameObject.AddComponent<Canvas>();
+				p.bottomBarBackground = p.gameObject.AddComponent<Image>();
+			});
+			MediaPopup popup = SceneManagerResource<MediaPopup>.Instance;
+			popup.OpenMedia("art_1");
+			popup.SkipToMedia("video_1");
+			PlayerLoop.RunFrames(5);
+			popup.SkipToMedia("art_2");
+			PlayerLoop.RunFrames(90);
+			Assert.True(SceneManagerResource<MediaPopup>.Exists);
+		}
+
 		// A tutorial card's divider glow fades in at 0.4 s (and out at about 1.07 s).
 		[Fact]
 		public void ATutorialCardsDividerGlowFadesIn()
