@@ -301,6 +301,7 @@ public class MessagePopup : SceneManagerResource<MessagePopup>
 
     IEnumerator DelayedHide(float delay)
     {
+        waitingToHide = true;
         float startTime = Time.realtimeSinceStartup;
 
         // Wait until our delay is past
