@@ -99,7 +99,7 @@ public class MetaSpawnPolicy : SpawnPolicy
 
     public override bool IsValid(GameSession session)
     {
-        return true;
+        return lastSelected == null || lastSelected.IsValid(session);
     }
 
     /// <summary>
