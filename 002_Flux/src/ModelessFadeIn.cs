@@ -400,6 +400,7 @@ public class ModelessFadeIn : SceneManagerResource<ModelessFadeIn>
 			// Setting currentTime to displayTime makes the next Update treat the message as
 			// expired. With the queue already empty, that starts the fade-out.
 			currentTime = displayTime;
+			lockTimer = false;
 		}
 		else if (displayState == DisplayState.FadingIn)
 		{
