@@ -15,6 +15,7 @@ public class MovieTexturePlayer : FullscreenVideoPlayer
     MovieTexture _texture = null;
     WWW movieLoader = null;
     bool isLoading = false;
+    Coroutine loadRoutine = null;
 
     public override bool PlayVideo(string videoName)
     {
@@ -26,12 +27,16 @@ public class MovieTexturePlayer : FullscreenVideoPlayer
         if (!File.Exists(fileURI.LocalPath))
             return false;
 
-        StartCoroutine(LoadVideo(videoName));
+        loadRoutine = StartCoroutine(LoadVideo(videoName));
         return true;
     }
 
     public override void Stop()
     {
+        if (loadRoutine != null)
+            StopCoroutine(loadRoutine);
+        loadRoutine = null;
+        isLoading = false;
         if (_texture != null)
             _texture.Stop();
         if (movieAudio != null)
@@ -70,7 +75,7 @@ public class MovieTexturePlayer : FullscreenVideoPlayer
         yield return movieLoader;
 
         _texture = movieLoader.movie;
-        // If no movie loads, isLoading stays true, so IsPlaying stays true.
+        // If no movie loads, isLoading is cleared, so IsPlaying reports false.
         if (_texture != null)
         {
             Debug.Log("Loaded movie " + movieLoader.url);
@@ -98,6 +103,10 @@ public class MovieTexturePlayer : FullscreenVideoPlayer
             {
                 SingletonResource<MenuMusicManager>.Instance.FadeAndDestroy();
             }
+        }
+        else
+        {
+            isLoading = false;
         }
     }
 }
