@@ -28,9 +28,9 @@ public class NamedActionData : MonoBehaviour
 
                 if (!string.IsNullOrEmpty(nadCompList[i].linkActionName))
                 {
-                    // Linked actions always pass true for gore whatever the caller passed, and a
+                    // Linked actions pass on the caller's gore setting, and a
                     // link chain that loops back never ends.
-                    CreateAllActionEffects(go, nadCompList[i].linkActionName, trigger, t, isRecursive, offset, rotation, true);
+                    CreateAllActionEffects(go, nadCompList[i].linkActionName, trigger, t, isRecursive, offset, rotation, allowGoreEffects);
                 }
             }
         }
