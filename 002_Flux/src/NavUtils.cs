@@ -239,7 +239,7 @@ public class NavUtils
                         totalRot +=Mathf.Abs(rotY);
                     }
 
-                    if (totalRot <= 5)
+                    if (totalRot <= maxRotation)
                     {
                         foundPos = path.corners[path.corners.Length - 1];
                         foundPath = true;
