@@ -61,10 +61,10 @@ namespace PelsaVo
 						m_queue.Enqueue(jobs[i]);
 					}
 				}
-				// A single Pulse for the whole batch wakes one sleeper; workers that are still
+				// PulseAll wakes every sleeper for the batch; workers that are still
 				// running pick up the rest when they next take the lock.
 				if (m_threadsWaiting > 0) {
-					Monitor.Pulse(m_queue);
+					Monitor.PulseAll(m_queue);
 				}
 			}
 		}
@@ -83,7 +83,7 @@ namespace PelsaVo
 					}
 				}
 				if (m_threadsWaiting > 0) {
-					Monitor.Pulse(m_queue);
+					Monitor.PulseAll(m_queue);
 				}
 			}
 		}
