@@ -18,7 +18,7 @@ public class PlaySpineAnimation : TriggerHandler
     public override void HandleTrigger(GameObject other, object[] args)
     {
         // With no animationTarget set, the animation goes to the triggering object.
-        SkeletonAnimation skeletonAnimation = animationTarget == null ? other.GetComponentInChildren<SkeletonAnimation>() :
+        SkeletonAnimation skeletonAnimation = animationTarget == null ? (other == null ? null : other.GetComponentInChildren<SkeletonAnimation>()) :
                                               animationTarget.GetComponentInChildren<SkeletonAnimation>();
 
         if (skeletonAnimation != null)

@@ -17,14 +17,14 @@ public class PlayUtterance : TriggerHandler
     {
         // With overrideTarget set, only target is used, even when it is empty.
         GameObject targetObj = overrideTarget ? target : other;
-        HeroBrain heroBrain = targetObj.GetComponent<HeroBrain>();
+        HeroBrain heroBrain = targetObj == null ? null : targetObj.GetComponent<HeroBrain>();
         if (heroBrain != null)
         {
             // The coroutine runs on the speaker, so it does not depend on this trigger object
             // staying active.
             heroBrain.StartCoroutine(heroBrain.WaitTriggerUtterance(utterance, utteranceTag, waitForMessages, waitForDialog));
         }
-        EnemyBrain enemyBrain = targetObj.GetComponent<EnemyBrain>();
+        EnemyBrain enemyBrain = targetObj == null ? null : targetObj.GetComponent<EnemyBrain>();
         if (enemyBrain != null)
         {
             enemyBrain.StartCoroutine(enemyBrain.WaitTriggerUtterance(utterance, utteranceTag, waitForMessages, waitForDialog));

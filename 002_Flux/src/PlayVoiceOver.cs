@@ -22,7 +22,7 @@ public class PlayVoiceOver : TriggerHandler
     {
         // An explicit fadeTarget wins over the triggering object. The result is dropped when
         // fading is off.
-        Transform fadeOOB = (fadeTarget == null) ? other.transform : fadeTarget;
+        Transform fadeOOB = (fadeTarget == null) ? (other == null ? null : other.transform) : fadeTarget;
         if (!fadeOutOfBounds)
         {
             fadeOOB = null;
