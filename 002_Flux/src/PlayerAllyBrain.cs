@@ -180,7 +180,7 @@ public class PlayerAllyBrain : EnemyBrain
             restTime -= dTime;
         }
 
-        if (myPos.x < camBounds.x + 1.0f && myPos.x > camBounds.y - 1.0f)
+        if (myPos.x < camBounds.x + 1.0f || myPos.x > camBounds.y - 1.0f)
         {
             outOfBoundsTime += dTime;
         }
@@ -195,7 +195,7 @@ public class PlayerAllyBrain : EnemyBrain
             shieldBlock.isBlocking = false;
             shieldBlock.blockTime = -1;
             brainState = BrainState.Idle;
-            enemyAnimation.blocking = true;
+            enemyAnimation.blocking = false;
             enemyAnimation.enabled = true;
             enemyAnimation.TimeScale = 1.0f;
         }
@@ -567,8 +567,8 @@ public class PlayerAllyBrain : EnemyBrain
 
             if (blockTime >= blockDuration || shieldBlock == null) // HACK: Prevent from staying in block state forever
             {
-                shieldBlock.blockTime = -1;
-                shieldBlock.isBlocking = false;
+                if (shieldBlock != null) shieldBlock.blockTime = -1;
+                if (shieldBlock != null) shieldBlock.isBlocking = false;
 
                 enemyAnimation.blocking = false;
                 restTime = 0;
