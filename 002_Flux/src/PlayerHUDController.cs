@@ -254,7 +254,7 @@ public class PlayerHUDController : MonoBehaviour
 		{
 			if (this.playerVitals.Rage - this.lastRage >= this.largeRageFlashThreshold)
 			{
-				this.rageBarGraphic.transform.localPosition = this.lifeBarSprite.localPosition;
+				this.rageBarGraphic.transform.localPosition = this.rageBarSprite.localPosition;
 				LeanTween.cancel(base.gameObject, this.rageFlashTweenId, false);
 				Color to2 = this.largeRageFlashColor;
 				to2.a = 0f;
