@@ -130,7 +130,7 @@ public class PooledThread
                 Thread.Sleep(isSlowed ? 10 : 0);
             }
 
-            if(threadCallback != null)
+            if(isProcessing && threadCallback != null)
             {
                 threadCallback();
             }
@@ -243,6 +243,9 @@ public class PooledThreadManager
             {
                 if(pool[i].IsRunning && pool[i].IsProcessing && pool[i].LastProcessedObject == processedObject)
                     return null;
+            }
+            for(int i = 0; i < pool.Count; ++i)
+            {
                 if(pool[i].IsRunning && !pool[i].IsProcessing)
                 {
                     if(pool[i].LastProcessedObject == null || pool[i].LastProcessedObject == processedObject)
