@@ -141,7 +141,10 @@ public class PowerAttackAction : QueuedAction
                 if (!brain.enemyAnimation.IsPlaying(animName))
                 {
                     brain.SendMessage("ResetRoundTimer", SendMessageOptions.DontRequireReceiver);
-                    attackData.attackZone.gameObject.SetActive(false);
+                    if (attackData.attackZone != null)
+                    {
+                        attackData.attackZone.gameObject.SetActive(false);
+                    }
                     complete = true;
                 }
             }
