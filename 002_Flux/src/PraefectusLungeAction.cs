@@ -316,9 +316,8 @@ public class PraefectusLungeAction : QueuedAction
 
                 bool moveValid = true;
                 
-                // CameraSystem.Instance is used here without a null check, unlike in the Moving
-                // state.
-                Vector2 cameraBounds = CameraSystem.Instance.GetCameraBounds(2f);
+                // Without a camera system the bounds are unlimited, as in the Moving state.
+                Vector2 cameraBounds = CameraSystem.Instance != null ? CameraSystem.Instance.GetCameraBounds(2f) : new Vector2(float.NegativeInfinity, float.PositiveInfinity);
 
                 // Started past the right edge: once it has crossed beyond the left edge, forward
                 // movement stops. The start-left case below mirrors this. A start inside the
