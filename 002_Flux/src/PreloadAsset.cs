@@ -194,7 +194,9 @@ public class PreloadAsset
     }
     else if (assetType == AssetType.Prefab)
     {
-      if( instantiatePrefabs ) {
+      if( instantiatePrefabs && resourceReference == null ) {
+        Debug.LogError( "(" + assetSource + ") - Missing prefab asset: " + resourceName );
+      } else if( instantiatePrefabs ) {
         GameObject newObj = GameObject.Instantiate((GameObject)resourceReference, rootTransform) as GameObject;
         newObj.transform.localPosition = Vector3.zero;
         newObj.transform.localScale = Vector3.one;

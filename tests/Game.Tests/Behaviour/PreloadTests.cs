@@ -30,4 +30,23 @@ public class PreloadTests
 		Assert.Equal("Level3Pack", portrait.assetSource);
 		Assert.True(portrait.LoadFinishTime >= portrait.LoadStartTime);
 	}
+
+	// A prefab that no resource holds is logged as missing, and the assets after it still load.
+	[Fact]
+	public void APrefabThatIsNotThereLeavesTheRestOfThePackLoading()
+	{
+		PreloadManager manager = SceneManagerResource<PreloadManager>.Instance;
+		PreloadAsset missing = new PreloadAsset { assetType = PreloadAsset.AssetType.Prefab, resourceName = "Preload/no_such_prefab" };
+		PreloadAsset portrait = new PreloadAsset { assetType = PreloadAsset.AssetType.Sprite, resourceName = "Preload/portrait" };
+		PreloadAssetPack pack = new GameObject("Level3Pack").AddComponent<PreloadAssetPack>();
+		pack.assets = new PreloadAsset[] { missing, portrait };
+
+		PreloadAssetPack.AddAllToManager(new PreloadAssetPack[] { pack });
+		manager.PreloadAll(true);
+		Assert.True(PlayerLoop.RunUntil(() => !manager.IsLoading, 60));
+		PlayerLoop.RunFrames(2);
+
+		Assert.Null(missing.LoadedObject);
+		Assert.NotNull(portrait.ResourceReference);
+	}
 }
