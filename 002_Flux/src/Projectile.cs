@@ -927,10 +927,9 @@ public class Projectile : MonoBehaviour {
 				RaycastHit[] hits = Physics.SphereCastAll(samplePos, sampleWidth, pushDir, sampleDistance, hitLayerMask, QueryTriggerInteraction.UseGlobal);
 				for (int i = 0; i < hits.Length; ++i) {
 					if (hits[i].transform != transform) {
-						// With onlyHitFloors set, surfaces whose normal faces along the velocity
-						// at a dot product of 0.5 or more are ignored. The dot product uses the
-						// raw velocity and not its direction.
-						if (!onlyHitFloors || Vector3.Dot(velocity, hits[i].normal) < 0.5f) {
+						// With onlyHitFloors set, only surfaces whose normal is within 60
+						// degrees of straight up count as hits.
+						if (!onlyHitFloors || Vector3.Dot(Vector3.up, hits[i].normal) > 0.5f) {
 						        if (hits[i].transform.gameObject.layer != LayerMask.NameToLayer("DamageTrigger") &&
 							    hits[i].collider.GetComponent<IgnoreProjectile>() == null &&
 							    hits[i].collider.GetComponent<Projectile>() == null &&
