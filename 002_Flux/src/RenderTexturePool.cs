@@ -21,7 +21,11 @@ public class RenderTexturePool
 		for(int i = 0; i < rtts.Count; i++)
 		{
 			if(rtts[i].width == width && rtts[i].height == height && rtts[i].depth == depth && rtts[i].format == format)
-				return rtts[i];
+			{
+				RenderTexture found = rtts[i];
+				rtts.RemoveAt(i);
+				return found;
+			}
 		}
 
 		return (new RenderTexture(width, height, depth, format));
