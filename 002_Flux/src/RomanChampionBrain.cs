@@ -782,8 +782,8 @@ public class RomanChampionBrain : EnemyBrain
                 moveLockTime = 0.1f;
                 restTime -= TimeUtils.GetDeltaTime(currentTimeScaleType);
                 // Impaling is tried every frame of the stagger until the boss's hit sphere reaches
-                // the spike's impale point. The normal recovery timer runs only when there is no
-                // free spike.
+                // the spike's impale point. The normal recovery timer runs while the spike has not
+                // been reached.
                 if (foundImpaler != null && foundImpaler.CurrentImpaled == null)
                 {
                     if (foundImpaler.HitImpalePoint(throwHitRoot.position, throwHitRadius))
@@ -857,6 +857,12 @@ public class RomanChampionBrain : EnemyBrain
                         impaleTime = 0;
                         enemyAnimation.PlayOnce(impaleAnimName);
                         soldierState = SoldierState.Impaling;
+                    }
+                    else if (restTime <= 0)
+                    {
+                        NotifyKnockdownRecover();
+                        soldierState = SoldierState.Resting;
+                        restTime = Random.Range(restMinCountdown, restMaxCountdown);
                     }
                 }
                 else
