@@ -209,6 +209,7 @@ public class RomanLegionnaireCenturionBrain : EnemyBrain
                     if (player == null || !GlobalUtils.IsWulver(player.playerCharacterType))
                     {
                         NotifyEndGrappling();
+                        breakingGrapple = false;
 
                         if (player != null)
                         {
@@ -265,7 +266,7 @@ public class RomanLegionnaireCenturionBrain : EnemyBrain
 
         // Turning is also slowed mid-attack, so an attack already started cannot track a target
         // that rolls behind.
-        if (soldierState == SoldierState.Attack && currentAttackData != null && enemyAnimation.IsPlaying(currentAttackData.animName))
+        if (soldierState == SoldierState.Attack && target != null && currentAttackData != null && enemyAnimation.IsPlaying(currentAttackData.animName))
         {
             int targetDirection = target.position.x > transform.position.x ? 1 : -1;
             if (targetDirection == Direction)
@@ -886,6 +887,7 @@ public class RomanLegionnaireCenturionBrain : EnemyBrain
     public override void NotifyGrappling(bool onGround = false)
     {
         base.NotifyGrappling(onGround);
+        breakingGrapple = false;
 
         if (!onGround)
         {
