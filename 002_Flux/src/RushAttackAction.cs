@@ -404,7 +404,7 @@ public class RushAttackAction : QueuedAction
 					
 					// Lunge time shrinks with attack speed, e.g. 0.4 seconds at speed 2 gives 0.2
 					// seconds.
-					float lungeTime = attackData.lungeDuration / attackData.attackSpeed;
+					float lungeTime = attackData.lungeDuration / (attackData.attackSpeed > 0 ? attackData.attackSpeed : 1);
 					float lungeSpeed = (attackData.maxLungeDistance * targetDistMult) / lungeTime;
 					
 					if(brain.Direction < 0)
