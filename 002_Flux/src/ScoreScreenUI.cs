@@ -560,25 +560,29 @@ public class ScoreScreenUI : SceneManagerAssetBundle<ScoreScreenUI> {
 		if (LevelController.Instance != null) {
 			CampaignSession campaignSession = GlobalVariables.gameSession is CampaignSession ? (CampaignSession)GlobalVariables.gameSession : null;
 			// The loop is bounded by both the live player array and the data, since the data skips
-			// null player slots. That means index i can refer to different players in the two
-			// lists when a slot is null.
-			for (int i=0; i<Mathf.Min(LevelController.Instance.players.Length, data.playerData.Count); i++) {
+			// null player slots. Index i walks the player array and dataIndex follows the data.
+			int dataIndex = -1;
+			for (int i=0; i<LevelController.Instance.players.Length && dataIndex + 1 < data.playerData.Count; i++) {
+				if (LevelController.Instance.players[i] == null) {
+					continue;
+				}
+				dataIndex++;
 				// The bonus subtotal is added to the live player score here, so the CurrentScore
 				// read later for grades and leaderboards already includes the bonuses.
-				LevelController.Instance.players[i].AddScore((int)playerScreenElements[i].subtotalScore, true);
+				LevelController.Instance.players[i].AddScore((int)playerScreenElements[dataIndex].subtotalScore, true);
 
 				// lastScores holds the previous total for each player in the campaign session. It
 				// is overwritten below, so the next level measures its high score as an increase
 				// from this one.
 				int existingScore = campaignSession == null ? 0 : campaignSession.lastScores[i];
-				int totalScore = (int)data.playerData[i].baseScore + (int)playerScreenElements[i].subtotalScore;
+				int totalScore = (int)data.playerData[dataIndex].baseScore + (int)playerScreenElements[dataIndex].subtotalScore;
 				// The new high score is the increase. So very first run the existing score would be
 				// 0 and new score would be 50,000 then the new high score added this run is 50,000.
 				int playerNewHighScore = totalScore - existingScore;
 				
 				if (playerNewHighScore > newHighScore) {
 					newHighScore = playerNewHighScore;
-					newHighScorePlayerIndex = i;
+					newHighScorePlayerIndex = dataIndex;
 				}
 
 				if (campaignSession != null) {
@@ -695,9 +699,14 @@ public class ScoreScreenUI : SceneManagerAssetBundle<ScoreScreenUI> {
 		if (!isCampaign || !((CampaignSession)GlobalVariables.gameSession).isArcade) {
 			int maxHighGrade = 0;
 
+			// Index i follows the data and playerIndex walks the player array past null slots.
+			int playerIndex = -1;
 			for (int i=0; i<data.playerData.Count; i++) {
+				do {
+					playerIndex++;
+				} while (LevelController.Instance.players[playerIndex] == null);
 				int grade = 3;
-				int playerScore = LevelController.Instance.players[i].Stats.CurrentScore;
+				int playerScore = LevelController.Instance.players[playerIndex].Stats.CurrentScore;
 				if (LevelController.Instance.isArena) {
 					// Arena grade: below wave 10 gives 1. Below 50000 points or below wave 15
 					// gives 2. Otherwise it gives 3.
@@ -740,10 +749,10 @@ public class ScoreScreenUI : SceneManagerAssetBundle<ScoreScreenUI> {
 					
 					// Need to check the highest grade from both players.
 					int profileIndex = 0;
-					// This uses player i's profile when one exists and falls back to profile 0.
+					// This uses the player's own profile when one exists and falls back to profile 0.
 					// That way a second local player without a profile still records the grade.
-					if (Singleton<UserProfilesManager>.Instance.GetProfile(i) != null) {
-						profileIndex = i;
+					if (Singleton<UserProfilesManager>.Instance.GetProfile(playerIndex) != null) {
+						profileIndex = playerIndex;
 					}
 					int existingHighGrade = Singleton<UserProfilesManager>.Instance.GetProfile(profileIndex).GetInt(preference, 0);
 
@@ -754,7 +763,7 @@ public class ScoreScreenUI : SceneManagerAssetBundle<ScoreScreenUI> {
 
 					// Ranking achievements are only checked on runs that finish within par time.
 					if (LevelController.Instance.LevelTime <= LevelController.Instance.ParTime) {
-						LevelController.Instance.CheckForCampaignRankingAchievements(i, profileIndex, grade);
+						LevelController.Instance.CheckForCampaignRankingAchievements(playerIndex, profileIndex, grade);
 					}
 				}
 
