@@ -178,7 +178,7 @@ public class ShakeEffect : MonoBehaviour
     {
         get
         {
-            return shakeIntensity <= 0 && currentTime >= bounceTime;
+            return shakeIntensity > 0 || (currentTime >= 0 && bounceTime > 0);
         }
     }
 
