@@ -41,10 +41,16 @@ public class SheerSprite : MonoBehaviour {
 
         //Only recalculate if an update frame
         bool shouldOverwriteVerts = updateEveryFrame;
-        // Base vertices are captured once unless updateEveryFrame is set, so the skew is applied
-        // to unskewed geometry instead of stacking.
-        if(verts == null || verts.Length == 0 || shouldOverwriteVerts) {
+        // Base vertices are captured once, and with updateEveryFrame only re-captured when the mesh
+        // no longer holds the last skewed output, so the skew is applied to unskewed geometry
+        // instead of stacking.
+        if(verts == null || verts.Length == 0) {
             verts = _sprite.MeshVertices;
+        } else if(shouldOverwriteVerts) {
+            Vector3[] currentVerts = _sprite.MeshVertices;
+            if(!MatchesLastSkew(currentVerts)) {
+                verts = currentVerts;
+            }
         }
 
         if(newVerts == null || newVerts.Length != verts.Length) {
@@ -74,6 +80,18 @@ public class SheerSprite : MonoBehaviour {
         }
 
         _sprite.MeshVertices = newVerts;
+    }
+
+    private bool MatchesLastSkew(Vector3[] currentVerts) {
+        if(newVerts == null || currentVerts == null || currentVerts.Length != newVerts.Length) {
+            return false;
+        }
+        for (int i = 0; i < currentVerts.Length; i++) {
+            if(currentVerts[i] != newVerts[i]) {
+                return false;
+            }
+        }
+        return true;
     }
 
 
