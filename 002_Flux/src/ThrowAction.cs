@@ -59,15 +59,18 @@ public class ThrowAction : QueuedAction
 
 		if(started)
 		{
-			// The throw ends when its animation stops playing; the attack zone is then switched
-			// off.
+			// The throw ends when its animation stops playing; the attack zone, if any, is then
+			// switched off.
 			if(!brain.enemyAnimation.IsPlaying(attackData.animName))
 			{
 				brain.CurrentAttackData = null;
 
 				brain.SendMessage("ResetRoundTimer", SendMessageOptions.DontRequireReceiver);
 
-				attackData.attackZone.gameObject.SetActive(false);
+				if(attackData.attackZone != null)
+				{
+					attackData.attackZone.gameObject.SetActive(false);
+				}
 				complete = true;
 			}
 		}
