@@ -44,7 +44,8 @@ public class SidewaysPushObjectCollider : MonoBehaviour
             if(Time.time - colliderMaterials[idx].startTime > 0.65f)
             {
                 Collider col = colliderMaterials[idx].collider;
-                col.material = null;
+                if(col != null)
+                    col.material = null;
                 // The index only advances when nothing is removed, so the entry that shifts into
                 // this slot is still checked.
                 colliderMaterials.RemoveAt(idx);
@@ -145,7 +146,7 @@ public class SidewaysPushObjectCollider : MonoBehaviour
         {
             if(rb.isKinematic)
             {
-                rb.transform.Translate(nudge);
+                rb.transform.Translate(nudge, Space.World);
             }
             else
             {
