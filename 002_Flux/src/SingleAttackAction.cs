@@ -94,7 +94,10 @@ public class SingleAttackAction : QueuedAction
 			{
 				brain.CurrentAttackData = null;
 				brain.SendMessage("ResetRoundTimer", SendMessageOptions.DontRequireReceiver);
-				attackData.attackZone.gameObject.SetActive(false);
+				if (attackData.attackZone != null)
+				{
+					attackData.attackZone.gameObject.SetActive(false);
+				}
 				complete = true;
 			}
 		}

@@ -312,6 +312,19 @@ namespace Game.Tests.JobsWorld
 			Assert.Equal(100f, far.Vitals.Health);
 		}
 
+		// A single attack with no attack zone of its own ends with its animation.
+		[Fact]
+		public void ASingleAttackWithNoZoneEndsWithItsAnimation()
+		{
+			EnemyBrain enemy = MakeEnemy(NameType.Fixed);
+			enemy.Target = Heroes.Make("Hero", 0, new Vector3(1.5f, 0f, 0f)).transform;
+			SingleAttackAction kick = new SingleAttackAction(enemy, new EnemyBrain.AttackActionData { name = "kick", animName = "kick" });
+			kick.Tick(0f);
+			Assert.True(PlayerLoop.RunUntil(() => !enemy.enemyAnimation.IsPlaying("kick"), 120));
+			kick.Tick(0f);
+			Assert.True(kick.IsComplete());
+		}
+
 		[Fact]
 		public void AnEnemyHitByAHeroHuntsItDownAcrossTheFloor()
 		{
