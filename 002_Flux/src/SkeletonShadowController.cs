@@ -129,8 +129,9 @@ public class SkeletonShadowController : MonoBehaviour
                 return;
         }
 
-        // Bones are looked up once, the first time a skeleton exists. Entries with an empty bone
-        // name keep a null _bone, which the loop below reads.
+        // Bones are looked up once, the first time a skeleton exists. Entries with an empty or
+        // unknown bone name keep a null _bone; the loop below then leaves out the bone's offset
+        // and scale.
         if (!bonesProcessed && spineAnimation != null && spineAnimation.Skeleton != null)
         {
             for (int i = 0; i < shadows.Length; i++)
@@ -175,7 +176,7 @@ public class SkeletonShadowController : MonoBehaviour
                 Vector3 pos = parentPos;
                 // Only the bone's X follows the skeleton; the Y comes from the ground search
                 // below.
-                pos += spineAnimationTransform.right * shadow._bone.WorldX;
+                pos += spineAnimationTransform.right * (shadow._bone != null ? shadow._bone.WorldX : 0f);
                 pos += localScaledOffset;
                 pos += shadow.globalOffset;
 
@@ -224,7 +225,7 @@ public class SkeletonShadowController : MonoBehaviour
                 {
                     // A child shadow takes its height from the parent shadow's local Y plus its
                     // own bone's Y.
-                    pos.y = shadow.parentShadowTransform.localPosition.y + shadow._bone.WorldY;
+                    pos.y = shadow.parentShadowTransform.localPosition.y + (shadow._bone != null ? shadow._bone.WorldY : 0f);
 
                 }
                 if (shadow.offsetTransform != null && useOffsetTransform)
@@ -250,8 +251,11 @@ public class SkeletonShadowController : MonoBehaviour
                     scale = Vector3.one * Mathf.Lerp(ShadowManager.Instance.shadowMinScale, ShadowManager.Instance.shadowMaxScale, 1 - shadowFactorT);
 
                 // Get transform From parent Bones to afffect Scale
-                scale.x *= shadow._bone.ScaleX;
-                scale.y *= shadow._bone.ScaleY;
+                if (shadow._bone != null)
+                {
+                    scale.x *= shadow._bone.ScaleX;
+                    scale.y *= shadow._bone.ScaleY;
+                }
 
                 shadow.shadowTransform.localScale = scale;
             }
