@@ -7,6 +7,8 @@ public class SkewedOrtho : MonoBehaviour {
 
 	private float camRot = Mathf.Infinity;
 
+	private float baseYScale = 0;
+
 	public float yOffset = -10; //The offset from the center of the screen in meters
 
 	// Use this for initialization
@@ -28,7 +30,7 @@ public class SkewedOrtho : MonoBehaviour {
 		// change does.
 		if (GetComponent<Camera>().transform.eulerAngles.x != camRot)
 		{
-			camRot = GetComponent<Camera>().transform.localEulerAngles.x;
+			camRot = GetComponent<Camera>().transform.eulerAngles.x;
 			UpdateOrthoSettings();
 		}
 	}
@@ -37,9 +39,11 @@ public class SkewedOrtho : MonoBehaviour {
 
 		Camera cam = tk2dCamera.GetComponent<Camera>();
         Matrix4x4 projMatrix = cam.projectionMatrix;
-        // Divides vertical scale by the cosine of the tilt; at 30 degrees that multiplies it by
-        // about 1.155.
-        projMatrix[1,1] /= Mathf.Cos(transform.eulerAngles.x * Mathf.Deg2Rad);
+        // Sets vertical scale to the first one read divided by the cosine of the tilt; at 30
+        // degrees that multiplies it by about 1.155.
+        if (baseYScale == 0)
+            baseYScale = projMatrix[1,1];
+        projMatrix[1,1] = baseYScale / Mathf.Cos(transform.eulerAngles.x * Mathf.Deg2Rad);
         cam.projectionMatrix = projMatrix;
     }
 }
