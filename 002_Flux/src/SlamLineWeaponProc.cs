@@ -38,8 +38,8 @@ public class SlamLineWeaponProc : SlamWeaponProc
 		Vector3 startPos =slamRoot.position;
 		Vector3 endPos =slamRoot.position + dir * slamLineDistance;
 		Vector3 currentPos = startPos;
-		// If slamRadius is zero or less the position never advances and this loop only ends once a
-		// ground cast fails.
+		// If slamRadius is zero or less the position never advances, so the loop stops after the
+		// first step.
 		while(Vector3.Distance(currentPos, startPos) < Vector3.Distance(startPos, endPos))
 		{
 			Vector3 foundPos =Vector3.zero;
@@ -133,6 +133,7 @@ public class SlamLineWeaponProc : SlamWeaponProc
 			{
 				break;
 			}
+			if (slamRadius <= 0f) break;
 			currentPos += dir * slamRadius * 1.95f;
 			firstSlam = false;
 			yield return new WaitForSeconds(delay);
