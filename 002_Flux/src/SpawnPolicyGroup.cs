@@ -53,6 +53,7 @@ public class SpawnPolicyGroup : MonoBehaviour
     {
 		// The flattened list is cached, so edits to parentNames after the first call are not seen
 		// until fullGroups is cleared again.
+		bool incomplete = false;
 		if (fullGroups == null || fullGroups.Count == 0)
         {
             // First time seeing this group, walk the tree
@@ -90,7 +91,8 @@ public class SpawnPolicyGroup : MonoBehaviour
                         else
                         {
                             // While the manager is still loading, every lookup returns null, so
-                            // parents are dropped and the partial list stays cached.
+                            // parents are dropped and the list is rebuilt on the next call.
+                            incomplete = true;
                             Debug.LogError("Failed to find \"" + g.parentNames[j] + "\" in spawn policy manager");
                         }
                     }
@@ -132,6 +134,8 @@ public class SpawnPolicyGroup : MonoBehaviour
             }
         }
 
+		if (incomplete)
+			fullGroups = null;
 		return selected;
 	}
 }
