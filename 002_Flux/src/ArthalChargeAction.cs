@@ -103,7 +103,7 @@ public class ArthalChargeAction : QueuedAction
 
             currentTime += deltaTime;
 
-            // The wait limit only counts time spent lining up. If the boss cannot get into range
+            // Here the wait limit counts time spent lining up. If the boss cannot get into range
             // within maxWaitTime, the charge is dropped without rushing.
             if(currentTime >= maxWaitTime)
             {
@@ -238,7 +238,8 @@ public class ArthalChargeAction : QueuedAction
                 brain.StopMoving();
                 complete = true;
             }
-            else if(Vector3.Distance(brain.transform.position, chargeDest) <= 0.1f)
+            // The rush also ends when still short of chargeDest after maxWaitTime of rushing.
+            else if(Vector3.Distance(brain.transform.position, chargeDest) <= 0.1f || chargingTime >= maxWaitTime)
             {
                 if(rushSoundRslt != null)
                 {

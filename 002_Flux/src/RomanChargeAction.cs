@@ -207,8 +207,9 @@ public class RomanChargeAction : QueuedAction
 		else if (currentState == State.Charging)
 		{
             // The 0.1 tolerance allows for float drift. The step below snaps exactly onto
-            // chargeDest when it would overshoot.
-            if (Vector3.Distance(brain.transform.position, chargeDest) <= 0.1f)
+            // chargeDest when it would overshoot. A charge still short of it after maxWaitTime
+            // ends too.
+            if (Vector3.Distance(brain.transform.position, chargeDest) <= 0.1f || chargingTime >= maxWaitTime)
             {
                 if (brain.CurrentAttackData != null)
                 {

@@ -65,8 +65,8 @@ public class SpearmanChargeAction : QueuedAction {
 				brain.SetMoveLock(0.033f);
 			}
 
-			// stop charging when reached position
-			if (Vector3.Distance(brain.transform.position, chargeDest) <= 0.1f) {
+			// stop charging when reached position, or when still short of it after maxWaitTime
+			if (Vector3.Distance(brain.transform.position, chargeDest) <= 0.1f || chargingTime >= maxWaitTime) {
 				if (brain.CurrentAttackData != null) {
 					brain.CurrentAttackData.attackZone.gameObject.SetActive(false);
 					brain.CurrentAttackData = null;
