@@ -124,6 +124,11 @@ public class SpecialChunkPickup : MonoBehaviour {
 			rb.isKinematic = false;
 		}
 
+		Collider col = GetComponent<Collider>();
+		if (col != null) {
+			col.enabled = true;
+		}
+
 		// Ground cooldown is reset to its declared default, so an inspector value only applies to
 		// the first life.
 		groundCooldown = .25f;
@@ -210,7 +215,7 @@ public class SpecialChunkPickup : MonoBehaviour {
 			var numHits = Physics.RaycastNonAlloc(transform.position - rb.velocity * Time.fixedDeltaTime * 3f, rb.velocity.normalized, rayHits, rb.velocity.magnitude * Time.fixedDeltaTime * 4f, layerMask, QueryTriggerInteraction.Ignore);
 			for (int i = 0; i < numHits; i++) {
 				// check that we hit a platform below us
-				if (rayHits[i].point.y > transform.position.y) {
+				if (rayHits[i].point.y < transform.position.y) {
 					// check that we hit a horizontal platform
 					if (Mathf.Abs(Vector3.Dot(rayHits[i].normal, Vector3.up)) > 0.75f) {
 						Debug.Log("Setting the pickup to grounded after raycast check");
@@ -275,7 +280,7 @@ public class SpecialChunkPickup : MonoBehaviour {
 		transform.rotation = Quaternion.identity;
 
 		// Shakes the normal sprite unless a ground sprite exists to show instead.
-		var shakeObj = normalSprite.gameObject;
+		var shakeObj = normalSprite;
 		if (groundSprite != null) {
 			if (normalSprite != null) {
 				normalSprite.SetActive(false);
@@ -285,7 +290,9 @@ public class SpecialChunkPickup : MonoBehaviour {
 			shakeObj = groundSprite.gameObject;
 		}
 
-		ShakeEffect.Shake(shakeObj, -Vector3.up * 0.15f, 12f, 0.3f);
+		if (shakeObj != null) {
+			ShakeEffect.Shake(shakeObj, -Vector3.up * 0.15f, 12f, 0.3f);
+		}
 
 		StartCoroutine(DelayedEnablePickup());
 	}

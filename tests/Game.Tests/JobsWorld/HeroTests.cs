@@ -353,6 +353,20 @@ namespace Game.Tests.JobsWorld
 			Assert.True(pickup == null);
 		}
 
+		// A dropped chunk whose prefab has no normal sprite lands and can be taken 0.3 s later.
+		[Fact]
+		public void AChunkPickupWithoutANormalSpriteLandsAndCanBeTaken()
+		{
+			GameObject chunk = WorldBuilder.Inactive("Chunk");
+			chunk.AddComponent<Rigidbody>();
+			Pickup pickup = WorldBuilder.Add<Pickup>(chunk);
+			WorldBuilder.Add<SpecialChunkPickup>(chunk);
+			chunk.SetActive(true);
+			PlayerLoop.RunFrames(45);
+
+			Assert.True(pickup.enabled);
+		}
+
 		// Of two score pickups in reach, the closer, set to autoPickUp, is taken without a button
 		// and gives its score; the other, not set, stays.
 		[Fact]
