@@ -135,10 +135,17 @@ public class SpeechCaptionPrompt : MonoBehaviour
         PhraseID id = PhraseID.None;
         if (EnumHelpers.TryConvert<PhraseID>(phraseId, out id))
         {
-            // Clearing the flag means the setter only sets the text and does not start the resize
-            // coroutine here.
+            // Clearing the flag means the setter only sets the text; the resize coroutine is
+            // restarted below once the flag is restored.
+            bool wasStarted = _hasStarted;
             _hasStarted = false;
             SpeechText = LanguageUtils.GetTranslation(id);
+            _hasStarted = wasStarted;
+            if (_hasStarted)
+            {
+                StopCoroutine("DelayedSetBackgroundSize");
+                StartCoroutine("DelayedSetBackgroundSize");
+            }
         }
         LanguageUtils.ApplyOverrideFont(mainText);
     }
