@@ -154,13 +154,13 @@ public class StandaloneInputSensor : InputSensor
 				// a raw value must pass 0.36 to count.
 				if (mapping.axisNegative)
 				{
-					if (axis <= -axisDeadZone)
+					if (axis <= -axisDeadZone && axis < 0f)
 					{
 						lastInput = InputManager.InputType.Gamepad;
 						return true;
 					}
 				}
-				else if (axis >= axisDeadZone)
+				else if (axis >= axisDeadZone && axis > 0f)
 				{
 					lastInput = InputManager.InputType.Gamepad;
 					return true;
