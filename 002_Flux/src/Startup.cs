@@ -161,7 +161,8 @@ public class Startup : MonoBehaviour
 			}
 
 			// Load saved achievements
-			achievementManager.Load();
+			if (achievementManager != null)
+				achievementManager.Load();
 		}
 
 		AssetBundleUtils.AssetBundleAsyncOperation langLoad = AssetBundleUtils.LoadAssetAsync<TextAsset>(LanguageUtils.GetLocalizationResourcePath(LanguageUtils.CurrentLanguage), ".txt");
