@@ -322,7 +322,7 @@ public class StateManager : UIStateGameObject
 
 		// Every state except the one about to be shown is hidden first, so only the target stays
 		// visible. The override applies to one Show only and is then cleared.
-		foreach (var state in states.Where(s => s != (overrideState ? overrideState : defaultState)))
+		foreach (var state in states.Where(s => s != null && s != (overrideState ? overrideState : defaultState)))
 		{
 			state.Hide();
 		}
