@@ -168,6 +168,13 @@ public class SteamLeaderboard : Leaderboard
 
     private void OnScoresDownloaded(LeaderboardScoresDownloaded_t pCallback, bool bIOFailure)
     {
+        if(bIOFailure)
+        {
+            entriesDownloadMemento._SetError("SteamLeaderboard.DownloadEntries: entries download failed");
+            entriesDownloadMemento = null;
+            return;
+        }
+
         Debug.Log(string.Empty + pCallback.m_cEntryCount + " entries downloaded");
 
         List<LeaderboardEntry> entries = new List<LeaderboardEntry>();
@@ -234,6 +241,13 @@ public class SteamLeaderboard : Leaderboard
 
     private void OnSingleScoreDownloaded(LeaderboardScoresDownloaded_t pCallback, bool bIOFailure)
     {
+        if(bIOFailure)
+        {
+            scoreDownloadMemento._SetError("SteamLeaderboard.DownloadScore: score download failed");
+            scoreDownloadMemento = null;
+            return;
+        }
+
         Debug.Log(string.Empty + pCallback.m_cEntryCount + " entries downloaded");
 
         List<LeaderboardEntry> entries = new List<LeaderboardEntry>();
