@@ -405,31 +405,19 @@ public class SubMenuExtrasMedia : SubMenuExtrasTabletBase
             progressTxt.text = "<color=#FFF2C9>" + LanguageUtils.GetTranslation("COMMON_LABEL_FOUND", "Found:")  + " " + unlockCount + "</color>" + "<color=#8e7c63>/" + totalCount + "</color>";
 
 			NoteManager noteManager = NoteManager.Instance;
-            List<Note> notes = NoteManager.Instance.GetNoteList();
-            List<Note> unlockedNotes = new List<Note>();
-            
-            for (int i = 0; i < notes.Count; i++)
-            {
-                if ((Note.IsImage(notes[i].noteType) || Note.IsVideo(notes[i].noteType)) && (notes[i].showWhenLocked || NoteManager.Instance.GetUnlocked(notes[i].id)))
-                    unlockedNotes.Add(notes[i]);
-            }
             
             if (activeMediaObjects.Count > 0)
             {
                 //just run through to set content else not refreshed in items
                 
-                int realStateIdx = 0;
-                for (int i = 0; i < unlockedNotes.Count; i++)
+                for (int i = 0; i < activeMediaObjects.Count; i++)
                 {
-                    // realStateIdx counts skipped notes so that i - realStateIdx maps the note
-                    // index to a tile index. This assumes the tile list lines up with notes that
-                    // have showInMenus.
-                    if (!unlockedNotes[i].showInMenus) { realStateIdx++; continue; }
-
-                    Note note = unlockedNotes[i];
+                    // Each tile looks up its own note by id, so the refresh follows the tiles
+                    // made at the first build.
+                    Note note = noteManager.GetNote(activeMediaObjects[i].noteId);
                     bool isUnlocked = noteManager.GetUnlocked(note.id);
                     
-                    MediaMenuObj newObj = activeMediaObjects[i - realStateIdx];
+                    MediaMenuObj newObj = activeMediaObjects[i];
                     
                     string resourceName = note.mediaName;
                     string previewName = note.previewName;
