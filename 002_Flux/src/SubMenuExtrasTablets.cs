@@ -661,10 +661,15 @@ public class SubMenuExtrasTablets : SubMenuExtrasTabletBase
 
 					bool unlocked = manager.GetUnlocked(noteList[i].id);
 
-					// Relies on activeMediaObjects holding one item per note with showInMenus set,
-					// in noteList order. Notes that are neither unlocked nor flagged to show when
-					// locked were never added, so this index can drift from the list built in the
-					// first pass.
+					// Relies on activeMediaObjects holding items in noteList order. A note unlocked
+					// after the items were built has no item, so a note without a matching item at
+					// this index is counted as missing and skipped.
+					if (i - missingCount >= activeMediaObjects.Count || activeMediaObjects[i-missingCount].note.id != noteList[i].id)
+					{
+						missingCount++;
+						continue;
+					}
+
 					TabletMenuItem item = activeMediaObjects[i-missingCount];
 					item.note = noteList[i];
 

@@ -51,6 +51,27 @@ namespace Game.Tests.JobsMenus
 			Assert.True(UserProfilesManager.Instance.GetProfile(0).GetBool(NoteManager.ReadPrefix + "tablet_1", false));
 		}
 
+		// A tablet found after the list was built gets no item there; a language change keeps
+		// each item on its own tablet.
+		[Fact]
+		public void ALanguageChangeAfterATabletIsFoundKeepsEachItemOnItsTablet()
+		{
+			NoteManager.Init("[{\"ID\": \"tablet_1\", \"Type\": \"Tablet\", \"Title\": \"NOTE_TYPE_TABLET\", \"UnlockID\": \"tablet_1\", \"ShowInMenus\": true}, {\"ID\": \"tablet_2\", \"Type\": \"Tablet\", \"Title\": \"NOTE_TYPE_TABLET\", \"ShowInMenus\": true}]");
+			MenuManager menu = MenuScene.Add<MenuManager>("Extras");
+			SubMenuExtrasTablets tablets = MenuScene.Add<SubMenuExtrasTablets>("Tablets", p => p.parent = menu, menu.transform);
+			menu.states.Add(tablets);
+			menu.GotoState(tablets);
+			PlayerLoop.RunFrames(5);
+
+			UnlockManager.Instance.SetUnlockPref("tablet_1_found", true);
+			LanguageUtils.CurrentLanguage = SystemLanguage.Japanese;
+			tablets.ShowPanel();
+			LanguageUtils.CurrentLanguage = SystemLanguage.English;
+
+			TabletMenuItem item = Assert.Single(tablets.factsGroup.GetComponentsInChildren<TabletMenuItem>());
+			Assert.Equal("tablet_2", item.note.id);
+		}
+
 		// Paging on from a video to a picture leaves the viewer open on the picture.
 		[Fact]
 		public void TheMediaViewerStaysOpenOnAPicturePagedToFromAVideo()
