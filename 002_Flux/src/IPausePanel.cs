@@ -18,6 +18,7 @@ public class SubMenuOptionsGameplay : MainMenuSubMenu, IPausePanel {
     base.Hide();
   }
   public void ShowPanel() {
+    lastOpenFrame = UnityEngine.Time.frameCount;
     gameObject.SetActive(true);
     SetInitialValues();
     if (initialSelection != null) {

@@ -62,6 +62,7 @@ public class SubMenuOptionsVideo : MainMenuSubMenu, IPausePanel
 
     public void ShowPanel()
     {
+        lastOpenFrame = Time.frameCount;
         gameObject.SetActive(true);
         SetInitialValues();
         EventSystem.current.SetSelectedGameObject(initialSelection.gameObject);
