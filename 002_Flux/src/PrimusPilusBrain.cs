@@ -866,10 +866,10 @@ public class PrimusPilusBrain : EnemyBrain
 	}
 
 	/// <summary>
-	/// Several cases in order. Hits on a floored or kneeling boss only take health. Hits while
-	/// being thrown take health and then rest. Hits during protected attacks are soaked without
-	/// flinching. Knockdown hits cause a stagger. Everything else goes to the base with the force
-	/// adjusted.
+	/// Several cases in order. Hits on a floored or kneeling boss only take health. Non-lethal
+	/// hits while being thrown take health and then rest. Hits during protected attacks are
+	/// soaked without flinching. Knockdown hits cause a stagger. Everything else goes to the base
+	/// with the force adjusted.
 	/// </summary>
 	public override void OnDamaged(GameObject source, DamageData damageData)
 	{
@@ -885,7 +885,7 @@ public class PrimusPilusBrain : EnemyBrain
 			lungeTime = 0.1f;
 			ShakeEffect.Shake(animatedObject.gameObject, Vector3.up * 0.35f, 15f, 0.25f);
 		}
-		else if (source != base.gameObject && source.CompareTag("Player") && (currentStatus == ActionStatus.Tweening || currentStatus == ActionStatus.Tweening2))
+		else if (source != base.gameObject && source.CompareTag("Player") && (currentStatus == ActionStatus.Tweening || currentStatus == ActionStatus.Tweening2) && vitals.Health - damageData.baseDamage > 0f)
 		{
 			vitals.Health -= damageData.baseDamage;
 			counterAttackDamage += damageData.baseDamage;

@@ -651,7 +651,7 @@ public class TribalHammerChampionBrain : EnemyBrain {
         }
 
         if (source != gameObject && source.CompareTag("Player")) {
-            if (currentStatus == ActionStatus.Tweening || currentStatus == ActionStatus.Tweening2) {
+            if ((currentStatus == ActionStatus.Tweening || currentStatus == ActionStatus.Tweening2) && vitals.Health - damageData.baseDamage > 0) {
                 vitals.Health -= damageData.baseDamage;
                 counterAttackDamage += damageData.baseDamage;
 #if !OT_LONG_RANGE

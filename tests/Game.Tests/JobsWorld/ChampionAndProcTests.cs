@@ -121,6 +121,36 @@ namespace Game.Tests.JobsWorld
 			Assert.True(AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Special) < 1f);
 		}
 
+		// Knocked flying, the hammer champion still loses a life to a hit past its health (its
+		// hits show its health panel on the enemy HUD).
+		[Fact]
+		public void AHammerChampionKnockedFlyingLosesALifeToAHitPastItsHealth()
+		{
+			HeroBrain hero = StartLevel();
+			EnemyHUDManager hud = WorldBuilder.Add<EnemyHUDManager>(WorldBuilder.Inactive("EnemyHUD"));
+			hud.enemyPositions = new[] { new GameObject("EnemySlot").transform };
+			hud.gameObject.SetActive(true);
+			EnemyHUDController panel = WorldBuilder.Add<EnemyHUDController>(WorldBuilder.Inactive("Panel"));
+			panel.normalLifeBar = new GameObject("LifeBar").AddComponent<RectTransform>();
+			panel.nameText = new GameObject("Name").AddComponent<UnityEngine.UI.Text>();
+			TribalHammerChampionBrain champion = Champion<TribalHammerChampionBrain>(new Vector3(1.5f, 0f, 0f), c =>
+			{
+				c.hudPrefab = panel.gameObject;
+				c.GetComponent<Vitals>().Lives = 2;
+			});
+			GlobalVariables.pauseMenuActive = false;
+			PlayerLoop.RunFrames(2);
+			DamageData knockdown = new DamageData { baseDamage = 1f, source = hero.gameObject };
+			knockdown.SetDamageEffectFlag(DamageEffectFlags.Knockdown, true);
+			knockdown.SetDamageEffectFlag(DamageEffectFlags.IgnoreInvincible, true);
+			champion.OnDamaged(hero.gameObject, knockdown);
+			PlayerLoop.Step();
+			Assert.True(champion.IsAirborn);
+
+			champion.OnDamaged(hero.gameObject, new DamageData { baseDamage = 1000f, source = hero.gameObject });
+			Assert.Equal(1, champion.Vitals.Lives);
+		}
+
 		// On its last life every attack run chains a second combo while the hero stays close.
 		[Fact]
 		public void AnEnragedChampionChainsTwoCombosOnEveryAttackRun()
