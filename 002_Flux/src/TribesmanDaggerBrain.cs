@@ -795,7 +795,7 @@ public class TribesmanDaggerBrain : EnemyBrain
 				int areaMask = NavUtils.GetLayerMask(transform.position, pos, 0.25f);
 
 				// Retreat spots whose path crosses a Hazard area are rejected.
-				if ((areaMask & UnityEngine.AI.NavMesh.GetAreaFromName("Hazard")) == 0)
+				if ((areaMask & (1 << UnityEngine.AI.NavMesh.GetAreaFromName("Hazard"))) == 0)
 				{
 					Destination = pos;
 					travelUpdateTime = -10f;
