@@ -110,8 +110,8 @@ public abstract class UIState : MonoBehaviour
 	/// </summary>
 	public void Toggle ()
 	{
-		// Decides on the GameObject's active flag, not on IsShowing.
-		if ( gameObject.activeSelf )
+		// Decides on the GameObject's active flag and this component's enabled flag, not on IsShowing.
+		if ( gameObject.activeSelf && enabled )
 		{
 			Hide();
 		}
