@@ -25,7 +25,7 @@ namespace UnityEngine.UI
         public RectTransform   expandBackground        = null;
         public bool            limitDisplayedOptions   = false;
         /// <summary>
-        /// Used only when limitDisplayedOptions is true; Update scrolling reads it regardless.
+        /// Used only when limitDisplayedOptions is true.
         /// </summary>
         public int             maxDisplayedOptions     = 0;
         public Button          optionButtonPrefab      = null;
@@ -118,9 +118,9 @@ namespace UnityEngine.UI
                     float opY = this.optionsParent.localPosition.y;
                     float cellY = this.gridLayoutGroup.cellSize.y;
                     float limitLower = 0.0f;
-                    // Example: 10 items, 4 shown, cell 30 gives an upper limit of 180. Fewer items
-                    // than shown makes this negative, and Clamp then returns the negative limit.
-                    float limitUpper = (this.items.Length - this.maxDisplayedOptions) * cellY;
+                    // Example: 10 items, 4 shown, cell 30 gives an upper limit of 180. When all
+                    // items fit, the limit stays at zero.
+                    float limitUpper = Mathf.Max(0.0f, (this.items.Length - (this.limitDisplayedOptions ? this.maxDisplayedOptions : this.items.Length)) * cellY);
                     float newY = Mathf.Clamp(opY + delta, limitLower, limitUpper);
                     this.optionsParent.localPosition = new Vector3(this.optionsParent.localPosition.x, newY, this.optionsParent.localPosition.z);
                 }
