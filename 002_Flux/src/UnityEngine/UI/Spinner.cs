@@ -308,6 +308,7 @@ namespace UnityEngine.UI
 		public override void OnDeselect(BaseEventData eventData) {
 			// Keeps the arrows visible for two frames while selection moves to an arrow or back.
 			selectedUpdateLockedFrames = 2;
+			base.OnDeselect(eventData);
 		}
 
 		private List<RaycastResult> clickRaycastResults = new List<RaycastResult>();
@@ -317,7 +318,7 @@ namespace UnityEngine.UI
 			bool clickInLabel = true;
 			// A null event (submit) counts as a click on the label.
 			if(eventData != null) {
-				clickInLabel = false;
+				clickInLabel = mainLabelPanel == null;
 				clickRaycastResults.Clear();
 				// Hits on an arrow step one way and stop; otherwise the click counts only if it
 				// landed on the label panel, when one is set.
