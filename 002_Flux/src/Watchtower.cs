@@ -369,6 +369,11 @@ public class Watchtower : MonoBehaviour
 	{
 		yield return new WaitForSeconds(2); // wait for wave to spawn out (game view)
 
+		if(vitals.IsDead)
+		{
+			yield break;
+		}
+
 		SingletonResource<PromptManager>.Instance.CreateDangerPrompt(barrageSpawner.transform.position, null, 1.5f);
 		barrageSpawner.gameObject.SetActive(true);
 
