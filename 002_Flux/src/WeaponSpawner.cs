@@ -50,6 +50,10 @@ public class WeaponSpawner : MonoBehaviour
                 if (policy != null)
                 {
                     GameObject prefab = policy.GetPrefab(GlobalVariables.gameSession);
+                    if (prefab == null)
+                    {
+                        return;
+                    }
                     GameObject go = Instantiate(prefab, spawnPoint == null ? transform.position : spawnPoint.position, spawnPoint == null ? transform.rotation : spawnPoint.rotation) as GameObject;
                     if (go != null)
                     {
