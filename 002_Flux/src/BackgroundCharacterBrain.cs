@@ -127,10 +127,9 @@ public class BackgroundCharacterBrain : MonoBehaviour
 				}
 
 				float moveDistance = isRunning ? runSpeed : walkSpeed;
-				// Stops at the corner instead of overshooting it. This compares a per-frame step
-				// with a speed, so moveDistance is later multiplied by deltaTime again.
+				// Stops at the corner instead of overshooting it.
 				if (moveDistance * deltaTime > remainingDistanceToStep)
-					moveDistance = remainingDistanceToStep;
+					moveDistance = remainingDistanceToStep / deltaTime;
 				Vector3 direction = (nextPoint - transform.position).normalized;
 				Vector3 frameDistance = direction * moveDistance * deltaTime;
 

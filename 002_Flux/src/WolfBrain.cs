@@ -489,7 +489,7 @@ public class WolfBrain : MonoBehaviour
 			// Make sure enemy doesn't overshoot their destination
 			if((speed * dt) > dist)
 			{
-				speed = dist;
+				speed = dist / dt;
 			}
 			
 			// This local shadows the direction field; it only affects this translation step.
