@@ -300,6 +300,7 @@ public class BackgroundCharacterSpineAnimationController : AnimationController
     {
         spineAnimation.state.ClearTracks();
         animQueue.Clear();
+        loopedAnim = null;
     }
 
     /// <summary>

@@ -407,12 +407,12 @@ public class EnemySpineAnimationController : AnimationController {
 	}
 
 	/// <summary>
-	/// Unlike ForceLooped, keeps the state and loop reference, so Update starts the next state from
-	/// an empty track.
+	/// Unlike ForceLooped, keeps the state, so Update starts the next state from an empty track.
 	/// </summary>
 	public override void CancelAll () {
 		spineAnimation.state.ClearTracks ();
 		animQueue.Clear ();
+		loopedAnim = null;
 	}
 
 	public override bool IsPlaying () {

@@ -516,6 +516,7 @@ public class HeroSpineAnimationController : AnimationController
 	public override void CancelAll()
 	{
 		spineAnimation.state.ClearTracks();
+		loopedAnim = null;
 	}
 	
 	public override bool IsPlaying()

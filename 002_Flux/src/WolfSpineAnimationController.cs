@@ -105,7 +105,7 @@ public class WolfSpineAnimationController : AnimationController
 		float dir = movementSpeedFactor;
 		// Walk is chosen when speed is nearer walk speed than run speed, so the switch to run
 		// happens at the midpoint between the two.
-		if(brain != null && Mathf.Abs(speed - brain.runSpeed) > Mathf.Abs(speed - brain.walkSpeed))
+		if(brain != null && speed > restingSpeedLimit && Mathf.Abs(speed - brain.runSpeed) > Mathf.Abs(speed - brain.walkSpeed))
 		{
 			string walkAnim0 = walkAnimName;
 			
@@ -162,7 +162,7 @@ public class WolfSpineAnimationController : AnimationController
 			loopedAnim = spineAnimation.state.SetAnimation(0, idleAnimName, true);
 			loopedAnim.TimeScale = animSpeedFactor;
 		}
-		else
+		else if(loopedAnim != null)
 		{
 			loopedAnim.TimeScaleType = timeScaleType;
 		}
@@ -254,6 +254,7 @@ public class WolfSpineAnimationController : AnimationController
 	{
 		spineAnimation.state.ClearTracks();
 		animQueue.Clear();
+		loopedAnim = null;
 	}
 
 	/// <summary>

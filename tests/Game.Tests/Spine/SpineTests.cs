@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Game.Tests.JobsWorld;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
@@ -72,6 +73,22 @@ namespace Game.Tests.SpineParts
 			EnemySpineAnimationController animation = go.AddComponent<EnemySpineAnimationController>();
 			animation.spineAnimation = skeletonAnimation;
 			animation.vitals = go.AddComponent<Vitals>();
+
+			PlayerLoop.Step();
+			Assert.Equal("Idle", skeletonAnimation.state.GetCurrent(0).Animation.Name);
+		}
+
+		// A wolf standing still (its brain at rest) loops its idle clip, not its walk.
+		[Fact]
+		public void AWolfStandingStillLoopsItsIdle()
+		{
+			GameObject go = new GameObject("Wolf");
+			SkeletonAnimation skeletonAnimation = go.AddComponent<SkeletonAnimation>();
+			skeletonAnimation.skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+			skeletonAnimation.Reset();
+			WolfSpineAnimationController animation = go.AddComponent<WolfSpineAnimationController>();
+			animation.spineAnimation = skeletonAnimation;
+			animation.brain = WorldBuilder.Add<WolfBrain>(WorldBuilder.Inactive("WolfBrain"));
 
 			PlayerLoop.Step();
 			Assert.Equal("Idle", skeletonAnimation.state.GetCurrent(0).Animation.Name);
