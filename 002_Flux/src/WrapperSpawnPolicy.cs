@@ -19,7 +19,7 @@ public class WrapperSpawnPolicy : SpawnPolicy
 
     public override bool IsValid(GameSession session)
     {
-        return true;
+        return childPolicy.IsValid(session);
     }
 
     public override GameObject GetPrefab(GameSession session)
