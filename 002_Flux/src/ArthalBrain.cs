@@ -869,7 +869,7 @@ public class ArthalBrain : EnemyBrain
         float resetDamage = damageData.baseDamage;
 
         int checkDir = (source.transform.position.x > transform.position.x) ? 1 : -1;
-        bool inFront = checkDir != Direction;
+        bool hitFromBehind = checkDir != Direction;
 
         bool blockable = true;
 
@@ -887,17 +887,17 @@ public class ArthalBrain : EnemyBrain
 
             if (currentAttackData == pounceActionData || currentAttackData == throwActionData)
             {
-                if (damageData.Knockdown && inFront)
+                if (damageData.Knockdown && hitFromBehind)
                 {
                     blockable = true;
                 }
             }
 
-            // Past this point blockable is true only for a knockdown hit from the front; anything
-            // else is absorbed without a stagger.
+            // Past this point blockable is true only for a knockdown hit from behind, or on Low
+            // difficulty; anything else is absorbed without a stagger.
             if (blockable)
             {
-                if (!inFront || !damageData.Knockdown)
+                if (!hitFromBehind || !damageData.Knockdown)
                 {
                     blockable = false;
                 }
