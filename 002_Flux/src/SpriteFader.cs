@@ -14,8 +14,8 @@ public class SpriteFader : MonoBehaviour
 
     public void StartFade(float delay=0)
     {
-        // Setting the time negative lengthens the wait: with fadeDelay 0.5 and delay 1, the fade
-        // starts after 1.5 s.
+        // Starting the time at fadeDelay - delay makes the fade start after delay seconds, whatever
+        // fadeDelay is: with fadeDelay 0.5 and delay 1, after 1 s; with delay 0, at once.
         currentTime = fadeDelay-delay;
         if (!grabbedStartColor)
         {
