@@ -286,16 +286,13 @@ public class InputBinding
 							mapping = InputManager.ActionMapping.CreateMouseMapping(button);
 						}
 
-						if (mapping == null)
-						{
-						}
-						else if (alt)
+						if (mapping != null && alt)
 						{
 							// A later line for the same action overwrites the earlier one rather
 							// than adding a second binding.
 							altBindings[type] = mapping;
 						}
-						else
+						else if (mapping != null)
 						{
 							bindings[type] = mapping;
 						}
