@@ -567,8 +567,11 @@ public class PlayerAllyBrain : EnemyBrain
 
             if (blockTime >= blockDuration || shieldBlock == null) // HACK: Prevent from staying in block state forever
             {
-                if (shieldBlock != null) shieldBlock.blockTime = -1;
-                if (shieldBlock != null) shieldBlock.isBlocking = false;
+                if (shieldBlock != null)
+                {
+                    shieldBlock.blockTime = -1;
+                    shieldBlock.isBlocking = false;
+                }
 
                 enemyAnimation.blocking = false;
                 restTime = 0;
