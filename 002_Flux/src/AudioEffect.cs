@@ -73,24 +73,14 @@ public class AudioEffect : MonoBehaviour
 	//////////////////////////////////////////////////////////////////
 	/// Static Helpers
 	//////////////////////////////////////////////////////////////////
-	private static AudioEffect[] lastEffects;
-	private static GameObject lastObject = null;
 
 	/// <summary>
-	/// Records the component list of the last object; the child search runs on every call so added or
-	/// destroyed effects are seen.
+	/// Plays each AudioEffect of go and its children whose type is effectType, and hands the type to
+	/// Deferred ones; the child search runs on every call so added or destroyed effects are seen.
 	/// </summary>
 	public static void PlaySound(GameObject go, AudioEffectType effectType, float? pitchOverride = null)
 	{
-		AudioEffect[] effects = null;
-		if(go == lastObject)
-		{
-			effects = go.GetComponentsInChildren<AudioEffect>();
-		}
-		else
-		{
-			effects = go.GetComponentsInChildren<AudioEffect>();
-		}
+		AudioEffect[] effects = go.GetComponentsInChildren<AudioEffect>();
 
 		for(int i = 0; i < effects.Length; ++i)
 		{
@@ -105,7 +95,5 @@ public class AudioEffect : MonoBehaviour
 				effects[i].OnPlayEffect(effectType, pitchOverride);
 			}
 		}
-		lastObject = go;
-		lastEffects = effects;
 	}
 }
