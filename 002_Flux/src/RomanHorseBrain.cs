@@ -74,10 +74,10 @@ public class RomanHorseBrain : EnemyBrain
 			{
 				rider.damageZones[j].OnDamaged += OnDamaged;
 			}
-			SlaveSkeletonAnimation componentInChildren = rider.GetComponentInChildren<SlaveSkeletonAnimation>();
-			if (componentInChildren != null)
+			SlaveSkeletonAnimation slaveSkeletonAnimation = rider.GetComponentInChildren<SlaveSkeletonAnimation>();
+			if (slaveSkeletonAnimation != null)
 			{
-				componentInChildren.parentAnimation = enemyAnimation.spineAnimation;
+				slaveSkeletonAnimation.parentAnimation = enemyAnimation.spineAnimation;
 			}
 		}
 		animatedObject.gameObject.SetActive(false);
@@ -113,35 +113,35 @@ public class RomanHorseBrain : EnemyBrain
 			moveEnabled = false;
 			// Steps one frame's worth of runSpeed along the facing direction, e.g. runSpeed 10 at
 			// 0.02 s moves 0.2 units; the result is then snapped onto the nav surface.
-			Vector3 vector = transform.position + (((Direction >= 0) ? Vector3.right : (-Vector3.right)) * runSpeed * TimeUtils.GetDeltaTime(TimeScaleType.Enemy));
-			Vector3 vector2 = Vector3.zero;
-			if (NavUtils.GetNearestPosition(vector, 0.25f, int.MaxValue, out vector2))
+			Vector3 nextPosition = transform.position + (((Direction >= 0) ? Vector3.right : (-Vector3.right)) * runSpeed * TimeUtils.GetDeltaTime(TimeScaleType.Enemy));
+			Vector3 navPosition = Vector3.zero;
+			if (NavUtils.GetNearestPosition(nextPosition, 0.25f, int.MaxValue, out navPosition))
 			{
-				vector = vector2;
+				nextPosition = navPosition;
 			}
 			else
 			{
-				bool flag = false;
-				Vector3 vector3 = Vector3.forward;
-				float num;
-				for (num = 0.25f; num <= 3f; num += 0.25f)
+				bool foundNavPosition = false;
+				Vector3 searchDirection = Vector3.forward;
+				float offset;
+				for (offset = 0.25f; offset <= 3f; offset += 0.25f)
 				{
-					if (NavUtils.GetNearestPosition(vector + vector3 * num, 0.25f, int.MaxValue, out vector2))
+					if (NavUtils.GetNearestPosition(nextPosition + searchDirection * offset, 0.25f, int.MaxValue, out navPosition))
 					{
-						vector = vector2;
-						flag = true;
+						nextPosition = navPosition;
+						foundNavPosition = true;
 						break;
 					}
 				}
-				if (!flag)
+				if (!foundNavPosition)
 				{
-					vector3 = -Vector3.forward;
-					for (num = 0.25f; num <= 3f; num += 0.25f)
+					searchDirection = -Vector3.forward;
+					for (offset = 0.25f; offset <= 3f; offset += 0.25f)
 					{
-						if (NavUtils.GetNearestPosition(vector + vector3 * num, 0.25f, int.MaxValue, out vector2))
+						if (NavUtils.GetNearestPosition(nextPosition + searchDirection * offset, 0.25f, int.MaxValue, out navPosition))
 						{
-							vector = vector2;
-							flag = true;
+							nextPosition = navPosition;
+							foundNavPosition = true;
 							break;
 						}
 					}
@@ -150,8 +150,8 @@ public class RomanHorseBrain : EnemyBrain
 			UpdateGallopSound();
 			// Derives the speed from the snapped move, so sliding sideways onto the nav surface
 			// counts toward moveSpeed.
-			moveSpeed = Vector3.Distance(vector, transform.position) / TimeUtils.GetDeltaTime(TimeScaleType.Enemy);
-			transform.position = vector;
+			moveSpeed = Vector3.Distance(nextPosition, transform.position) / TimeUtils.GetDeltaTime(TimeScaleType.Enemy);
+			transform.position = nextPosition;
 			if (rider != null)
 			{
 				rider.transform.position = riderMount.position;
@@ -215,15 +215,15 @@ public class RomanHorseBrain : EnemyBrain
 			}
 			if (turnWaitTime >= currentTurnWaitDuration)
 			{
-				Vector2 cameraBounds2 = CameraSystem.Instance.GetCameraBounds(despawnOffscreenPadding);
+				Vector2 cameraBounds = CameraSystem.Instance.GetCameraBounds(despawnOffscreenPadding);
 				Vector3 position = transform.position;
 				if (exitSide >= 1)
 				{
-					position.x = cameraBounds2.y;
+					position.x = cameraBounds.y;
 				}
 				else if (exitSide <= -1)
 				{
-					position.x = cameraBounds2.x;
+					position.x = cameraBounds.x;
 				}
 				if (target != null)
 				{
@@ -287,9 +287,9 @@ public class RomanHorseBrain : EnemyBrain
 				}
 				// Picks a random direction in the upper half circle with length 0.6 times
 				// offscreenShakeMultiplyer. The HUD gets ten times that offset.
-				Vector2 normalized = Quaternion.Euler(0, 0, UnityEngine.Random.Range(0f, 180f)) * Vector3.right * 0.6f * offscreenShakeMultiplyer;
-				ShakeEffect.Shake(CameraSystem.Instance.shakeTarget.gameObject, normalized, 10, 1.5f, 0, ShakeEffect.ShakeTarget.Position);
-				ShakeEffect.Shake(HUDController.Instance.shakeTarget, normalized * 10, 10, 1.5f, 0, ShakeEffect.ShakeTarget.Position);
+				Vector2 shakeOffset = Quaternion.Euler(0, 0, UnityEngine.Random.Range(0f, 180f)) * Vector3.right * 0.6f * offscreenShakeMultiplyer;
+				ShakeEffect.Shake(CameraSystem.Instance.shakeTarget.gameObject, shakeOffset, 10, 1.5f, 0, ShakeEffect.ShakeTarget.Position);
+				ShakeEffect.Shake(HUDController.Instance.shakeTarget, shakeOffset * 10, 10, 1.5f, 0, ShakeEffect.ShakeTarget.Position);
 				soldierState = SoldierState.ChargeStarting;
 			}
 		}
@@ -302,19 +302,19 @@ public class RomanHorseBrain : EnemyBrain
 			{
 				animatedObject.gameObject.SetActive(true);
 				rider.gameObject.SetActive(true);
-				Vector2 cameraBounds3 = CameraSystem.Instance.GetCameraBounds(despawnOffscreenPadding);
-				Vector3 position2 = transform.position;
+				Vector2 cameraBounds = CameraSystem.Instance.GetCameraBounds(despawnOffscreenPadding);
+				Vector3 position = transform.position;
 				if (exitSide >= 1)
 				{
-					position2.x = cameraBounds3.y;
+					position.x = cameraBounds.y;
 				}
 				else if (exitSide <= -1)
 				{
-					position2.x = cameraBounds3.x;
+					position.x = cameraBounds.x;
 				}
-				if (NavUtils.Cast(position2 + Vector3.up, position2 - Vector3.up, int.MaxValue, 0.25f, out position2))
+				if (NavUtils.Cast(position + Vector3.up, position - Vector3.up, int.MaxValue, 0.25f, out position))
 				{
-					transform.position = position2;
+					transform.position = position;
 				}
 				FaceTarget();
 				boundsCheckTime = 0;
@@ -369,15 +369,15 @@ public class RomanHorseBrain : EnemyBrain
 		if (gallopVariation != null)
 		{
 			Vector2 cameraBounds = CameraSystem.Instance.GetCameraBounds(0f);
-			float num = cameraBounds.y - cameraBounds.x;
+			float cameraWidth = cameraBounds.y - cameraBounds.x;
 			float volume = 1f;
 			if (myTransform.position.x < cameraBounds.x)
 			{
-				volume = Mathf.Lerp(1, 0.4f, Mathf.Clamp01((cameraBounds.x - myTransform.position.x) / (num * 0.3f)));
+				volume = Mathf.Lerp(1, 0.4f, Mathf.Clamp01((cameraBounds.x - myTransform.position.x) / (cameraWidth * 0.3f)));
 			}
 			else if (myTransform.position.x > cameraBounds.y)
 			{
-				volume = Mathf.Lerp(1, 0.4f, Mathf.Clamp01((myTransform.position.x - cameraBounds.y) / (num * 0.3f)));
+				volume = Mathf.Lerp(1, 0.4f, Mathf.Clamp01((myTransform.position.x - cameraBounds.y) / (cameraWidth * 0.3f)));
 			}
 			gallopVariation.AdjustVolume(volume);
 		}
@@ -393,8 +393,8 @@ public class RomanHorseBrain : EnemyBrain
 		{
 			return;
 		}
-		float num = ((target == null) ? 0f : Mathf.Abs(target.position.x - transform.position.x));
-		float num2 = ((target == null) ? 0f : Mathf.Abs(target.position.z - transform.position.z));
+		float distanceX = ((target == null) ? 0f : Mathf.Abs(target.position.x - transform.position.x));
+		float distanceZ = ((target == null) ? 0f : Mathf.Abs(target.position.z - transform.position.z));
 		switch (soldierState)
 		{
 		case SoldierState.Idle:
@@ -421,9 +421,9 @@ public class RomanHorseBrain : EnemyBrain
 					MasterAudio.PlaySound3DAndForget(chargeStartSoundNames[i], transform);
 				}
 			}
-			Vector2 normalized = Quaternion.Euler(0, 0, UnityEngine.Random.Range(0f, 180f)) * Vector3.right * 0.6f * offscreenShakeMultiplyer;
-			ShakeEffect.Shake(CameraSystem.Instance.shakeTarget.gameObject, normalized, 10, 1.5f, 0, ShakeEffect.ShakeTarget.Position);
-			ShakeEffect.Shake(HUDController.Instance.shakeTarget, normalized * 10, 10, 1.5f, 0, ShakeEffect.ShakeTarget.Position);
+			Vector2 shakeOffset = Quaternion.Euler(0, 0, UnityEngine.Random.Range(0f, 180f)) * Vector3.right * 0.6f * offscreenShakeMultiplyer;
+			ShakeEffect.Shake(CameraSystem.Instance.shakeTarget.gameObject, shakeOffset, 10, 1.5f, 0, ShakeEffect.ShakeTarget.Position);
+			ShakeEffect.Shake(HUDController.Instance.shakeTarget, shakeOffset * 10, 10, 1.5f, 0, ShakeEffect.ShakeTarget.Position);
 			soldierState = SoldierState.ChargeStarting;
 			break;
 		}
@@ -509,40 +509,40 @@ public class RomanHorseBrain : EnemyBrain
 						dropObject.transform.position = dropObject.transform.position + Vector3.up * 2f;
 					}
 					Rigidbody rigidbody = null;
-					Projectile component = dropObject.GetComponent<Projectile>();
-					if (component != null)
+					Projectile projectile = dropObject.GetComponent<Projectile>();
+					if (projectile != null)
 					{
-						component.dropOnStart = false;
-						if (component.collider != null)
+						projectile.dropOnStart = false;
+						if (projectile.collider != null)
 						{
-							component.collider.enabled = true;
+							projectile.collider.enabled = true;
 						}
-						if (component.rigidbody != null)
+						if (projectile.rigidbody != null)
 						{
-							component.Drop(dropObject.transform.position, 3f, Quaternion.identity, false, true);
-							rigidbody = component.rigidbody;
+							projectile.Drop(dropObject.transform.position, 3f, Quaternion.identity, false, true);
+							rigidbody = projectile.rigidbody;
 						}
 						else
 						{
-							component.Drop(dropObject.transform.position, 3f, Quaternion.identity, false, false);
+							projectile.Drop(dropObject.transform.position, 3f, Quaternion.identity, false, false);
 						}
 					}
-					Weapon component2 = dropObject.GetComponent<Weapon>();
-					if (component2 != null)
+					Weapon weapon = dropObject.GetComponent<Weapon>();
+					if (weapon != null)
 					{
-						component2.dropOnStart = false;
-						if (component2.collider != null)
+						weapon.dropOnStart = false;
+						if (weapon.collider != null)
 						{
-							component2.collider.enabled = true;
+							weapon.collider.enabled = true;
 						}
-						if (component2.rigidbody != null)
+						if (weapon.rigidbody != null)
 						{
-							component2.Drop(dropObject.transform.position, 3f, Quaternion.identity, false, true);
-							rigidbody = component2.rigidbody;
+							weapon.Drop(dropObject.transform.position, 3f, Quaternion.identity, false, true);
+							rigidbody = weapon.rigidbody;
 						}
 						else
 						{
-							component2.Drop(dropObject.transform.position, 3f, Quaternion.identity, false, false);
+							weapon.Drop(dropObject.transform.position, 3f, Quaternion.identity, false, false);
 						}
 					}
 					if (rigidbody != null)
@@ -574,9 +574,9 @@ public class RomanHorseBrain : EnemyBrain
 			// steps just bounce and raise dust at their own roots.
 			ShakeEffect.Bounce(CameraSystem.Instance.shakeTarget.gameObject, Quaternion.Euler(0, 0, UnityEngine.Random.Range(0f, 180f)) * Vector3.right * 0.2f * footstepShakeMultiplyer, 0.2f);
 			CustomActionData.CreateAllActionEffects(gameObject, CustomActionData.ActionDataType.Run, ActionEffectData.TriggerTime.Start, dustRoot1);
-			Vector2 normalized = Quaternion.Euler(0, 0, UnityEngine.Random.Range(0f, 180f)) * Vector3.right * 0.3f * footstepShakeMultiplyer;
-			ShakeEffect.Shake(CameraSystem.Instance.shakeTarget.gameObject, normalized, 10, 0.25f, 0, ShakeEffect.ShakeTarget.Position);
-			ShakeEffect.Shake(HUDController.Instance.shakeTarget, normalized * 10, 10, 0.25f, 0, ShakeEffect.ShakeTarget.Position);
+			Vector2 shakeOffset = Quaternion.Euler(0, 0, UnityEngine.Random.Range(0f, 180f)) * Vector3.right * 0.3f * footstepShakeMultiplyer;
+			ShakeEffect.Shake(CameraSystem.Instance.shakeTarget.gameObject, shakeOffset, 10, 0.25f, 0, ShakeEffect.ShakeTarget.Position);
+			ShakeEffect.Shake(HUDController.Instance.shakeTarget, shakeOffset * 10, 10, 0.25f, 0, ShakeEffect.ShakeTarget.Position);
 		}
 		else if (arg == "footstep2")
 		{
