@@ -90,12 +90,12 @@ public class TribalChampionBrain : EnemyBrain
 	
 	public override bool PreGrapple(HeroBrain grappler)
 	{
-		EnemyBrain.AttackActionData item = this.FindAttackActionData(this.grappleBreakAttackName);
-		if (this.soldierState != TribalChampionBrain.SoldierState.Spawning && (this.currentAttackData == null || !this.enemyAnimation.IsPlaying(this.currentAttackData.animName)) && item != null)
+		EnemyBrain.AttackActionData breakAttackData = this.FindAttackActionData(this.grappleBreakAttackName);
+		if (this.soldierState != TribalChampionBrain.SoldierState.Spawning && (this.currentAttackData == null || !this.enemyAnimation.IsPlaying(this.currentAttackData.animName)) && breakAttackData != null)
 		{
 			this.InterruptAll();
 			this.FaceTarget();
-			this.currentActions.Add(new SingleAttackAction(this, item, true));
+			this.currentActions.Add(new SingleAttackAction(this, breakAttackData, true));
 			this.soldierState = TribalChampionBrain.SoldierState.Attack;
 		}
 		return false;
@@ -132,9 +132,9 @@ public class TribalChampionBrain : EnemyBrain
 			this.slamAttackZones[i].OnAttackSuccess += this.OnSlamAttackSuccess;
 			this.slamAttackZones[i].AttackDamageCallback = this.OnSlamAttackDamageCallback;
 		}
-		GameObject gameObject = new GameObject("TempEffectTarget");
-		gameObject.hideFlags = HideFlags.HideInHierarchy;
-		this.tempEffectTarget = gameObject.transform;
+		GameObject effectTargetObject = new GameObject("TempEffectTarget");
+		effectTargetObject.hideFlags = HideFlags.HideInHierarchy;
+		this.tempEffectTarget = effectTargetObject.transform;
 		this.tempEffectTarget.parent = base.transform;
 		base.Start();
 	}
@@ -190,10 +190,9 @@ public class TribalChampionBrain : EnemyBrain
 			this.walkSpeed = this.enragedWalkSpeed;
 			this.runSpeed = this.enragedRunSpeed;
 			this.attackSpeedBonus = this.enragedAttackSpeed;
-			float num = this.enragedBaseFlashCooldown;
 			// The flash only fires when the color controller is in tint mode, so it does not
 			// override another active color effect; the timer keeps growing until it can fire.
-			if (this.currentStatus != EnemyBrain.ActionStatus.Dead && this.currentStatus != EnemyBrain.ActionStatus.Dying && this.enragedFlashTime >= num && this.colorController.EffectType == SpineColorEffectType.Tint)
+			if (this.currentStatus != EnemyBrain.ActionStatus.Dead && this.currentStatus != EnemyBrain.ActionStatus.Dying && this.enragedFlashTime >= this.enragedBaseFlashCooldown && this.colorController.EffectType == SpineColorEffectType.Tint)
 			{
 				this.colorController.Flash(this.enragedColor, 0.25f);
 				this.enragedFlashTime = 0f;
@@ -202,10 +201,10 @@ public class TribalChampionBrain : EnemyBrain
 		if (this.soldierState == TribalChampionBrain.SoldierState.Attack && this.currentAttackData != null && this.target != null)
 		{
 			// Ties (target exactly level on x) count as left, giving -1.
-			int num2 = (this.target.position.x <= base.transform.position.x) ? -1 : 1;
+			int targetSide = (this.target.position.x <= base.transform.position.x) ? -1 : 1;
 			// While attacking toward a target still in front, turning is slowed so the boss does
 			// not swing around mid-combo.
-			if (num2 == this.Direction)
+			if (targetSide == this.Direction)
 			{
 				this.turnReactionTime = 1f;
 			}
@@ -255,10 +254,10 @@ public class TribalChampionBrain : EnemyBrain
 		// handlers in this file ignore sources tagged "Enemy".
 		if (this.vitals.IsDead && this.vitals.Lives <= 0 && this.spawned.Count > 0)
 		{
-			GameObject gameObject = new GameObject("StaticDamageSource");
-			gameObject.hideFlags = HideFlags.HideInHierarchy;
-			gameObject.tag = "Player";
-			gameObject.transform.parent = base.transform;
+			GameObject damageSource = new GameObject("StaticDamageSource");
+			damageSource.hideFlags = HideFlags.HideInHierarchy;
+			damageSource.tag = "Player";
+			damageSource.transform.parent = base.transform;
 			DamageData damageData = new DamageData();
 			damageData.baseDamage = 10000f;
 			damageData.SetDamageEffectFlag(DamageEffectFlags.IgnoreBlock, true);
@@ -266,11 +265,11 @@ public class TribalChampionBrain : EnemyBrain
 			damageData.knockup = 1.8f;
 			for (int i = 0; i < this.spawned.Count; i++)
 			{
-				EnemyBrain component = this.spawned[i].GetComponent<EnemyBrain>();
-				if (component != null && !component.Vitals.IsDead)
+				EnemyBrain reinforcement = this.spawned[i].GetComponent<EnemyBrain>();
+				if (reinforcement != null && !reinforcement.Vitals.IsDead)
 				{
 					// Knockback pushes each reinforcement away from the boss along x.
-					if (component.transform.position.x < base.transform.position.x)
+					if (reinforcement.transform.position.x < base.transform.position.x)
 					{
 						damageData.force = -Vector3.right * 3f;
 					}
@@ -278,7 +277,7 @@ public class TribalChampionBrain : EnemyBrain
 					{
 						damageData.force = Vector3.right * 3f;
 					}
-					component.OnDamaged(gameObject, damageData);
+					reinforcement.OnDamaged(damageSource, damageData);
 				}
 			}
 			// Cleared so the kill pass runs only once.
@@ -328,8 +327,8 @@ public class TribalChampionBrain : EnemyBrain
 		{
 			// Horizontal (x) and depth (z) distances to the target; both are zero without a
 			// target.
-			float num = (!(this.target == null)) ? Mathf.Abs(this.target.position.x - base.transform.position.x) : 0f;
-			float num2 = (!(this.target == null)) ? Mathf.Abs(this.target.position.z - base.transform.position.z) : 0f;
+			float distanceX = (this.target != null) ? Mathf.Abs(this.target.position.x - base.transform.position.x) : 0f;
+			float distanceZ = (this.target != null) ? Mathf.Abs(this.target.position.z - base.transform.position.z) : 0f;
 			this.jumpDodgeTime -= TimeUtils.GetDeltaTime(TimeScaleType.Enemy);
 			if (this.soldierState == TribalChampionBrain.SoldierState.Idle)
 			{
@@ -423,7 +422,7 @@ public class TribalChampionBrain : EnemyBrain
 						else if (UnityEngine.Random.value <= this.circleChance && this.circleCheckTime >= 1f && AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Circle) >= 5f)
 						{
 							this.circleCheckTime = 0f;
-							bool flag = false;
+							bool otherChampionOnScreen = false;
 							if (CameraSystem.Instance != null)
 							{
 								Vector2 cameraBounds = CameraSystem.Instance.GetCameraBounds(1f);
@@ -431,12 +430,12 @@ public class TribalChampionBrain : EnemyBrain
 								{
 									if (AIBlackboard.Instance.Enemies[i] != this && AIBlackboard.Instance.Enemies[i] is TribalChampionBrain && AIBlackboard.Instance.Enemies[i].visibleToOtherEnemies && AIBlackboard.Instance.Enemies[i].transform.position.x >= cameraBounds.x && AIBlackboard.Instance.Enemies[i].transform.position.x <= cameraBounds.y)
 									{
-										flag = true;
+										otherChampionOnScreen = true;
 										break;
 									}
 								}
 							}
-							if (flag && this.MoveAround(true))
+							if (otherChampionOnScreen && this.MoveAround(true))
 							{
 								// A negative travel time keeps the travel refresh from firing soon
 								// after circling ends.
@@ -448,7 +447,7 @@ public class TribalChampionBrain : EnemyBrain
 						}
 						else if (this.attackTime >= this.attackCooldown)
 						{
-							bool flag2 = false;
+							bool otherChampionAttacking = false;
 							// On Easy, it rerolls its rest instead of attacking while another
 							// champion is attacking, so two never combo together.
 							if (GlobalVariables.Difficulty == GameOption.Low)
@@ -457,12 +456,12 @@ public class TribalChampionBrain : EnemyBrain
 								{
 									if (AIBlackboard.Instance.Enemies[j] != this && AIBlackboard.Instance.Enemies[j] is TribalChampionBrain && AIBlackboard.Instance.Enemies[j].IsAttacking)
 									{
-										flag2 = true;
+										otherChampionAttacking = true;
 										break;
 									}
 								}
 							}
-							if (flag2)
+							if (otherChampionAttacking)
 							{
 								this.restTime = UnityEngine.Random.Range(this.restMinCountdown, this.restMaxCountdown);
 							}
@@ -474,10 +473,10 @@ public class TribalChampionBrain : EnemyBrain
 								this.comboCount++;
 							}
 						}
-						else if (num2 <= this.maxAttackDistanceZ * 1.5f && num <= this.MaxAttackDistanceX * 3f && this.DodgeTarget())
+						else if (distanceZ <= this.maxAttackDistanceZ * 1.5f && distanceX <= this.MaxAttackDistanceX * 3f && this.DodgeTarget())
 						{
-							float a = Vector3.Distance(base.transform.position, this.Destination);
-							this.restTime = a / this.walkSpeed + UnityEngine.Random.Range(0.1f, 0.25f);
+							float dodgeDistance = Vector3.Distance(base.transform.position, this.Destination);
+							this.restTime = dodgeDistance / this.walkSpeed + UnityEngine.Random.Range(0.1f, 0.25f);
 							this.soldierState = TribalChampionBrain.SoldierState.Resting;
 						}
 					}
@@ -491,7 +490,7 @@ public class TribalChampionBrain : EnemyBrain
 				if (this.currentActions.Count == 0)
 				{
 					// On the last life it chains up to two combos while the target stays close.
-					if (this.vitals.Lives == 1 && this.comboCount < 2 && num < this.MaxAttackDistanceX + 2f && num2 <= this.maxAttackDistanceZ * 1.5f)
+					if (this.vitals.Lives == 1 && this.comboCount < 2 && distanceX < this.MaxAttackDistanceX + 2f && distanceZ <= this.maxAttackDistanceZ * 1.5f)
 					{
 						this.attackTime = 0f;
 						this.currentActions.Add(new ForceComboAction(this, true, true));
@@ -545,14 +544,14 @@ public class TribalChampionBrain : EnemyBrain
 				else if (CameraSystem.Instance != null && !CameraSystem.Instance.InsideCameraBounds(this.Destination, 1f))
 				{
 					Vector3 destination = this.Destination;
-					Vector2 cameraBounds2 = CameraSystem.Instance.GetCameraBounds(1f);
-					if (destination.x < cameraBounds2.x)
+					Vector2 cameraBounds = CameraSystem.Instance.GetCameraBounds(1f);
+					if (destination.x < cameraBounds.x)
 					{
-						destination.x = cameraBounds2.x;
+						destination.x = cameraBounds.x;
 					}
-					else if (destination.x > cameraBounds2.y)
+					else if (destination.x > cameraBounds.y)
 					{
-						destination.x = cameraBounds2.y;
+						destination.x = cameraBounds.y;
 					}
 					this.Destination = destination;
 				}
@@ -573,7 +572,7 @@ public class TribalChampionBrain : EnemyBrain
 						this.turnReactionTime = 0.5f;
 						this.soldierState = TribalChampionBrain.SoldierState.Stunned;
 					}
-					else if (num <= this.MaxAttackDistanceX * 2f && num2 <= this.maxAttackDistanceZ && this.counterAttackTime >= this.counterAttackCooldown && UnityEngine.Random.value < 0.75f)
+					else if (distanceX <= this.MaxAttackDistanceX * 2f && distanceZ <= this.maxAttackDistanceZ && this.counterAttackTime >= this.counterAttackCooldown && UnityEngine.Random.value < 0.75f)
 					{
 						this.InterruptAll();
 						this.StopMoving(0.25f);
@@ -599,7 +598,7 @@ public class TribalChampionBrain : EnemyBrain
 						else
 						{
 							EnemyBrain.AttackActionData attackActionData = this.FindAttackActionData("attack4");
-							if (attackActionData != null && num <= attackActionData.maxAttackDistanceX + 1f && num2 <= this.maxAttackDistanceZ)
+							if (attackActionData != null && distanceX <= attackActionData.maxAttackDistanceX + 1f && distanceZ <= this.maxAttackDistanceZ)
 							{
 								this.currentActions.Add(new SingleAttackAction(this, attackActionData, false));
 								this.soldierState = TribalChampionBrain.SoldierState.Attack;
@@ -608,10 +607,10 @@ public class TribalChampionBrain : EnemyBrain
 					}
 					else if (UnityEngine.Random.value < 0.75f && this.DodgeTarget())
 					{
-						float a2 = Vector3.Distance(base.transform.position, this.Destination);
+						float dodgeDistance = Vector3.Distance(base.transform.position, this.Destination);
 						// The rest covers the time to reach the dodge destination at the current
 						// gait, plus 0.1 to 0.25 s.
-						this.restTime = a2 / ((!this.isRunning) ? this.walkSpeed : this.runSpeed) + UnityEngine.Random.Range(0.1f, 0.25f);
+						this.restTime = dodgeDistance / ((!this.isRunning) ? this.walkSpeed : this.runSpeed) + UnityEngine.Random.Range(0.1f, 0.25f);
 						this.soldierState = TribalChampionBrain.SoldierState.Resting;
 					}
 					else
@@ -673,9 +672,9 @@ public class TribalChampionBrain : EnemyBrain
 	
 	public override void PreloadReinforcement(int index, Vector3 spawnPos)
 	{
-		GameObject gameObject = SpawnChance.Instantiate(this.reinforcementSpawns, spawnPos, Quaternion.identity);
-		gameObject.SetActive(false);
-		this.spawnPool.Add(gameObject);
+		GameObject reinforcement = SpawnChance.Instantiate(this.reinforcementSpawns, spawnPos, Quaternion.identity);
+		reinforcement.SetActive(false);
+		this.spawnPool.Add(reinforcement);
 	}
 	
 	public override void NotifyDodgeTarget()
@@ -724,24 +723,24 @@ public class TribalChampionBrain : EnemyBrain
 			for (int i = 0; i < spawnCount; i++)
 			{
 				Vector3 position = spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Count)];
-				GameObject gameObject = null;
+				GameObject reinforcement = null;
 				// Takes from the end of the preload pool first and only instantiates new objects
 				// once the pool is empty.
 				if (this.spawnPool.Count > 0)
 				{
-					gameObject = this.spawnPool[this.spawnPool.Count - 1];
+					reinforcement = this.spawnPool[this.spawnPool.Count - 1];
 					this.spawnPool.RemoveAt(this.spawnPool.Count - 1);
-					gameObject.transform.position = position;
-					gameObject.SetActive(true);
+					reinforcement.transform.position = position;
+					reinforcement.SetActive(true);
 				}
 				else
 				{
-					gameObject = SpawnChance.Instantiate(this.reinforcementSpawns, position, Quaternion.identity);
+					reinforcement = SpawnChance.Instantiate(this.reinforcementSpawns, position, Quaternion.identity);
 				}
-				EnemyBrain component = gameObject.GetComponent<EnemyBrain>();
-				component.canMove = true;
-				Vitals component2 = gameObject.GetComponent<Vitals>();
-				this.spawned.Add(component2);
+				EnemyBrain reinforcementBrain = reinforcement.GetComponent<EnemyBrain>();
+				reinforcementBrain.canMove = true;
+				Vitals reinforcementVitals = reinforcement.GetComponent<Vitals>();
+				this.spawned.Add(reinforcementVitals);
 			}
 		}
 		yield break;
@@ -775,14 +774,14 @@ public class TribalChampionBrain : EnemyBrain
 				// Each zone is placed at the boss's height, moved by its offset, and snapped to
 				// the nav mesh within 0.5. A zone with no nearby nav position stays inactive.
 				// slamAttackEffectTargets must be at least as long as slamAttackZones.
-				Vector3 a = this.slamAttackZones[j].transform.position;
-				Vector3 a2 = Vector3.zero;
-				a.y = base.transform.position.y;
-				a.x += this.slamAttackZones[j].offset.x;
-				a.z += this.slamAttackZones[j].offset.z;
-				if (NavUtils.GetNearestPosition(a, 0.5f, int.MaxValue, out a2))
+				Vector3 zonePosition = this.slamAttackZones[j].transform.position;
+				Vector3 navPosition = Vector3.zero;
+				zonePosition.y = base.transform.position.y;
+				zonePosition.x += this.slamAttackZones[j].offset.x;
+				zonePosition.z += this.slamAttackZones[j].offset.z;
+				if (NavUtils.GetNearestPosition(zonePosition, 0.5f, int.MaxValue, out navPosition))
 				{
-					this.slamAttackEffectTargets[j].position = a2;
+					this.slamAttackEffectTargets[j].position = navPosition;
 					if (j < this.slamAttackZones.Length)
 					{
 						this.slamAttackZones[j].Source = base.transform;
@@ -839,25 +838,25 @@ public class TribalChampionBrain : EnemyBrain
 		}
 		else
 		{
-			int num = (source.transform.position.x <= base.transform.position.x) ? -1 : 1;
-			bool flag = num != this.Direction;
-			bool flag2 = true;
+			int sourceSide = (source.transform.position.x <= base.transform.position.x) ? -1 : 1;
+			bool hitFromBehind = sourceSide != this.Direction;
+			bool interruptible = true;
 			if (this.currentAttackData != null && this.enemyAnimation.IsPlaying(this.currentAttackData.animName))
 			{
 				// A slam or uppercut that has started charging cannot be interrupted. Otherwise an
 				// attack in progress is only interrupted by a knockdown from behind.
 				if ((this.currentAttackData == this.slamAttackAction || this.currentAttackData == this.counterAttackAction) && this.currentAttackData.chargeTime >= 0f)
 				{
-					flag2 = false;
+					interruptible = false;
 				}
-				if (flag2 && (!flag || !damageData.Knockdown))
+				if (interruptible && (!hitFromBehind || !damageData.Knockdown))
 				{
-					flag2 = false;
+					interruptible = false;
 				}
 			}
 			// Uninterruptible hits, or any hit while taunting, countering or summoning, deal
 			// damage without a reaction and build toward a counter attack.
-			if (source != base.gameObject && !source.CompareTag("Enemy") && this.vitals.Health - damageData.baseDamage > 0f && this.currentStatus == EnemyBrain.ActionStatus.None && (!flag2 || this.soldierState == TribalChampionBrain.SoldierState.Taunting || this.soldierState == TribalChampionBrain.SoldierState.Countering || this.soldierState == TribalChampionBrain.SoldierState.Spawning))
+			if (source != base.gameObject && !source.CompareTag("Enemy") && this.vitals.Health - damageData.baseDamage > 0f && this.currentStatus == EnemyBrain.ActionStatus.None && (!interruptible || this.soldierState == TribalChampionBrain.SoldierState.Taunting || this.soldierState == TribalChampionBrain.SoldierState.Countering || this.soldierState == TribalChampionBrain.SoldierState.Spawning))
 			{
 				for (int i = 0; i < this.currentActions.Count; i++)
 				{
@@ -874,7 +873,7 @@ public class TribalChampionBrain : EnemyBrain
 					this.counterAttackDamage = 0f;
 				}
 			}
-			else if (source != base.gameObject && !source.CompareTag("Enemy") && this.currentStatus == EnemyBrain.ActionStatus.None && this.vitals.Health - damageData.baseDamage > 0f && (damageData.Knockdown || this.enemyAnimation.IsPlaying(this.staggerAnimName)) && num == this.Direction)
+			else if (source != base.gameObject && !source.CompareTag("Enemy") && this.currentStatus == EnemyBrain.ActionStatus.None && this.vitals.Health - damageData.baseDamage > 0f && (damageData.Knockdown || this.enemyAnimation.IsPlaying(this.staggerAnimName)) && sourceSide == this.Direction)
 			{
 				this.vitals.Health -= damageData.baseDamage;
 				this.colorController.Flash(this.damageFlashColor, 0.1f);
@@ -894,19 +893,19 @@ public class TribalChampionBrain : EnemyBrain
 					{
 						SingletonResource<PromptManager>.Instance.DestroyPrompt(this.promptId);
 					}
-					float num2 = 1.25f;
-					this.enemyAnimation.PlayOnce(this.staggerAnimName, 0f, num2, 0f, 0f);
+					float staggerAnimSpeed = 1.25f;
+					this.enemyAnimation.PlayOnce(this.staggerAnimName, 0f, staggerAnimSpeed, 0f, 0f);
 					if (!string.IsNullOrEmpty(this.knockdownVoiceName))
 					{
 						MasterAudio.PlaySound3DAndForget(this.knockdownVoiceName, base.transform, false, 1f, null, 0f, null);
 					}
 					// The lunge follows the hit's force; when the force is near zero, it is pushed
 					// away from the source.
-					float num3 = (Mathf.Abs(damageData.force.x) <= 0.1f) ? ((source.transform.position.x <= base.transform.position.x) ? 1f : -1f) : Mathf.Sign(damageData.force.x);
-					this.lungeVelocity = num3 * this.staggerLungeSpeed;
+					float lungeDirection = (Mathf.Abs(damageData.force.x) <= 0.1f) ? ((source.transform.position.x <= base.transform.position.x) ? 1f : -1f) : Mathf.Sign(damageData.force.x);
+					this.lungeVelocity = lungeDirection * this.staggerLungeSpeed;
 					// Lunge time is divided by the animation speed so it matches the sped-up
 					// stagger (0.4 / 1.25 = 0.32 s).
-					this.lungeTime = this.staggerLungeTime / num2;
+					this.lungeTime = this.staggerLungeTime / staggerAnimSpeed;
 					this.soldierState = TribalChampionBrain.SoldierState.Staggering;
 				}
 			}
@@ -927,8 +926,8 @@ public class TribalChampionBrain : EnemyBrain
 					}
 					else
 					{
-						Vector3 vector = (source.transform.position.x <= base.transform.position.x) ? Vector3.right : (-Vector3.right);
-						damageData.force = vector * 2.5f;
+						Vector3 pushDirection = (source.transform.position.x <= base.transform.position.x) ? Vector3.right : (-Vector3.right);
+						damageData.force = pushDirection * 2.5f;
 					}
 				}
 				int lives = this.vitals.Lives;
@@ -964,12 +963,12 @@ public class TribalChampionBrain : EnemyBrain
 		{
 			if (this.currentAttackData == this.slamAttackAction && this.enemyAnimation.IsPlaying(this.currentAttackData.animName))
 			{
-				HeroBrain component = source.GetComponent<HeroBrain>();
+				HeroBrain heroBrain = source.GetComponent<HeroBrain>();
 				// A slam or uppercut blocked by a shield facing the boss gets no extra handling.
-				if (component == null || component.Vitals.canDamage)
+				if (heroBrain == null || heroBrain.Vitals.canDamage)
 				{
-					ShieldBlock component2 = source.GetComponent<ShieldBlock>();
-					if (component2 != null && component2.isBlocking && component2.IsFacing(base.transform))
+					ShieldBlock sourceShield = source.GetComponent<ShieldBlock>();
+					if (sourceShield != null && sourceShield.isBlocking && sourceShield.IsFacing(base.transform))
 					{
 						return;
 					}
@@ -977,29 +976,29 @@ public class TribalChampionBrain : EnemyBrain
 			}
 			if (this.currentAttackData == this.counterAttackAction)
 			{
-				HeroBrain component = source.GetComponent<HeroBrain>();
-				if (component == null || component.Vitals.canDamage)
+				HeroBrain heroBrain = source.GetComponent<HeroBrain>();
+				if (heroBrain == null || heroBrain.Vitals.canDamage)
 				{
-					ShieldBlock component2 = source.GetComponent<ShieldBlock>();
-					if (component2 != null && component2.isBlocking && component2.IsFacing(base.transform))
+					ShieldBlock sourceShield = source.GetComponent<ShieldBlock>();
+					if (sourceShield != null && sourceShield.isBlocking && sourceShield.IsFacing(base.transform))
 					{
 						return;
 					}
-					int num = 1;
+					int sourceSide = 1;
 					if (source.transform.position.x < base.transform.position.x)
 					{
-						num = -1;
+						sourceSide = -1;
 					}
 					// The uppercut effect offset is mirrored when the victim is on the side
 					// opposite the boss's facing.
-					Vector3 vector = this.uppercutForwardEffectTarget.localPosition;
-					if (num != this.Direction)
+					Vector3 effectPosition = this.uppercutForwardEffectTarget.localPosition;
+					if (sourceSide != this.Direction)
 					{
-						vector.x = -vector.x;
+						effectPosition.x = -effectPosition.x;
 					}
-					vector = this.uppercutForwardEffectTarget.TransformPoint(vector);
-					this.effectTarget.position = vector;
-					if (num != this.Direction)
+					effectPosition = this.uppercutForwardEffectTarget.TransformPoint(effectPosition);
+					this.effectTarget.position = effectPosition;
+					if (sourceSide != this.Direction)
 					{
 						this.effectTarget.rotation = Quaternion.Euler(0f, 180f, 0f) * this.uppercutForwardEffectTarget.rotation;
 					}
@@ -1009,7 +1008,7 @@ public class TribalChampionBrain : EnemyBrain
 					}
 					CustomActionData.CreateAllActionEffects(base.gameObject, CustomActionData.ActionDataType.Custom2, ActionEffectData.TriggerTime.Start, this.effectTarget, default(Vector3), default(Vector3), true);
 				}
-				else if (!component.Vitals.canDamage)
+				else if (!heroBrain.Vitals.canDamage)
 				{
 					Debug.Log("Player is invincible!");
 				}
@@ -1066,7 +1065,7 @@ public class TribalChampionBrain : EnemyBrain
 		}
 		else if (this.target != null)
 		{
-			float num = Mathf.Abs(this.target.position.z - base.transform.position.z);
+			float distanceZ = Mathf.Abs(this.target.position.z - base.transform.position.z);
 			// After a knockdown, it uppercuts when the special cooldown allows, otherwise dodges
 			// while on the target's depth line.
 			if (AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Special) > 10f)
@@ -1076,11 +1075,11 @@ public class TribalChampionBrain : EnemyBrain
 				this.soldierState = TribalChampionBrain.SoldierState.Countering;
 				AIBlackboard.Instance.UpdateCooldown(AICooldownType.Special);
 			}
-			else if (num <= this.maxAttackDistanceZ && this.DodgeTarget())
+			else if (distanceZ <= this.maxAttackDistanceZ && this.DodgeTarget())
 			{
 				this.isRunning = true;
-				float a = Vector3.Distance(base.transform.position, this.Destination);
-				this.restTime = a / this.runSpeed + UnityEngine.Random.Range(0.1f, 0.2f);
+				float dodgeDistance = Vector3.Distance(base.transform.position, this.Destination);
+				this.restTime = dodgeDistance / this.runSpeed + UnityEngine.Random.Range(0.1f, 0.2f);
 				this.soldierState = TribalChampionBrain.SoldierState.Resting;
 			}
 		}
@@ -1138,11 +1137,11 @@ public class TribalChampionBrain : EnemyBrain
 		{
 			SingletonResource<PromptManager>.Instance.DestroyPrompt(this.promptId);
 		}
-		float num = 1.5f;
-		this.enemyAnimation.PlayOnce(this.staggerAnimName, 0f, num, 0f, 0f);
-		float num2 = Mathf.Sign(dir.x);
-		this.lungeVelocity = num2 * this.staggerLungeSpeed;
-		this.lungeTime = this.staggerLungeTime / num;
+		float staggerAnimSpeed = 1.5f;
+		this.enemyAnimation.PlayOnce(this.staggerAnimName, 0f, staggerAnimSpeed, 0f, 0f);
+		float lungeDirection = Mathf.Sign(dir.x);
+		this.lungeVelocity = lungeDirection * this.staggerLungeSpeed;
+		this.lungeTime = this.staggerLungeTime / staggerAnimSpeed;
 		this.soldierState = TribalChampionBrain.SoldierState.Staggering;
 		this.dazeAfterStagger = true;
 		this.counterAttackDamage = 0f;
@@ -1157,13 +1156,13 @@ public class TribalChampionBrain : EnemyBrain
 		if (this.target != null)
 		{
 			Vector3 point = this.target.position;
-			Vector3 vector = Vector3.zero;
+			Vector3 navPosition = Vector3.zero;
 			// Aims at a random depth within ±3 of the target, snapped to the nav mesh within 3; if
 			// snapping fails, the old destination is kept.
 			point.z += UnityEngine.Random.Range(-3f, 3f);
-			if (NavUtils.GetNearestPosition(point, 3f, int.MaxValue, out vector))
+			if (NavUtils.GetNearestPosition(point, 3f, int.MaxValue, out navPosition))
 			{
-				this.Destination = vector;
+				this.Destination = navPosition;
 			}
 			this.soldierState = TribalChampionBrain.SoldierState.Traveling;
 		}
