@@ -438,11 +438,11 @@ public class RomanLegionnaireBrain : EnemyBrain
 		{
 			for (int j = 0; j < weaponSlots.Length; j++)
 			{
-				bool flag = !weaponSlots[j].showWithPilum;
+				bool showSlot = !weaponSlots[j].showWithPilum;
 				if (weaponSlots[j].slot != null)
 				{
-					weaponSlots[j].slot.A = (flag ? 1f : 0f);
-					weaponSlots[j].slot.Attachment = (flag ? weaponSlots[j].attachment : null);
+					weaponSlots[j].slot.A = (showSlot ? 1f : 0f);
+					weaponSlots[j].slot.Attachment = (showSlot ? weaponSlots[j].attachment : null);
 				}
 			}
 			return;
@@ -451,11 +451,11 @@ public class RomanLegionnaireBrain : EnemyBrain
 		// shows only with endless pilums.
 		for (int k = 0; k < weaponSlots.Length; k++)
 		{
-			bool flag2 = (hasPilum && weaponSlots[k].showWithPilum) || (!hasPilum && !weaponSlots[k].showWithPilum);
+			bool showSlot = (hasPilum && weaponSlots[k].showWithPilum) || (!hasPilum && !weaponSlots[k].showWithPilum);
 			if (weaponSlots[k].slot != null)
 			{
-				weaponSlots[k].slot.A = ((!flag2) ? 0f : 1f);
-				weaponSlots[k].slot.Attachment = (flag2 ? weaponSlots[k].attachment : null);
+				weaponSlots[k].slot.A = (showSlot ? 1f : 0f);
+				weaponSlots[k].slot.Attachment = (showSlot ? weaponSlots[k].attachment : null);
 			}
 		}
 		if (pilumBackSlot.slot != null)
@@ -529,8 +529,8 @@ public class RomanLegionnaireBrain : EnemyBrain
 				if (target != null)
 				{
 					// With the target ahead, turning is slowed to the blocking turn reaction time.
-					int num = ((!(target.position.x > base.transform.position.x)) ? (-1) : 1);
-					if (num == Direction)
+					int targetSide = ((target.position.x > base.transform.position.x) ? 1 : (-1));
+					if (targetSide == Direction)
 					{
 						turnReactionTime = blockingTurnReactionTime;
 					}
@@ -568,7 +568,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 		// remembered.
 		if (soldierState == SoldierState.Resting && !hasPilum && droppedPilum == null)
 		{
-			float num2 = float.MaxValue;
+			float closestDistance = float.MaxValue;
 			for (int i = 0; i < AIBlackboard.Instance.Projectiles.Count; i++)
 			{
 				Projectile projectile = AIBlackboard.Instance.Projectiles[i];
@@ -576,11 +576,11 @@ public class RomanLegionnaireBrain : EnemyBrain
 				{
 					continue;
 				}
-				float num3 = Vector3.Distance(AIBlackboard.Instance.Projectiles[i].transform.position, base.transform.position);
-				if (num3 <= pilumSearchDistance && (num3 < num2 || droppedPilum == null))
+				float pilumDistance = Vector3.Distance(AIBlackboard.Instance.Projectiles[i].transform.position, base.transform.position);
+				if (pilumDistance <= pilumSearchDistance && (pilumDistance < closestDistance || droppedPilum == null))
 				{
 					droppedPilum = projectile;
-					num2 = num3;
+					closestDistance = pilumDistance;
 				}
 			}
 		}
@@ -594,11 +594,11 @@ public class RomanLegionnaireBrain : EnemyBrain
 		}
 		if (soldierState == SoldierState.Attack && target != null && !alwaysFaceTarget)
 		{
-			float num4 = Mathf.Abs(target.position.x - base.transform.position.x);
-			float num5 = Mathf.Abs(target.position.z - base.transform.position.z);
+			float distanceX = Mathf.Abs(target.position.x - base.transform.position.x);
+			float distanceZ = Mathf.Abs(target.position.z - base.transform.position.z);
 			// An attack only locks facing once the target is inside attack range, with a quarter
 			// more slack in depth.
-			if (num4 <= MaxAttackDistanceX && num5 <= maxAttackDistanceZ * 1.25f)
+			if (distanceX <= MaxAttackDistanceX && distanceZ <= maxAttackDistanceZ * 1.25f)
 			{
 				alwaysFaceTarget = true;
 			}
@@ -636,12 +636,12 @@ public class RomanLegionnaireBrain : EnemyBrain
 		{
 			return;
 		}
-		float num = ((!(target == null)) ? Mathf.Abs(target.position.x - base.transform.position.x) : 0f);
-		float num2 = ((!(target == null)) ? Mathf.Abs(target.position.z - base.transform.position.z) : 0f);
-		HeroBrain component = target.GetComponent<HeroBrain>();
+		float distanceX = ((target != null) ? Mathf.Abs(target.position.x - base.transform.position.x) : 0f);
+		float distanceZ = ((target != null) ? Mathf.Abs(target.position.z - base.transform.position.z) : 0f);
+		HeroBrain targetBrain = target.GetComponent<HeroBrain>();
 		// A knocked-down target makes the soldier stand down and rest, unless it is blocking,
 		// charging, throwing or switching weapons.
-		if (component != null && soldierState != SoldierState.Blocking && soldierState != SoldierState.Charging && soldierState != SoldierState.Throwing && soldierState != SoldierState.Switching && component.IsKnockedDown)
+		if (targetBrain != null && soldierState != SoldierState.Blocking && soldierState != SoldierState.Charging && soldierState != SoldierState.Throwing && soldierState != SoldierState.Switching && targetBrain.IsKnockedDown)
 		{
 			enemyAnimation.blocking = false;
 			shieldBlock.isBlocking = false;
@@ -668,7 +668,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 			// soldier may throw, pounce or circle instead of walking in.
 			if (IsOffscreen() && IsTargetEdgeCamping(3f))
 			{
-				if (hasPilum && UnityEngine.Random.value < 0.5f && num <= MaxAttackDistanceX * 3f)
+				if (hasPilum && UnityEngine.Random.value < 0.5f && distanceX <= MaxAttackDistanceX * 3f)
 				{
 					if (shieldBlock != null)
 					{
@@ -681,7 +681,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 					soldierState = SoldierState.Throwing;
 					AIBlackboard.Instance.UpdateCooldown(AICooldownType.Pilum);
 				}
-				else if (UnityEngine.Random.value < 0.5f && num <= MaxAttackDistanceX * 3f)
+				else if (UnityEngine.Random.value < 0.5f && distanceX <= MaxAttackDistanceX * 3f)
 				{
 					showDangerPrompt = true;
 					if (hasPilum)
@@ -696,7 +696,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 					attackTime = 0f;
 					attackReactionTime = 0f;
 				}
-				else if (num < 5f && MoveAround(false))
+				else if (distanceX < 5f && MoveAround(false))
 				{
 					// A negative travel timer delays the next MoveToward re-aim by 13 seconds of
 					// travel.
@@ -772,7 +772,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 			if (UnityEngine.Random.value <= circleChance && circleCheckTime >= 1f && AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Circle) >= 5f)
 			{
 				circleCheckTime = 0f;
-				bool flag = false;
+				bool otherEnemyOnScreen = false;
 				if (CameraSystem.Instance != null)
 				{
 					Vector2 cameraBounds = CameraSystem.Instance.GetCameraBounds(1f);
@@ -780,12 +780,12 @@ public class RomanLegionnaireBrain : EnemyBrain
 					{
 						if (AIBlackboard.Instance.Enemies[i] != this && AIBlackboard.Instance.Enemies[i].gameObject.activeInHierarchy && AIBlackboard.Instance.Enemies[i].visibleToOtherEnemies && AIBlackboard.Instance.Enemies[i].transform.position.x >= cameraBounds.x && AIBlackboard.Instance.Enemies[i].transform.position.x <= cameraBounds.y)
 						{
-							flag = true;
+							otherEnemyOnScreen = true;
 							break;
 						}
 					}
 				}
-				if (flag && MoveAround(true))
+				if (otherEnemyOnScreen && MoveAround(true))
 				{
 					travelUpdateTime = -10f;
 					circleTime = 0f;
@@ -799,28 +799,28 @@ public class RomanLegionnaireBrain : EnemyBrain
 				MoveAway(true);
 				break;
 			}
-			if (hasPilum && Time.time - lastThrowCheckTime > 1.5f && num <= maxThrowTargetDistance && num >= minThrowTargetDistance && num2 <= maxAttackDistanceZ && component != null && !component.IsKnockedDown)
+			if (hasPilum && Time.time - lastThrowCheckTime > 1.5f && distanceX <= maxThrowTargetDistance && distanceX >= minThrowTargetDistance && distanceZ <= maxAttackDistanceZ && targetBrain != null && !targetBrain.IsKnockedDown)
 			{
 				// Throws need 10 seconds since any pilum throw on the lowest difficulty and 5
 				// otherwise, and never target a player in the air.
-				if (AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pilum) > ((GlobalVariables.Difficulty != 0) ? 5f : 10f) && component.characterController.State != CharacterState.AIRBORNE && component.characterController.State != CharacterState.FALLING)
+				if (AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pilum) > ((GlobalVariables.Difficulty != GameOption.Low) ? 5f : 10f) && targetBrain.characterController.State != CharacterState.AIRBORNE && targetBrain.characterController.State != CharacterState.FALLING)
 				{
-					bool flag2 = false;
+					bool otherEnemyOnScreen = false;
 					if (CameraSystem.Instance != null)
 					{
-						Vector2 cameraBounds2 = CameraSystem.Instance.GetCameraBounds(1f);
+						Vector2 cameraBounds = CameraSystem.Instance.GetCameraBounds(1f);
 						for (int j = 0; j < AIBlackboard.Instance.Enemies.Count; j++)
 						{
-							if (AIBlackboard.Instance.Enemies[j] != this && AIBlackboard.Instance.Enemies[j].gameObject.activeInHierarchy && AIBlackboard.Instance.Enemies[j].transform.position.x >= cameraBounds2.x && AIBlackboard.Instance.Enemies[j].transform.position.x <= cameraBounds2.y)
+							if (AIBlackboard.Instance.Enemies[j] != this && AIBlackboard.Instance.Enemies[j].gameObject.activeInHierarchy && AIBlackboard.Instance.Enemies[j].transform.position.x >= cameraBounds.x && AIBlackboard.Instance.Enemies[j].transform.position.x <= cameraBounds.y)
 							{
-								flag2 = true;
+								otherEnemyOnScreen = true;
 								break;
 							}
 						}
 					}
 					// A throw needs another enemy on camera or a target at least 5.5 units away; a
 					// failed roll waits 1.5 seconds before the next check.
-					if (UnityEngine.Random.value < 0.5f && (flag2 || num >= 5.5f))
+					if (UnityEngine.Random.value < 0.5f && (otherEnemyOnScreen || distanceX >= 5.5f))
 					{
 						if (shieldBlock != null)
 						{
@@ -870,10 +870,10 @@ public class RomanLegionnaireBrain : EnemyBrain
 			// nav point lies under it, it is given up and left to despawn.
 			if (droppedShield != null && Time.time - shieldDropTime > 2f)
 			{
-				Vector3 hit2 = Vector3.zero;
-				if (NavUtils.Cast(droppedShield.position + Vector3.up, droppedShield.position - Vector3.up * 5f, int.MaxValue, 0.25f, out hit2))
+				Vector3 hit = Vector3.zero;
+				if (NavUtils.Cast(droppedShield.position + Vector3.up, droppedShield.position - Vector3.up * 5f, int.MaxValue, 0.25f, out hit))
 				{
-					SetWaypoint(hit2);
+					SetWaypoint(hit);
 					isRunning = true;
 					soldierState = SoldierState.RetrieveShield;
 					break;
@@ -885,10 +885,10 @@ public class RomanLegionnaireBrain : EnemyBrain
 			}
 			else if (!hasPilum && droppedPilum != null)
 			{
-				Vector3 hit3 = Vector3.zero;
-				if (NavUtils.Cast(droppedPilum.transform.position + Vector3.up, droppedPilum.transform.position - Vector3.up * 5f, int.MaxValue, 0.25f, out hit3))
+				Vector3 hit = Vector3.zero;
+				if (NavUtils.Cast(droppedPilum.transform.position + Vector3.up, droppedPilum.transform.position - Vector3.up * 5f, int.MaxValue, 0.25f, out hit))
 				{
-					SetWaypoint(hit3);
+					SetWaypoint(hit);
 					isRunning = true;
 					soldierState = SoldierState.RetrievePilum;
 					break;
@@ -898,7 +898,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 			}
 			else
 			{
-				if (!(num2 < maxAttackDistanceZ * 1.5f))
+				if (!(distanceZ < maxAttackDistanceZ * 1.5f))
 				{
 					break;
 				}
@@ -906,16 +906,16 @@ public class RomanLegionnaireBrain : EnemyBrain
 				{
 					// The rest lasts about as long as the dodge move takes, e.g. 3 units at run
 					// speed 6 gives 0.5 s plus up to 0.25 s.
-					float num6 = Vector3.Distance(base.transform.position, Destination);
-					restTime = num6 / ((!isRunning) ? walkSpeed : runSpeed) + UnityEngine.Random.Range(0.1f, 0.25f);
+					float dodgeDistance = Vector3.Distance(base.transform.position, Destination);
+					restTime = dodgeDistance / ((!isRunning) ? walkSpeed : runSpeed) + UnityEngine.Random.Range(0.1f, 0.25f);
 					soldierState = SoldierState.Resting;
 					isRunning = true;
 				}
 				else if (UnityEngine.Random.value < 0.5f && SpreadOut(1.5f, true))
 				{
 					alwaysFaceTarget = false;
-					float num7 = Vector3.Distance(base.transform.position, Destination);
-					restTime = num7 / ((!isRunning) ? walkSpeed : runSpeed) + UnityEngine.Random.Range(0.1f, 0.25f);
+					float spreadDistance = Vector3.Distance(base.transform.position, Destination);
+					restTime = spreadDistance / ((!isRunning) ? walkSpeed : runSpeed) + UnityEngine.Random.Range(0.1f, 0.25f);
 					soldierState = SoldierState.Resting;
 					isRunning = true;
 				}
@@ -926,11 +926,11 @@ public class RomanLegionnaireBrain : EnemyBrain
 			alwaysFaceTarget = false;
 			if (droppedShield != null)
 			{
-				float num8 = Mathf.Abs(droppedShield.position.x - base.transform.position.x);
-				float num9 = Mathf.Abs(droppedShield.position.z - base.transform.position.z);
+				float shieldDistanceX = Mathf.Abs(droppedShield.position.x - base.transform.position.x);
+				float shieldDistanceZ = Mathf.Abs(droppedShield.position.z - base.transform.position.z);
 				// Pickup happens within 0.1 units on both axes; it restores held-shield art, hides
 				// dropped-shield art and restores full durability.
-				if (num8 < 0.1f && num9 < 0.1f)
+				if (shieldDistanceX < 0.1f && shieldDistanceZ < 0.1f)
 				{
 					StopMoving();
 					hasShield = true;
@@ -973,9 +973,9 @@ public class RomanLegionnaireBrain : EnemyBrain
 			alwaysFaceTarget = false;
 			if (droppedPilum != null)
 			{
-				float num10 = Mathf.Abs(droppedPilum.transform.position.x - base.transform.position.x);
-				float num11 = Mathf.Abs(droppedPilum.transform.position.z - base.transform.position.z);
-				if (num10 < 0.1f && num11 < 0.1f)
+				float pilumDistanceX = Mathf.Abs(droppedPilum.transform.position.x - base.transform.position.x);
+				float pilumDistanceZ = Mathf.Abs(droppedPilum.transform.position.z - base.transform.position.z);
+				if (pilumDistanceX < 0.1f && pilumDistanceZ < 0.1f)
 				{
 					StopMoving();
 					hasPilum = true;
@@ -1047,14 +1047,14 @@ public class RomanLegionnaireBrain : EnemyBrain
 			}
 			// Out of attack range the soldier walks forward behind the shield, re-aiming at most
 			// every half second.
-			if (num > MaxAttackDistanceX || num2 > maxAttackDistanceZ)
+			if (distanceX > MaxAttackDistanceX || distanceZ > maxAttackDistanceZ)
 			{
 				walkSpeed = blockWalkSpeed;
 				Vector3 position = target.position;
 				if (Time.time - lastBlockApproachCheckTime > 0.5f)
 				{
 					lastBlockApproachCheckTime = Time.time;
-					bool flag3 = false;
+					bool legionnaireCloser = false;
 					for (int n = 0; n < AIBlackboard.Instance.Enemies.Count; n++)
 					{
 						if (AIBlackboard.Instance.Enemies[n] == this)
@@ -1067,11 +1067,11 @@ public class RomanLegionnaireBrain : EnemyBrain
 						// of the target in depth and finally staying put.
 						if (enemyBrain.enabled && enemyBrain.canMove && CameraSystem.Instance.InsideCameraBounds(enemyBrain.transform.position) && !enemyBrain.IsKnockedDown && !enemyBrain.IsAirborn && enemyBrain is RomanLegionnaireBrain && Vector3.Distance(enemyBrain.transform.position, target.position) < Vector3.Distance(base.transform.position, target.position))
 						{
-							flag3 = true;
+							legionnaireCloser = true;
 							break;
 						}
 					}
-					if (flag3)
+					if (legionnaireCloser)
 					{
 						if (target.position.x > base.transform.position.x)
 						{
@@ -1105,14 +1105,14 @@ public class RomanLegionnaireBrain : EnemyBrain
 					// constant repathing.
 					if (!(Mathf.Abs(position.x - Destination.x) <= 0.25f) || !(Mathf.Abs(position.z - Destination.z) <= 0.25f))
 					{
-						Vector3 hit2 = Vector3.zero;
-						if (NavUtils.Cast(position + Vector3.up, position - Vector3.up, int.MaxValue, 0.1f, out hit2))
+						Vector3 hit = Vector3.zero;
+						if (NavUtils.Cast(position + Vector3.up, position - Vector3.up, int.MaxValue, 0.1f, out hit))
 						{
-							SetWaypoint(hit2);
+							SetWaypoint(hit);
 						}
 						// Far beyond range, over three times the reach or twice the depth, the
 						// block is dropped to run up instead.
-						if (num > MaxAttackDistanceX * 3f || num2 > maxAttackDistanceZ * 2f)
+						if (distanceX > MaxAttackDistanceX * 3f || distanceZ > maxAttackDistanceZ * 2f)
 						{
 							enemyAnimation.blocking = false;
 							shieldBlock.blockTime = -1f;
@@ -1130,7 +1130,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 				StopMoving();
 				moveLockTime = 0.1f;
 			}
-			if (component != null && component.characterController.State == CharacterState.IDLE)
+			if (targetBrain != null && targetBrain.characterController.State == CharacterState.IDLE)
 			{
 				targetWaitStillTime += TimeUtils.GetDeltaTime(currentTimeScaleType);
 			}
@@ -1140,7 +1140,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 			}
 			// Danger time builds while the target stays within 5 units; after 1.5 seconds the
 			// soldier may leave the block to attack.
-			if (num < blockReactionCheckDistance && num2 < maxAttackDistanceZ * 1.5f)
+			if (distanceX < blockReactionCheckDistance && distanceZ < maxAttackDistanceZ * 1.5f)
 			{
 				targetDangerTime += TimeUtils.GetDeltaTime(currentTimeScaleType);
 			}
@@ -1150,7 +1150,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 			}
 			// A throw from the block also needs the block held over a quarter second and 3 seconds
 			// since any pilum throw.
-			if (hasPilum && Time.time - lastThrowCheckTime > 1.5f && num <= maxThrowTargetDistance && num >= minThrowTargetDistance && num2 <= maxAttackDistanceZ && Time.time - shieldBlock.blockTime > 0.25f && component != null && !component.IsKnockedDown && AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pilum) > 3f && component.characterController.State != CharacterState.AIRBORNE && component.characterController.State != CharacterState.FALLING)
+			if (hasPilum && Time.time - lastThrowCheckTime > 1.5f && distanceX <= maxThrowTargetDistance && distanceX >= minThrowTargetDistance && distanceZ <= maxAttackDistanceZ && Time.time - shieldBlock.blockTime > 0.25f && targetBrain != null && !targetBrain.IsKnockedDown && AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pilum) > 3f && targetBrain.characterController.State != CharacterState.AIRBORNE && targetBrain.characterController.State != CharacterState.FALLING)
 			{
 				if (UnityEngine.Random.value < 0.5f)
 				{
@@ -1172,10 +1172,10 @@ public class RomanLegionnaireBrain : EnemyBrain
 			}
 			if (!hasPilum && droppedPilum != null && (target == null || Vector3.Distance(droppedPilum.transform.position, base.transform.position) < Vector3.Distance(target.position, base.transform.position)))
 			{
-				Vector3 hit3 = Vector3.zero;
-				if (NavUtils.Cast(droppedPilum.transform.position + Vector3.up, droppedPilum.transform.position - Vector3.up * 5f, int.MaxValue, 0.25f, out hit3))
+				Vector3 hit = Vector3.zero;
+				if (NavUtils.Cast(droppedPilum.transform.position + Vector3.up, droppedPilum.transform.position - Vector3.up * 5f, int.MaxValue, 0.25f, out hit))
 				{
-					SetWaypoint(hit3);
+					SetWaypoint(hit);
 					isRunning = true;
 					soldierState = SoldierState.RetrievePilum;
 					break;
@@ -1185,7 +1185,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 			}
 			else
 			{
-				if (!(targetDangerTime > 1.5f) || !OnBlockingReaction(num, num2, component))
+				if (!(targetDangerTime > 1.5f) || !OnBlockingReaction(distanceX, distanceZ, targetBrain))
 				{
 					break;
 				}
@@ -1246,7 +1246,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 			break;
 		case SoldierState.Retreating:
 			alwaysFaceTarget = false;
-			if (num <= MaxAttackDistanceX && num2 <= maxAttackDistanceZ && UnityEngine.Random.value < encroachReactionChance && attackReactionTime >= attackReactionCooldown)
+			if (distanceX <= MaxAttackDistanceX && distanceZ <= maxAttackDistanceZ && UnityEngine.Random.value < encroachReactionChance && attackReactionTime >= attackReactionCooldown)
 			{
 				currentActions.Add(new ForceComboAction(this, true, true));
 				soldierState = SoldierState.Attack;
@@ -1317,7 +1317,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 			HeroBrain heroBrain = target.GetComponent<HeroBrain>();
 			// A target throwing an object in this depth band makes the soldier raise its shield,
 			// at most once every half second.
-			if (target != null && num2 <= maxAttackDistanceZ && heroBrain != null && heroBrain.heroAnimation.IsPlaying(heroBrain.throwObjectAnimName) && Time.time - lastBlockCheckTime > 0.5f)
+			if (target != null && distanceZ <= maxAttackDistanceZ && heroBrain != null && heroBrain.heroAnimation.IsPlaying(heroBrain.throwObjectAnimName) && Time.time - lastBlockCheckTime > 0.5f)
 			{
 				enemyAnimation.blocking = true;
 				targetWaitStillTime = 0f;
@@ -1343,7 +1343,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 	{
 		if (dx <= MaxAttackDistanceX * 1.5f && dz < maxAttackDistanceZ && attackTime >= AttackCooldown)
 		{
-			if (UnityEngine.Random.value < 0.5f && AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) > ((GlobalVariables.Difficulty != 0) ? 0f : 8f))
+			if (UnityEngine.Random.value < 0.5f && AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) > ((GlobalVariables.Difficulty != GameOption.Low) ? 0f : 8f))
 			{
 				if (hasPilum)
 				{
@@ -1371,8 +1371,8 @@ public class RomanLegionnaireBrain : EnemyBrain
 	/// </summary>
 	public override bool NotifyStagger(GameObject source, Vector3 dir)
 	{
-		bool num = base.NotifyStagger(source, dir);
-		if (num)
+		bool staggered = base.NotifyStagger(source, dir);
+		if (staggered)
 		{
 			restTime = UnityEngine.Random.Range(restMinCountdown, restMaxCountdown) + 0.5f;
 			soldierState = SoldierState.Resting;
@@ -1385,7 +1385,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 				shieldBlock.blockTime = -1f;
 			}
 		}
-		return num;
+		return staggered;
 	}
 
 	public override void NotifyGrappling(bool onGround = false)
@@ -1405,8 +1405,8 @@ public class RomanLegionnaireBrain : EnemyBrain
 		}
 		if (DodgeTarget())
 		{
-			float num = Vector3.Distance(base.transform.position, Destination);
-			restTime = num / ((!isRunning) ? walkSpeed : runSpeed) + UnityEngine.Random.Range(0.25f, 0.5f);
+			float dodgeDistance = Vector3.Distance(base.transform.position, Destination);
+			restTime = dodgeDistance / ((!isRunning) ? walkSpeed : runSpeed) + UnityEngine.Random.Range(0.25f, 0.5f);
 			soldierState = SoldierState.Resting;
 		}
 	}
@@ -1415,16 +1415,16 @@ public class RomanLegionnaireBrain : EnemyBrain
 	{
 		if (currentAttackData != null && currentAttackData == chargeActionData)
 		{
-			HeroBrain component = source.GetComponent<HeroBrain>();
-			if (component != null && component.IsInvincible && (currentAttackData == null || !currentAttackData.IgnoreInvincible))
+			HeroBrain heroBrain = source.GetComponent<HeroBrain>();
+			if (heroBrain != null && heroBrain.IsInvincible && (currentAttackData == null || !currentAttackData.IgnoreInvincible))
 			{
 				return;
 			}
 			// The camera and HUD bounce in a random direction on a charge hit; the hit source is
 			// excluded so one charge cannot hit it twice.
-			Vector3 vector = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(0f, 180f)) * animatedObject.right * 1f;
-			ShakeEffect.Bounce(CameraSystem.Instance.shakeTarget.gameObject, vector, 0.3f, 0f);
-			ShakeEffect.Bounce(HUDController.Instance.shakeTarget, vector * 10f, 0.3f, 0f);
+			Vector3 bounceOffset = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(0f, 180f)) * animatedObject.right * 1f;
+			ShakeEffect.Bounce(CameraSystem.Instance.shakeTarget.gameObject, bounceOffset, 0.3f, 0f);
+			ShakeEffect.Bounce(HUDController.Instance.shakeTarget, bounceOffset * 10f, 0.3f, 0f);
 			if (chargeActionData.attackZone != null)
 			{
 				currentAttackData.attackZone.excludedSources.Add(source);
@@ -1435,13 +1435,13 @@ public class RomanLegionnaireBrain : EnemyBrain
 
 	public override void OnDamaged(GameObject source, DamageData damageData)
 	{
-		int num = ((!(source.transform.position.x > base.transform.position.x)) ? (-1) : 1);
-		bool flag = num != Direction;
-		bool flag2 = IsOffscreen() && IsTargetEdgeCamping(3f);
+		int sourceSide = ((source.transform.position.x > base.transform.position.x) ? 1 : (-1));
+		bool hitFromBehind = sourceSide != Direction;
+		bool targetEdgeCamping = IsOffscreen() && IsTargetEdgeCamping(3f);
 		// Hits from players during the kick, a counter, a pickup, the pounce wind-up, a throw, or
 		// a charge only take health without interrupting, unless the hit knocks down; a knockdown
-		// from behind still does not stop a charge.
-		if (source != base.gameObject && !source.CompareTag("Enemy") && currentStatus == ActionStatus.None && pilumPounceActionData != null && (((currentAttackData == kickActionData || soldierState == SoldierState.Countering || soldierState == SoldierState.Grabbing) && (!damageData.Knockdown || flag2)) || (currentAttackData == pilumPounceActionData && currentAttackData.chargeTime >= 0f && !damageData.Knockdown) || (soldierState == SoldierState.Throwing && !damageData.Knockdown) || (soldierState == SoldierState.Charging && (!damageData.Knockdown || !flag))))
+		// from the front still does not stop a charge.
+		if (source != base.gameObject && !source.CompareTag("Enemy") && currentStatus == ActionStatus.None && pilumPounceActionData != null && (((currentAttackData == kickActionData || soldierState == SoldierState.Countering || soldierState == SoldierState.Grabbing) && (!damageData.Knockdown || targetEdgeCamping)) || (currentAttackData == pilumPounceActionData && currentAttackData.chargeTime >= 0f && !damageData.Knockdown) || (soldierState == SoldierState.Throwing && !damageData.Knockdown) || (soldierState == SoldierState.Charging && (!damageData.Knockdown || !hitFromBehind))))
 		{
 			// The hit is absorbed only if it would not kill; a lethal hit or one that ignores
 			// invincibility takes the normal path.
@@ -1469,13 +1469,13 @@ public class RomanLegionnaireBrain : EnemyBrain
 				return;
 			}
 		}
-		Vector3 normalized = (base.transform.position - source.transform.position).normalized;
-		bool flag3 = false;
+		Vector3 hitDirection = (base.transform.position - source.transform.position).normalized;
+		bool isBlocked = false;
 		// A block counts only with a blockable hit, a held shield that is raised and facing the
 		// hit.
-		if (damageData.CanBlock && hasShield && shieldBlock != null && shieldBlock.isBlocking && shieldBlock.IsFacing(normalized))
+		if (damageData.CanBlock && hasShield && shieldBlock != null && shieldBlock.isBlocking && shieldBlock.IsFacing(hitDirection))
 		{
-			flag3 = true;
+			isBlocked = true;
 			moveLockTime = 0.25f;
 		}
 		// A throw cut short by a knockdown forces the pilum-side art visible.
@@ -1489,7 +1489,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 		base.OnDamaged(source, damageData);
 		if (vitals.IsDead)
 		{
-			flag3 = false;
+			isBlocked = false;
 		}
 		if (currentStatus == ActionStatus.Tweening || currentStatus == ActionStatus.Tweening2 || vitals.IsDead)
 		{
@@ -1505,14 +1505,14 @@ public class RomanLegionnaireBrain : EnemyBrain
 		}
 		if (!vitals.IsDead && !(source == null) && !source.CompareTag("Enemy"))
 		{
-			if (damageData.CanBlock && flag3)
+			if (damageData.CanBlock && isBlocked)
 			{
-				float num2 = shieldBlock.CalculateDurabilityDamage(damageData.baseDamage, damageData.BreakBlock);
-				shieldBlock.DamageDurability(num2);
+				float durabilityDamage = shieldBlock.CalculateDurabilityDamage(damageData.baseDamage, damageData.BreakBlock);
+				shieldBlock.DamageDurability(durabilityDamage);
 			}
 			// The block breaks from a break-block hit or empty durability; the shield is dropped
 			// once durability is spent.
-			if (flag3 && (damageData.BreakBlock || shieldBlock.Durability <= 0f))
+			if (isBlocked && (damageData.BreakBlock || shieldBlock.Durability <= 0f))
 			{
 				StartCoroutine(DelayedBreakBlock(shieldBlock.Durability <= 0f, damageData.force));
 			}
@@ -1537,7 +1537,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 				{
 					UnityEngine.Debug.Log("Knocked down while trying to pick up stuff");
 				}
-				OnAttackReaction(source, damageData, flag3);
+				OnAttackReaction(source, damageData, isBlocked);
 			}
 		}
 	}
@@ -1548,16 +1548,16 @@ public class RomanLegionnaireBrain : EnemyBrain
 		{
 			if (pilumPrefab != null && throwRoot != null)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(pilumPrefab, throwRoot.position, throwRoot.rotation);
-				Projectile component = gameObject.GetComponent<Projectile>();
-				if (component != null)
+				GameObject pilum = UnityEngine.Object.Instantiate(pilumPrefab, throwRoot.position, throwRoot.rotation);
+				Projectile projectile = pilum.GetComponent<Projectile>();
+				if (projectile != null)
 				{
-					component.damageTags = new string[2] { "Player", "Ally" };
-					component.source = base.gameObject;
-					component.timeScaleType = TimeScaleType.Enemy;
-					component.dropOnStart = false;
-					component.limitToNavMesh = true;
-					component.Toss(gameObject.transform.right * throwSpeed);
+					projectile.damageTags = new string[2] { "Player", "Ally" };
+					projectile.source = base.gameObject;
+					projectile.timeScaleType = TimeScaleType.Enemy;
+					projectile.dropOnStart = false;
+					projectile.limitToNavMesh = true;
+					projectile.Toss(pilum.transform.right * throwSpeed);
 				}
 				if (!infinitePilums)
 				{
@@ -1572,9 +1572,9 @@ public class RomanLegionnaireBrain : EnemyBrain
 				DarkTonic.MasterAudio.MasterAudio.PlaySound3DAndForget(walkSoundGroupName, base.transform);
 			}
 			NamedActionData.CreateAllActionEffects(base.gameObject, "chargepuff", ActionEffectData.TriggerTime.Start, animatedObject);
-			Vector3 vector = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(0f, 180f)) * Vector3.right * 0.25f;
-			ShakeEffect.Bounce(CameraSystem.Instance.shakeTarget.gameObject, vector, 0.2f, 0f);
-			ShakeEffect.Bounce(HUDController.Instance.shakeTarget, vector * 10f, 0.2f, 0f);
+			Vector3 bounceOffset = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(0f, 180f)) * Vector3.right * 0.25f;
+			ShakeEffect.Bounce(CameraSystem.Instance.shakeTarget.gameObject, bounceOffset, 0.2f, 0f);
+			ShakeEffect.Bounce(HUDController.Instance.shakeTarget, bounceOffset * 10f, 0.2f, 0f);
 		}
 		base.OnAnimationEvent(name, arg, intArg, floatArg);
 	}
@@ -1590,8 +1590,8 @@ public class RomanLegionnaireBrain : EnemyBrain
 			UnityEngine.Debug.Log("COUNTERING!!");
 			pauseTime = 0f;
 			enemyAnimation.TimeScale = 1f;
-			float num = Mathf.Abs(base.transform.position.x - target.position.x);
-			float num2 = Mathf.Abs(base.transform.position.z - target.position.z);
+			float distanceX = Mathf.Abs(base.transform.position.x - target.position.x);
+			float distanceZ = Mathf.Abs(base.transform.position.z - target.position.z);
 			if (hasShield && UnityEngine.Random.value < 0.5f && (currentAttackData == null || !enemyAnimation.IsPlaying(currentAttackData.animName)))
 			{
 				InterruptAll();
@@ -1612,7 +1612,7 @@ public class RomanLegionnaireBrain : EnemyBrain
 				}
 				isRunning = false;
 			}
-			else if (num <= MaxAttackDistanceX * 1.5f && num2 <= maxAttackDistanceZ * 1.5f)
+			else if (distanceX <= MaxAttackDistanceX * 1.5f && distanceZ <= maxAttackDistanceZ * 1.5f)
 			{
 				InterruptAll();
 				StopMoving();
@@ -1623,8 +1623,8 @@ public class RomanLegionnaireBrain : EnemyBrain
 			else if (DodgeTarget())
 			{
 				isRunning = true;
-				float num3 = Vector3.Distance(base.transform.position, Destination);
-				restTime = num3 / runSpeed + UnityEngine.Random.Range(0.1f, 0.25f);
+				float dodgeDistance = Vector3.Distance(base.transform.position, Destination);
+				restTime = dodgeDistance / runSpeed + UnityEngine.Random.Range(0.1f, 0.25f);
 				soldierState = SoldierState.Resting;
 			}
 		}
@@ -1655,8 +1655,8 @@ public class RomanLegionnaireBrain : EnemyBrain
 		}
 		if (UnityEngine.Random.value < 0.5f && DodgeTarget())
 		{
-			float num3 = Vector3.Distance(base.transform.position, Destination);
-			restTime = num3 / ((!isRunning) ? walkSpeed : runSpeed) + UnityEngine.Random.Range(0.1f, 0.25f);
+			float dodgeDistance = Vector3.Distance(base.transform.position, Destination);
+			restTime = dodgeDistance / ((!isRunning) ? walkSpeed : runSpeed) + UnityEngine.Random.Range(0.1f, 0.25f);
 			soldierState = SoldierState.Resting;
 			isRunning = true;
 			return;
@@ -1698,10 +1698,10 @@ public class RomanLegionnaireBrain : EnemyBrain
 		{
 			return;
 		}
-		float num = Mathf.Abs(target.position.x - base.transform.position.x);
-		float num2 = Mathf.Abs(target.position.z - base.transform.position.z);
-		int num3 = ((!(target.position.x > base.transform.position.x)) ? (-1) : 1);
-		if (num3 != newDirection && num <= MaxAttackDistanceX && num2 <= maxAttackDistanceZ && kickActionData != null && UnityEngine.Random.value < kickAttackChance && kickTime >= kickAttackCooldown)
+		float distanceX = Mathf.Abs(target.position.x - base.transform.position.x);
+		float distanceZ = Mathf.Abs(target.position.z - base.transform.position.z);
+		int targetSide = ((target.position.x > base.transform.position.x) ? 1 : (-1));
+		if (targetSide != newDirection && distanceX <= MaxAttackDistanceX && distanceZ <= maxAttackDistanceZ && kickActionData != null && UnityEngine.Random.value < kickAttackChance && kickTime >= kickAttackCooldown)
 		{
 			if (shieldBlock != null && shieldBlock.isBlocking)
 			{
@@ -1725,20 +1725,20 @@ public class RomanLegionnaireBrain : EnemyBrain
 			return;
 		}
 		global::Spine.Animation animation = null;
-		float num = 0.25f;
+		float counterDelay = 0.25f;
 		if (enemyAnimation.IsPlaying(damagedFrontAnimName))
 		{
 			animation = enemyAnimation.spineAnimation.skeleton.Data.FindAnimation(damagedFrontAnimName);
-			num = 0.75f * animation.Duration / enemyAnimation.AnimSpeedFactor;
+			counterDelay = 0.75f * animation.Duration / enemyAnimation.AnimSpeedFactor;
 		}
 		else if (enemyAnimation.IsPlaying(damagedBackAnimName))
 		{
 			animation = enemyAnimation.spineAnimation.skeleton.Data.FindAnimation(damagedBackAnimName);
-			num = 0.75f * animation.Duration / enemyAnimation.AnimSpeedFactor;
+			counterDelay = 0.75f * animation.Duration / enemyAnimation.AnimSpeedFactor;
 		}
 		soldierState = SoldierState.Countering;
 		StopCoroutine("DelayedCounterAttack");
-		StartCoroutine("DelayedCounterAttack", num);
+		StartCoroutine("DelayedCounterAttack", counterDelay);
 	}
 
 	protected void MoveToward()
@@ -1766,13 +1766,13 @@ public class RomanLegionnaireBrain : EnemyBrain
 			Vector3 position = target.position;
 			Vector3 closestPoint = Vector3.zero;
 			Vector2 zBounds = GetZBounds(base.transform.position);
-			float num = Mathf.Abs(zBounds.x - zBounds.y) * 0.75f;
-			if (num > 1f)
+			float depthMargin = Mathf.Abs(zBounds.x - zBounds.y) * 0.75f;
+			if (depthMargin > 1f)
 			{
-				num = 1f;
+				depthMargin = 1f;
 			}
-			zBounds.x += num;
-			zBounds.y -= num;
+			zBounds.x += depthMargin;
+			zBounds.y -= depthMargin;
 			position.z = UnityEngine.Random.Range(zBounds.x, zBounds.y);
 			if (target.position.x < base.transform.position.x)
 			{
@@ -1811,21 +1811,21 @@ public class RomanLegionnaireBrain : EnemyBrain
 			// The drop force is checked at the same spawn point used below, 2 units up and
 			// slightly forward.
 			force = GetValidDropForce(base.transform.position + Vector3.up * 2f - Vector3.forward * 0.1f, force);
-			GameObject gameObject = UnityEngine.Object.Instantiate(shieldBlock.dropPrefab, base.transform.position + Vector3.up * 2f - Vector3.forward * 0.1f, Quaternion.identity);
-			Rigidbody component = gameObject.GetComponent<Rigidbody>();
-			if (component != null)
+			GameObject shieldObject = UnityEngine.Object.Instantiate(shieldBlock.dropPrefab, base.transform.position + Vector3.up * 2f - Vector3.forward * 0.1f, Quaternion.identity);
+			Rigidbody rigidbody = shieldObject.GetComponent<Rigidbody>();
+			if (rigidbody != null)
 			{
-				component.velocity = force;
+				rigidbody.velocity = force;
 				if (force.x < 0f)
 				{
-					component.angularVelocity = new Vector3(0f, 0f, UnityEngine.Random.Range(25f, 55f));
+					rigidbody.angularVelocity = new Vector3(0f, 0f, UnityEngine.Random.Range(25f, 55f));
 				}
 				else
 				{
-					component.angularVelocity = new Vector3(0f, 0f, -UnityEngine.Random.Range(25f, 55f));
+					rigidbody.angularVelocity = new Vector3(0f, 0f, -UnityEngine.Random.Range(25f, 55f));
 				}
 			}
-			droppedShield = gameObject.transform;
+			droppedShield = shieldObject.transform;
 			droppedShieldDespawner = droppedShield.GetComponent<DismemberDespawner>();
 			// The despawner stays off so the shield remains until picked up or the soldier dies.
 			droppedShieldDespawner.enabled = false;
