@@ -260,46 +260,46 @@ public class PrimusPilusBrain : EnemyBrain
 		Vector2 cameraBounds = CameraSystem.Instance.GetCameraBounds();
 		// Walks the list backwards because entries are removed in the loop, and spawned and
 		// spawnedOffscreenTimes are removed at the same index so the two lists stay in step.
-		for (int num = spawned.Count - 1; num >= 0; num--)
+		for (int i = spawned.Count - 1; i >= 0; i--)
 		{
-			if (spawned[num] != null)
+			if (spawned[i] != null)
 			{
 				// cameraBounds holds the left edge in x and the right edge in y, so a spawn counts
 				// as offscreen when it is left of x or right of y.
-				if (spawned[num].transform.position.x < cameraBounds.x || spawned[num].transform.position.x > cameraBounds.y)
+				if (spawned[i].transform.position.x < cameraBounds.x || spawned[i].transform.position.x > cameraBounds.y)
 				{
-					spawnedOffscreenTimes[num] += TimeUtils.GetDeltaTime(TimeScaleType.World);
+					spawnedOffscreenTimes[i] += TimeUtils.GetDeltaTime(TimeScaleType.World);
 				}
 				else
 				{
-					spawnedOffscreenTimes[num] = 0f;
+					spawnedOffscreenTimes[i] = 0f;
 				}
 			}
 			// An entry is dropped from tracking when it is destroyed, has no health, or has been
 			// offscreen for more than 10 seconds; only the last case still holds a live object.
-			if (spawned[num] == null || spawned[num].Health <= 0f || spawnedOffscreenTimes[num] > 10f)
+			if (spawned[i] == null || spawned[i].Health <= 0f || spawnedOffscreenTimes[i] > 10f)
 			{
-				if (spawned[num] != null && (spawned[num].transform.position.x < cameraBounds.x || spawned[num].transform.position.x > cameraBounds.y))
+				if (spawned[i] != null && (spawned[i].transform.position.x < cameraBounds.x || spawned[i].transform.position.x > cameraBounds.y))
 				{
 					// The object is destroyed only while it is still offscreen after more than 5
 					// seconds there. One that left tracking by dying or being destroyed is only
 					// removed from the lists.
-					if (spawnedOffscreenTimes[num] > 5f)
+					if (spawnedOffscreenTimes[i] > 5f)
 					{
-						Debug.Log("Enemy \"" + spawned[num].name + "\" offscreen for too long; despawning");
-						UnityEngine.Object.Destroy(spawned[num].gameObject);
+						Debug.Log("Enemy \"" + spawned[i].name + "\" offscreen for too long; despawning");
+						UnityEngine.Object.Destroy(spawned[i].gameObject);
 					}
 				}
-				spawned.RemoveAt(num);
-				spawnedOffscreenTimes.RemoveAt(num);
+				spawned.RemoveAt(i);
+				spawnedOffscreenTimes.RemoveAt(i);
 			}
 		}
 		if (soldierState == SoldierState.Attack && currentAttackData != null && target != null)
 		{
 			// Gives 1 when the target is to the right and -1 otherwise, matching the sign used by
 			// Direction.
-			int num2 = ((!(target.position.x > base.transform.position.x)) ? (-1) : 1);
-			if (num2 == Direction)
+			int targetSide = (target.position.x > base.transform.position.x ? 1 : -1);
+			if (targetSide == Direction)
 			{
 				turnReactionTime = 0.35f;
 			}
@@ -317,8 +317,8 @@ public class PrimusPilusBrain : EnemyBrain
 			enemyAnimation.blocking = true;
 			if (target != null)
 			{
-				int num3 = ((!(target.position.x > base.transform.position.x)) ? (-1) : 1);
-				if (num3 == Direction)
+				int targetSide = (target.position.x > base.transform.position.x ? 1 : -1);
+				if (targetSide == Direction)
 				{
 					turnReactionTime = blockingTurnReactionTime;
 				}
@@ -351,8 +351,8 @@ public class PrimusPilusBrain : EnemyBrain
 		// whenever the target is on the side being faced.
 		if (soldierState == SoldierState.Attack && currentAttackData != null && target != null)
 		{
-			int num4 = ((!(target.position.x > base.transform.position.x)) ? (-1) : 1);
-			if (num4 == Direction)
+			int targetSide = (target.position.x > base.transform.position.x ? 1 : -1);
+			if (targetSide == Direction)
 			{
 				turnReactionTime = 0.3f;
 			}
@@ -379,9 +379,9 @@ public class PrimusPilusBrain : EnemyBrain
 		// the target for the rest of the attack.
 		if (currentStatus == ActionStatus.Idle && soldierState == SoldierState.Attack && target != null && !alwaysFaceTarget)
 		{
-			float num5 = Mathf.Abs(target.position.x - base.transform.position.x);
-			float num6 = Mathf.Abs(target.position.z - base.transform.position.z);
-			if (num5 <= (float)MaxAttackDistanceX && num6 <= maxAttackDistanceZ * 1.25f)
+			float xDist = Mathf.Abs(target.position.x - base.transform.position.x);
+			float zDist = Mathf.Abs(target.position.z - base.transform.position.z);
+			if (xDist <= MaxAttackDistanceX && zDist <= maxAttackDistanceZ * 1.25f)
 			{
 				alwaysFaceTarget = true;
 			}
@@ -403,8 +403,8 @@ public class PrimusPilusBrain : EnemyBrain
 			walkSpeed = enragedWalkSpeed;
 			runSpeed = enragedRunSpeed;
 			attackSpeedBonus = enragedAttackSpeed;
-			float num7 = Mathf.Lerp(0f, enragedBaseFlashCooldown, vitals.Health / vitals.maxHealth);
-			if (currentStatus != ActionStatus.Dead && currentStatus != ActionStatus.Dying && enragedFlashTime >= num7 && colorController.EffectType == SpineColorEffectType.Tint)
+			float flashCooldown = Mathf.Lerp(0f, enragedBaseFlashCooldown, vitals.Health / vitals.maxHealth);
+			if (currentStatus != ActionStatus.Dead && currentStatus != ActionStatus.Dying && enragedFlashTime >= flashCooldown && colorController.EffectType == SpineColorEffectType.Tint)
 			{
 				colorController.Flash(enragedColor, 0.25f);
 				enragedFlashTime = 0f;
@@ -419,25 +419,25 @@ public class PrimusPilusBrain : EnemyBrain
 		// with IgnoreBlock finishes them regardless of block.
 		if (vitals.IsDead && vitals.Lives <= 0 && spawned.Count > 0)
 		{
-			GameObject gameObject = new GameObject("StaticDamageSource");
-			gameObject.hideFlags = HideFlags.HideInHierarchy;
-			gameObject.tag = "Player";
-			gameObject.transform.parent = base.transform;
+			GameObject damageSource = new GameObject("StaticDamageSource");
+			damageSource.hideFlags = HideFlags.HideInHierarchy;
+			damageSource.tag = "Player";
+			damageSource.transform.parent = base.transform;
 			DamageData damageData = new DamageData();
 			damageData.baseDamage = 10000f;
 			damageData.SetDamageEffectFlag(DamageEffectFlags.IgnoreBlock, true);
 			damageData.SetDamageEffectFlag(DamageEffectFlags.Knockdown, true);
 			damageData.SetDamageEffectFlag(DamageEffectFlags.HitFloored, true);
 			damageData.knockup = 1.8f;
-			for (int num8 = 0; num8 < spawned.Count; num8++)
+			for (int i = 0; i < spawned.Count; i++)
 			{
-				EnemyBrain component = spawned[num8].GetComponent<EnemyBrain>();
-				if (!(component != null) || component.Vitals.IsDead)
+				EnemyBrain reinforcement = spawned[i].GetComponent<EnemyBrain>();
+				if (reinforcement == null || reinforcement.Vitals.IsDead)
 				{
 					continue;
 				}
 				// Pushes each reinforcement away from the boss along x.
-				if (component.transform.position.x < base.transform.position.x)
+				if (reinforcement.transform.position.x < base.transform.position.x)
 				{
 					damageData.force = -Vector3.right * 3f;
 				}
@@ -445,13 +445,13 @@ public class PrimusPilusBrain : EnemyBrain
 				{
 					damageData.force = Vector3.right * 3f;
 				}
-				component.OnDamaged(gameObject, damageData);
+				reinforcement.OnDamaged(damageSource, damageData);
 			}
 			// The lists are cleared at once so this burst runs only once. The source object is
 			// kept for 0.25 s before it is destroyed.
 			spawned.Clear();
 			spawnedOffscreenTimes.Clear();
-			UnityEngine.Object.Destroy(gameObject, 0.25f);
+			UnityEngine.Object.Destroy(damageSource, 0.25f);
 		}
 		if (stateLabel != null && stateLabelParent.activeSelf)
 		{
@@ -470,19 +470,19 @@ public class PrimusPilusBrain : EnemyBrain
 			return;
 		}
 		float deltaTime = TimeUtils.GetDeltaTime(TimeScaleType.Enemy);
-		float num = ((!(target == null)) ? Mathf.Abs(target.position.x - base.transform.position.x) : 0f);
-		float num2 = ((!(target == null)) ? Mathf.Abs(target.position.z - base.transform.position.z) : 0f);
+		float xDist = (target != null ? Mathf.Abs(target.position.x - base.transform.position.x) : 0f);
+		float zDist = (target != null ? Mathf.Abs(target.position.z - base.transform.position.z) : 0f);
 		jumpDodgeTime -= deltaTime;
 		HeroBrain cachedTargetHeroBrain = CachedTargetHeroBrain;
 		// Targets that attack from the air, close by (within 2.5x the x range and 2x the z range),
 		// may trigger a block. States that already own the body are excluded.
-		if (cachedTargetHeroBrain != null && cachedTargetHeroBrain.CurrentState == HeroBrain.ControlState.Normal && num < (float)MaxAttackDistanceX * 2.5f && num2 < maxAttackDistanceZ * 2f && soldierState != SoldierState.Blocking && soldierState != SoldierState.Staggering && soldierState != SoldierState.Countering && soldierState != SoldierState.SwordFreeing && soldierState != SoldierState.SwordStuck && (cachedTargetHeroBrain.characterController.State == CharacterState.AIRBORNE || cachedTargetHeroBrain.characterController.State == CharacterState.JUMPING))
+		if (cachedTargetHeroBrain != null && cachedTargetHeroBrain.CurrentState == HeroBrain.ControlState.Normal && xDist < MaxAttackDistanceX * 2.5f && zDist < maxAttackDistanceZ * 2f && soldierState != SoldierState.Blocking && soldierState != SoldierState.Staggering && soldierState != SoldierState.Countering && soldierState != SoldierState.SwordFreeing && soldierState != SoldierState.SwordStuck && (cachedTargetHeroBrain.characterController.State == CharacterState.AIRBORNE || cachedTargetHeroBrain.characterController.State == CharacterState.JUMPING))
 		{
 			// Checks are at least 0.5 s apart. Each check resets the timer, so repeated air
 			// attacks inside that window never start a block.
-			float num3 = Time.time - lastBlockCheckTime;
+			float sinceLastBlockCheck = Time.time - lastBlockCheckTime;
 			lastBlockCheckTime = Time.time;
-			if (UnityEngine.Random.value < blockingChance && num3 > 0.5f)
+			if (UnityEngine.Random.value < blockingChance && sinceLastBlockCheck > 0.5f)
 			{
 				enemyAnimation.blocking = true;
 				blockTime = 0f;
@@ -562,7 +562,7 @@ public class PrimusPilusBrain : EnemyBrain
 			// The grab-style attack3 is used only when both players are in range, which needs at
 			// least two players. It goes for a player who is not raging. If both are raging, the
 			// target is left as it is.
-			if (num <= (float)MaxAttackDistanceX * 1.5f && num2 <= maxAttackDistanceZ && attackTime >= AttackCooldown && LevelController.Instance.PlayerCount > 1 && Mathf.Abs(AIBlackboard.Instance.Players[0].transform.position.x - base.transform.position.x) <= (float)MaxAttackDistanceX * 1.5f && Mathf.Abs(AIBlackboard.Instance.Players[1].transform.position.x - base.transform.position.x) <= (float)MaxAttackDistanceX * 1.5f && Mathf.Abs(AIBlackboard.Instance.Players[0].transform.position.z - base.transform.position.z) <= maxAttackDistanceZ && Mathf.Abs(AIBlackboard.Instance.Players[1].transform.position.z - base.transform.position.z) <= maxAttackDistanceZ)
+			if (xDist <= MaxAttackDistanceX * 1.5f && zDist <= maxAttackDistanceZ && attackTime >= AttackCooldown && LevelController.Instance.PlayerCount > 1 && Mathf.Abs(AIBlackboard.Instance.Players[0].transform.position.x - base.transform.position.x) <= MaxAttackDistanceX * 1.5f && Mathf.Abs(AIBlackboard.Instance.Players[1].transform.position.x - base.transform.position.x) <= MaxAttackDistanceX * 1.5f && Mathf.Abs(AIBlackboard.Instance.Players[0].transform.position.z - base.transform.position.z) <= maxAttackDistanceZ && Mathf.Abs(AIBlackboard.Instance.Players[1].transform.position.z - base.transform.position.z) <= maxAttackDistanceZ)
 			{
 				if (!LevelController.Instance.players[0].IsRage)
 				{
@@ -637,7 +637,7 @@ public class PrimusPilusBrain : EnemyBrain
 			{
 				// A finished attack3 leads straight into the pounce when the target is still close
 				// enough for it.
-				if (lastActionData != null && lastActionData.name == "attack3" && pounceAttackAction != null && num <= pounceAttackAction.maxAttackDistanceX + pounceDistance * 0.75f && num2 <= maxAttackDistanceZ * 1.25f)
+				if (lastActionData != null && lastActionData.name == "attack3" && pounceAttackAction != null && xDist <= pounceAttackAction.maxAttackDistanceX + pounceDistance * 0.75f && zDist <= maxAttackDistanceZ * 1.25f)
 				{
 					StopMoving();
 					FaceTarget();
@@ -827,30 +827,30 @@ public class PrimusPilusBrain : EnemyBrain
 			}
 			ShakeEffect.Shake(animatedObject.gameObject, Vector3.right * 0.5f, 12f, 0.3f);
 			// The bounce direction is the boss's right vector turned by a random 0 to 180 degrees.
-			Vector3 a = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(0f, 180f)) * animatedObject.right;
-			ShakeEffect.Bounce(CameraSystem.Instance.shakeTarget.gameObject, a, 0.25f).SetVibrationMask(VibrationMask.ON);
-			ShakeEffect.Bounce(HUDController.Instance.shakeTarget, a * 10f, 0.25f).SetVibrationMask(VibrationMask.ON);
+			Vector3 bounceDirection = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(0f, 180f)) * animatedObject.right;
+			ShakeEffect.Bounce(CameraSystem.Instance.shakeTarget.gameObject, bounceDirection, 0.25f).SetVibrationMask(VibrationMask.ON);
+			ShakeEffect.Bounce(HUDController.Instance.shakeTarget, bounceDirection * 10f, 0.25f).SetVibrationMask(VibrationMask.ON);
 			groundSlamHits.Clear();
 			// Looks for player damage triggers within 2 units of the slam point. Only heroes
 			// already floored and alive are hit, and each one at most once.
-			Collider[] array = Physics.OverlapSphere(currentAttackData.effectTarget.position, 2f, 1 << LayerMask.NameToLayer("DamageTrigger"));
-			for (int i = 0; i < array.Length; i++)
+			Collider[] hits = Physics.OverlapSphere(currentAttackData.effectTarget.position, 2f, 1 << LayerMask.NameToLayer("DamageTrigger"));
+			for (int i = 0; i < hits.Length; i++)
 			{
-				DamageZone component = array[i].GetComponent<DamageZone>();
-				if (!(component != null) || !(component.source != null) || !component.source.CompareTag("Player") || groundSlamHits.Contains(component.source.gameObject))
+				DamageZone damageZone = hits[i].GetComponent<DamageZone>();
+				if (damageZone == null || damageZone.source == null || !damageZone.source.CompareTag("Player") || groundSlamHits.Contains(damageZone.source.gameObject))
 				{
 					continue;
 				}
-				Debug.Log("Maybe slammed " + component.source.name);
-				HeroBrain cachedHeroBrain = component.CachedHeroBrain;
+				Debug.Log("Maybe slammed " + damageZone.source.name);
+				HeroBrain cachedHeroBrain = damageZone.CachedHeroBrain;
 				if (!(cachedHeroBrain != null) || !cachedHeroBrain.IsFloored || cachedHeroBrain.Vitals.IsDead)
 				{
 					continue;
 				}
-				Debug.Log("Slammed down hero " + component.source.name);
+				Debug.Log("Slammed down hero " + damageZone.source.name);
 				OnAttackDamageCallback(currentAttackData.attackZone, cachedHeroBrain.gameObject, groundSlamDamageData);
-				component.NotifyDamage(base.gameObject, groundSlamDamageData);
-				OnAttackSuccess(currentAttackData.attackZone, component, cachedHeroBrain.gameObject);
+				damageZone.NotifyDamage(base.gameObject, groundSlamDamageData);
+				OnAttackSuccess(currentAttackData.attackZone, damageZone, cachedHeroBrain.gameObject);
 				groundSlamHits.Add(cachedHeroBrain.gameObject);
 			}
 		}
@@ -896,16 +896,16 @@ public class PrimusPilusBrain : EnemyBrain
 		}
 		else
 		{
-			int num = ((!(source.transform.position.x > base.transform.position.x)) ? (-1) : 1);
+			int sourceSide = (source.transform.position.x > base.transform.position.x ? 1 : -1);
 			// True when the attacker is behind the boss, against its facing.
-			bool flag = num != Direction;
-			Vector3 normalized = (base.transform.position - source.transform.position).normalized;
-			bool flag2 = false;
+			bool hitFromBehind = sourceSide != Direction;
+			Vector3 hitDirection = (base.transform.position - source.transform.position).normalized;
+			bool blocked = false;
 			// A hit counts as blocked only if blocking is on, the shield faces the hit and the
 			// block loop is playing. A blocked hit keeps the block going for at least 1 s more.
-			if (damageData.CanBlock && shieldBlock != null && shieldBlock.isBlocking && shieldBlock.IsFacing(normalized) && enemyAnimation.LoopedAnimName == enemyAnimation.blockAnimName)
+			if (damageData.CanBlock && shieldBlock != null && shieldBlock.isBlocking && shieldBlock.IsFacing(hitDirection) && enemyAnimation.LoopedAnimName == enemyAnimation.blockAnimName)
 			{
-				flag2 = true;
+				blocked = true;
 				blockTime = Mathf.Max(1f, blockTime);
 			}
 			if (!damageData.CanBlock || vitals.IsDead)
@@ -918,10 +918,10 @@ public class PrimusPilusBrain : EnemyBrain
 					shieldBlock.blockTime = -1f;
 					shieldBlock.isBlocking = false;
 				}
-				flag2 = false;
+				blocked = false;
 			}
 			// A blocked hit has its push clamped to 1.5 in x.
-			if (flag2 && Mathf.Abs(damageData.force.x) > 1.5f)
+			if (blocked && Mathf.Abs(damageData.force.x) > 1.5f)
 			{
 				damageData.force.x = Mathf.Sign(damageData.force.x) * 1.5f;
 			}
@@ -951,7 +951,7 @@ public class PrimusPilusBrain : EnemyBrain
 				{
 					pauseTime = 0f;
 				}
-				if (currentAttackData != null && enemyAnimation.IsPlaying(currentAttackData.animName) && (object)currentAttackData != pounceAttackAction && currentAttackData.name != "attack3" && flag)
+				if (currentAttackData != null && enemyAnimation.IsPlaying(currentAttackData.animName) && (object)currentAttackData != pounceAttackAction && currentAttackData.name != "attack3" && hitFromBehind)
 				{
 					pauseTime = Mathf.Max(pauseTime, Mathf.Max(0.066f, damageData.hitStopDuration));
 				}
@@ -964,7 +964,7 @@ public class PrimusPilusBrain : EnemyBrain
 				}
 				return;
 			}
-			else if (source != base.gameObject && !source.CompareTag("Enemy") && currentStatus == ActionStatus.Idle && vitals.Health - damageData.baseDamage > 0f && !damageData.IgnoreInvincible && damageData.Knockdown && (!flag2 || flag))
+			else if (source != base.gameObject && !source.CompareTag("Enemy") && currentStatus == ActionStatus.Idle && vitals.Health - damageData.baseDamage > 0f && !damageData.IgnoreInvincible && damageData.Knockdown && (!blocked || hitFromBehind))
 			{
 				vitals.Health -= damageData.baseDamage;
 				colorController.Flash(damageFlashColor, 0.1f);
@@ -987,17 +987,17 @@ public class PrimusPilusBrain : EnemyBrain
 				enemyAnimation.PlayOnce(damagedFrontAnimName);
 				// The push follows the hit force. When the force is near zero, it pushes away from
 				// the source.
-				float num2 = ((!(Mathf.Abs(damageData.force.x) > 0.1f)) ? ((!(source.transform.position.x > base.transform.position.x)) ? 1f : (-1f)) : Mathf.Sign(damageData.force.x));
-				lungeVelocity = num2 * staggerLungeSpeed;
+				float lungeDirection = (Mathf.Abs(damageData.force.x) > 0.1f ? Mathf.Sign(damageData.force.x) : (source.transform.position.x > base.transform.position.x ? -1f : 1f));
+				lungeVelocity = lungeDirection * staggerLungeSpeed;
 				lungeTime = staggerLungeTime;
 				// The stagger lasts as long as the hurt animation at its current speed, plus 0.25
 				// s, and the reaction starts when the animation ends.
-				float num3 = animation.Duration / (float)enemyAnimation.AnimSpeedFactor;
+				float staggerDuration = animation.Duration / enemyAnimation.AnimSpeedFactor;
 				soldierState = SoldierState.Staggering;
-				restTime = num3 + 0.25f;
+				restTime = staggerDuration + 0.25f;
 				moveLockTime = restTime;
 				StopCoroutine("DelayedAttackReaction");
-				StartCoroutine("DelayedAttackReaction", num3);
+				StartCoroutine("DelayedAttackReaction", staggerDuration);
 				return;
 			}
 			else if (source != base.gameObject && !source.CompareTag("Enemy") && vitals.Health - damageData.baseDamage <= 0f || damageData.Knockdown)
@@ -1012,15 +1012,15 @@ public class PrimusPilusBrain : EnemyBrain
 				}
 				else
 				{
-					damageData.force = normalized * 2.5f;
+					damageData.force = hitDirection * 2.5f;
 				}
 			}
-			if (source != base.gameObject && !source.CompareTag("Enemy") && flag2 && Mathf.Abs(damageData.force.x) > 1.5f)
+			if (source != base.gameObject && !source.CompareTag("Enemy") && blocked && Mathf.Abs(damageData.force.x) > 1.5f)
 			{
 				damageData.force.x = Mathf.Sign(damageData.force.x) * 1.5f;
 			}
-			// flag3 and lives are captured but not read after the base call.
-			bool flag3 = !vitals.IsDead;
+			// wasAlive and lives are captured but not read after the base call.
+			bool wasAlive = !vitals.IsDead;
 			int lives = vitals.Lives;
 			base.OnDamaged(source, damageData);
 			if (!(source != base.gameObject) || source.CompareTag("Enemy"))
@@ -1037,25 +1037,25 @@ public class PrimusPilusBrain : EnemyBrain
 			{
 				blockTime = 0.25f;
 			}
-			bool flag4 = false;
-			if (flag2)
+			bool durabilityDamaged = false;
+			if (blocked)
 			{
 				float amount = shieldBlock.CalculateDurabilityDamage(damageData.baseDamage, damageData.BreakBlock);
 				shieldBlock.DamageDurability(amount);
-				flag4 = true;
+				durabilityDamaged = true;
 			}
 			if (currentStatus != ActionStatus.Idle && shieldBlock != null)
 			{
 				shieldBlock.isBlocking = false;
 			}
-			// flag4 is always true when flag2 is, so this reaction never fires.
-			if (flag2 && !flag4 && blockTime > 0.25f && UnityEngine.Random.value <= blockTime * 0.3f && shieldBlock.Durability > 0f)
+			// durabilityDamaged is always true when blocked is, so this reaction never fires.
+			if (blocked && !durabilityDamaged && blockTime > 0.25f && UnityEngine.Random.value <= blockTime * 0.3f && shieldBlock.Durability > 0f)
 			{
 				StopCoroutine("DelayedAttackReaction");
 				StartCoroutine("DelayedAttackReaction", 0.05f);
 			}
 			// A shield at zero durability breaks one frame later and is then reset to full.
-			if (flag2 && shieldBlock.Durability <= 0f)
+			if (blocked && shieldBlock.Durability <= 0f)
 			{
 				StopCoroutine("DelayedAttackReaction");
 				StartCoroutine(DelayedBreakBlock(damageData.force));
@@ -1112,8 +1112,8 @@ public class PrimusPilusBrain : EnemyBrain
 			shieldBlock.blockTime = -1f;
 			shieldBlock.isBlocking = false;
 		}
-		float num = Mathf.Abs(target.position.x - base.transform.position.x);
-		float num2 = Mathf.Abs(target.position.z - base.transform.position.z);
+		float xDist = Mathf.Abs(target.position.x - base.transform.position.x);
+		float zDist = Mathf.Abs(target.position.z - base.transform.position.z);
 		// The reaction is chosen in order: block by chance, kick when close and off cooldown,
 		// pounce when in range.
 		if (UnityEngine.Random.value < blockingChance)
@@ -1131,13 +1131,13 @@ public class PrimusPilusBrain : EnemyBrain
 				shieldBlock.blockingDirection = direction;
 			}
 		}
-		else if (kickAttackAction != null && num <= kickAttackAction.maxAttackDistanceX + 0.5f && num2 <= maxAttackDistanceZ && UnityEngine.Random.value < kickChance && kickTime >= kickCooldown)
+		else if (kickAttackAction != null && xDist <= kickAttackAction.maxAttackDistanceX + 0.5f && zDist <= maxAttackDistanceZ && UnityEngine.Random.value < kickChance && kickTime >= kickCooldown)
 		{
 			currentActions.Add(new SingleAttackAction(this, kickAttackAction));
 			soldierState = SoldierState.Attack;
 			kickTime = 0f;
 		}
-		else if (pounceAttackAction != null && num <= pounceAttackAction.maxAttackDistanceX + pounceDistance * 0.75f && num2 <= maxAttackDistanceZ * 1.25f && AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) > ((GlobalVariables.Difficulty != 0) ? 0f : 8f))
+		else if (pounceAttackAction != null && xDist <= pounceAttackAction.maxAttackDistanceX + pounceDistance * 0.75f && zDist <= maxAttackDistanceZ * 1.25f && AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) > ((GlobalVariables.Difficulty != 0) ? 0f : 8f))
 		{
 			AIBlackboard.Instance.UpdateCooldown(AICooldownType.Pounce);
 			StopMoving();
@@ -1153,11 +1153,11 @@ public class PrimusPilusBrain : EnemyBrain
 		{
 			return;
 		}
-		float num = Mathf.Abs(target.position.x - base.transform.position.x);
-		float num2 = Mathf.Abs(target.position.z - base.transform.position.z);
-		int num3 = ((!(target.position.x > base.transform.position.x)) ? (-1) : 1);
+		float xDist = Mathf.Abs(target.position.x - base.transform.position.x);
+		float zDist = Mathf.Abs(target.position.z - base.transform.position.z);
+		int targetSide = (target.position.x > base.transform.position.x ? 1 : -1);
 		// Turning away while the target is close behind can set off a kick.
-		if (num3 != newDirection && kickAttackAction != null && num <= kickAttackAction.maxAttackDistanceX + 0.5f && num2 <= maxAttackDistanceZ && UnityEngine.Random.value < kickChance && kickTime >= kickCooldown)
+		if (targetSide != newDirection && kickAttackAction != null && xDist <= kickAttackAction.maxAttackDistanceX + 0.5f && zDist <= maxAttackDistanceZ && UnityEngine.Random.value < kickChance && kickTime >= kickCooldown)
 		{
 			currentActions.Add(new SingleAttackAction(this, kickAttackAction));
 			soldierState = SoldierState.Attack;
@@ -1232,26 +1232,26 @@ public class PrimusPilusBrain : EnemyBrain
 		{
 			Vector3 spawnPos = spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Count)];
 			List<GameObject> spawnPool = ((!centuriansReady) ? generalSpawnPool : centurionSpawnPool);
-			GameObject gameObject = null;
+			GameObject spawnedObject = null;
 			// Uses a pooled object when one is left and makes a new one when the pool is empty.
 			if (spawnPool.Count > 0)
 			{
-				gameObject = spawnPool[spawnPool.Count - 1];
+				spawnedObject = spawnPool[spawnPool.Count - 1];
 				spawnPool.RemoveAt(spawnPool.Count - 1);
-				gameObject.transform.position = spawnPos;
-				gameObject.SetActive(value: true);
+				spawnedObject.transform.position = spawnPos;
+				spawnedObject.SetActive(value: true);
 			}
 			else
 			{
-				gameObject = ((!centuriansReady) ? SpawnChance.Instantiate(reinforcementSpawns, spawnPos, Quaternion.identity) : UnityEngine.Object.Instantiate(centurionPrefab, spawnPos, Quaternion.identity));
+				spawnedObject = ((!centuriansReady) ? SpawnChance.Instantiate(reinforcementSpawns, spawnPos, Quaternion.identity) : UnityEngine.Object.Instantiate(centurionPrefab, spawnPos, Quaternion.identity));
 			}
-			EnemyBrain component = gameObject.GetComponent<EnemyBrain>();
-			if (component != null)
+			EnemyBrain spawnedBrain = spawnedObject.GetComponent<EnemyBrain>();
+			if (spawnedBrain != null)
 			{
-				component.canMove = true;
+				spawnedBrain.canMove = true;
 			}
-			Vitals vitals = ((!(component == null)) ? component.Vitals : gameObject.GetComponent<Vitals>());
-			spawned.Add(vitals);
+			Vitals spawnedVitals = (spawnedBrain != null ? spawnedBrain.Vitals : spawnedObject.GetComponent<Vitals>());
+			spawned.Add(spawnedVitals);
 			spawnedOffscreenTimes.Add(0f);
 			if (centuriansReady)
 			{
@@ -1285,11 +1285,11 @@ public class PrimusPilusBrain : EnemyBrain
 		canMove = false;
 		for (int j = 0; j < spawned.Count; j++)
 		{
-			EnemyBrain component = spawned[j].GetComponent<EnemyBrain>();
-			if (component != null)
+			EnemyBrain spawnedBrain = spawned[j].GetComponent<EnemyBrain>();
+			if (spawnedBrain != null)
 			{
-				component.canMove = false;
-				component.Stun(0.5f);
+				spawnedBrain.canMove = false;
+				spawnedBrain.Stun(0.5f);
 			}
 		}
 		yield return new WaitForSeconds(0.1f);
@@ -1314,11 +1314,11 @@ public class PrimusPilusBrain : EnemyBrain
 		canMove = true;
 		for (int k = 0; k < spawned.Count; k++)
 		{
-			EnemyBrain component2 = spawned[k].GetComponent<EnemyBrain>();
-			if (component2 != null)
+			EnemyBrain spawnedBrain = spawned[k].GetComponent<EnemyBrain>();
+			if (spawnedBrain != null)
 			{
-				component2.canMove = true;
-				component2.Stun(0.5f);
+				spawnedBrain.canMove = true;
+				spawnedBrain.Stun(0.5f);
 			}
 		}
 		HUDController.Instance.SetBlackBars(active: false);
@@ -1339,12 +1339,12 @@ public class PrimusPilusBrain : EnemyBrain
 		GlobalVariables.canRage = true;
 		GlobalVariables.canJump = true;
 		GlobalVariables.canMove = true;
-		for (int num = 0; num < LevelController.Instance.players.Length; num++)
+		for (int i = 0; i < LevelController.Instance.players.Length; i++)
 		{
-			if (LevelController.Instance.players[num] != null)
+			if (LevelController.Instance.players[i] != null)
 			{
-				LevelController.Instance.players[num].Vitals.canDamage = true;
-				LevelController.Instance.players[num].restrictToCamera = HeroBrain.CameraRestriction.Both;
+				LevelController.Instance.players[i].Vitals.canDamage = true;
+				LevelController.Instance.players[i].restrictToCamera = HeroBrain.CameraRestriction.Both;
 			}
 		}
 		yield return new WaitForSeconds(0.5f);
