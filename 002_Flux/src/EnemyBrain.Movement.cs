@@ -47,11 +47,11 @@ public partial class EnemyBrain : MonoBehaviour
         InterruptAll();
         // A random 1.5-unit step along the depth axis. If that side fails, the loop tries the
         // opposite side once.
-        Vector3 vector = ((UnityEngine.Random.value < 0.5f) ? (-Vector3.forward) : Vector3.forward) * 1.5f;
+        Vector3 offset = ((UnityEngine.Random.value < 0.5f) ? (-Vector3.forward) : Vector3.forward) * 1.5f;
         Vector3 destination = Vector3.zero;
         for (int i = 0; i < 2; i++)
         {
-            if (NavUtils.FindValidPathPosition(myTransform.position, myTransform.position + vector, int.MaxValue, 5f, out destination))
+            if (NavUtils.FindValidPathPosition(myTransform.position, myTransform.position + offset, int.MaxValue, 5f, out destination))
             {
                 int layerMask = NavUtils.GetLayerMask(destination, 0.25f);
                 // A negative mask means no area was sampled there, and that is treated as not
@@ -64,7 +64,7 @@ public partial class EnemyBrain : MonoBehaviour
                 }
             }
             // Mirror the offset so the second attempt tries the other side.
-            vector = -vector;
+            offset = -offset;
         }
         return false;
     }
@@ -72,32 +72,32 @@ public partial class EnemyBrain : MonoBehaviour
     public bool SpreadOut(float maxDist, bool restrictToCamera = true)
     {
         InterruptAll();
-        int num = 0;
-        Vector3 vector = Vector3.zero;
+        int otherCount = 0;
+        Vector3 awayDirection = Vector3.zero;
         for (int i = 0; i < AIBlackboard.Instance.Enemies.Count; i++)
         {
             if (AIBlackboard.Instance.Enemies[i] != this)
             {
-                Vector3 a = myTransform.position - AIBlackboard.Instance.Enemies[i].transform.position;
-                a.Normalize();
-                vector += a;
-                num++;
+                Vector3 away = myTransform.position - AIBlackboard.Instance.Enemies[i].transform.position;
+                away.Normalize();
+                awayDirection += away;
+                otherCount++;
             }
         }
-        if (num > 0)
+        if (otherCount > 0)
         {
             // Average of unit vectors pointing away from every other enemy. Its length is at most
             // 1, so maxDist scales the result to a real distance, and the result is zero if the
             // others surround it evenly.
-            vector /= (float)num;
+            awayDirection /= (float)otherCount;
             Vector3 destination = Vector3.zero;
             // Try the furthest spread first, then shorten by 0.5 each step until a reachable,
             // on-camera, non-hazard spot is found.
-            for (float num2 = maxDist; num2 > 0f; num2 -= 0.5f)
+            for (float spreadDist = maxDist; spreadDist > 0f; spreadDist -= 0.5f)
             {
-                if (!restrictToCamera || CameraSystem.Instance.InsideCameraBounds(myTransform.position + vector * num2, 1f))
+                if (!restrictToCamera || CameraSystem.Instance.InsideCameraBounds(myTransform.position + awayDirection * spreadDist, 1f))
                 {
-                    if (NavUtils.FindValidPathPosition(myTransform.position, myTransform.position + vector * num2, int.MaxValue, 5f, out destination))
+                    if (NavUtils.FindValidPathPosition(myTransform.position, myTransform.position + awayDirection * spreadDist, int.MaxValue, 5f, out destination))
                     {
                         int layerMask = NavUtils.GetLayerMask(destination, 0.25f);
                         if (layerMask < 0 || (layerMask & (1 << NavMesh.GetAreaFromName("Hazard"))) == 0)
@@ -115,15 +115,15 @@ public partial class EnemyBrain : MonoBehaviour
 
     public virtual Vector3 GetValidDropForce(Vector3 checkPos, Vector3 force)
     {
-        Vector3 result = Vector3.zero;
+        Vector3 hitPoint = Vector3.zero;
         // With no ground under checkPos, the sideways push is dropped and only the vertical and
         // depth force is kept.
-        if (!NavUtils.Cast(checkPos + Vector3.up * 0.25f, checkPos - Vector3.up * 10f, int.MaxValue, 0.1f, out result))
+        if (!NavUtils.Cast(checkPos + Vector3.up * 0.25f, checkPos - Vector3.up * 10f, int.MaxValue, 0.1f, out hitPoint))
         {
             return new Vector3(0f, force.y, force.z);
         }
         // When the push would land off the mesh, it is halved rather than removed.
-        if (!NavUtils.Cast(checkPos + force + Vector3.up * 0.25f, checkPos + force - Vector3.up * 10f, int.MaxValue, 0.1f, out result))
+        if (!NavUtils.Cast(checkPos + force + Vector3.up * 0.25f, checkPos + force - Vector3.up * 10f, int.MaxValue, 0.1f, out hitPoint))
         {
             return new Vector3(force.x * 0.5f, force.y, force.z);
         }
@@ -155,15 +155,15 @@ public partial class EnemyBrain : MonoBehaviour
             Debug.LogError("Drop called when canFall is false");
             return;
         }
-        Vector3 target = Vector3.zero;
-        if (NavUtils.Cast(myTransform.position + Vector3.up, myTransform.position - Vector3.up * 25f, int.MaxValue, 0.5f, out target))
+        Vector3 dropPoint = Vector3.zero;
+        if (NavUtils.Cast(myTransform.position + Vector3.up, myTransform.position - Vector3.up * 25f, int.MaxValue, 0.5f, out dropPoint))
         {
-            fallTargetDest = target;
+            fallTargetDest = dropPoint;
             fallTargetValid = true;
             // Only the horizontal position snaps over the mesh point. Height is kept so the fall
             // carries the enemy down to fallTargetDest.
-            target.y = myTransform.position.y;
-            myTransform.position = target;
+            dropPoint.y = myTransform.position.y;
+            myTransform.position = dropPoint;
             fallingVelocity = Vector3.zero;
             currentStatus = ActionStatus.Falling;
         } else
@@ -177,24 +177,24 @@ public partial class EnemyBrain : MonoBehaviour
         Vector3 position = Vector3.zero;
         if (NavUtils.Cast(myTransform.position + Vector3.up, myTransform.position - Vector3.up * 25f, int.MaxValue, 0.5f, out position))
         {
-            Vector3 right = Vector3.right;
+            Vector3 leapDirection = Vector3.right;
             Vector2 cameraBounds = CameraSystem.Instance.GetCameraBounds(offscreenPadding);
             // Start from whichever camera edge is nearer, then leap inward, away from that edge.
             if (Mathf.Abs(cameraBounds.x - position.x) < Mathf.Abs(cameraBounds.y - position.x))
             {
                 position.x = cameraBounds.x;
-                right = Vector3.right;
+                leapDirection = Vector3.right;
             }
             else
             {
                 position.x = cameraBounds.y;
-                right = -Vector3.right;
+                leapDirection = -Vector3.right;
             }
             if (NavUtils.GetNearestPosition(position, 0.25f, int.MaxValue, out position))
             {
-                int num = 1 << NavMesh.GetAreaFromName("Hazard");
+                int hazardMask = 1 << NavMesh.GetAreaFromName("Hazard");
                 // Leaping from inside a hazard is refused before the enemy is moved.
-                if ((NavUtils.GetLayerMask(position, 0.5f) & num) != 0)
+                if ((NavUtils.GetLayerMask(position, 0.5f) & hazardMask) != 0)
                 {
                     Debug.LogWarning("LeapOnScreen starting jump inside hazard");
                     return;
@@ -211,21 +211,21 @@ public partial class EnemyBrain : MonoBehaviour
                 }
                 // Launch speed for a peak of upHeight under 1.6x gravity: v = sqrt(2*h*g). With h
                 // = 2 and g = 9.81*1.6 = 15.7, v is about 7.9 upward.
-                float num2 = Mathf.Sqrt(-2f * upHeight * Physics.gravity.y * 1.6f);
-                fallingVelocity = right * speed + Vector3.up * num2;
+                float launchSpeed = Mathf.Sqrt(-2f * upHeight * Physics.gravity.y * 1.6f);
+                fallingVelocity = leapDirection * speed + Vector3.up * launchSpeed;
                 // Time to rise and fall back to the start height, 2*v/g. With v = 7.9 and g = 15.7
                 // this is about 1.0 s, and that time also sets where the landing check below is
                 // made.
                 tweenDuration = Mathf.Abs(2f * fallingVelocity.y / (Physics.gravity.y * 1.6f));
                 // Horizontal landing point after tweenDuration at constant speed. At speed 8 and
                 // about 1 s, that is roughly 8 units in from the camera edge.
-                Vector3 position2 = position + right * speed * tweenDuration;
+                Vector3 landingPos = position + leapDirection * speed * tweenDuration;
                 // Only a landing spot that is actually found on the mesh is checked for hazard. A
                 // leap with no found landing still goes ahead.
-                if (NavUtils.Cast(position2 + Vector3.up, position2 - Vector3.up, int.MaxValue, 0.5f, out position))
+                if (NavUtils.Cast(landingPos + Vector3.up, landingPos - Vector3.up, int.MaxValue, 0.5f, out position))
                 {
                     int layerMask = NavUtils.GetLayerMask(position, 0.25f);
-                    if ((layerMask & num) != 0)
+                    if ((layerMask & hazardMask) != 0)
                     {
                         Debug.LogWarning("LeapOnScreen trying to jump into hazard");
                         return;
@@ -258,25 +258,25 @@ public partial class EnemyBrain : MonoBehaviour
 
     public virtual void Leap(float xVel, float upHeight = 2f, float offscreenPadding = -1f)
     {
-        Vector3 vector = Vector3.right;
+        Vector3 horizontalVelocity = Vector3.right;
         // xVel sets both the probe offset used for the landing check and the horizontal launch
         // velocity.
-        vector.x *= xVel;
-        Vector3 position = myTransform.position + vector;
-        Vector3 position2 = Vector3.zero;
-        if (NavUtils.Cast(position + Vector3.up, position - Vector3.up * 25f, int.MaxValue, 0.5f, out position2))
+        horizontalVelocity.x *= xVel;
+        Vector3 position = myTransform.position + horizontalVelocity;
+        Vector3 landingPos = Vector3.zero;
+        if (NavUtils.Cast(position + Vector3.up, position - Vector3.up * 25f, int.MaxValue, 0.5f, out landingPos))
         {
             Debug.Log("Checking leap landing pos for hazard");
-            int layerMask = NavUtils.GetLayerMask(position2, 0.25f);
-            int num = 1 << NavMesh.GetAreaFromName("Hazard");
-            if ((layerMask & num) != 0)
+            int layerMask = NavUtils.GetLayerMask(landingPos, 0.25f);
+            int hazardMask = 1 << NavMesh.GetAreaFromName("Hazard");
+            if ((layerMask & hazardMask) != 0)
             {
                 Debug.LogWarning("Leap trying to jump into hazard");
                 return;
             }
         }
-        float num2 = Mathf.Sqrt(-2f * upHeight * Physics.gravity.y * 1.6f);
-        fallingVelocity = vector + Vector3.up * num2;
+        float launchSpeed = Mathf.Sqrt(-2f * upHeight * Physics.gravity.y * 1.6f);
+        fallingVelocity = horizontalVelocity + Vector3.up * launchSpeed;
         tweenDuration = Mathf.Abs(2f * fallingVelocity.y / (Physics.gravity.y * 1.6f));
         StopMoving();
         if (!string.IsNullOrEmpty(leapAnimName))
@@ -349,9 +349,9 @@ public partial class EnemyBrain : MonoBehaviour
     public bool SetWaypoint(Vector3 dest)
     {
         int layerMask = NavUtils.GetLayerMask(myTransform.position, destinationFudgeDistance);
-        int layerMask2 = NavUtils.GetLayerMask(dest, destinationFudgeDistance);
-        int num = 1 << NavMesh.GetAreaFromName("Hazard");
-        int num2 = 1 << NavMesh.GetAreaFromName("Walkable");
+        int destLayerMask = NavUtils.GetLayerMask(dest, destinationFudgeDistance);
+        int hazardMask = 1 << NavMesh.GetAreaFromName("Hazard");
+        int walkableMask = 1 << NavMesh.GetAreaFromName("Walkable");
         moveEnabled = true;
         destination = dest;
         if (tempNavPath == null)
@@ -367,15 +367,15 @@ public partial class EnemyBrain : MonoBehaviour
         {
             // Hazard areas are allowed only when leaving a hazard for a non-hazard target, so an
             // enemy can walk out of a hazard but never plans a path into one.
-            navAgent.areaMask = (((layerMask & num) != 0 && (layerMask2 & num) == 0) ? (num2 | num) : num2);
+            navAgent.areaMask = (((layerMask & hazardMask) != 0 && (destLayerMask & hazardMask) == 0) ? (walkableMask | hazardMask) : walkableMask);
             navAgent.CalculatePath(destination, tempNavPath);
             // The full mask is restored after planning, so the agent's own movement is not blocked
             // while it stands in a hazard.
-            navAgent.areaMask = num2 | num;
+            navAgent.areaMask = walkableMask | hazardMask;
         }
         else
         {
-            NavMesh.CalculatePath(myTransform.position, destination, ((layerMask & num) != 0 && (layerMask2 & num) == 0) ? (num2 | num) : num2, tempNavPath);
+            NavMesh.CalculatePath(myTransform.position, destination, ((layerMask & hazardMask) != 0 && (destLayerMask & hazardMask) == 0) ? (walkableMask | hazardMask) : walkableMask, tempNavPath);
         }
         if ((tempNavPath.status == NavMeshPathStatus.PathComplete || tempNavPath.status == NavMeshPathStatus.PathPartial) && tempNavPath.corners.Length > 0)
         {
@@ -392,9 +392,9 @@ public partial class EnemyBrain : MonoBehaviour
     public bool AddWaypoint(Vector3 dest)
     {
         int layerMask = NavUtils.GetLayerMask(myTransform.position, destinationFudgeDistance);
-        int layerMask2 = NavUtils.GetLayerMask(dest, destinationFudgeDistance);
-        int num = 1 << NavMesh.GetAreaFromName("Hazard");
-        int num2 = 1 << NavMesh.GetAreaFromName("Walkable");
+        int destLayerMask = NavUtils.GetLayerMask(dest, destinationFudgeDistance);
+        int hazardMask = 1 << NavMesh.GetAreaFromName("Hazard");
+        int walkableMask = 1 << NavMesh.GetAreaFromName("Walkable");
         moveEnabled = true;
         destination = dest;
         if (tempNavPath == null)
@@ -409,7 +409,7 @@ public partial class EnemyBrain : MonoBehaviour
         // Unlike SetWaypoint, hazards are allowed whenever the current position is in one,
         // whatever the target. Planning starts from the last queued waypoint, so the new route
         // extends the path already queued.
-        NavMesh.CalculatePath(position, destination, ((layerMask & num) != 0x0) ? (num2 | num) : num2, tempNavPath);
+        NavMesh.CalculatePath(position, destination, ((layerMask & hazardMask) != 0x0) ? (walkableMask | hazardMask) : walkableMask, tempNavPath);
         if ((tempNavPath.status == NavMeshPathStatus.PathComplete || tempNavPath.status == NavMeshPathStatus.PathPartial) && tempNavPath.corners.Length > 0)
         {
             // Index 0 is skipped because it repeats the previous waypoint, or the current position
@@ -546,12 +546,12 @@ public partial class EnemyBrain : MonoBehaviour
     {
         if (pounceLimit == PounceLimitType.Level)
         {
-            float num = ((direction == 1) ? 1 : (-1));
+            float facing = ((direction == 1) ? 1 : (-1));
             Vector3 foundPos = Vector3.zero;
             // Level-limited pounces need at least pounceMinLimit of straight path ahead. The probe
             // goes 0.1 further so a blocked path can be told apart from one that ends exactly at
             // the limit.
-            if (NavUtils.FindStraightPathPosition(myTransform.position, myTransform.position + Vector3.right * num * (pounceMinLimit + 0.1f), int.MaxValue, 0.1f, out foundPos) && Vector3.Distance(foundPos, myTransform.position) < pounceMinLimit)
+            if (NavUtils.FindStraightPathPosition(myTransform.position, myTransform.position + Vector3.right * facing * (pounceMinLimit + 0.1f), int.MaxValue, 0.1f, out foundPos) && Vector3.Distance(foundPos, myTransform.position) < pounceMinLimit)
             {
                 Debug.Log("Not enough room to pounce");
                 return false;
@@ -621,10 +621,10 @@ public partial class EnemyBrain : MonoBehaviour
         {
             currentActions[actionIndex].OnAttackSuccess(source);
         }
-        ShieldBlock component = source.GetComponent<ShieldBlock>();
+        ShieldBlock sourceShield = source.GetComponent<ShieldBlock>();
         // A shield facing this enemy absorbs the hit. The attack animation freezes for 0.08 s and
         // shakes, and none of the hit effects below apply.
-        if ((component != null) && component.isBlocking && component.IsFacing(myTransform))
+        if ((sourceShield != null) && sourceShield.isBlocking && sourceShield.IsFacing(myTransform))
         {
             if (!enemyAnimation.IsPlaying(damagedFrontAnimName))
             {
@@ -713,30 +713,30 @@ public partial class EnemyBrain : MonoBehaviour
     public bool FindValidPathPosition(Vector3 pos, float searchHeight, out Vector3 foundPos)
     {
         foundPos = Vector3.zero;
-        bool flag = false;
+        bool found = false;
         // Each probe is 0.5 apart, so searchHeight 3 gives 6 probes downward, then 6 upward if
         // nothing is found below.
-        int num = Mathf.RoundToInt(searchHeight * 2f);
-        for (int i = 0; i < num; i++)
+        int probeCount = Mathf.RoundToInt(searchHeight * 2f);
+        for (int i = 0; i < probeCount; i++)
         {
             if (NavUtils.GetNearestPosition(pos - Vector3.up * ((float)i * 0.5f), 0.5f, int.MaxValue, out foundPos))
             {
-                flag = true;
+                found = true;
                 break;
             }
         }
-        if (!flag)
+        if (!found)
         {
-            for (int j = 0; j < num; j++)
+            for (int j = 0; j < probeCount; j++)
             {
                 if (NavUtils.GetNearestPosition(pos + Vector3.up * ((float)j * 0.5f), 0.5f, int.MaxValue, out foundPos))
                 {
-                    flag = true;
+                    found = true;
                     break;
                 }
             }
         }
-        if (flag)
+        if (found)
         {
             return NavUtils.FindValidPathPosition(myTransform.position, foundPos, int.MaxValue, 5f, out foundPos);
         }
