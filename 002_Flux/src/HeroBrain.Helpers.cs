@@ -9,7 +9,7 @@ public partial class HeroBrain : MonoBehaviour
 	{
 		// Under the NoDamage friendly fire option a hit on another player still runs the weapon's
 		// hit logic and drop check, but gives no combo, score, vibration or hit stop.
-		bool flag = GlobalVariables.friendlyFire == FriendlyFireOption.NoDamage && source.CompareTag("Player");
+		bool noFriendlyDamage = GlobalVariables.friendlyFire == FriendlyFireOption.NoDamage && source.CompareTag("Player");
 		// Light weapon hits count only while that weapon's attack animation is playing, so contact
 		// outside the swing is ignored.
 		if (heldWeapon != null && heroAnimation.IsPlaying(GetWeaponAttackAnimation(heldWeapon)) && sourceVitals != null && sourceVitals.canDamage)
@@ -20,8 +20,8 @@ public partial class HeroBrain : MonoBehaviour
 			{
 				// AttackHit returning false means the weapon is spent; the drop is deferred
 				// through a coroutine rather than done mid-hit.
-				bool flag2 = !heldWeapon.AttackHit(base.gameObject, source, blocked, currentAction);
-				if (!flag)
+				bool dropWeapon = !heldWeapon.AttackHit(base.gameObject, source, blocked, currentAction);
+				if (!noFriendlyDamage)
 				{
 					comboTime = comboResetTime;
 					characterInput.Sensor.PlayVibration(VibrationType.RegularSwing);
@@ -43,13 +43,13 @@ public partial class HeroBrain : MonoBehaviour
 						{
 							// At least 1 point per hit even when scorePerHit is 0, plus the streak
 							// bonus for the combo count reached.
-							int num = Mathf.Max(1, heldWeapon.scorePerHit) + GlobalUtils.GetHitStreakBonus(hitComboCount);
-							stats.CurrentScore += num;
+							int hitScore = Mathf.Max(1, heldWeapon.scorePerHit) + GlobalUtils.GetHitStreakBonus(hitComboCount);
+							stats.CurrentScore += hitScore;
 						}
 						stats.totalDamageGiven += (int)heldWeapon.damage;
 					}
 				}
-				if (flag2)
+				if (dropWeapon)
 				{
 					StartCoroutine(DelayedDropWeapon(heldWeapon));
 				}
@@ -67,23 +67,23 @@ public partial class HeroBrain : MonoBehaviour
 		}
 		// Only actions found in strongAttackActions or the strong jump attack count as strong
 		// weapon hits.
-		bool flag3 = false;
+		bool isStrongAttack = false;
 		for (int i = 0; i < strongAttackActions.Length; i++)
 		{
 			if (currentAction == strongAttackActions[i])
 			{
-				flag3 = true;
+				isStrongAttack = true;
 				break;
 			}
 		}
-		if (!flag3)
+		if (!isStrongAttack)
 		{
-			flag3 = currentAction == strongJumpAttackAction;
+			isStrongAttack = currentAction == strongJumpAttackAction;
 		}
-		if (flag3)
+		if (isStrongAttack)
 		{
 			hasHit = true;
-			bool flag4 = !heldStrongWeapon.AttackHit(base.gameObject, source, blocked, currentAction);
+			bool dropStrongWeapon = !heldStrongWeapon.AttackHit(base.gameObject, source, blocked, currentAction);
 			// Jump attacks clear the hit stop so the airborne arc is not frozen; the pause is
 			// reset again at the end of the frame.
 			if (currentAction != strongJumpAttackAction)
@@ -96,7 +96,7 @@ public partial class HeroBrain : MonoBehaviour
 				pauseTime = 0f;
 				StartCoroutine(ResetPauseEndOfFrame());
 			}
-			if (!flag)
+			if (!noFriendlyDamage)
 			{
 				comboTime = comboResetTime;
 				characterInput.Sensor.PlayVibration(VibrationType.RegularSwing);
@@ -109,20 +109,20 @@ public partial class HeroBrain : MonoBehaviour
 				{
 					if (sourceBrain != null && sourceBrain.canScoreHits)
 					{
-						int num2 = Mathf.Max(1, heldStrongWeapon.scorePerHit) + GlobalUtils.GetHitStreakBonus(hitComboCount);
-						stats.CurrentScore += num2;
+						int hitScore = Mathf.Max(1, heldStrongWeapon.scorePerHit) + GlobalUtils.GetHitStreakBonus(hitComboCount);
+						stats.CurrentScore += hitScore;
 					}
 					stats.totalDamageGiven += (int)heldStrongWeapon.damage;
 				}
 			}
-			if (flag4)
+			if (dropStrongWeapon)
 			{
 				StartCoroutine(DelayedDropStrongWeapon(heldStrongWeapon));
 			}
 		}
 	}
 
-	private void OnRageFilled(Vitals obj)
+	private void OnRageFilled(Vitals filledVitals)
 	{
 		// The ready sound tells the player that the Rage button now starts rage.
 		if (!IsRage && !string.IsNullOrEmpty(rageReadySoundName))
@@ -183,38 +183,38 @@ public partial class HeroBrain : MonoBehaviour
 		{
 			lastExtraLifeScoreKey = "player_" + characterInput.playerNum + "_last_life_score";
 		}
-		int @int = GlobalVariables.gameSession.GetInt(lastExtraLifeScoreKey, 0);
-		int num = newScore;
-		bool flag = false;
+		int lastLifeScore = GlobalVariables.gameSession.GetInt(lastExtraLifeScoreKey, 0);
+		int lifeScore = newScore;
+		bool giveLife = false;
 		// Each branch grants at most one life per score update. This branch fires when the update
 		// crosses a new 250k multiple above 250k and at least 250k has passed since the last life
 		// score. Example: 498000 + 4000 = 502000 crosses 500000, so with a stored score of 250000
 		// the recorded score becomes 500000.
-		if (newScore > 250000 && newScore / 250000 > (newScore - deltaScore) / 250000 && newScore - @int >= 250000)
+		if (newScore > 250000 && newScore / 250000 > (newScore - deltaScore) / 250000 && newScore - lastLifeScore >= 250000)
 		{
-			flag = true;
+			giveLife = true;
 			// Rounds down to the crossed multiple. Example: 502000 / 250000 * 250000 = 500000 with
 			// integer division.
-			num = newScore / 250000 * 250000;
+			lifeScore = newScore / 250000 * 250000;
 			Debug.Log("Give life multiple of 250k " + (newScore - deltaScore) + " -> " + newScore);
 		}
-		else if (newScore >= 250000 && newScore - deltaScore < 250000 && @int <= 100000)
+		else if (newScore >= 250000 && newScore - deltaScore < 250000 && lastLifeScore <= 100000)
 		{
-			flag = true;
-			num = 250000;
+			giveLife = true;
+			lifeScore = 250000;
 			Debug.Log("Give life at 250k " + (newScore - deltaScore) + " -> " + newScore);
 		}
-		else if (newScore >= 100000 && newScore - deltaScore < 100000 && @int <= 0)
+		else if (newScore >= 100000 && newScore - deltaScore < 100000 && lastLifeScore <= 0)
 		{
-			flag = true;
-			num = 100000;
+			giveLife = true;
+			lifeScore = 100000;
 			Debug.Log("Give life at 100k " + (newScore - deltaScore) + " -> " + newScore);
 		}
 		// Lives are topped up only while the player has 1 or 2 left; a crossing at 0 or 3+ lives
 		// is still detected but grants nothing.
-		if (flag && vitals.Lives > 0 && vitals.Lives < 3)
+		if (giveLife && vitals.Lives > 0 && vitals.Lives < 3)
 		{
-			StartCoroutine(DelayedGiveExtraLife(num));
+			StartCoroutine(DelayedGiveExtraLife(lifeScore));
 		}
 	}
 
@@ -222,16 +222,16 @@ public partial class HeroBrain : MonoBehaviour
 	{
 		// Only one entry per animator is kept; replaying a swipe reuses the existing entry and its
 		// reset frame and time.
-		bool flag = false;
+		bool alreadyAdded = false;
 		for (int i = 0; i < spriteEffectAnimations.Count; i++)
 		{
 			if (spriteEffectAnimations[i].animator == spriteEffect.animator)
 			{
-				flag = true;
+				alreadyAdded = true;
 				break;
 			}
 		}
-		if (!flag)
+		if (!alreadyAdded)
 		{
 			spriteEffectAnimations.Add(spriteEffect);
 		}
@@ -289,105 +289,105 @@ public partial class HeroBrain : MonoBehaviour
 	{
 		if (Projectile.IsProjectile(go))
 		{
-			Projectile component = go.GetComponent<Projectile>();
+			Projectile projectile = go.GetComponent<Projectile>();
 			// Pickups need the pickup flag and at least one use left.
-			return component.CanPickUp && component.uses > 0;
+			return projectile.CanPickUp && projectile.uses > 0;
 		}
 		if (Weapon.IsWeapon(go))
 		{
-			Weapon component2 = go.GetComponent<Weapon>();
-			return component2.canPickUp && component2.uses > 0;
+			Weapon weapon = go.GetComponent<Weapon>();
+			return weapon.canPickUp && weapon.uses > 0;
 		}
 		return false;
 	}
 
 	private Vector3 GetHeldOffset(GameObject go)
 	{
-		Vector3 zero = Vector3.zero;
+		Vector3 offset = Vector3.zero;
 		if (Projectile.IsProjectile(go))
 		{
-			Projectile component = go.GetComponent<Projectile>();
+			Projectile projectile = go.GetComponent<Projectile>();
 			// Projectiles add the hero's overhead or standard projectile offset to their own held
 			// offset.
-			zero = component.heldOffset + ((!(component is OverheadProjectile)) ? projectileOffsets.heldOffset : overheadProjectileOffsets.heldOffset);
+			offset = projectile.heldOffset + (projectile is OverheadProjectile ? overheadProjectileOffsets.heldOffset : projectileOffsets.heldOffset);
 		}
 		else if (Weapon.IsWeapon(go))
 		{
-			Weapon component2 = go.GetComponent<Weapon>();
-			zero = component2.heldOffset;
+			Weapon weapon = go.GetComponent<Weapon>();
+			offset = weapon.heldOffset;
 			// Heavy and Lunge weapons use their own offset sets; any other attack type falls back
 			// to the one handed offsets.
-			if (component2.attackType == Weapon.AttackType.Heavy)
+			if (weapon.attackType == Weapon.AttackType.Heavy)
 			{
-				zero += heavyWeaponOffsets.heldOffset;
-				return zero;
+				offset += heavyWeaponOffsets.heldOffset;
+				return offset;
 			}
-			if (component2.attackType == Weapon.AttackType.Lunge)
+			if (weapon.attackType == Weapon.AttackType.Lunge)
 			{
-				zero += lungeWeaponOffsets.heldOffset;
-				return zero;
+				offset += lungeWeaponOffsets.heldOffset;
+				return offset;
 			}
-			zero += oneHandedWeaponOffsets.heldOffset;
+			offset += oneHandedWeaponOffsets.heldOffset;
 		}
-		return zero;
+		return offset;
 	}
 
 	private Vector3 GetHeldRotation(GameObject go)
 	{
-		Vector3 zero = Vector3.zero;
+		Vector3 rotation = Vector3.zero;
 		if (Projectile.IsProjectile(go))
 		{
-			Projectile component = go.GetComponent<Projectile>();
-			zero = ((!(component is OverheadProjectile)) ? projectileOffsets.heldRotation : overheadProjectileOffsets.heldRotation);
+			Projectile projectile = go.GetComponent<Projectile>();
+			rotation = (projectile is OverheadProjectile ? overheadProjectileOffsets.heldRotation : projectileOffsets.heldRotation);
 		}
 		else if (Weapon.IsWeapon(go))
 		{
-			Weapon component2 = go.GetComponent<Weapon>();
-			zero = Vector3.zero;
-			if (component2.attackType == Weapon.AttackType.Heavy)
+			Weapon weapon = go.GetComponent<Weapon>();
+			rotation = Vector3.zero;
+			if (weapon.attackType == Weapon.AttackType.Heavy)
 			{
-				zero += heavyWeaponOffsets.heldRotation;
+				rotation += heavyWeaponOffsets.heldRotation;
 			}
-			else if (component2.attackType == Weapon.AttackType.Lunge)
+			else if (weapon.attackType == Weapon.AttackType.Lunge)
 			{
-				zero += lungeWeaponOffsets.heldRotation;
+				rotation += lungeWeaponOffsets.heldRotation;
 			}
 			else
 			{
-				zero += oneHandedWeaponOffsets.heldRotation;
+				rotation += oneHandedWeaponOffsets.heldRotation;
 			}
 			// The weapon's own held rotation adds only about the Z axis.
-			zero.z += component2.heldRotation;
+			rotation.z += weapon.heldRotation;
 		}
-		return zero;
+		return rotation;
 	}
 
 	private Vector3 GetHolsterOffset(Weapon weapon)
 	{
-		Vector3 vector = weapon.holsterOffset;
+		Vector3 offset = weapon.holsterOffset;
 		if (weapon.attackType == Weapon.AttackType.Heavy)
 		{
-			return vector + heavyWeaponOffsets.holsterOffset;
+			return offset + heavyWeaponOffsets.holsterOffset;
 		}
 		if (weapon.attackType == Weapon.AttackType.Lunge)
 		{
-			return vector + lungeWeaponOffsets.holsterOffset;
+			return offset + lungeWeaponOffsets.holsterOffset;
 		}
-		return vector + oneHandedWeaponOffsets.holsterOffset;
+		return offset + oneHandedWeaponOffsets.holsterOffset;
 	}
 
 	private Vector3 GetHolsterRotation(Weapon weapon)
 	{
-		Vector3 zero = Vector3.zero;
+		Vector3 rotation = Vector3.zero;
 		if (weapon.attackType == Weapon.AttackType.Heavy)
 		{
-			return zero + heavyWeaponOffsets.holsterRotation;
+			return rotation + heavyWeaponOffsets.holsterRotation;
 		}
 		if (weapon.attackType == Weapon.AttackType.Lunge)
 		{
-			return zero + lungeWeaponOffsets.holsterRotation;
+			return rotation + lungeWeaponOffsets.holsterRotation;
 		}
-		return zero + oneHandedWeaponOffsets.holsterRotation;
+		return rotation + oneHandedWeaponOffsets.holsterRotation;
 	}
 
 	private Vector3 GetHolsterScale(Weapon weapon)
@@ -406,7 +406,7 @@ public partial class HeroBrain : MonoBehaviour
 
 	private Vector3 GetHeldScale(Weapon weapon)
 	{
-		Vector3 one = Vector3.one;
+		Vector3 defaultScale = Vector3.one;
 		// Attack types outside the three known ones keep unit scale.
 		if (weapon.attackType == Weapon.AttackType.OneHanded)
 		{
@@ -420,7 +420,7 @@ public partial class HeroBrain : MonoBehaviour
 		{
 			return lungeWeaponOffsets.heldScale;
 		}
-		return one;
+		return defaultScale;
 	}
 
 	private string GetWeaponAttackAnimation(Weapon weapon)
@@ -445,19 +445,19 @@ public partial class HeroBrain : MonoBehaviour
 		currentFinisher.currentTarget.Vitals.Health = 0f;
 		characterInput.Sensor.PlayVibration(VibrationType.Execution);
 		vitals.Rage += rageExecutionBonus;
-		AchievementManager instance = AchievementManager.GetInstance(userProfile);
-		if (instance != null)
+		AchievementManager achievementManager = AchievementManager.GetInstance(userProfile);
+		if (achievementManager != null)
 		{
-			instance.IncrementCount("executioner_1");
-			instance.IncrementCount("executioner_2");
+			achievementManager.IncrementCount("executioner_1");
+			achievementManager.IncrementCount("executioner_2");
 		}
 		if (rageExecutionBonus > 0f)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(rageBonusEffectPrefab, base.transform);
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localRotation = Quaternion.identity;
-			PlayerRageEffect component = gameObject.GetComponent<PlayerRageEffect>();
-			component.sourceBrain = this;
+			GameObject rageEffectObject = UnityEngine.Object.Instantiate(rageBonusEffectPrefab, base.transform);
+			rageEffectObject.transform.localPosition = Vector3.zero;
+			rageEffectObject.transform.localRotation = Quaternion.identity;
+			PlayerRageEffect rageEffect = rageEffectObject.GetComponent<PlayerRageEffect>();
+			rageEffect.sourceBrain = this;
 		}
 		// An execution counts as both a hit and a kill, and scores only streak bonuses with no
 		// base points.
@@ -465,8 +465,8 @@ public partial class HeroBrain : MonoBehaviour
 		killComboCount++;
 		if (stats != null)
 		{
-			int num = GlobalUtils.GetHitStreakBonus(hitComboCount) + GlobalUtils.GetKillStreakBonus(killComboCount);
-			stats.CurrentScore += num;
+			int streakBonus = GlobalUtils.GetHitStreakBonus(hitComboCount) + GlobalUtils.GetKillStreakBonus(killComboCount);
+			stats.CurrentScore += streakBonus;
 			stats.MaxHitCombo = Mathf.Max(stats.MaxHitCombo, hitComboCount);
 			stats.MaxKillCombo = Mathf.Max(stats.MaxKillCombo, killComboCount);
 		}
@@ -558,8 +558,8 @@ public partial class HeroBrain : MonoBehaviour
 		// The renderer is hidden first so the swipe plays but stays unseen until showDelay passes.
 		if (showDelay > 0f)
 		{
-			MeshRenderer renderer2 = effect.animator.GetComponent<MeshRenderer>();
-			renderer2.enabled = false;
+			MeshRenderer renderer = effect.animator.GetComponent<MeshRenderer>();
+			renderer.enabled = false;
 		}
 		if (showDelay > 0f)
 		{
@@ -619,8 +619,8 @@ public partial class HeroBrain : MonoBehaviour
 			action.swipeAnims[i].animator.transform.localPosition = pos;
 			if (action.showDelay > 0f)
 			{
-				MeshRenderer renderer2 = action.swipeAnims[i].animator.GetComponent<MeshRenderer>();
-				renderer2.enabled = false;
+				MeshRenderer renderer = action.swipeAnims[i].animator.GetComponent<MeshRenderer>();
+				renderer.enabled = false;
 			}
 		}
 		// With no show delay the renderers were never hidden, so nothing remains to do.
@@ -631,8 +631,8 @@ public partial class HeroBrain : MonoBehaviour
 		yield return new WaitForSeconds(action.showDelay);
 		for (int j = 0; j < action.swipeAnims.Length; j++)
 		{
-			MeshRenderer renderer2 = action.swipeAnims[j].animator.GetComponent<MeshRenderer>();
-			renderer2.enabled = true;
+			MeshRenderer renderer = action.swipeAnims[j].animator.GetComponent<MeshRenderer>();
+			renderer.enabled = true;
 		}
 	}
 
@@ -759,7 +759,7 @@ public partial class HeroBrain : MonoBehaviour
 		PlayBlood(action);
 	}
 
-	private IEnumerator DelayedSetInputEnabled(bool b, bool reset, int frames = 1)
+	private IEnumerator DelayedSetInputEnabled(bool enable, bool reset, int frames = 1)
 	{
 		for (int i = 0; i < frames; i++)
 		{
@@ -769,16 +769,16 @@ public partial class HeroBrain : MonoBehaviour
 		{
 			characterInput.ResetMovement();
 		}
-		characterInput.enabled = b;
+		characterInput.enabled = enable;
 	}
 
-	private IEnumerator DelayedSetAnimationControllerEnabled(bool b, int frames)
+	private IEnumerator DelayedSetAnimationControllerEnabled(bool enable, int frames)
 	{
 		for (int i = 0; i < frames; i++)
 		{
 			yield return null;
 		}
-		heroAnimation.enabled = b;
+		heroAnimation.enabled = enable;
 	}
 
 	private IEnumerator DelayedSetAttackZoneEnabled(AttackZone attackZone, bool enabled, int frames)
