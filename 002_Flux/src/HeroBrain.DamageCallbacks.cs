@@ -10,22 +10,22 @@ public partial class HeroBrain : MonoBehaviour
   {
     if (this.currentAction == null)
       return;
-    bool flag = false;
+    bool isStrongAttack = false;
     if ((UnityEngine.Object) this.heldStrongWeapon != (UnityEngine.Object) null)
     {
       for (int index = 0; index < this.strongAttackActions.Length; ++index)
       {
         if (this.currentAction == this.strongAttackActions[index])
         {
-          flag = true;
+          isStrongAttack = true;
           break;
         }
       }
-      if (!flag && this.currentAction == this.strongJumpAttackAction)
-        flag = true;
+      if (!isStrongAttack && this.currentAction == this.strongJumpAttackAction)
+        isStrongAttack = true;
     }
     // Moves done with a held heavy weapon hand all fields to the weapon's own callback instead.
-    if (flag)
+    if (isStrongAttack)
     {
       this.heldStrongWeapon.OnAttackDamageCallback(attackZone, target, damageData);
     }
@@ -61,10 +61,10 @@ public partial class HeroBrain : MonoBehaviour
       // the data already filled in.
       if (this.currentAction != this.uppercutAction || !this.currentAction.Knockdown)
         return;
-      EnemyBrain component1 = target.GetComponent<EnemyBrain>();
+      EnemyBrain targetBrain = target.GetComponent<EnemyBrain>();
       // Unlike the heavy-weapon path, the upper bound here is inclusive (<= 0.45). This
       // re-knockdown applies only to the Alex and Guinevere characters.
-      if ((this.playerCharacterType == PlayerCharacter.Alex || this.playerCharacterType == PlayerCharacter.Guinevere) && (UnityEngine.Object) component1 != (UnityEngine.Object) null && (double) component1.FloorTime >= 0.0 && (double) component1.FloorTime <= 0.449999988079071)
+      if ((this.playerCharacterType == PlayerCharacter.Alex || this.playerCharacterType == PlayerCharacter.Guinevere) && targetBrain != null && targetBrain.FloorTime >= 0.0 && targetBrain.FloorTime <= 0.449999988079071)
       {
         damageData.SetDamageEffectFlag(DamageEffectFlags.HitFloored, true);
         damageData.SetDamageEffectFlag(DamageEffectFlags.KnockdownFloored, true);
@@ -96,12 +96,12 @@ public partial class HeroBrain : MonoBehaviour
     damageData.singleFrameAttack = attackZone == (UnityEngine.Object) null || !attackZone.processEveryFrame;
     damageData.hitStopDuration = Mathf.Max(this.heldStrongWeapon.enemyHitStop, this.currentAction.hitStopDuration);
     damageData.SetDamageEffectFlags(this.currentAction.damageEffectFlags);
-    EnemyBrain component = target.GetComponent<EnemyBrain>();
+    EnemyBrain targetBrain = target.GetComponent<EnemyBrain>();
     // Only enemies that have been floored for 0 to just under 0.45 seconds get knocked down again.
     // A negative FloorTime is treated as not floored.
-    if ((UnityEngine.Object) component == (UnityEngine.Object) null || (double) component.FloorTime < 0.0 || (double) component.FloorTime >= 0.449999988079071)
+    if (targetBrain == null || targetBrain.FloorTime < 0.0 || targetBrain.FloorTime >= 0.449999988079071)
       return;
-    Debug.Log((object) ("Enemy on the floor for " + (object) component.FloorTime + " seconds"));
+    Debug.Log("Enemy on the floor for " + targetBrain.FloorTime + " seconds");
     damageData.SetDamageEffectFlag(DamageEffectFlags.HitFloored, true);
     damageData.SetDamageEffectFlag(DamageEffectFlags.KnockdownFloored, true);
     damageData.SetDamageEffectFlag(DamageEffectFlags.Knockdown, true);
