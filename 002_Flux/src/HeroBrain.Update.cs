@@ -493,29 +493,29 @@ public partial class HeroBrain : MonoBehaviour
 		{
 			// x of the returned vector is the left edge and y is the right edge of the view.
 			Vector2 cameraBounds = CameraSystem.Instance.GetCameraBounds(1f);
-			Vector3 localPosition2 = this.myTransform.localPosition;
+			Vector3 localPosition = this.myTransform.localPosition;
 			bool clamped = false;
 			// Only one side is clamped per frame; the Left/Right/Both setting picks which edges
 			// hold.
-			if (localPosition2.x < cameraBounds.x && (this.restrictToCamera == HeroBrain.CameraRestriction.Left || this.restrictToCamera == HeroBrain.CameraRestriction.Both))
+			if (localPosition.x < cameraBounds.x && (this.restrictToCamera == HeroBrain.CameraRestriction.Left || this.restrictToCamera == HeroBrain.CameraRestriction.Both))
 			{
-				localPosition2.x = cameraBounds.x;
+				localPosition.x = cameraBounds.x;
 				clamped = true;
 			}
-			else if (localPosition2.x > cameraBounds.y && (this.restrictToCamera == HeroBrain.CameraRestriction.Right || this.restrictToCamera == HeroBrain.CameraRestriction.Both))
+			else if (localPosition.x > cameraBounds.y && (this.restrictToCamera == HeroBrain.CameraRestriction.Right || this.restrictToCamera == HeroBrain.CameraRestriction.Both))
 			{
-				localPosition2.x = cameraBounds.y;
+				localPosition.x = cameraBounds.y;
 				clamped = true;
 			}
 			if (clamped)
 			{
-				this.myTransform.localPosition = localPosition2;
+				this.myTransform.localPosition = localPosition;
 				// After a clamp the grappled enemy is snapped to the base hold distance in front
 				// of the hero, skipping the lerp, so the pair cannot be split by the clamp.
 				if (this.controlState == HeroBrain.ControlState.Grappling && this.grappleTarget != null)
 				{
 					Vector3 direction = (this.characterController.CurrentDirection > 0) ? Vector3.right : (-Vector3.right);
-					Vector3 grapplePosition = localPosition2 + direction * this.grappleHoldDistance + Vector3.forward * 0.1f;
+					Vector3 grapplePosition = localPosition + direction * this.grappleHoldDistance + Vector3.forward * 0.1f;
 					this.grappleTarget.transform.position = grapplePosition;
 				}
 			}
@@ -834,31 +834,31 @@ public partial class HeroBrain : MonoBehaviour
 		{
 			for (int m = 0; m < this.weaponHeldSlotsDisabled.Length; m++)
 			{
-				Spine.Bone bone2 = this.heroAnimation.spineAnimation.skeleton.FindBone(this.weaponHeldSlotsDisabled[m].boneName);
-				if (bone2 != null)
+				Spine.Bone bone = this.heroAnimation.spineAnimation.skeleton.FindBone(this.weaponHeldSlotsDisabled[m].boneName);
+				if (bone != null)
 				{
-					Spine.Slot[] items2 = this.heroAnimation.spineAnimation.skeleton.Slots.Items;
+					Spine.Slot[] items = this.heroAnimation.spineAnimation.skeleton.Slots.Items;
 					if (this.weaponHeldSlotsDisabled[m].allSlots)
 					{
-						for (int n = 0; n < items2.Length; n++)
+						for (int n = 0; n < items.Length; n++)
 						{
-							if (items2[n].Bone == bone2)
+							if (items[n].Bone == bone)
 							{
-								this.slotsDisabled.Add(items2[n]);
+								this.slotsDisabled.Add(items[n]);
 							}
 						}
 					}
 					else
 					{
-						for (int slotIndex = 0; slotIndex < items2.Length; slotIndex++)
+						for (int slotIndex = 0; slotIndex < items.Length; slotIndex++)
 						{
-							if (items2[slotIndex].Bone == bone2)
+							if (items[slotIndex].Bone == bone)
 							{
 								for (int nameIndex = 0; nameIndex < this.weaponHeldSlotsDisabled[m].slotNames.Length; nameIndex++)
 								{
-									if (items2[slotIndex].Data.Name == this.weaponHeldSlotsDisabled[m].slotNames[nameIndex])
+									if (items[slotIndex].Data.Name == this.weaponHeldSlotsDisabled[m].slotNames[nameIndex])
 									{
-										this.slotsDisabled.Add(items2[slotIndex]);
+										this.slotsDisabled.Add(items[slotIndex]);
 									}
 								}
 							}
@@ -982,10 +982,10 @@ public partial class HeroBrain : MonoBehaviour
 		{
 			// The bone follower is removed first so the weapon stops tracking the hand before it
 			// is dropped.
-			BoneFollower component = this.heldStrongWeapon.GetComponent<BoneFollower>();
-			if (component != null)
+			BoneFollower boneFollower = this.heldStrongWeapon.GetComponent<BoneFollower>();
+			if (boneFollower != null)
 			{
-				UnityEngine.Object.Destroy(component);
+				UnityEngine.Object.Destroy(boneFollower);
 			}
 			this.heldStrongWeapon.EndSwing();
 			this.heldStrongWeapon.enabled = true;
@@ -1103,18 +1103,18 @@ public partial class HeroBrain : MonoBehaviour
 	{
 		if (this.heldProjectile != null)
 		{
-			BoneFollower component = this.heldProjectile.GetComponent<BoneFollower>();
-			if (component != null)
+			BoneFollower boneFollower = this.heldProjectile.GetComponent<BoneFollower>();
+			if (boneFollower != null)
 			{
-				UnityEngine.Object.Destroy(component);
+				UnityEngine.Object.Destroy(boneFollower);
 			}
 		}
 		if (this.heldWeapon != null)
 		{
-			BoneFollower component2 = this.heldWeapon.GetComponent<BoneFollower>();
-			if (component2 != null)
+			BoneFollower boneFollower = this.heldWeapon.GetComponent<BoneFollower>();
+			if (boneFollower != null)
 			{
-				UnityEngine.Object.Destroy(component2);
+				UnityEngine.Object.Destroy(boneFollower);
 			}
 		}
 		for (int i = 0; i < this.slotsDisabled.Count; i++)
