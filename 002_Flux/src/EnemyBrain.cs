@@ -1006,10 +1006,10 @@ public partial class EnemyBrain : MonoBehaviour
 			tk2dSprite sprite = chunk.GetComponentInChildren<tk2dSprite>();
 			float scale = UnityEngine.Random.Range(0.75f, 1.1f);
 			// Only x and y are scaled, so the sprite depth stays at 1.
-			Vector3 one = Vector3.one;
-			one.x *= scale;
-			one.y *= scale;
-			sprite.transform.localScale = one;
+			Vector3 chunkScale = Vector3.one;
+			chunkScale.x *= scale;
+			chunkScale.y *= scale;
+			sprite.transform.localScale = chunkScale;
 		}
 	}
 
@@ -1095,10 +1095,10 @@ public partial class EnemyBrain : MonoBehaviour
 				}
 				for (int j = 0; j < characterSlotVariation.enabledSlots.Length; j++)
 				{
-					Slot slot2 = enemyAnimation.spineAnimation.skeleton.FindSlot(characterSlotVariation.enabledSlots[j]);
-					if (slot2 != null)
+					Slot slot = enemyAnimation.spineAnimation.skeleton.FindSlot(characterSlotVariation.enabledSlots[j]);
+					if (slot != null)
 					{
-						slot2.A = 1f;
+						slot.A = 1f;
 					}
 				}
 			}
