@@ -332,18 +332,18 @@ public partial class EnemyBrain : MonoBehaviour {
 					
 					bool proceed = true;
 					bool overDeath = true;
-					Vector3 fe = Vector3.zero;
+					Vector3 navHit = Vector3.zero;
 					// If no nav mesh lies directly under the drop point, a wider 1-unit search
 					// moves the drop horizontally onto the mesh. If nothing is found even then,
 					// the drop is skipped so the item cannot spawn off the walkable area.
-					if(!NavUtils.Cast(dropPosition + Vector3.up * 0.25f, dropPosition - Vector3.up * 10, int.MaxValue, 0.1f, out fe)) {
+					if(!NavUtils.Cast(dropPosition + Vector3.up * 0.25f, dropPosition - Vector3.up * 10, int.MaxValue, 0.1f, out navHit)) {
 						overDeath = false;
 						
-						if(NavUtils.Cast(dropPosition + Vector3.up * 1.1f, dropPosition - Vector3.up * 10, int.MaxValue, 1f, out fe)) {
+						if(NavUtils.Cast(dropPosition + Vector3.up * 1.1f, dropPosition - Vector3.up * 10, int.MaxValue, 1f, out navHit)) {
 							Debug.Log("!!! Moving drop spawn point to nav mesh !!!");
 
-							dropPosition.x = fe.x;
-							dropPosition.z = fe.z;
+							dropPosition.x = navHit.x;
+							dropPosition.z = navHit.z;
 						} else {
 							Debug.Log("!!! No nav mesh found near drop spawn point !!!");
 							
@@ -395,12 +395,12 @@ public partial class EnemyBrain : MonoBehaviour {
 							// setting their alpha to 0, so the enemy no longer appears to hold the
 							// item.
 							if(hideBoneOnDrop) {
-								Spine.Bone b = enemyAnimation.spineAnimation.skeleton.FindBone(dropBoneName);
-								if(b != null) {
-									Spine.ExposedList<Spine.Slot> l = enemyAnimation.spineAnimation.skeleton.Slots;
-									foreach(Spine.Slot s in l) {
-										if(s.Bone == b) {
-											s.A = 0;
+								Spine.Bone dropBone = enemyAnimation.spineAnimation.skeleton.FindBone(dropBoneName);
+								if(dropBone != null) {
+									Spine.ExposedList<Spine.Slot> slots = enemyAnimation.spineAnimation.skeleton.Slots;
+									foreach(Spine.Slot slot in slots) {
+										if(slot.Bone == dropBone) {
+											slot.A = 0;
 										}
 									}
 								}
@@ -1215,18 +1215,18 @@ public partial class EnemyBrain : MonoBehaviour {
 				// A rally target is consumed once: it is resolved to a nav point, snapped first
 				// and then searched downward, and the enemy is force-moved there.
 				if(canMove && rallyTarget != null && !forceMove) {
-					Vector3 f = Vector3.zero;
+					Vector3 rallyPos = Vector3.zero;
 
-					bool foundRally = NavUtils.GetNearestPosition(rallyTarget.position, 0.5f, int.MaxValue, out f);
+					bool foundRally = NavUtils.GetNearestPosition(rallyTarget.position, 0.5f, int.MaxValue, out rallyPos);
 					if(!foundRally) {
 						foundRally = NavUtils.Cast(rallyTarget.position + Vector3.up * 1f,
-							rallyTarget.position - Vector3.up * 5f, int.MaxValue, 0.25f, out f);
+							rallyTarget.position - Vector3.up * 5f, int.MaxValue, 0.25f, out rallyPos);
 					}
 
 					if(foundRally) {
 						Debug.Log("Moving to rally position \"" + rallyTarget.name + "\"");
 
-						ForceMove(f, false);
+						ForceMove(rallyPos, false);
 					} else {
 						Debug.LogError("Invalid rally position \"" + rallyTarget.name + "\"");
 					}
@@ -1374,18 +1374,18 @@ public partial class EnemyBrain : MonoBehaviour {
 			float camLeft = CameraSystem.Instance.CameraFollows[0].minX - dist * 0.5f;
 			float camRight = CameraSystem.Instance.CameraFollows[0].maxX + dist * 0.5f;
 			
-			Vector3 a = myTransform.position;
+			Vector3 pos = myTransform.position;
 			bool fixPos = false;
-			if(a.x < camLeft) {
-				a.x = camLeft;
+			if(pos.x < camLeft) {
+				pos.x = camLeft;
 				fixPos = true;
-			} else if(a.x  > camRight) {
-				a.x = camRight;
+			} else if(pos.x  > camRight) {
+				pos.x = camRight;
 				fixPos = true;
 			}
 			
 			if(fixPos) {
-				myTransform.position = a;
+				myTransform.position = pos;
 			}
 		}
 		
