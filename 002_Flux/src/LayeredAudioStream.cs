@@ -63,20 +63,20 @@ public class LayeredAudioStream : MonoBehaviour
 		{
 			if (audioObject != null)
 			{
-				LayeredAudioObject.Layer[] array = audioObject.introLayers;
+				LayeredAudioObject.Layer[] layers = audioObject.introLayers;
 				if (layerState == LayerState.Looping)
 				{
-					array = audioObject.loopedLayers;
+					layers = audioObject.loopedLayers;
 				}
 				else if (layerState == LayerState.Outro)
 				{
-					array = audioObject.outroLayers;
+					layers = audioObject.outroLayers;
 				}
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < layers.Length; i++)
 				{
-					if (array[i].source != null && array[i].source.isPlaying)
+					if (layers[i].source != null && layers[i].source.isPlaying)
 					{
-						return array[i].source.time;
+						return layers[i].source.time;
 					}
 				}
 			}
@@ -90,12 +90,12 @@ public class LayeredAudioStream : MonoBehaviour
 	/// </summary>
 	public void Play(LayeredAudioObject obj, float fadeTime = 0f)
 	{
-		bool flag = true;
+		bool hasAllClips = true;
 		for (int i = 0; i < obj.introLayers.Length; i++)
 		{
 			if (obj.introLayers[i].clip == null)
 			{
-				flag = false;
+				hasAllClips = false;
 				break;
 			}
 		}
@@ -103,7 +103,7 @@ public class LayeredAudioStream : MonoBehaviour
 		{
 			if (obj.loopedLayers[j].clip == null)
 			{
-				flag = false;
+				hasAllClips = false;
 				break;
 			}
 		}
@@ -111,11 +111,11 @@ public class LayeredAudioStream : MonoBehaviour
 		{
 			if (obj.outroLayers[k].clip == null)
 			{
-				flag = false;
+				hasAllClips = false;
 				break;
 			}
 		}
-		if (flag)
+		if (hasAllClips)
 		{
 			PlayReady(obj, fadeTime);
 		}
@@ -136,14 +136,14 @@ public class LayeredAudioStream : MonoBehaviour
 		{
 			return;
 		}
-		LayeredAudioObject.Layer[] array = audioObject.introLayers;
+		LayeredAudioObject.Layer[] layers = audioObject.introLayers;
 		if (layerState == LayerState.Looping)
 		{
-			array = audioObject.loopedLayers;
+			layers = audioObject.loopedLayers;
 		}
 		else if (layerState == LayerState.Outro)
 		{
-			array = audioObject.outroLayers;
+			layers = audioObject.outroLayers;
 		}
 		// The tag is recorded before the null check, so it still applies to layers created later
 		// by the loop transition.
@@ -151,32 +151,32 @@ public class LayeredAudioStream : MonoBehaviour
 		{
 			activeLayerTags.Add(tag);
 		}
-		if (array == null)
+		if (layers == null)
 		{
 			return;
 		}
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < layers.Length; i++)
 		{
-			if ((string.IsNullOrEmpty(tag) && array[i].tags.Length == 0) || array[i].HasTag(tag))
+			if ((string.IsNullOrEmpty(tag) && layers[i].tags.Length == 0) || layers[i].HasTag(tag))
 			{
-				if (!(array[i].source != null))
+				if (layers[i].source == null)
 				{
 					continue;
 				}
 				if (fadeTime > 0f)
 				{
-					if (array[i].source.volume <= 0f || fadingOutLayers.Contains(array[i]))
+					if (layers[i].source.volume <= 0f || fadingOutLayers.Contains(layers[i]))
 					{
-						CancelFade(array[i]);
-						layerFades[array[i]] = StartCoroutine(FadeLayer(array[i], true, fadeTime));
+						CancelFade(layers[i]);
+						layerFades[layers[i]] = StartCoroutine(FadeLayer(layers[i], true, fadeTime));
 					}
 				}
 				else
 				{
-					CancelFade(array[i]);
+					CancelFade(layers[i]);
 					// Layer volume is always this product of four factors. For example, 0.8 * 0.5
 					// * 1 * 0.75 gives 0.3.
-					array[i].source.volume = audioObject.defaultVolume * array[i].defaultVolume * SingletonResource<AudioStreamManager>.Instance.TotalVolume * GlobalVariables.musicVolume;
+					layers[i].source.volume = audioObject.defaultVolume * layers[i].defaultVolume * SingletonResource<AudioStreamManager>.Instance.TotalVolume * GlobalVariables.musicVolume;
 				}
 			}
 		}
@@ -220,26 +220,26 @@ public class LayeredAudioStream : MonoBehaviour
 		{
 			return;
 		}
-		LayeredAudioObject.Layer[] array = audioObject.introLayers;
+		LayeredAudioObject.Layer[] layers = audioObject.introLayers;
 		if (layerState == LayerState.Looping)
 		{
-			array = audioObject.loopedLayers;
+			layers = audioObject.loopedLayers;
 		}
 		else if (layerState == LayerState.Outro)
 		{
-			array = audioObject.outroLayers;
+			layers = audioObject.outroLayers;
 		}
-		if (array == null)
+		if (layers == null)
 		{
 			return;
 		}
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < layers.Length; i++)
 		{
-			if ((!string.IsNullOrEmpty(tag) || array[i].tags.Length != 0) && !array[i].HasTag(tag))
+			if ((!string.IsNullOrEmpty(tag) || layers[i].tags.Length != 0) && !layers[i].HasTag(tag))
 			{
 				continue;
 			}
-			LayeredAudioObject.Layer layer = array[i];
+			LayeredAudioObject.Layer layer = layers[i];
 			if (!(layer.source != null))
 			{
 				continue;
@@ -284,16 +284,16 @@ public class LayeredAudioStream : MonoBehaviour
 			source.volume = 0f;
 			source.time = audioObject.loopTransitionStartTime;
 			source.Play();
-			bool flag = false;
+			bool hasActiveTag = false;
 			for (int k = 0; k < activeLayerTags.Count; k++)
 			{
 				if (audioObject.loopedLayers[j].HasTag(activeLayerTags[k]))
 				{
-					flag = true;
+					hasActiveTag = true;
 					break;
 				}
 			}
-			if (audioObject.loopedLayers[j].tags.Length == 0 || audioObject.loopedLayers[j].HasTag("base") || flag)
+			if (audioObject.loopedLayers[j].tags.Length == 0 || audioObject.loopedLayers[j].HasTag("base") || hasActiveTag)
 			{
 				source.volume = audioObject.defaultVolume * audioObject.loopedLayers[j].defaultVolume * SingletonResource<AudioStreamManager>.Instance.TotalVolume * GlobalVariables.musicVolume;
 			}
@@ -464,7 +464,7 @@ public class LayeredAudioStream : MonoBehaviour
 		{
 		case LayerState.Intro:
 		{
-			bool flag = false;
+			bool shouldTransition = false;
 			// In Time mode the switch happens once any intro source passes introTransitionTime. In
 			// the other mode it waits until every intro source has finished.
 			if (audioObject.introTransitionMode == LayeredAudioObject.IntroTransitionMode.FixedTime)
@@ -476,15 +476,15 @@ public class LayeredAudioStream : MonoBehaviour
 					{
 						continue;
 					}
-					flag = true;
+					shouldTransition = true;
 					break;
 				}
 			}
 			else if (!SingletonResource<AudioStreamManager>.Instance.IsPlaying(audioObject.introLayers))
 			{
-				flag = true;
+				shouldTransition = true;
 			}
-			if (flag && audioObject.loopedLayers.Length > 0)
+			if (shouldTransition && audioObject.loopedLayers.Length > 0)
 			{
 				SingletonResource<AudioStreamManager>.Instance.Stop(audioObject.introLayers);
 				for (int j = 0; j < audioObject.introLayers.Length; j++)
@@ -500,16 +500,16 @@ public class LayeredAudioStream : MonoBehaviour
 					source.volume = 0f;
 					source.time = audioObject.loopTransitionStartTime;
 					source.Play();
-					bool flag2 = false;
+					bool hasActiveTag = false;
 					for (int l = 0; l < activeLayerTags.Count; l++)
 					{
 						if (audioObject.loopedLayers[k].HasTag(activeLayerTags[l]))
 						{
-							flag2 = true;
+							hasActiveTag = true;
 							break;
 						}
 					}
-					if (audioObject.loopedLayers[k].tags.Length == 0 || audioObject.loopedLayers[k].HasTag("base") || flag2)
+					if (audioObject.loopedLayers[k].tags.Length == 0 || audioObject.loopedLayers[k].HasTag("base") || hasActiveTag)
 					{
 						source.volume = audioObject.defaultVolume * audioObject.loopedLayers[k].defaultVolume * SingletonResource<AudioStreamManager>.Instance.TotalVolume * GlobalVariables.musicVolume;
 					}
@@ -517,7 +517,7 @@ public class LayeredAudioStream : MonoBehaviour
 				layerState = LayerState.Looping;
 				currentState = StreamState.Playing;
 			}
-			else if (flag && audioObject.loopedLayers.Length == 0)
+			else if (shouldTransition && audioObject.loopedLayers.Length == 0)
 			{
 				Debug.Log("No looping layers to transition to");
 				SingletonResource<AudioStreamManager>.Instance.Stop(audioObject.introLayers);
@@ -539,40 +539,40 @@ public class LayeredAudioStream : MonoBehaviour
 	private void PlayReady(LayeredAudioObject obj, float fadeTime)
 	{
 		audioObject = obj;
-		LayeredAudioObject.Layer[] array = obj.introLayers;
-		if (array == null || array.Length == 0)
+		LayeredAudioObject.Layer[] layers = obj.introLayers;
+		if (layers == null || layers.Length == 0)
 		{
-			array = obj.loopedLayers;
+			layers = obj.loopedLayers;
 		}
-		if (array.Length > 0)
+		if (layers.Length > 0)
 		{
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < layers.Length; i++)
 			{
 				AudioSource source = SingletonResource<AudioStreamManager>.Instance.GetSource();
-				array[i].source = source;
-				source.clip = array[i].clip;
+				layers[i].source = source;
+				source.clip = layers[i].clip;
 				// Only loop layers repeat; an intro played here runs once.
-				source.loop = array == obj.loopedLayers;
+				source.loop = layers == obj.loopedLayers;
 				source.volume = 0f;
 				source.Play();
-				if (array[i].tags.Length == 0 || array[i].HasTag("base"))
+				if (layers[i].tags.Length == 0 || layers[i].HasTag("base"))
 				{
-					source.volume = ((fadeTime > 0f) ? 0f : (obj.defaultVolume * array[i].defaultVolume * SingletonResource<AudioStreamManager>.Instance.TotalVolume * GlobalVariables.musicVolume));
+					source.volume = ((fadeTime > 0f) ? 0f : (obj.defaultVolume * layers[i].defaultVolume * SingletonResource<AudioStreamManager>.Instance.TotalVolume * GlobalVariables.musicVolume));
 					if (fadeTime > 0f)
 					{
-						layerFades[array[i]] = StartCoroutine(FadeLayer(array[i], true, fadeTime));
+						layerFades[layers[i]] = StartCoroutine(FadeLayer(layers[i], true, fadeTime));
 					}
 				}
 			}
-			if (array == obj.introLayers)
+			if (layers == obj.introLayers)
 			{
 				layerState = LayerState.Intro;
 			}
-			else if (array == obj.loopedLayers)
+			else if (layers == obj.loopedLayers)
 			{
 				layerState = LayerState.Looping;
 			}
-			else if (array == obj.outroLayers)
+			else if (layers == obj.outroLayers)
 			{
 				layerState = LayerState.Outro;
 			}
@@ -593,18 +593,15 @@ public class LayeredAudioStream : MonoBehaviour
 		currentState = StreamState.Loading;
 		for (int i = 0; i < obj.introLayers.Length; i++)
 		{
-			AssetBundleUtils.AssetBundleAsyncOperation assetBundleAsyncOperation = AssetBundleUtils.LoadAssetAsync<AudioClip>(obj.introLayers[i].resourceName, AssetBundleUtils.GetAssetExtension(obj.introLayers[i].resourceName));
-			obj.introLayers[i].loadingRequest = assetBundleAsyncOperation;
+			obj.introLayers[i].loadingRequest = AssetBundleUtils.LoadAssetAsync<AudioClip>(obj.introLayers[i].resourceName, AssetBundleUtils.GetAssetExtension(obj.introLayers[i].resourceName));
 		}
 		for (int j = 0; j < obj.loopedLayers.Length; j++)
 		{
-			AssetBundleUtils.AssetBundleAsyncOperation assetBundleAsyncOperation2 = AssetBundleUtils.LoadAssetAsync<AudioClip>(obj.loopedLayers[j].resourceName, AssetBundleUtils.GetAssetExtension(obj.loopedLayers[j].resourceName));
-			obj.loopedLayers[j].loadingRequest = assetBundleAsyncOperation2;
+			obj.loopedLayers[j].loadingRequest = AssetBundleUtils.LoadAssetAsync<AudioClip>(obj.loopedLayers[j].resourceName, AssetBundleUtils.GetAssetExtension(obj.loopedLayers[j].resourceName));
 		}
 		for (int k = 0; k < obj.outroLayers.Length; k++)
 		{
-			AssetBundleUtils.AssetBundleAsyncOperation assetBundleAsyncOperation3 = AssetBundleUtils.LoadAssetAsync<AudioClip>(obj.outroLayers[k].resourceName, AssetBundleUtils.GetAssetExtension(obj.outroLayers[k].resourceName));
-			obj.outroLayers[k].loadingRequest = assetBundleAsyncOperation3;
+			obj.outroLayers[k].loadingRequest = AssetBundleUtils.LoadAssetAsync<AudioClip>(obj.outroLayers[k].resourceName, AssetBundleUtils.GetAssetExtension(obj.outroLayers[k].resourceName));
 		}
 		bool allLoaded = false;
 		while (!allLoaded)
@@ -633,20 +630,20 @@ public class LayeredAudioStream : MonoBehaviour
 				}
 			}
 		}
-		for (int num = 0; num < obj.introLayers.Length; num++)
+		for (int i = 0; i < obj.introLayers.Length; i++)
 		{
-			obj.introLayers[num].clip = obj.introLayers[num].loadingRequest.GetAsset<AudioClip>();
-			obj.introLayers[num].loadingRequest = null;
+			obj.introLayers[i].clip = obj.introLayers[i].loadingRequest.GetAsset<AudioClip>();
+			obj.introLayers[i].loadingRequest = null;
 		}
-		for (int num2 = 0; num2 < obj.loopedLayers.Length; num2++)
+		for (int j = 0; j < obj.loopedLayers.Length; j++)
 		{
-			obj.loopedLayers[num2].clip = obj.loopedLayers[num2].loadingRequest.GetAsset<AudioClip>();
-			obj.loopedLayers[num2].loadingRequest = null;
+			obj.loopedLayers[j].clip = obj.loopedLayers[j].loadingRequest.GetAsset<AudioClip>();
+			obj.loopedLayers[j].loadingRequest = null;
 		}
-		for (int num3 = 0; num3 < obj.outroLayers.Length; num3++)
+		for (int k = 0; k < obj.outroLayers.Length; k++)
 		{
-			obj.outroLayers[num3].clip = obj.outroLayers[num3].loadingRequest.GetAsset<AudioClip>();
-			obj.outroLayers[num3].loadingRequest = null;
+			obj.outroLayers[k].clip = obj.outroLayers[k].loadingRequest.GetAsset<AudioClip>();
+			obj.outroLayers[k].loadingRequest = null;
 		}
 		PlayReady(obj, fadeTime);
 	}
