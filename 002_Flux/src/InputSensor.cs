@@ -70,15 +70,15 @@ public class InputSensor
 
     protected bool needsVibrationUpdate;
 
-    public InputManager.ActionMapping[] mappings = new InputManager.ActionMapping[17];
+    public InputManager.ActionMapping[] mappings = new InputManager.ActionMapping[(int)InputManager.ActionType.LastAction];
 
-    protected bool[] actionsActive = new bool[17];
+    protected bool[] actionsActive = new bool[(int)InputManager.ActionType.LastAction];
 
-    protected bool[] actionsThisFrame = new bool[17];
+    protected bool[] actionsThisFrame = new bool[(int)InputManager.ActionType.LastAction];
 
-    protected bool[] actionsQueued = new bool[17];
+    protected bool[] actionsQueued = new bool[(int)InputManager.ActionType.LastAction];
 
-    protected bool[] actionsReleased = new bool[17];
+    protected bool[] actionsReleased = new bool[(int)InputManager.ActionType.LastAction];
 
     protected InputBinding currentBinding;
 
@@ -173,19 +173,17 @@ public class InputSensor
     /// </summary>
     public void InjectInputAction(InputManager.ActionType action, bool active)
     {
-        int num = (int)action;
-        actionsQueued[num] = active;
+        actionsQueued[(int)action] = active;
     }
 
     public bool GetInjectedInputAction(InputManager.ActionType action)
     {
-        int num = (int)action;
-        return actionsQueued[num];
+        return actionsQueued[(int)action];
     }
 
     public void ClearInjectedActions()
     {
-        for (int i = 0; i < 17; i++)
+        for (int i = 0; i < (int)InputManager.ActionType.LastAction; i++)
         {
             actionsQueued[i] = false;
         }
@@ -193,18 +191,18 @@ public class InputSensor
 
     public void Update()
     {
-        // The 17 here and in the arrays must match the number of action types; an action value of
-        // 17 or more indexes past every per-action array.
-        for (int i = 0; i < 17; i++)
+        // LastAction here and in the arrays must stay the number of action types; an action value
+        // of LastAction (17) or more indexes past every per-action array.
+        for (int i = 0; i < (int)InputManager.ActionType.LastAction; i++)
         {
             // With updateActive off, the sensor stops polling devices and replays the injected
             // actionsQueued values instead, so injected input flows through the same press and
             // release edge logic.
-            bool flag = updateActive ? GetAction((InputManager.ActionType)i) : actionsQueued[i];
+            bool isActive = updateActive ? GetAction((InputManager.ActionType)i) : actionsQueued[i];
             // A press edge is a rising transition since the previous Update; actionsThisFrame
             // stays true for exactly one call and is cleared on the next one. lastActionTime only
             // moves on press edges, never on releases.
-            if (!actionsActive[i] && flag)
+            if (!actionsActive[i] && isActive)
             {
                 actionsThisFrame[i] = true;
                 lastActionTime = Time.realtimeSinceStartup;
@@ -213,7 +211,7 @@ public class InputSensor
             {
                 actionsThisFrame[i] = false;
             }
-            if (actionsActive[i] && !flag)
+            if (actionsActive[i] && !isActive)
             {
                 actionsReleased[i] = true;
             }
@@ -223,7 +221,7 @@ public class InputSensor
             }
             // History records only transitions, never steady state: one entry per press and one
             // per release. lockHistory freezes the queue while the per-frame flags keep updating.
-            if (!lockHistory && actionsActive[i] != flag)
+            if (!lockHistory && actionsActive[i] != isActive)
             {
                 for (int j = 0; j < inputQueue.Count; j++)
                 {
@@ -241,12 +239,12 @@ public class InputSensor
                 InputAction inputAction = new InputAction();
                 inputAction.time = TimeUtils.SyncedTime;
                 inputAction.action = (InputManager.ActionType)i;
-                inputAction.active = flag;
+                inputAction.active = isActive;
                 inputQueue.Add(inputAction);
             }
             // The previous-state array must be written last: both edge tests above compare against
             // the value from the last call.
-            actionsActive[i] = flag;
+            actionsActive[i] = isActive;
         }
     }
 
@@ -256,7 +254,7 @@ public class InputSensor
     /// </summary>
     public void ClearInputs()
     {
-        for (int i = 0; i < 17; i++)
+        for (int i = 0; i < (int)InputManager.ActionType.LastAction; i++)
         {
             actionsActive[i] = false;
             actionsThisFrame[i] = false;
@@ -299,10 +297,10 @@ public class InputSensor
             return;
         }
 
-        bool flag = false;
+        bool bindingFound = false;
         // The name is trimmed before matching, and matching uses an unanchored Regex.Match, so a
         // pattern matches anywhere in the controller name unless it carries its own anchors.
-        string text = Input.GetJoystickNames()[gamepadNum].Trim();
+        string joystickName = Input.GetJoystickNames()[gamepadNum].Trim();
         // Bindings are tried in list order and the first match wins, so more specific patterns
         // must come before general ones. An entry with an OS pattern is skipped unless it also
         // matches the operating system string.
@@ -317,29 +315,29 @@ public class InputSensor
 
                 if (!string.IsNullOrEmpty(bindings[i].osRegexPattern))
                 {
-                    Regex regex = new Regex(bindings[i].osRegexPattern);
-                    Match match = regex.Match(SystemInfo.operatingSystem);
-                    if (!match.Success)
+                    Regex osRegex = new Regex(bindings[i].osRegexPattern);
+                    Match osMatch = osRegex.Match(SystemInfo.operatingSystem);
+                    if (!osMatch.Success)
                     {
                         continue;
                     }
                 }
-                Regex regex2 = new Regex(bindings[i].regexPattern);
-                Match match2 = regex2.Match(text);
-                if (match2.Success)
+                Regex nameRegex = new Regex(bindings[i].regexPattern);
+                Match nameMatch = nameRegex.Match(joystickName);
+                if (nameMatch.Success)
                 {
-                    flag = true;
+                    bindingFound = true;
                     LoadBindingMapping(bindings[i]);
                     break;
                 }
             }
         }
 
-        if (!flag)
+        if (!bindingFound)
         {
             if (SingletonResource<InputManager>.Instance.FallbackBinding == null)
             {
-                Debug.LogError("No bindings found for gamepad \"" + text + "\"");
+                Debug.LogError("No bindings found for gamepad \"" + joystickName + "\"");
             }
             else
             {
@@ -354,8 +352,8 @@ public class InputSensor
         using Dictionary<InputManager.ActionType, InputManager.ActionMapping>.Enumerator enumerator = binding.bindings.GetEnumerator();
         while (enumerator.MoveNext())
         {
-            KeyValuePair<InputManager.ActionType, InputManager.ActionMapping> current = enumerator.Current;
-            InputManager.ActionMapping actionMapping = mappings[(int)current.Key];
+            KeyValuePair<InputManager.ActionType, InputManager.ActionMapping> entry = enumerator.Current;
+            InputManager.ActionMapping actionMapping = mappings[(int)entry.Key];
             if (actionMapping == null)
             {
                 actionMapping = new InputManager.ActionMapping();
@@ -364,16 +362,16 @@ public class InputSensor
             // A binding entry with a non-negative button sets only the button. Otherwise it sets
             // only the axis fields, and the other fields of an existing mapping are kept, so
             // keyboard and mouse assignments survive a gamepad layout change.
-            if (current.Value.button >= 0)
+            if (entry.Value.button >= 0)
             {
-                actionMapping.button = current.Value.button;
-                mappings[(int)current.Key] = actionMapping;
+                actionMapping.button = entry.Value.button;
+                mappings[(int)entry.Key] = actionMapping;
             }
             else
             {
-                actionMapping.axis = current.Value.axis;
-                actionMapping.axisNegative = current.Value.axisNegative;
-                mappings[(int)current.Key] = actionMapping;
+                actionMapping.axis = entry.Value.axis;
+                actionMapping.axisNegative = entry.Value.axisNegative;
+                mappings[(int)entry.Key] = actionMapping;
             }
         }
         if (binding.altBindings.Count <= 0)
@@ -381,24 +379,24 @@ public class InputSensor
             return;
         }
 
-        using Dictionary<InputManager.ActionType, InputManager.ActionMapping>.Enumerator enumerator2 = binding.altBindings.GetEnumerator();
-        while (enumerator2.MoveNext())
+        using Dictionary<InputManager.ActionType, InputManager.ActionMapping>.Enumerator altEnumerator = binding.altBindings.GetEnumerator();
+        while (altEnumerator.MoveNext())
         {
-            KeyValuePair<InputManager.ActionType, InputManager.ActionMapping> current2 = enumerator2.Current;
-            InputManager.ActionMapping actionMapping2 = mappings[(int)current2.Key];
+            KeyValuePair<InputManager.ActionType, InputManager.ActionMapping> altEntry = altEnumerator.Current;
+            InputManager.ActionMapping primaryMapping = mappings[(int)altEntry.Key];
             // An alternate is attached only to actions that already have a primary mapping;
             // alternates for unmapped actions are ignored.
-            if (actionMapping2 != null)
+            if (primaryMapping != null)
             {
-                if (current2.Value.button >= 0)
+                if (altEntry.Value.button >= 0)
                 {
-                    actionMapping2.alternateMapping = InputManager.ActionMapping.CreateButtonMapping(current2.Value.button);
+                    primaryMapping.alternateMapping = InputManager.ActionMapping.CreateButtonMapping(altEntry.Value.button);
                 }
                 else
                 {
-                    actionMapping2.alternateMapping = InputManager.ActionMapping.CreateAxisMapping(current2.Value.axis, current2.Value.axisNegative);
+                    primaryMapping.alternateMapping = InputManager.ActionMapping.CreateAxisMapping(altEntry.Value.axis, altEntry.Value.axisNegative);
                 }
-                mappings[(int)current2.Key] = actionMapping2;
+                mappings[(int)altEntry.Key] = primaryMapping;
             }
         }
     }
@@ -453,36 +451,36 @@ public class InputSensor
         // Key layout is action, player, device kind, then an "alt" suffix or nothing. Example:
         // Jump for player 0 gives "Jump_0_key_" and "Jump_0_key_alt". It must stay identical to
         // the layout used in SaveMapping and LoadMapping.
-        string text = string.Concat("" + actionType, "_", playerNum, "_key_", isAlt ? "alt" : string.Empty);
-        string prefKey = InputManager.GetPrefKey(text);
+        string keyName = string.Concat("" + actionType, "_", playerNum, "_key_", isAlt ? "alt" : string.Empty);
+        string prefKey = InputManager.GetPrefKey(keyName);
         if (profile.HasKey(prefKey))
         {
             profile.DeleteKey(prefKey);
         }
 
-        text = string.Concat("" + actionType, "_", playerNum, "_mouse_", isAlt ? "alt" : string.Empty);
-        prefKey = InputManager.GetPrefKey(text);
+        keyName = string.Concat("" + actionType, "_", playerNum, "_mouse_", isAlt ? "alt" : string.Empty);
+        prefKey = InputManager.GetPrefKey(keyName);
         if (profile.HasKey(prefKey))
         {
             profile.DeleteKey(prefKey);
         }
 
-        text = string.Concat("" + actionType, "_", playerNum, "_button_", isAlt ? "alt" : string.Empty);
-        prefKey = InputManager.GetPrefKey(text);
+        keyName = string.Concat("" + actionType, "_", playerNum, "_button_", isAlt ? "alt" : string.Empty);
+        prefKey = InputManager.GetPrefKey(keyName);
         if (profile.HasKey(prefKey))
         {
             profile.DeleteKey(prefKey);
         }
 
-        text = string.Concat("" + actionType, "_", playerNum, "_axis_", isAlt ? "alt" : string.Empty);
-        prefKey = InputManager.GetPrefKey(text);
+        keyName = string.Concat("" + actionType, "_", playerNum, "_axis_", isAlt ? "alt" : string.Empty);
+        prefKey = InputManager.GetPrefKey(keyName);
         if (profile.HasKey(prefKey))
         {
             profile.DeleteKey(prefKey);
         }
 
-        text = string.Concat("" + actionType, "_", playerNum, "_axis_negative_", isAlt ? "alt" : string.Empty);
-        prefKey = InputManager.GetPrefKey(text);
+        keyName = string.Concat("" + actionType, "_", playerNum, "_axis_negative_", isAlt ? "alt" : string.Empty);
+        prefKey = InputManager.GetPrefKey(keyName);
         if (profile.HasKey(prefKey))
         {
             profile.DeleteKey(prefKey);
@@ -491,16 +489,16 @@ public class InputSensor
 
     private void SaveMapping(InputManager.ActionType actionType, InputManager.ActionMapping mapping, bool isAlt)
     {
-        string text = string.Concat("" + actionType, "_", playerNum, "_key_", isAlt ? "alt" : string.Empty);
-        profile.SetInt(InputManager.GetPrefKey(text), (int)mapping.key);
-        text = string.Concat("" + actionType, "_", playerNum, "_mouse_", isAlt ? "alt" : string.Empty);
-        profile.SetInt(InputManager.GetPrefKey(text), mapping.mouseButton);
-        text = string.Concat("" + actionType, "_", playerNum, "_button_", isAlt ? "alt" : string.Empty);
-        profile.SetInt(InputManager.GetPrefKey(text), mapping.button);
-        text = string.Concat("" + actionType, "_", playerNum, "_axis_", isAlt ? "alt" : string.Empty);
-        profile.SetInt(InputManager.GetPrefKey(text), mapping.axis);
-        text = string.Concat("" + actionType, "_", playerNum, "_axis_negative_", isAlt ? "alt" : string.Empty);
-        profile.SetBool(InputManager.GetPrefKey(text), mapping.axisNegative);
+        string keyName = string.Concat("" + actionType, "_", playerNum, "_key_", isAlt ? "alt" : string.Empty);
+        profile.SetInt(InputManager.GetPrefKey(keyName), (int)mapping.key);
+        keyName = string.Concat("" + actionType, "_", playerNum, "_mouse_", isAlt ? "alt" : string.Empty);
+        profile.SetInt(InputManager.GetPrefKey(keyName), mapping.mouseButton);
+        keyName = string.Concat("" + actionType, "_", playerNum, "_button_", isAlt ? "alt" : string.Empty);
+        profile.SetInt(InputManager.GetPrefKey(keyName), mapping.button);
+        keyName = string.Concat("" + actionType, "_", playerNum, "_axis_", isAlt ? "alt" : string.Empty);
+        profile.SetInt(InputManager.GetPrefKey(keyName), mapping.axis);
+        keyName = string.Concat("" + actionType, "_", playerNum, "_axis_negative_", isAlt ? "alt" : string.Empty);
+        profile.SetBool(InputManager.GetPrefKey(keyName), mapping.axisNegative);
         // This recursion and the explicit alternate save in SaveMappings both write the same alt
         // keys. An alternate's own alternate is also stored under the same alt suffix, so only one
         // alternate level survives a round trip.
@@ -514,19 +512,19 @@ public class InputSensor
     {
         // The key is built from the field gamepadName, not the name parameter; the parameter is
         // only passed on in the recursion.
-        string text = gamepadName.Trim();
-        text = EscapeGamepadName(text);
+        string padName = gamepadName.Trim();
+        padName = EscapeGamepadName(padName);
 
-        string text2 = string.Concat("" + actionType, "_", playerNum, "_", text, "_key_", isAlt ? "alt" : string.Empty);
-        profile.SetInt(InputManager.GetPrefKey(text2), (int)mapping.key);
-        text2 = string.Concat("" + actionType, "_", playerNum, "_", text, "_mouse_", isAlt ? "alt" : string.Empty);
-        profile.SetInt(InputManager.GetPrefKey(text2), mapping.mouseButton);
-        text2 = string.Concat("" + actionType, "_", playerNum, "_", text, "_button_", isAlt ? "alt" : string.Empty);
-        profile.SetInt(InputManager.GetPrefKey(text2), mapping.button);
-        text2 = string.Concat("" + actionType, "_", playerNum, "_", text, "_axis_", isAlt ? "alt" : string.Empty);
-        profile.SetInt(InputManager.GetPrefKey(text2), mapping.axis);
-        text2 = string.Concat("" + actionType, "_", playerNum, "_", text, "_axis_negative_", isAlt ? "alt" : string.Empty);
-        profile.SetBool(InputManager.GetPrefKey(text2), mapping.axisNegative);
+        string keyName = string.Concat("" + actionType, "_", playerNum, "_", padName, "_key_", isAlt ? "alt" : string.Empty);
+        profile.SetInt(InputManager.GetPrefKey(keyName), (int)mapping.key);
+        keyName = string.Concat("" + actionType, "_", playerNum, "_", padName, "_mouse_", isAlt ? "alt" : string.Empty);
+        profile.SetInt(InputManager.GetPrefKey(keyName), mapping.mouseButton);
+        keyName = string.Concat("" + actionType, "_", playerNum, "_", padName, "_button_", isAlt ? "alt" : string.Empty);
+        profile.SetInt(InputManager.GetPrefKey(keyName), mapping.button);
+        keyName = string.Concat("" + actionType, "_", playerNum, "_", padName, "_axis_", isAlt ? "alt" : string.Empty);
+        profile.SetInt(InputManager.GetPrefKey(keyName), mapping.axis);
+        keyName = string.Concat("" + actionType, "_", playerNum, "_", padName, "_axis_negative_", isAlt ? "alt" : string.Empty);
+        profile.SetBool(InputManager.GetPrefKey(keyName), mapping.axisNegative);
         if (mapping.alternateMapping != null)
         {
             SaveMappingGamepad(actionType, mapping.alternateMapping, true, name);
@@ -539,10 +537,10 @@ public class InputSensor
     /// </summary>
     private string EscapeGamepadName(string name)
     {
-        string text = name.Replace("\\", "\\\\");
-        text = text.Replace("\"", "\\\"");
-        text = text.Replace(":", "\\:");
-        return text.Replace(" ", "_");
+        string escaped = name.Replace("\\", "\\\\");
+        escaped = escaped.Replace("\"", "\\\"");
+        escaped = escaped.Replace(":", "\\:");
+        return escaped.Replace(" ", "_");
     }
 
     public virtual void LoadMappings()
@@ -576,8 +574,8 @@ public class InputSensor
 
     protected void LoadMapping(InputManager.ActionType actionType, bool isAlt, string gamepadName, InputManager.ActionMapping oldMapping)
     {
-        string text = string.Concat("" + actionType, "_", playerNum, "_key_", isAlt ? "alt" : string.Empty);
-        string prefKey = InputManager.GetPrefKey(text);
+        string keyName = string.Concat("" + actionType, "_", playerNum, "_key_", isAlt ? "alt" : string.Empty);
+        string prefKey = InputManager.GetPrefKey(keyName);
         if (profile.HasKey(prefKey))
         {
             // The profile value is read only when the key exists, so the fallback argument is used
@@ -585,8 +583,8 @@ public class InputSensor
             oldMapping.key = (KeyCode)profile.GetInt(prefKey, (oldMapping != null) ? ((int)oldMapping.key) : 0);
         }
 
-        text = string.Concat("" + actionType, "_", playerNum, "_mouse_", isAlt ? "alt" : string.Empty);
-        prefKey = InputManager.GetPrefKey(text);
+        keyName = string.Concat("" + actionType, "_", playerNum, "_mouse_", isAlt ? "alt" : string.Empty);
+        prefKey = InputManager.GetPrefKey(keyName);
         if (profile.HasKey(prefKey))
         {
             oldMapping.mouseButton = profile.GetInt(prefKey, (oldMapping != null) ? oldMapping.mouseButton : (-1));
@@ -597,24 +595,23 @@ public class InputSensor
         // shared across gamepads.
         if (!string.IsNullOrEmpty(gamepadName))
         {
-            string text2 = gamepadName;
-            text2 = EscapeGamepadName(text2);
-            text = string.Concat("" + actionType, "_", playerNum, "_", text2, "_button_", isAlt ? "alt" : string.Empty);
-            prefKey = InputManager.GetPrefKey(text);
+            string padName = EscapeGamepadName(gamepadName);
+            keyName = string.Concat("" + actionType, "_", playerNum, "_", padName, "_button_", isAlt ? "alt" : string.Empty);
+            prefKey = InputManager.GetPrefKey(keyName);
             if (profile.HasKey(prefKey))
             {
                 oldMapping.button = profile.GetInt(prefKey, (oldMapping != null) ? oldMapping.button : (-1));
             }
 
-            text = string.Concat("" + actionType, "_", playerNum, "_", text2, "_axis_", isAlt ? "alt" : string.Empty);
-            prefKey = InputManager.GetPrefKey(text);
+            keyName = string.Concat("" + actionType, "_", playerNum, "_", padName, "_axis_", isAlt ? "alt" : string.Empty);
+            prefKey = InputManager.GetPrefKey(keyName);
             if (profile.HasKey(prefKey))
             {
                 oldMapping.axis = profile.GetInt(prefKey, (oldMapping != null) ? oldMapping.axis : (-1));
             }
 
-            text = string.Concat("" + actionType, "_", playerNum, "_", text2, "_axis_negative_", isAlt ? "alt" : string.Empty);
-            prefKey = InputManager.GetPrefKey(text);
+            keyName = string.Concat("" + actionType, "_", playerNum, "_", padName, "_axis_negative_", isAlt ? "alt" : string.Empty);
+            prefKey = InputManager.GetPrefKey(keyName);
             if (profile.HasKey(prefKey))
             {
                 oldMapping.axisNegative = profile.GetBool(prefKey, (oldMapping != null) ? oldMapping.axisNegative : false);
@@ -623,8 +620,8 @@ public class InputSensor
 
         // Alternate mappings are loaded only when a keyboard alternate key was saved. An alternate
         // holding only a gamepad binding is therefore not restored on its own.
-        text = string.Concat("" + actionType, "_", playerNum, "_key_alt");
-        prefKey = InputManager.GetPrefKey(text);
+        keyName = string.Concat("" + actionType, "_", playerNum, "_key_alt");
+        prefKey = InputManager.GetPrefKey(keyName);
         // The isAlt check stops recursion after one level, so a mapping never gets an alternate of
         // an alternate.
         if (!isAlt && profile.HasKey(prefKey))
@@ -641,40 +638,40 @@ public class InputSensor
     {
         if (gamepad >= 0)
         {
-            string text = Input.GetJoystickNames()[gamepad].Trim();
+            string padName = Input.GetJoystickNames()[gamepad].Trim();
             // An empty trimmed name is replaced by a fixed placeholder so the key still has a
             // device segment.
-            if (string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(padName))
             {
-                text = "UNKNOWN";
+                padName = "UNKNOWN";
             }
-            text = EscapeGamepadName(text);
+            padName = EscapeGamepadName(padName);
 
-            string text2 = string.Concat("" + actionType, "_", playerNum, "_", text, "_button_", isAlt ? "alt" : string.Empty);
-            string prefKey = InputManager.GetPrefKey(text2);
+            string keyName = string.Concat("" + actionType, "_", playerNum, "_", padName, "_button_", isAlt ? "alt" : string.Empty);
+            string prefKey = InputManager.GetPrefKey(keyName);
             if (profile.HasKey(prefKey))
             {
                 oldMapping.button = profile.GetInt(prefKey, (oldMapping != null) ? oldMapping.button : (-1));
             }
 
-            text2 = string.Concat("" + actionType, "_", playerNum, "_", text, "_axis_", isAlt ? "alt" : string.Empty);
-            prefKey = InputManager.GetPrefKey(text2);
+            keyName = string.Concat("" + actionType, "_", playerNum, "_", padName, "_axis_", isAlt ? "alt" : string.Empty);
+            prefKey = InputManager.GetPrefKey(keyName);
             if (profile.HasKey(prefKey))
             {
                 oldMapping.axis = profile.GetInt(prefKey, (oldMapping != null) ? oldMapping.axis : (-1));
             }
 
-            text2 = string.Concat("" + actionType, "_", playerNum, "_", text, "_axis_negative_", isAlt ? "alt" : string.Empty);
-            prefKey = InputManager.GetPrefKey(text2);
+            keyName = string.Concat("" + actionType, "_", playerNum, "_", padName, "_axis_negative_", isAlt ? "alt" : string.Empty);
+            prefKey = InputManager.GetPrefKey(keyName);
             if (profile.HasKey(prefKey))
             {
                 oldMapping.axisNegative = profile.GetBool(prefKey, (oldMapping != null) ? oldMapping.axisNegative : false);
             }
         }
 
-        string text3 = "" + actionType + "_" + playerNum + "_key_alt";
-        string prefKey2 = InputManager.GetPrefKey(text3);
-        if (!isAlt && profile.HasKey(prefKey2))
+        string altKeyName = "" + actionType + "_" + playerNum + "_key_alt";
+        string altPrefKey = InputManager.GetPrefKey(altKeyName);
+        if (!isAlt && profile.HasKey(altPrefKey))
         {
             if (oldMapping.alternateMapping == null)
             {
@@ -688,13 +685,13 @@ public class InputSensor
     {
         if (gamepad >= 0 && Input.GetJoystickNames().Length > gamepad)
         {
-            string text = Input.GetJoystickNames()[gamepad].Trim();
+            string joystickName = Input.GetJoystickNames()[gamepad].Trim();
             // A custom layout is rebuilt only if the profile holds the per-player marker for this
             // controller name; otherwise the shipped default for the name is used.
-            if (profile.HasKey(InputManager.GetPrefKey(EscapeGamepadName(text) + "_player_" + playerNum)))
+            if (profile.HasKey(InputManager.GetPrefKey(EscapeGamepadName(joystickName) + "_player_" + playerNum)))
             {
                 InputBinding inputBinding = new InputBinding();
-                for (int i = 0; i < 17; i++)
+                for (int i = 0; i < (int)InputManager.ActionType.LastAction; i++)
                 {
                     InputManager.ActionType actionType = (InputManager.ActionType)i;
                     inputBinding.bindings[actionType] = new InputManager.ActionMapping();
@@ -713,7 +710,7 @@ public class InputSensor
     {
         if (gamepad >= 0 && Input.GetJoystickNames().Length > gamepad)
         {
-            string text = Input.GetJoystickNames()[gamepad].Trim();
+            string joystickName = Input.GetJoystickNames()[gamepad].Trim();
             if (SingletonResource<InputManager>.Instance.Bindings != null)
             {
                 for (int i = 0; i < SingletonResource<InputManager>.Instance.Bindings.Count; i++)
@@ -723,7 +720,7 @@ public class InputSensor
                     if (SingletonResource<InputManager>.Instance.Bindings[i].HasPlatform(Application.platform))
                     {
                         Regex regex = new Regex(SingletonResource<InputManager>.Instance.Bindings[i].regexPattern);
-                        Match match = regex.Match(text);
+                        Match match = regex.Match(joystickName);
                         if (match.Success)
                         {
                             return SingletonResource<InputManager>.Instance.Bindings[i];
