@@ -206,8 +206,8 @@ public class MapScreenNew : MonoBehaviour
             AnalyticsManager.Provider.ProcessAllEvents();
         }
         SceneManagerResource<DialogSystem>.Instance.Init(string.Empty);
-        DragDispatcher component = scrollRect.GetComponent<DragDispatcher>();
-        component.OnBeginDragEvt += Dispatcher_OnBeginDragEvt;
+        DragDispatcher dragDispatcher = scrollRect.GetComponent<DragDispatcher>();
+        dragDispatcher.OnBeginDragEvt += Dispatcher_OnBeginDragEvt;
         mapState = MapScreenNew.MapState.Intro;
         eventSystem = EventSystem.current;
         // Input stays off until a transition completion turns the event system back on.
@@ -217,13 +217,13 @@ public class MapScreenNew : MonoBehaviour
         lastScrollPos = scrollRect.normalizedPosition;
         // Level markers also derive from MapPointOfInterest, so they are taken out here.
         // pointsOfInterest then holds only notes, pictures and videos.
-        MapPointOfInterest[] componentsInChildren = poiParent.GetComponentsInChildren<MapPointOfInterest>();
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        MapPointOfInterest[] childPoints = poiParent.GetComponentsInChildren<MapPointOfInterest>();
+        for (int i = 0; i < childPoints.Length; i++)
         {
             bool isLevelMarker = false;
             for (int j = 0; j < levelMarkers.Length; j++)
             {
-                if (componentsInChildren[i] == levelMarkers[j])
+                if (childPoints[i] == levelMarkers[j])
                 {
                     isLevelMarker = true;
                     break;
@@ -231,16 +231,16 @@ public class MapScreenNew : MonoBehaviour
             }
             if (!isLevelMarker)
             {
-                pointsOfInterest.Add(componentsInChildren[i]);
+                pointsOfInterest.Add(childPoints[i]);
             }
         }
         if (GlobalVariables.gameSession == null)
             GlobalVariables.gameSession = CampaignSession.CreateFromEditorPrefs();
         CampaignSession campaignSession = GlobalVariables.gameSession as CampaignSession;
-        GameObject gameObject = Resources.Load<GameObject>("CursorPrefabData");
-        if (gameObject != null)
+        GameObject cursorPrefab = Resources.Load<GameObject>("CursorPrefabData");
+        if (cursorPrefab != null)
         {
-            Cursor.SetCursor(gameObject.GetComponent<CursorPrefabData>().mapScreenCursor, Vector2.zero, CursorMode.Auto);
+            Cursor.SetCursor(cursorPrefab.GetComponent<CursorPrefabData>().mapScreenCursor, Vector2.zero, CursorMode.Auto);
         }
         Cursor.lockState = CursorLockMode.None;
         Cursor.visible = true;
@@ -302,7 +302,7 @@ public class MapScreenNew : MonoBehaviour
         CampaignSession campaignSession = GlobalVariables.gameSession as CampaignSession;
         updateNearest = true;
         // Code to only show the appropriate amount of level markers while playing the game
-        int num = campaignSession.progress;
+        int lastShownIndex = campaignSession.progress;
         // In arcade the count comes only from the progress value. Otherwise the last unlocked
         // marker sets it, even when a lower marker is still locked.
         if (!campaignSession.isArcade)
@@ -312,13 +312,13 @@ public class MapScreenNew : MonoBehaviour
                 levelMarkers[i].UpdateUnlock();
                 if (!levelMarkers[i].IsLocked)
                 {
-                    num = i;
+                    lastShownIndex = i;
                 }
             }
         }
         for (int j = 0; j < levelMarkers.Length; j++)
         {
-            if (num >= j)
+            if (lastShownIndex >= j)
             {
                 levelMarkers[j].gameObject.SetActive(true);
                 levelMarkers[j].UpdateUnlock();
@@ -560,9 +560,9 @@ public class MapScreenNew : MonoBehaviour
 
     private void Dispatcher_OnEndDragEvt(PointerEventData obj)
     {
-        DragDispatcher component = this.scrollRect.GetComponent<DragDispatcher>();
-        component.OnDragEvt -= this.Dispatcher_OnDragEvt;
-        component.OnEndDragEvt -= this.Dispatcher_OnEndDragEvt;
+        DragDispatcher dragDispatcher = this.scrollRect.GetComponent<DragDispatcher>();
+        dragDispatcher.OnDragEvt -= this.Dispatcher_OnDragEvt;
+        dragDispatcher.OnEndDragEvt -= this.Dispatcher_OnEndDragEvt;
     }
 
     /// <summary>
@@ -576,11 +576,11 @@ public class MapScreenNew : MonoBehaviour
             return;
         }
         updateNearest = true;
-        DragDispatcher component = this.scrollRect.GetComponent<DragDispatcher>();
-        component.OnDragEvt -= this.Dispatcher_OnDragEvt;
-        component.OnEndDragEvt -= this.Dispatcher_OnEndDragEvt;
-        component.OnDragEvt += this.Dispatcher_OnDragEvt;
-        component.OnEndDragEvt += this.Dispatcher_OnEndDragEvt;
+        DragDispatcher dragDispatcher = this.scrollRect.GetComponent<DragDispatcher>();
+        dragDispatcher.OnDragEvt -= this.Dispatcher_OnDragEvt;
+        dragDispatcher.OnEndDragEvt -= this.Dispatcher_OnEndDragEvt;
+        dragDispatcher.OnDragEvt += this.Dispatcher_OnDragEvt;
+        dragDispatcher.OnEndDragEvt += this.Dispatcher_OnEndDragEvt;
     }
 
     /// <summary>
@@ -603,18 +603,18 @@ public class MapScreenNew : MonoBehaviour
             return;
         }
         Vector3 position = this.mapParent.transform.position;
-        MapPointOfInterest mapPointOfInterest = null;
-        // Same as float.MaxValue, so the first marker in range always wins.
-        float num = 3.40282347E+38f;
+        MapPointOfInterest nearestPoint = null;
+        // Starts at float.MaxValue, so the first marker in range always wins.
+        float closestDistance = float.MaxValue;
         for (int i = 0; i < this.levelMarkers.Length; i++)
         {
             if (this.levelMarkers[i].gameObject.activeInHierarchy)
             {
-                float num2 = Vector3.Distance(this.levelMarkers[i].transform.position, position);
-                if (num2 <= this.selectDistance && num2 < num)
+                float markerDistance = Vector3.Distance(this.levelMarkers[i].transform.position, position);
+                if (markerDistance <= this.selectDistance && markerDistance < closestDistance)
                 {
-                    num = num2;
-                    mapPointOfInterest = this.levelMarkers[i];
+                    closestDistance = markerDistance;
+                    nearestPoint = this.levelMarkers[i];
                 }
             }
         }
@@ -622,18 +622,18 @@ public class MapScreenNew : MonoBehaviour
         {
             if (this.pointsOfInterest[j].gameObject.activeInHierarchy)
             {
-                float num3 = Vector3.Distance(this.pointsOfInterest[j].transform.position, position);
-                if (num3 <= this.selectDistance && num3 < num)
+                float poiDistance = Vector3.Distance(this.pointsOfInterest[j].transform.position, position);
+                if (poiDistance <= this.selectDistance && poiDistance < closestDistance)
                 {
-                    num = num3;
-                    mapPointOfInterest = this.pointsOfInterest[j];
+                    closestDistance = poiDistance;
+                    nearestPoint = this.pointsOfInterest[j];
                 }
             }
         }
-        if (mapPointOfInterest != null)
+        if (nearestPoint != null)
         {
-            RectTransform component = mapPointOfInterest.GetComponent<RectTransform>();
-            this.SetSelectedMarker(component, false, true);
+            RectTransform pointRect = nearestPoint.GetComponent<RectTransform>();
+            this.SetSelectedMarker(pointRect, false, true);
             return;
         }
         this.SetSelectedMarker(null, false, true);
@@ -651,10 +651,10 @@ public class MapScreenNew : MonoBehaviour
             return;
         }
         Debug.Log("OnMapMarkerClicked: " + poi.gameObject.name);
-        Selectable component = poi.GetComponent<Selectable>();
-        if (component != null)
+        Selectable selectable = poi.GetComponent<Selectable>();
+        if (selectable != null)
         {
-            component.Select();
+            selectable.Select();
         }
         if (!string.IsNullOrEmpty(this.nextButtonSoundName))
         {
@@ -756,8 +756,8 @@ public class MapScreenNew : MonoBehaviour
     {
         if (this.currentSelectedMarker != null && this.mapState == MapScreenNew.MapState.Preview)
         {
-            LevelMapPoint component = this.currentSelectedMarker.GetComponent<LevelMapPoint>();
-            if (component.IsLocked)
+            LevelMapPoint marker = this.currentSelectedMarker.GetComponent<LevelMapPoint>();
+            if (marker.IsLocked)
             {
                 if (!string.IsNullOrEmpty(this.errorSoundName))
                 {
@@ -766,7 +766,7 @@ public class MapScreenNew : MonoBehaviour
                 SceneManagerResource<MessagePopup>.Instance.Show("This level is locked!", MessagePopup.MessageType.OK);
                 return;
             }
-            string levelName = component.levelName;
+            string levelName = marker.levelName;
             CampaignSession campaignSession = GlobalVariables.gameSession as CampaignSession;
             if (campaignSession != null && campaignSession.isArcade)
             {
@@ -881,54 +881,54 @@ public class MapScreenNew : MonoBehaviour
             {
                 this.previewPromptParent.gameObject.SetActive(false);
             }
-            Vector2 a = Vector2.zero;
+            Vector2 scrollInput = Vector2.zero;
             if (SingletonResource<InputManager>.Instance.GetSensor(0).GamepadNum >= 0)
             {
-                float actionAxis = SingletonResource<InputManager>.Instance.GetSensor(0).GetActionAxis(InputManager.ActionType.Left, false);
-                float actionAxis2 = SingletonResource<InputManager>.Instance.GetSensor(0).GetActionAxis(InputManager.ActionType.Right, false);
-                float actionAxis3 = SingletonResource<InputManager>.Instance.GetSensor(0).GetActionAxis(InputManager.ActionType.Up, false);
-                float actionAxis4 = SingletonResource<InputManager>.Instance.GetSensor(0).GetActionAxis(InputManager.ActionType.Down, false);
+                float leftAxis = SingletonResource<InputManager>.Instance.GetSensor(0).GetActionAxis(InputManager.ActionType.Left, false);
+                float rightAxis = SingletonResource<InputManager>.Instance.GetSensor(0).GetActionAxis(InputManager.ActionType.Right, false);
+                float upAxis = SingletonResource<InputManager>.Instance.GetSensor(0).GetActionAxis(InputManager.ActionType.Up, false);
+                float downAxis = SingletonResource<InputManager>.Instance.GetSensor(0).GetActionAxis(InputManager.ActionType.Down, false);
                 // On each axis the stronger of the two opposing inputs wins. X is negated because
                 // moving the scroll position the other way pans the view toward the pressed
                 // direction.
-                float num = Mathf.Abs(actionAxis) > Mathf.Abs(actionAxis2) ? actionAxis : actionAxis2;
-                float num2 = Mathf.Abs(actionAxis3) > Mathf.Abs(actionAxis4) ? actionAxis3 : actionAxis4;
-                if (!float.IsNaN(num))
+                float axisX = Mathf.Abs(leftAxis) > Mathf.Abs(rightAxis) ? leftAxis : rightAxis;
+                float axisY = Mathf.Abs(upAxis) > Mathf.Abs(downAxis) ? upAxis : downAxis;
+                if (!float.IsNaN(axisX))
                 {
-                    a.x = num * -0.5f;
+                    scrollInput.x = axisX * -0.5f;
                 }
-                if (!float.IsNaN(num2))
+                if (!float.IsNaN(axisY))
                 {
-                    a.y = num2 * 0.3f;
+                    scrollInput.y = axisY * 0.3f;
                 }
             }
             // Digital input is used only when the analog axis sits inside the 0.1 dead zone. Its
             // values have the opposite sign to the analog ones above, matching the subtraction at
             // targetScrollPos.
-            if (Mathf.Abs(a.x) < 0.1f)
+            if (Mathf.Abs(scrollInput.x) < 0.1f)
             {
                 if (SingletonResource<InputManager>.Instance.GetActionActive(InputManager.ActionType.Left))
                 {
-                    a.x = 0.5f;
+                    scrollInput.x = 0.5f;
                 }
                 else if (SingletonResource<InputManager>.Instance.GetActionActive(InputManager.ActionType.Right))
                 {
-                    a.x = -0.5f;
+                    scrollInput.x = -0.5f;
                 }
             }
-            if (Mathf.Abs(a.y) < 0.1f)
+            if (Mathf.Abs(scrollInput.y) < 0.1f)
             {
                 if (SingletonResource<InputManager>.Instance.GetActionActive(InputManager.ActionType.Up))
                 {
-                    a.y = -0.25f;
+                    scrollInput.y = -0.25f;
                 }
                 else if (SingletonResource<InputManager>.Instance.GetActionActive(InputManager.ActionType.Down))
                 {
-                    a.y = 0.25f;
+                    scrollInput.y = 0.25f;
                 }
             }
-            a *= 0.75f;
-            if (a != Vector2.zero)
+            scrollInput *= 0.75f;
+            if (scrollInput != Vector2.zero)
             {
                 this.usingMouse = false;
             }
@@ -936,7 +936,7 @@ public class MapScreenNew : MonoBehaviour
             // toward that marker. The strength grows with distance up to 3 units and each axis is
             // capped at ±0.1. For example, at a distance of 1.5 the factor is 0.005, so a 1.5 unit
             // X gap gives 0.0075.
-            if (Mathf.Abs(a.x) == 0f && Mathf.Abs(a.y) == 0f && !Input.GetMouseButton(0) && !this.usingMouse && this.currentSelectedMarker != null)
+            if (Mathf.Abs(scrollInput.x) == 0f && Mathf.Abs(scrollInput.y) == 0f && !Input.GetMouseButton(0) && !this.usingMouse && this.currentSelectedMarker != null)
             {
                 // The ray goes through the viewport centre, the point the map pans around, and
                 // needs a collider within 1000 units behind the map.
@@ -944,13 +944,13 @@ public class MapScreenNew : MonoBehaviour
                 RaycastHit raycastHit;
                 if (Physics.Raycast(ray, out raycastHit, 1000f))
                 {
-                    float num3 = Vector3.Distance(this.currentSelectedMarker.transform.position, raycastHit.point);
-                    float num4 = Mathf.Lerp(0f, 0.01f, Mathf.Clamp(num3 / 3f, 0f, 1f));
-                    a.x = Mathf.Clamp((raycastHit.point.x - this.currentSelectedMarker.transform.position.x) * num4, -0.1f, 0.1f);
-                    a.y = Mathf.Clamp((raycastHit.point.y - this.currentSelectedMarker.transform.position.y) * num4, -0.1f, 0.1f);
+                    float markerDistance = Vector3.Distance(this.currentSelectedMarker.transform.position, raycastHit.point);
+                    float driftFactor = Mathf.Lerp(0f, 0.01f, Mathf.Clamp(markerDistance / 3f, 0f, 1f));
+                    scrollInput.x = Mathf.Clamp((raycastHit.point.x - this.currentSelectedMarker.transform.position.x) * driftFactor, -0.1f, 0.1f);
+                    scrollInput.y = Mathf.Clamp((raycastHit.point.y - this.currentSelectedMarker.transform.position.y) * driftFactor, -0.1f, 0.1f);
                 }
             }
-            if (a != Vector2.zero)
+            if (scrollInput != Vector2.zero)
             {
                 if (!this.scrollRect.enabled)
                 {
@@ -965,10 +965,10 @@ public class MapScreenNew : MonoBehaviour
                 // The pixel speed is converted to normalized scroll units by dividing by the
                 // larger side of the rect. A speed of 1000 over a 2000-pixel rect moves 0.5 per
                 // second at full input.
-                Vector2 a2 = a * this.scrollVelocity * Time.deltaTime;
-                a2.x /= Mathf.Max(rectTransform.sizeDelta.x, rectTransform.sizeDelta.y);
-                a2.y /= Mathf.Max(rectTransform.sizeDelta.x, rectTransform.sizeDelta.y);
-                this.targetScrollPos -= a2;
+                Vector2 scrollStep = scrollInput * this.scrollVelocity * Time.deltaTime;
+                scrollStep.x /= Mathf.Max(rectTransform.sizeDelta.x, rectTransform.sizeDelta.y);
+                scrollStep.y /= Mathf.Max(rectTransform.sizeDelta.x, rectTransform.sizeDelta.y);
+                this.targetScrollPos -= scrollStep;
                 this.targetScrollPos.x = Mathf.Clamp01(this.targetScrollPos.x);
                 this.targetScrollPos.y = Mathf.Clamp01(this.targetScrollPos.y);
             }
@@ -977,10 +977,10 @@ public class MapScreenNew : MonoBehaviour
                 // Eases about 10 times per second toward the target and snaps once within 0.1
                 // pixel on each axis, so moveToTargetPos always clears eventually.
                 this.scrollRect.normalizedPosition = Vector2.Lerp(this.scrollRect.normalizedPosition, this.targetScrollPos, Mathf.Clamp01(Time.deltaTime * 10f));
-                Vector2 vector = this.targetScrollPos - this.scrollRect.normalizedPosition;
-                vector.x *= rectTransform.sizeDelta.x;
-                vector.y *= rectTransform.sizeDelta.y;
-                if (Mathf.Abs(vector.x) <= 0.1f && Mathf.Abs(vector.y) <= 0.1f)
+                Vector2 remaining = this.targetScrollPos - this.scrollRect.normalizedPosition;
+                remaining.x *= rectTransform.sizeDelta.x;
+                remaining.y *= rectTransform.sizeDelta.y;
+                if (Mathf.Abs(remaining.x) <= 0.1f && Mathf.Abs(remaining.y) <= 0.1f)
                 {
                     this.scrollRect.normalizedPosition = this.targetScrollPos;
                     this.moveToTargetPos = false;
@@ -988,10 +988,10 @@ public class MapScreenNew : MonoBehaviour
             }
             if (this.currentSelectedMarker != null && SingletonResource<InputManager>.Instance.GetActionThisFrame(InputManager.ActionType.Accept, false))
             {
-                MapPointOfInterest component = this.currentSelectedMarker.GetComponent<MapPointOfInterest>();
-                if (component != null)
+                MapPointOfInterest selectedPoint = this.currentSelectedMarker.GetComponent<MapPointOfInterest>();
+                if (selectedPoint != null)
                 {
-                    this.OnMapMarkerClicked(component);
+                    this.OnMapMarkerClicked(selectedPoint);
                 }
             }
         }
@@ -1038,20 +1038,20 @@ public class MapScreenNew : MonoBehaviour
         // The reticule fades in as the map moves. Scroll motion this frame, in pixels, is raised
         // to at least velocity / 100, so inertia still counts. At 2 pixels per frame or more the
         // target alpha is full.
-        Vector2 vector2 = this.scrollRect.normalizedPosition - this.lastScrollPos;
-        vector2.x *= rectTransform.sizeDelta.x;
-        vector2.y *= rectTransform.sizeDelta.y;
-        if (Mathf.Abs(vector2.x) < Mathf.Abs(this.scrollRect.velocity.x / 100f))
+        Vector2 scrollMotion = this.scrollRect.normalizedPosition - this.lastScrollPos;
+        scrollMotion.x *= rectTransform.sizeDelta.x;
+        scrollMotion.y *= rectTransform.sizeDelta.y;
+        if (Mathf.Abs(scrollMotion.x) < Mathf.Abs(this.scrollRect.velocity.x / 100f))
         {
-            vector2.x = this.scrollRect.velocity.x / 100f;
+            scrollMotion.x = this.scrollRect.velocity.x / 100f;
         }
-        if (Mathf.Abs(vector2.y) < Mathf.Abs(this.scrollRect.velocity.y / 100f))
+        if (Mathf.Abs(scrollMotion.y) < Mathf.Abs(this.scrollRect.velocity.y / 100f))
         {
-            vector2.y = this.scrollRect.velocity.y / 100f;
+            scrollMotion.y = this.scrollRect.velocity.y / 100f;
         }
         if (this.selectReticule.gameObject.activeSelf)
         {
-            this.reticuleTargetAlpha = Mathf.Lerp(0f, 1f, Mathf.Clamp01(vector2.magnitude / 2f));
+            this.reticuleTargetAlpha = Mathf.Lerp(0f, 1f, Mathf.Clamp01(scrollMotion.magnitude / 2f));
             this.selectReticule.alpha = Mathf.Lerp(this.selectReticule.alpha, this.reticuleTargetAlpha, Time.unscaledDeltaTime * 10f);
         }
     }
