@@ -114,35 +114,35 @@ public class ModelessFadeIn : SceneManagerResource<ModelessFadeIn>
 	{
 		get
 		{
-			float num = 0f;
+			float total = 0f;
 			if (IsShown)
 			{
 				if (displayState == DisplayState.FadingOut)
 				{
 					// During FadingOut, currentTime counts up from zero toward animateTime, so the
 					// remainder is animateTime - currentTime.
-					num += animateTime - currentTime;
+					total += animateTime - currentTime;
 				}
 				else if (displayState == DisplayState.Shown)
 				{
-					num += displayTime - currentTime;
-					num += animateTime;
+					total += displayTime - currentTime;
+					total += animateTime;
 				}
 				else if (displayState == DisplayState.FadingIn)
 				{
-					num += animateTime - currentTime;
-					num += displayTime;
-					num += animateTime;
+					total += animateTime - currentTime;
+					total += displayTime;
+					total += animateTime;
 				}
 			}
 			for (int i = 0; i < queuedMessages.Count; i++)
 			{
 				// 0.1 * 2 * 25 = 5 seconds. This is the same fixed value ShowMessage writes into
 				// displayTime.
-				num += 0.1f * 2f * 25f;
-				num += animateTime;
+				total += 0.1f * 2f * 25f;
+				total += animateTime;
 			}
-			return num;
+			return total;
 		}
 	}
 
@@ -258,11 +258,11 @@ public class ModelessFadeIn : SceneManagerResource<ModelessFadeIn>
 		}
 		else if (displayState == DisplayState.FadingOut)
 		{
-			float t2 = Mathf.Clamp01(currentTime / animateTime);
+			float fade = Mathf.Clamp01(currentTime / animateTime);
 			// easeOutQuad(1, 0, t) goes from 1 to 0, falling quickly at first. At t = 0.9 the
 			// result is 0.01, so the alpha < 0.01 check ends the fade just before animateTime.
-			t2 = easeOutQuad(1f, 0f, t2);
-			fadeGroup.alpha = t2;
+			fade = easeOutQuad(1f, 0f, fade);
+			fadeGroup.alpha = fade;
 			if (fadeGroup.alpha < 0.01f)
 			{
 				// A queued message shown from here starts from Hidden state values, so it gets the
@@ -427,24 +427,24 @@ public class ModelessFadeIn : SceneManagerResource<ModelessFadeIn>
 		LeanTween.cancel(base.gameObject);
 		if (displayState == DisplayState.FadingIn)
 		{
-			ScreenAlphaReveal component = backgroundBar.GetComponent<ScreenAlphaReveal>();
+			ScreenAlphaReveal barReveal = backgroundBar.GetComponent<ScreenAlphaReveal>();
 			// These colours and alphas must match the final values of the reveal tweens in
 			// ShowMessage, because those tweens have just been cancelled.
-			component.SetColor(new Color(1f, 1f, 1f, 0f));
-			component.SetAlpha(1f);
-			ScreenAlphaReveal component2 = backgroundCircle.GetComponent<ScreenAlphaReveal>();
-			component2.SetColor(new Color(1f, 0.95f, 0.79f, 0f));
-			component2.SetAlpha(1f);
+			barReveal.SetColor(new Color(1f, 1f, 1f, 0f));
+			barReveal.SetAlpha(1f);
+			ScreenAlphaReveal circleReveal = backgroundCircle.GetComponent<ScreenAlphaReveal>();
+			circleReveal.SetColor(new Color(1f, 0.95f, 0.79f, 0f));
+			circleReveal.SetAlpha(1f);
 			icon.transform.localScale = Vector3.one;
 			icon.SetAlpha(1f);
-			ScreenAlphaReveal component3 = messageText.GetComponent<ScreenAlphaReveal>();
-			BackgroundGlow component4 = messageText.GetComponent<BackgroundGlow>();
-			component4.effectColor = new Color(component4.effectColor.r, component4.effectColor.g, component4.effectColor.b, 0.12f);
-			component3.SetAlpha(1f);
+			ScreenAlphaReveal messageReveal = messageText.GetComponent<ScreenAlphaReveal>();
+			BackgroundGlow messageGlow = messageText.GetComponent<BackgroundGlow>();
+			messageGlow.effectColor = new Color(messageGlow.effectColor.r, messageGlow.effectColor.g, messageGlow.effectColor.b, 0.12f);
+			messageReveal.SetAlpha(1f);
 			if (messageTypeText.gameObject.activeSelf)
 			{
-				ScreenAlphaReveal component5 = messageTypeText.GetComponent<ScreenAlphaReveal>();
-				component5.SetAlpha(1f);
+				ScreenAlphaReveal typeReveal = messageTypeText.GetComponent<ScreenAlphaReveal>();
+				typeReveal.SetAlpha(1f);
 			}
 			swirlAnimator.Play(swirlStartStateName);
 			currentTime = 0f;
@@ -544,8 +544,8 @@ public class ModelessFadeIn : SceneManagerResource<ModelessFadeIn>
 			icon.SetAlpha(0f);
 			LeanTween.value(base.gameObject, delegate(float val)
 			{
-				float num = Mathf.Lerp(2.75f, 1f, val);
-				icon.transform.localScale = new Vector3(num, num, 1f);
+				float scale = Mathf.Lerp(2.75f, 1f, val);
+				icon.transform.localScale = new Vector3(scale, scale, 1f);
 			}, 0f, 1f, 1f / 3f).setEase(LeanTweenType.easeOutQuad).setDelay(0.366666645f);
 			LeanTween.value(base.gameObject, delegate(float val)
 			{
@@ -608,25 +608,25 @@ public class ModelessFadeIn : SceneManagerResource<ModelessFadeIn>
 			icon.SetAlpha(0f);
 			LeanTween.value(base.gameObject, delegate(float val)
 			{
-				float num2 = Mathf.Lerp(2.75f, 1f, val);
-				icon.transform.localScale = new Vector3(num2, num2, 1f);
+				float scale = Mathf.Lerp(2.75f, 1f, val);
+				icon.transform.localScale = new Vector3(scale, scale, 1f);
 			}, startValue, endValue, 1f / 3f).setDelay(1f / 3f * 1.1f).setEase(LeanTweenType.easeOutQuad);
 			LeanTween.value(base.gameObject, delegate(float val)
 			{
 				icon.SetAlpha(val);
 			}, startValue, endValue, 1f / 3f).setDelay(1f / 3f * 1.1f);
 			messageText.text = message;
-			ScreenAlphaReveal messageScreenAlpha2 = messageText.GetComponent<ScreenAlphaReveal>();
-			BackgroundGlow messageGlow2 = messageText.GetComponent<BackgroundGlow>();
-			messageGlow2.effectColor = new Color(messageGlow2.effectColor.r, messageGlow2.effectColor.g, messageGlow2.effectColor.b, 0f);
-			messageScreenAlpha2.SetAlpha(0f);
+			ScreenAlphaReveal messageScreenAlpha = messageText.GetComponent<ScreenAlphaReveal>();
+			BackgroundGlow messageGlow = messageText.GetComponent<BackgroundGlow>();
+			messageGlow.effectColor = new Color(messageGlow.effectColor.r, messageGlow.effectColor.g, messageGlow.effectColor.b, 0f);
+			messageScreenAlpha.SetAlpha(0f);
 			LeanTween.value(base.gameObject, delegate(float val)
 			{
-				messageScreenAlpha2.SetAlpha(val);
+				messageScreenAlpha.SetAlpha(val);
 			}, startValue, endValue, 0.1f * 2f * 3.83333325f).setDelay(0.1f * 2f * 2.5f);
 			LeanTween.value(base.gameObject, delegate(float val)
 			{
-				messageGlow2.effectColor = new Color(messageGlow2.effectColor.r, messageGlow2.effectColor.g, messageGlow2.effectColor.b, Mathf.Lerp(0f, 0.12f, val));
+				messageGlow.effectColor = new Color(messageGlow.effectColor.r, messageGlow.effectColor.g, messageGlow.effectColor.b, Mathf.Lerp(0f, 0.12f, val));
 			}, 0f, 1f, 0.3f).setDelay(0.1f * 2f * 3.83333325f + 0.1f * 2f * 2.5f).setOnComplete(delegate
 			{
 				currentTime = 0f;
