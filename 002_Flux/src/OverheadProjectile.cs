@@ -43,17 +43,17 @@ public class OverheadProjectile : Projectile
 		base.transform.position += Vector3.up * dropOffset;
 		if (normalSprite != null)
 		{
-			Destructible component = source.GetComponent<Destructible>();
-			if (component != null)
+			Destructible sourceDestructible = source.GetComponent<Destructible>();
+			if (sourceDestructible != null)
 			{
-				tk2dSprite component2 = normalSprite.GetComponent<tk2dSprite>();
+				tk2dSprite sprite = normalSprite.GetComponent<tk2dSprite>();
 				// Copies the damaged sprite and tint so the carried copy matches the prop's
 				// current look.
-				if (component.IsDamaged && !string.IsNullOrEmpty(component.damagedSpriteName))
+				if (sourceDestructible.IsDamaged && !string.IsNullOrEmpty(sourceDestructible.damagedSpriteName))
 				{
-					component2.SetSprite(component.damagedSpriteName);
+					sprite.SetSprite(sourceDestructible.damagedSpriteName);
 				}
-				component2.color = component.SpriteColor;
+				sprite.color = sourceDestructible.SpriteColor;
 			}
 		}
 	}
@@ -78,7 +78,7 @@ public class OverheadProjectile : Projectile
 		hasHit = true;
 		hasDamaged = true;
 		canPickUp = false;
-		bool flag = false;
+		bool foundNavPoint = false;
 		Vector3 foundPt = Vector3.zero;
 		// Probes up to ten points, each one unit lower, for a nav position within radius 1; falls
 		// back to targetPos if none is found.
@@ -86,32 +86,32 @@ public class OverheadProjectile : Projectile
 		{
 			if (NavUtils.GetNearestPosition(targetPos - Vector3.up * i, 1f, int.MaxValue, out foundPt))
 			{
-				flag = true;
+				foundNavPoint = true;
 				break;
 			}
 		}
-		if (!flag)
+		if (!foundNavPoint)
 		{
 			foundPt = targetPos;
 		}
 		foundPt.y += dropOffset;
 		// The arc's apex is halfway across, dropHeight above the start; duration is path length
 		// over dropSpeed.
-		Vector3 vector = Vector3.Lerp(base.transform.position, foundPt, 0.5f);
-		vector.y = base.transform.position.y + dropHeight;
-		float num = Vector3.Distance(base.transform.position, vector) / dropSpeed + Vector3.Distance(vector, foundPt) / dropSpeed;
+		Vector3 apex = Vector3.Lerp(base.transform.position, foundPt, 0.5f);
+		apex.y = base.transform.position.y + dropHeight;
+		float dropDuration = Vector3.Distance(base.transform.position, apex) / dropSpeed + Vector3.Distance(apex, foundPt) / dropSpeed;
 		// The endpoints are doubled because the spline uses its first and last points as control
 		// points.
 		LeanTween.moveSpline(base.gameObject, new Vector3[5]
 		{
 			base.transform.position,
 			base.transform.position,
-			vector,
+			apex,
 			foundPt,
 			foundPt
-		}, num).setEase(dropCurve);
+		}, dropDuration).setEase(dropCurve);
 		// Rotation finishes within 0.25s, or sooner if the whole drop is shorter.
-		LeanTween.rotate(base.gameObject, rotation.eulerAngles, Mathf.Min(0.25f, num));
+		LeanTween.rotate(base.gameObject, rotation.eulerAngles, Mathf.Min(0.25f, dropDuration));
 		// An empty tag list stops a dropped object from hurting anything on the way down.
 		damageTags = new string[0];
 		if (heldSprite != null)
@@ -119,7 +119,7 @@ public class OverheadProjectile : Projectile
 			heldSprite.SetActive(false);
 			normalSprite.SetActive(true);
 		}
-		StartCoroutine(DelayedDropped(num));
+		StartCoroutine(DelayedDropped(dropDuration));
 	}
 
 	protected override void OnDamageZoneHit(DamageZone damageZone)
@@ -131,10 +131,10 @@ public class OverheadProjectile : Projectile
 	{
 		if (sourceObject != null)
 		{
-			FixedRotation component = sourceObject.GetComponent<FixedRotation>();
-			if (component != null)
+			FixedRotation fixedRotation = sourceObject.GetComponent<FixedRotation>();
+			if (fixedRotation != null)
 			{
-				sourceObject.transform.rotation = Quaternion.Euler(component.globalRotation);
+				sourceObject.transform.rotation = Quaternion.Euler(fixedRotation.globalRotation);
 			}
 			if (!string.IsNullOrEmpty(sceneHitSoundName))
 			{
@@ -142,8 +142,8 @@ public class OverheadProjectile : Projectile
 			}
 			Vector3 foundPos = Vector3.zero;
 			// Checks for ground from half a unit above the hit point to one unit below it.
-			bool flag = NavUtils.Cast(hitPt + Vector3.up * 0.5f, hitPt - Vector3.up, int.MaxValue, 0.5f, out foundPos);
-			if (bounceOnGround && flag)
+			bool groundFound = NavUtils.Cast(hitPt + Vector3.up * 0.5f, hitPt - Vector3.up, int.MaxValue, 0.5f, out foundPos);
+			if (bounceOnGround && groundFound)
 			{
 				if (velocity.y < 0f)
 				{
@@ -167,7 +167,7 @@ public class OverheadProjectile : Projectile
 			}
 			// With landOnGround the object survives: the original is placed at the ground point
 			// and this copy is destroyed.
-			if (landOnGround && flag)
+			if (landOnGround && groundFound)
 			{
 				base.transform.position = foundPos;
 				sourceObject.SetActive(true);
@@ -176,14 +176,14 @@ public class OverheadProjectile : Projectile
 					sourceObject.transform.parent = null;
 				}
 				sourceObject.transform.position = foundPos;
-				OverheadProjectilePickup component2 = sourceObject.GetComponent<OverheadProjectilePickup>();
-				if (component2 != null)
+				OverheadProjectilePickup pickup = sourceObject.GetComponent<OverheadProjectilePickup>();
+				if (pickup != null)
 				{
 					// Each landed throw uses up one of the pickup's remaining throws; at zero the
 					// next pickup sets landOnGround false, so it breaks instead.
-					component2.throwsToBreak--;
+					pickup.throwsToBreak--;
 					// The cooldown is cleared so it can be grabbed again at once.
-					component2.spawnCooldown = 0f;
+					pickup.spawnCooldown = 0f;
 				}
 				if (!string.IsNullOrEmpty(droppedEffectName))
 				{
@@ -192,10 +192,10 @@ public class OverheadProjectile : Projectile
 				effectTarget.position = base.transform.position + base.transform.rotation * stickPoint;
 				effectTarget.rotation = Quaternion.LookRotation(Vector3.forward, hitNormal);
 				CustomActionData.CreateAllActionEffects(base.gameObject, CustomActionData.ActionDataType.Custom1, ActionEffectData.TriggerTime.Start, effectTarget, Vector3.zero, Vector3.zero);
-				Destructible component3 = sourceObject.GetComponent<Destructible>();
-				if (component3 != null)
+				Destructible destructible = sourceObject.GetComponent<Destructible>();
+				if (destructible != null)
 				{
-					component3.Knockback((velocity.x > 0f) ? (Vector3.right * 2f) : ((-Vector3.right) * 2f));
+					destructible.Knockback((velocity.x > 0f) ? (Vector3.right * 2f) : ((-Vector3.right) * 2f));
 				}
 				else
 				{
@@ -210,23 +210,23 @@ public class OverheadProjectile : Projectile
 				// Without a landing, a Destructible breaks and a BombBarrel explodes at the impact
 				// point; anything else plays its death effect and is destroyed along with its
 				// source.
-				Destructible component4 = sourceObject.GetComponent<Destructible>();
-				if (component4 != null)
+				Destructible destructible = sourceObject.GetComponent<Destructible>();
+				if (destructible != null)
 				{
 					Object.Destroy(base.gameObject);
 					sourceObject.SetActive(true);
 					sourceObject.transform.position = base.transform.position;
-					component4.Break(source);
+					destructible.Break(source);
 				}
 				else
 				{
-					BombBarrel component5 = sourceObject.GetComponent<BombBarrel>();
-					if (component5 != null)
+					BombBarrel bombBarrel = sourceObject.GetComponent<BombBarrel>();
+					if (bombBarrel != null)
 					{
 						Object.Destroy(base.gameObject);
 						sourceObject.SetActive(true);
 						sourceObject.transform.position = base.transform.position;
-						component5.Explode(source);
+						bombBarrel.Explode(source);
 					}
 					else
 					{
@@ -260,10 +260,10 @@ public class OverheadProjectile : Projectile
 		{
 			sourceObject.transform.position = base.transform.position;
 		}
-		OverheadProjectilePickup component = sourceObject.GetComponent<OverheadProjectilePickup>();
-		if (component != null)
+		OverheadProjectilePickup pickup = sourceObject.GetComponent<OverheadProjectilePickup>();
+		if (pickup != null)
 		{
-			component.spawnCooldown = 0f;
+			pickup.spawnCooldown = 0f;
 		}
 		if (!string.IsNullOrEmpty(droppedSoundName))
 		{
