@@ -103,12 +103,12 @@ public class ModelessPopup : SceneManagerResource<ModelessPopup>
 		}
 		else if (displayState == DisplayState.MovingDown)
 		{
-			float num = Mathf.Clamp01(currentTime / animateTime);
-			num = easeOutQuad(0f, 1f, num);
-			contentParent.anchoredPosition = Vector2.Lerp(shownPosition, hiddenPosition, num);
-			// num reaches exactly 1 only once currentTime is at least animateTime, because of
+			float progress = Mathf.Clamp01(currentTime / animateTime);
+			progress = easeOutQuad(0f, 1f, progress);
+			contentParent.anchoredPosition = Vector2.Lerp(shownPosition, hiddenPosition, progress);
+			// progress reaches exactly 1 only once currentTime is at least animateTime, because of
 			// Clamp01.
-			if (num >= 1f)
+			if (progress >= 1f)
 			{
 				currentMessage = string.Empty;
 				contentParent.anchoredPosition = hiddenPosition;
@@ -126,10 +126,10 @@ public class ModelessPopup : SceneManagerResource<ModelessPopup>
 		}
 		else if (displayState == DisplayState.MovingUp)
 		{
-			float num2 = Mathf.Clamp01(currentTime / animateTime);
-			num2 = easeOutQuad(0f, 1f, num2);
-			contentParent.anchoredPosition = Vector2.Lerp(hiddenPosition, shownPosition, num2);
-			if (num2 >= 1f)
+			float progress = Mathf.Clamp01(currentTime / animateTime);
+			progress = easeOutQuad(0f, 1f, progress);
+			contentParent.anchoredPosition = Vector2.Lerp(hiddenPosition, shownPosition, progress);
+			if (progress >= 1f)
 			{
 				currentTime = 0f;
 				contentParent.anchoredPosition = shownPosition;
@@ -146,11 +146,10 @@ public class ModelessPopup : SceneManagerResource<ModelessPopup>
 		}
 		else
 		{
-			Message message2 = default(Message);
-			message2.text = message;
-			message2.spriteName = imageSpriteName;
-			Message item = message2;
-			queuedMessages.Add(item);
+			Message queuedMessage = default(Message);
+			queuedMessage.text = message;
+			queuedMessage.spriteName = imageSpriteName;
+			queuedMessages.Add(queuedMessage);
 		}
 	}
 
@@ -202,29 +201,29 @@ public class ModelessPopup : SceneManagerResource<ModelessPopup>
 	{
 		get
 		{
-			float num = 0f;
+			float duration = 0f;
 			if (!IsHidden)
 			{
 				if (displayState == DisplayState.MovingDown)
 				{
-					num += animateTime - currentTime;
+					duration += animateTime - currentTime;
 				}
 				else if (displayState == DisplayState.Shown)
 				{
-					num += displayTime - currentTime;
-					num += animateTime;
+					duration += displayTime - currentTime;
+					duration += animateTime;
 				}
 				else if (displayState == DisplayState.MovingUp)
 				{
-					num += animateTime - currentTime;
-					num += displayTime;
-					num += animateTime;
+					duration += animateTime - currentTime;
+					duration += displayTime;
+					duration += animateTime;
 				}
 			}
 			// Each queued message counts as two slides plus the inspector displayTime, which this
 			// class never overwrites.
-			num += (float)queuedMessages.Count * (animateTime * 2f + displayTime);
-			return num;
+			duration += queuedMessages.Count * (animateTime * 2f + displayTime);
+			return duration;
 		}
 	}
 
