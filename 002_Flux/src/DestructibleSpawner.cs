@@ -112,11 +112,11 @@ public class DestructibleSpawner : MonoBehaviour
 					// The weapon test uses the weapon's own pickup reach on x and z, not the
 					// spawner's blocking box. A spawn is skipped only when the spawner is inside
 					// that reach on both axes.
-					float num = Mathf.Abs(weapon.transform.position.x - base.transform.position.x);
-					float num2 = Mathf.Abs(weapon.transform.position.z - base.transform.position.z);
-					num -= weapon.pickupMaxDistanceX;
-					num2 -= weapon.pickupMaxDistanceZ;
-					if (num <= 0f && num2 <= 0f)
+					float distanceX = Mathf.Abs(weapon.transform.position.x - base.transform.position.x);
+					float distanceZ = Mathf.Abs(weapon.transform.position.z - base.transform.position.z);
+					distanceX -= weapon.pickupMaxDistanceX;
+					distanceZ -= weapon.pickupMaxDistanceZ;
+					if (distanceX <= 0f && distanceZ <= 0f)
 					{
 						return;
 					}
@@ -126,64 +126,64 @@ public class DestructibleSpawner : MonoBehaviour
 				for (int k = 0; k < AIBlackboard.Instance.Projectiles.Count; k++)
 				{
 					Projectile projectile = AIBlackboard.Instance.Projectiles[k];
-					float num3 = Mathf.Abs(projectile.transform.position.x - base.transform.position.x);
-					float num4 = Mathf.Abs(projectile.transform.position.z - base.transform.position.z);
-					num3 -= projectile.pickupMaxDistanceX;
-					num4 -= projectile.pickupMaxDistanceZ;
-					if (num3 <= 0f && num4 <= 0f)
+					float distanceX = Mathf.Abs(projectile.transform.position.x - base.transform.position.x);
+					float distanceZ = Mathf.Abs(projectile.transform.position.z - base.transform.position.z);
+					distanceX -= projectile.pickupMaxDistanceX;
+					distanceZ -= projectile.pickupMaxDistanceZ;
+					if (distanceX <= 0f && distanceZ <= 0f)
 					{
 						return;
 					}
 				}
 			}
-			float num5 = 0f;
+			float totalChance = 0f;
 			for (int l = 0; l < this.spawns.Length; l++)
 			{
-				num5 += this.spawns[l].chance;
+				totalChance += this.spawns[l].chance;
 			}
-			GameObject gameObject = null;
+			GameObject prefab = null;
 			// Picks a point in [0, total) and walks the running sum until it passes it. Chances 1,
 			// 3 and 1 give a total of 5, so a roll of 2.7 lands on the second entry (running sums
 			// 1, 4). If every chance is zero, no prefab is picked and nothing spawns.
-			float num6 = UnityEngine.Random.Range(0f, num5);
-			float num7 = 0f;
+			float roll = UnityEngine.Random.Range(0f, totalChance);
+			float runningSum = 0f;
 			for (int m = 0; m < this.spawns.Length; m++)
 			{
-				num7 += this.spawns[m].chance;
+				runningSum += this.spawns[m].chance;
 				// A strict less-than means an entry with zero chance can never be chosen, even
 				// when the roll equals the running sum before it.
-				if (num6 < num7)
+				if (roll < runningSum)
 				{
-					gameObject = this.spawns[m].prefab;
+					prefab = this.spawns[m].prefab;
 					break;
 				}
 			}
-			if (gameObject != null)
+			if (prefab != null)
 			{
-				this.destructible = (UnityEngine.Object.Instantiate(gameObject, base.transform.position, base.transform.rotation) as GameObject);
+				this.destructible = (UnityEngine.Object.Instantiate(prefab, base.transform.position, base.transform.rotation) as GameObject);
 				// The spawner's scale is copied to the prop, so a mirrored spawner gives a
 				// mirrored prop.
 				this.destructible.transform.localScale = base.transform.localScale;
-				tk2dSprite componentInChildren = this.destructible.GetComponentInChildren<tk2dSprite>();
-				if (componentInChildren != null)
+				tk2dSprite sprite = this.destructible.GetComponentInChildren<tk2dSprite>();
+				if (sprite != null)
 				{
-					Color color = componentInChildren.color;
+					Color color = sprite.color;
 					// The prop fades in from transparent to its sprite's own colour over 0.3
 					// seconds.
 					tkColorFade.FadeColor(this.destructible, new Color(color.r, color.g, color.b, 0f), color, 0.3f);
 				}
 				if (this.overrideDropChance || this.overrideDropName)
 				{
-					Destructible component = this.destructible.GetComponent<Destructible>();
-					if (component != null)
+					Destructible spawnedDestructible = this.destructible.GetComponent<Destructible>();
+					if (spawnedDestructible != null)
 					{
 						if (this.overrideDropName)
 						{
-							component.dropSpawnName = this.dropName;
+							spawnedDestructible.dropSpawnName = this.dropName;
 						}
 						if (this.overrideDropChance)
 						{
-							component.dropChance = this.dropChance;
+							spawnedDestructible.dropChance = this.dropChance;
 						}
 					}
 				}
@@ -191,14 +191,14 @@ public class DestructibleSpawner : MonoBehaviour
 				{
 					// Only colliders on the Default and CharacterOnly layers are turned off.
 					// Colliders on other layers stay enabled.
-					int layer = LayerMask.NameToLayer("Default");
-					int layer2 = LayerMask.NameToLayer("CharacterOnly");
-					Collider[] componentsInChildren = this.destructible.GetComponentsInChildren<Collider>();
-					for (int n = 0; n < componentsInChildren.Length; n++)
+					int defaultLayer = LayerMask.NameToLayer("Default");
+					int characterOnlyLayer = LayerMask.NameToLayer("CharacterOnly");
+					Collider[] colliders = this.destructible.GetComponentsInChildren<Collider>();
+					for (int n = 0; n < colliders.Length; n++)
 					{
-						if (componentsInChildren[n].gameObject.layer == layer || componentsInChildren[n].gameObject.layer == layer2)
+						if (colliders[n].gameObject.layer == defaultLayer || colliders[n].gameObject.layer == characterOnlyLayer)
 						{
-							componentsInChildren[n].enabled = false;
+							colliders[n].enabled = false;
 						}
 					}
 				}
