@@ -109,11 +109,11 @@ public class PlayerHUDController : MonoBehaviour
 		// The denominator is fixed text; continueCount is not checked against it.
 		this.continueCountText.text = continueCount.ToString() + "/3";
 		this.continuePrompt.SetActive(true);
-		CanvasGroup component = this.continuePrompt.GetComponent<CanvasGroup>();
+		CanvasGroup canvasGroup = this.continuePrompt.GetComponent<CanvasGroup>();
 		// Alpha is zeroed and restored one frame later so the prompt does not flash before its
 		// layout settles.
-		component.alpha = 0f;
-		base.StartCoroutine(this.DelayedShowCanvasGroup(component));
+		canvasGroup.alpha = 0f;
+		base.StartCoroutine(this.DelayedShowCanvasGroup(canvasGroup));
 	}
 
 	public void ShowGameOver()
@@ -125,17 +125,17 @@ public class PlayerHUDController : MonoBehaviour
 		}
 		this.gameOverPrompt.SetActive(true);
 		this.allowLifeStealParent.SetActive(this.canStealLives);
-		CanvasGroup component = this.gameOverPrompt.GetComponent<CanvasGroup>();
-		component.alpha = 0f;
-		base.StartCoroutine(this.DelayedShowCanvasGroup(component));
+		CanvasGroup canvasGroup = this.gameOverPrompt.GetComponent<CanvasGroup>();
+		canvasGroup.alpha = 0f;
+		base.StartCoroutine(this.DelayedShowCanvasGroup(canvasGroup));
 	}
 
 	public void HideGameOver()
 	{
 		if (this.gameOverPrompt.activeSelf)
 		{
-			CanvasGroup component = this.gameOverPrompt.GetComponent<CanvasGroup>();
-			component.alpha = 0f;
+			CanvasGroup canvasGroup = this.gameOverPrompt.GetComponent<CanvasGroup>();
+			canvasGroup.alpha = 0f;
 			this.gameOverPrompt.SetActive(false);
 		}
 	}
@@ -182,8 +182,8 @@ public class PlayerHUDController : MonoBehaviour
 		}
 		float health = this.playerVitals.Health;
 		// Example: health 30 of max 120 gives 0.25, so a 200-wide bar sits at x = -150.
-		float num = Mathf.Clamp01(health / this.playerVitals.maxHealth);
-		float x = Mathf.Lerp(-this.lifeBarSprite.rect.width, 0f, num);
+		float fill = Mathf.Clamp01(health / this.playerVitals.maxHealth);
+		float x = Mathf.Lerp(-this.lifeBarSprite.rect.width, 0f, fill);
 		Vector3 localPosition = this.lifeBarSprite.transform.localPosition;
 		localPosition.x = x;
 		this.lifeBarSprite.transform.localPosition = localPosition;
@@ -220,8 +220,8 @@ public class PlayerHUDController : MonoBehaviour
 			if (this.shadowSyncTime <= 0f)
 			{
 				this.shadowPlayerHealth = this.lastPlayerHealth;
-				num = Mathf.Clamp01(this.shadowPlayerHealth / this.playerVitals.maxHealth);
-				x = Mathf.Lerp(-this.shadowBarSprite.rect.width, 0f, num);
+				fill = Mathf.Clamp01(this.shadowPlayerHealth / this.playerVitals.maxHealth);
+				x = Mathf.Lerp(-this.shadowBarSprite.rect.width, 0f, fill);
 				localPosition.x = x;
 				this.shadowBarSprite.transform.localPosition = localPosition;
 			}
@@ -234,17 +234,17 @@ public class PlayerHUDController : MonoBehaviour
 			this.shadowSyncTime -= Time.deltaTime;
 			if (this.shadowSyncTime <= 0f)
 			{
-				// num2 is negative; shadowSyncSpeed is the most negative step allowed per frame,
+				// drainStep is negative; shadowSyncSpeed is the most negative step allowed per frame,
 				// so the step is capped at that and the shadow may drop below health, after which
 				// draining stops.
-				float num2 = health - this.shadowPlayerHealth;
-				if (num2 < this.shadowSyncSpeed)
+				float drainStep = health - this.shadowPlayerHealth;
+				if (drainStep < this.shadowSyncSpeed)
 				{
-					num2 = this.shadowSyncSpeed;
+					drainStep = this.shadowSyncSpeed;
 				}
-				this.shadowPlayerHealth += num2;
-				num = Mathf.Clamp01(this.shadowPlayerHealth / this.playerVitals.maxHealth);
-				x = Mathf.Lerp(-this.lifeBarSprite.rect.width, 0f, num);
+				this.shadowPlayerHealth += drainStep;
+				fill = Mathf.Clamp01(this.shadowPlayerHealth / this.playerVitals.maxHealth);
+				x = Mathf.Lerp(-this.lifeBarSprite.rect.width, 0f, fill);
 				localPosition.x = x;
 				this.shadowBarSprite.transform.localPosition = localPosition;
 			}
@@ -256,16 +256,16 @@ public class PlayerHUDController : MonoBehaviour
 			{
 				this.rageBarGraphic.transform.localPosition = this.rageBarSprite.localPosition;
 				LeanTween.cancel(base.gameObject, this.rageFlashTweenId, false);
-				Color to2 = this.largeRageFlashColor;
-				to2.a = 0f;
+				Color rageTo = this.largeRageFlashColor;
+				rageTo.a = 0f;
 				this.rageFlashTweenId = LeanTween.value(base.gameObject, delegate(Color val)
 				{
 					this.rageBarGraphic.color = val;
-				}, this.largeRageFlashColor, to2, 0.15f).setDelay(0.066f).uniqueId;
+				}, this.largeRageFlashColor, rageTo, 0.15f).setDelay(0.066f).uniqueId;
 			}
-			num = Mathf.Clamp01(this.playerVitals.Rage / this.playerVitals.maxRage);
+			fill = Mathf.Clamp01(this.playerVitals.Rage / this.playerVitals.maxRage);
 			// minRageX keeps part of the rage bar visible even at zero rage.
-			x = Mathf.Lerp(-this.rageBarSprite.rect.width + this.minRageX, 0f, num);
+			x = Mathf.Lerp(-this.rageBarSprite.rect.width + this.minRageX, 0f, fill);
 			localPosition = this.rageBarSprite.transform.localPosition;
 			localPosition.x = x;
 			this.rageBarSprite.transform.localPosition = localPosition;
@@ -361,8 +361,8 @@ public class PlayerHUDController : MonoBehaviour
 		// Matching lastRage to current rage stops the next Update from flashing the rage bar.
 		this.lastRage = this.playerVitals.Rage;
 		localPosition = this.lifeBarSprite.transform.localPosition;
-		float num = Mathf.Clamp01(this.playerVitals.Health / this.playerVitals.maxHealth);
-		float x = Mathf.Lerp(-this.lifeBarSprite.rect.width, 0f, num);
+		float fill = Mathf.Clamp01(this.playerVitals.Health / this.playerVitals.maxHealth);
+		float x = Mathf.Lerp(-this.lifeBarSprite.rect.width, 0f, fill);
 		this.maxPlayerHealth = this.playerVitals.maxHealth;
 		localPosition.x = x;
 		this.shadowBarSprite.transform.localPosition = localPosition;
