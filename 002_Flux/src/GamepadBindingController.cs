@@ -204,11 +204,11 @@ public class GamepadBindingController : MonoBehaviour
 			}
 			else
 			{
-				bool flag;
-				int selectedAxis = this.GetSelectedAxis(sensor, out flag);
+				bool isNegative;
+				int selectedAxis = this.GetSelectedAxis(sensor, out isNegative);
 				if (selectedAxis >= 0)
 				{
-					sensor.mappings[(int)this.currentAction] = InputManager.ActionMapping.CreateAxisMapping(selectedAxis, flag);
+					sensor.mappings[(int)this.currentAction] = InputManager.ActionMapping.CreateAxisMapping(selectedAxis, isNegative);
 					this.selecting = false;
 					this.currentAction = InputManager.ActionType.LastAction;
 				}
@@ -236,29 +236,29 @@ public class GamepadBindingController : MonoBehaviour
 	/// </summary>
 	private int GetSelectedButton(InputSensor sensor)
 	{
-		int num = 0;
+		int keyCodeBase = 0;
 		// Each pad gets its own block of 20 KeyCode values: pad 0 starts at 350, pad 1 at 370, and
 		// so on, so button 5 on pad 1 is KeyCode 375. A GamepadNum outside 0 to 3 leaves the base
 		// at 0 and the loop checks KeyCodes 0 to 19.
 		switch (sensor.GamepadNum)
 		{
 		case 0:
-			num = 350;
+			keyCodeBase = 350;
 			break;
 		case 1:
-			num = 370;
+			keyCodeBase = 370;
 			break;
 		case 2:
-			num = 390;
+			keyCodeBase = 390;
 			break;
 		case 3:
-			num = 410;
+			keyCodeBase = 410;
 			break;
 		}
 		// Only buttons 0 to 19 can be bound; the first pressed in index order wins.
 		for (int i = 0; i < 20; i++)
 		{
-			if (Input.GetKeyDown((KeyCode)(num + i)))
+			if (Input.GetKeyDown((KeyCode)(keyCodeBase + i)))
 			{
 				return i;
 			}
