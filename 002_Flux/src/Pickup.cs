@@ -128,10 +128,10 @@ public class Pickup : MonoBehaviour
 		if (currentTime >= 0.1f && (CameraSystem.Instance == null || CameraSystem.Instance.InsideCameraBounds(CachedTransform, -2f)))
 		{
 			currentTime = 0f;
-			Vector3 vector = CachedTransform.position;
-			float num = float.MaxValue;
+			Vector3 pickupPos = CachedTransform.position;
+			float closestDistance = float.MaxValue;
 			InputSensor sensor = null;
-			bool flag = false;
+			bool foundHero = false;
 			if (CanPickUp)
 			{
 				for (int i = 0; i < LevelController.Instance.PlayerCount; i++)
@@ -141,21 +141,21 @@ public class Pickup : MonoBehaviour
 						continue;
 					}
 					HeroBrain heroBrain = LevelController.Instance.players[i];
-					Transform cachedTransform = heroBrain.CachedTransform;
-					Vector3 localPosition = cachedTransform.localPosition;
+					Transform heroTransform = heroBrain.CachedTransform;
+					Vector3 localPosition = heroTransform.localPosition;
 					// A hero is skipped when out of the pickup box, raging, unable to throw,
 					// holding while that is disallowed, dead, aimed at another pickup, blocked, or
 					// already carrying an OverheadProjectile.
-					if (Mathf.Abs(localPosition.x - vector.x) > pickupMaxDistanceX || Mathf.Abs(localPosition.z - vector.z) > pickupMaxDistanceZ || (heroBrain != null && heroBrain.IsRage) || !heroBrain.canThrow || (!canPickUpWithWeapon && heroBrain.IsHolding) || heroBrain.Vitals.IsDead || heroBrain.ClosestPickupObject != base.gameObject || heroBrain.PickupBlockTime > 0f || (heroBrain.HeldProjectile != null && heroBrain.HeldProjectile is OverheadProjectile))
+					if (Mathf.Abs(localPosition.x - pickupPos.x) > pickupMaxDistanceX || Mathf.Abs(localPosition.z - pickupPos.z) > pickupMaxDistanceZ || (heroBrain != null && heroBrain.IsRage) || !heroBrain.canThrow || (!canPickUpWithWeapon && heroBrain.IsHolding) || heroBrain.Vitals.IsDead || heroBrain.ClosestPickupObject != base.gameObject || heroBrain.PickupBlockTime > 0f || (heroBrain.HeldProjectile != null && heroBrain.HeldProjectile is OverheadProjectile))
 					{
 						continue;
 					}
 					// The prompt goes to the closest eligible hero's input sensor.
-					float num2 = Vector3.Distance(localPosition, vector);
-					if (num2 < num)
+					float distance = Vector3.Distance(localPosition, pickupPos);
+					if (distance < closestDistance)
 					{
-						num = num2;
-						flag = true;
+						closestDistance = distance;
+						foundHero = true;
 						HeroCharacterInput characterInput = heroBrain.characterInput;
 						if (characterInput != null)
 						{
@@ -164,7 +164,7 @@ public class Pickup : MonoBehaviour
 					}
 				}
 			}
-			if (flag)
+			if (foundHero)
 			{
 				if (GlobalVariables.showPickupPrompts)
 				{
@@ -184,7 +184,7 @@ public class Pickup : MonoBehaviour
 					objectGlow.SetActive(true);
 				}
 			}
-			else if (!flag)
+			else if (!foundHero)
 			{
 				if (!string.IsNullOrEmpty(pickupId))
 				{
@@ -209,10 +209,10 @@ public class Pickup : MonoBehaviour
 			case PickupType.Health:
 				if (vitals.Health >= vitals.maxHealth)
 				{
-					AchievementManager instance = AchievementManager.GetInstance(source.userProfile);
-					if (instance != null)
+					AchievementManager achievementManager = AchievementManager.GetInstance(source.userProfile);
+					if (achievementManager != null)
 					{
-						instance.SetCount("gluttony", 1, false);
+						achievementManager.SetCount("gluttony", 1, false);
 					}
 				}
 				vitals.Health = vitals.maxHealth;
@@ -272,10 +272,10 @@ public class Pickup : MonoBehaviour
 	public IEnumerator DelayedSetColliderEnabled(float delay, bool enable)
 	{
 		yield return new WaitForSeconds(delay);
-		Collider component = GetComponent<Collider>();
-		if (component != null)
+		Collider pickupCollider = GetComponent<Collider>();
+		if (pickupCollider != null)
 		{
-			component.enabled = enable;
+			pickupCollider.enabled = enable;
 		}
 	}
 
