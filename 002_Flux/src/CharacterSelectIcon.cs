@@ -78,32 +78,32 @@ public class CharacterSelectIcon : MonoBehaviour
 		player2Selected = SceneManager<CharacterSelectScreen>.Instance.playerStates[1].IsIndexSelected(index);
 		// A player counts as confirmed only if its cursor is on this icon and its choice is
 		// locked.
-		bool flag = player1Selected && SceneManager<CharacterSelectScreen>.Instance.playerStates[0].isSelected;
-		bool flag2 = player2Selected && SceneManager<CharacterSelectScreen>.Instance.playerStates[1].isSelected;
+		bool player1Confirmed = player1Selected && SceneManager<CharacterSelectScreen>.Instance.playerStates[0].isSelected;
+		bool player2Confirmed = player2Selected && SceneManager<CharacterSelectScreen>.Instance.playerStates[1].isSelected;
 		p1Icon.gameObject.SetActive(player1Selected);
 		p2Icon.gameObject.SetActive(player2Selected);
 		selectHighlight.gameObject.SetActive(player1Selected || player2Selected);
 		// A confirmed choice holds the highlight fully opaque with the pulse stopped; otherwise
 		// the pulse tween runs.
-		if (flag || flag2)
+		if (player1Confirmed || player2Confirmed)
 		{
-			CanvasGroup component = selectHighlight.GetComponent<CanvasGroup>();
-			if (component != null)
+			CanvasGroup canvasGroup = selectHighlight.GetComponent<CanvasGroup>();
+			if (canvasGroup != null)
 			{
-				component.alpha = 1f;
+				canvasGroup.alpha = 1f;
 			}
-			CanvasGroupAlphaTweener component2 = selectHighlight.GetComponent<CanvasGroupAlphaTweener>();
-			if (component2 != null)
+			CanvasGroupAlphaTweener pulseTweener = selectHighlight.GetComponent<CanvasGroupAlphaTweener>();
+			if (pulseTweener != null)
 			{
-				component2.enabled = false;
+				pulseTweener.enabled = false;
 			}
 		}
 		else
 		{
-			CanvasGroupAlphaTweener component3 = selectHighlight.GetComponent<CanvasGroupAlphaTweener>();
-			if (component3 != null)
+			CanvasGroupAlphaTweener pulseTweener = selectHighlight.GetComponent<CanvasGroupAlphaTweener>();
+			if (pulseTweener != null)
 			{
-				component3.enabled = true;
+				pulseTweener.enabled = true;
 			}
 		}
 	}
