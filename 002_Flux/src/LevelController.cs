@@ -4561,18 +4561,16 @@ public class LevelController : MonoBehaviour
         yield return null;
         // Movement and pausing are blocked for a quarter second after closing the panel, so the
         // closing press does not also jump, dash or reopen the menu.
-        bool flag = false;
-        GlobalVariables.canJump = flag;
-        GlobalVariables.canPause = flag;
-        GlobalVariables.canDash = flag;
-        GlobalVariables.canMove = flag;
+        GlobalVariables.canJump = false;
+        GlobalVariables.canPause = false;
+        GlobalVariables.canDash = false;
+        GlobalVariables.canMove = false;
         OnResume();
         yield return new WaitForSeconds(0.25f);
-        bool flag2 = true;
-        GlobalVariables.canJump = flag2;
-        GlobalVariables.canPause = flag2;
-        GlobalVariables.canDash = flag2;
-        GlobalVariables.canMove = flag2;
+        GlobalVariables.canJump = true;
+        GlobalVariables.canPause = true;
+        GlobalVariables.canDash = true;
+        GlobalVariables.canMove = true;
     }
 
     /// <summary>
