@@ -53,7 +53,7 @@ public class TranslationSpinner : MonoBehaviour
 			}
 			
 			// Items are edited in a copy and written back with SetItems.
-			List<string> array = new List<string>(spinner.Items);
+			List<string> items = new List<string>(spinner.Items);
 			
 			for (int i = 0; i < phraseTexts.Length; i++)
 			{
@@ -61,31 +61,31 @@ public class TranslationSpinner : MonoBehaviour
 				{
 					PhraseID phraseID = EnumHelpers<PhraseID>.Convert(phraseTexts[i]);
 					
-					if (i < array.Count)
+					if (i < items.Count)
 					{
 						if (phraseID == PhraseID.None)
 						{
 							// Surround with asterisks to indicate an error condition.
-							string phraseText = array[i];
+							string phraseText = items[i];
 							if (!phraseText.StartsWith("*"))
 							{
 								phraseText = "*" + phraseText;
 							}
-							array[i] = phraseText;
+							items[i] = phraseText;
 						}
 						else
 						{
-							array[i] = LanguageUtils.GetTranslation(phraseID);
+							items[i] = LanguageUtils.GetTranslation(phraseID);
 						}
 					}
 				}
 			}
 			
 			// SetItems may reset the position, so the current index is saved and put back.
-			if (array.Count > 0)
+			if (items.Count > 0)
 			{
 				int spinnerIndex = spinner.CurrentIndex;
-				spinner.SetItems(array);
+				spinner.SetItems(items);
 				spinner.CurrentIndex = spinnerIndex;
 			}
 		}
