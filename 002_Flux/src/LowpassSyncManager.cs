@@ -19,12 +19,12 @@ public class LowpassSyncManager : MonoBehaviour
 
 	private void Update()
 	{
-		float num = maxCutoff;
+		float cutoff = maxCutoff;
 		if (LevelController.Instance != null && LevelController.Instance.IsRaging)
 		{
-			num = rageCutoff;
+			cutoff = rageCutoff;
 		}
-		targetCutoff = num;
+		targetCutoff = cutoff;
 		// This is frame-rate dependent smoothing that covers about 10 percent of the gap per frame
 		// at 100 fps. It uses scaled deltaTime, so it freezes when timeScale is 0.
 		currentCutoff = Mathf.Lerp(currentCutoff, targetCutoff, Mathf.Clamp01(Time.deltaTime * 10f));

@@ -23,18 +23,18 @@ public class PitchSyncManager : MonoBehaviour
 	{
 		if (GlobalVariables.pitchSoundsEnabled)
 		{
-			// With no time scale types and no level, num stays at float.MaxValue, so the target
+			// With no time scale types and no level, slowestScale stays at float.MaxValue, so the target
 			// becomes float.MaxValue as well.
-			float num = float.MaxValue;
+			float slowestScale = float.MaxValue;
 			for (int i = 0; i < timeScaleTypes.Length; i++)
 			{
-				num = Mathf.Min(num, TimeUtils.GetTimeScale(timeScaleTypes[i]));
+				slowestScale = Mathf.Min(slowestScale, TimeUtils.GetTimeScale(timeScaleTypes[i]));
 			}
 			if (LevelController.Instance != null)
 			{
-				num = Mathf.Min(num, LevelController.Instance.IsRaging ? ragePitch : 1f);
+				slowestScale = Mathf.Min(slowestScale, LevelController.Instance.IsRaging ? ragePitch : 1f);
 			}
-			targetPitch = Mathf.Max(minPitch, num);
+			targetPitch = Mathf.Max(minPitch, slowestScale);
 		}
 		else
 		{
