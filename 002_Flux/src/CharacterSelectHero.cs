@@ -59,15 +59,15 @@ public class CharacterSelectHero : MonoBehaviour
 	{
 		// Heroes are matched by array position to the numeric character value, so the heroes order
 		// must follow that enum.
-		int num = (int)_currentStats.character;
+		int characterIndex = (int)_currentStats.character;
 		for (int i = 0; i < heroes.Length; i++)
 		{
-			if (i == num)
+			if (i == characterIndex)
 			{
 				// Needs a non-empty selectedAnimations list; the upper bound of the int Range is
 				// exclusive.
-				int num2 = Random.Range(0, heroes[i].selectedAnimations.Length);
-				StartCoroutine(PlaySelectAnimation(heroes[i].skeletonAnimation, heroes[i].selectedAnimations[num2], heroes[i].idleAnimName));
+				int animIndex = Random.Range(0, heroes[i].selectedAnimations.Length);
+				StartCoroutine(PlaySelectAnimation(heroes[i].skeletonAnimation, heroes[i].selectedAnimations[animIndex], heroes[i].idleAnimName));
 				break;
 			}
 		}
@@ -81,10 +81,10 @@ public class CharacterSelectHero : MonoBehaviour
 			heroParent.SetActive(value: false);
 			return;
 		}
-		int num = (int)_currentStats.character;
+		int characterIndex = (int)_currentStats.character;
 		for (int i = 0; i < heroes.Length; i++)
 		{
-			if (i == num)
+			if (i == characterIndex)
 			{
 				heroes[i].hero.SetActive(value: true);
 				PlayIdle(heroes[i].skeletonAnimation, heroes[i].idleAnimName);

@@ -35,16 +35,16 @@ public class SlowdownAudioEffect : MonoBehaviour
 	/// </summary>
 	private void OnStartSlowdown(TimeScaleType timeScaleType, float scale)
 	{
-		bool flag = false;
+		bool isListed = false;
 		for (int i = 0; i < timeScaleTypes.Length; i++)
 		{
 			if (timeScaleTypes[i] == timeScaleType)
 			{
-				flag = true;
+				isListed = true;
 				break;
 			}
 		}
-		if (flag && !string.IsNullOrEmpty(startSlowdownSoundName))
+		if (isListed && !string.IsNullOrEmpty(startSlowdownSoundName))
 		{
 			DarkTonic.MasterAudio.MasterAudio.PlaySound(startSlowdownSoundName);
 		}
@@ -52,16 +52,16 @@ public class SlowdownAudioEffect : MonoBehaviour
 
 	private void OnEndSlowdown(TimeScaleType timeScaleType)
 	{
-		bool flag = false;
+		bool isListed = false;
 		for (int i = 0; i < timeScaleTypes.Length; i++)
 		{
 			if (timeScaleTypes[i] == timeScaleType)
 			{
-				flag = true;
+				isListed = true;
 				break;
 			}
 		}
-		if (flag && !string.IsNullOrEmpty(endSlowdownSoundName))
+		if (isListed && !string.IsNullOrEmpty(endSlowdownSoundName))
 		{
 			DarkTonic.MasterAudio.MasterAudio.PlaySound(endSlowdownSoundName);
 		}
