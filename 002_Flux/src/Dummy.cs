@@ -38,30 +38,30 @@ public class Dummy : MonoBehaviour
 			// The launch speed is turned up to 60 degrees either side of vertical. It then gets an
 			// upward boost scaled by how close to vertical it points. With a unit-length dot
 			// product such as 0.8, the boost is 0.8 × maxForce.
-			Vector3 vector = Vector3.up * UnityEngine.Random.Range(minForce, maxForce);
-			vector = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-60f, 60f)) * vector;
-			vector += Vector3.up * maxForce * Mathf.Clamp01(Vector3.Dot(Vector3.up, vector));
-			GameObject gameObject = this.chunkPrefabs[UnityEngine.Random.Range(0, this.chunkPrefabs.Length)];
-			if (gameObject != null)
+			Vector3 velocity = Vector3.up * UnityEngine.Random.Range(minForce, maxForce);
+			velocity = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-60f, 60f)) * velocity;
+			velocity += Vector3.up * maxForce * Mathf.Clamp01(Vector3.Dot(Vector3.up, velocity));
+			GameObject chunkPrefab = this.chunkPrefabs[UnityEngine.Random.Range(0, this.chunkPrefabs.Length)];
+			if (chunkPrefab != null)
 			{
-				GameObject gameObject2 = UnityEngine.Object.Instantiate(gameObject, base.transform.position + Vector3.up * 2f + Vector3.right * UnityEngine.Random.Range(-0.5f, 0.5f) + Vector3.up * UnityEngine.Random.Range(-0.5f, 0.5f), Quaternion.identity) as GameObject;
-				Rigidbody component = gameObject2.GetComponent<Rigidbody>();
-				Quaternion quaternion = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-30f, 30f));
-				vector = quaternion * vector;
+				GameObject chunk = UnityEngine.Object.Instantiate(chunkPrefab, base.transform.position + Vector3.up * 2f + Vector3.right * UnityEngine.Random.Range(-0.5f, 0.5f) + Vector3.up * UnityEngine.Random.Range(-0.5f, 0.5f), Quaternion.identity) as GameObject;
+				Rigidbody body = chunk.GetComponent<Rigidbody>();
+				Quaternion tilt = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-30f, 30f));
+				velocity = tilt * velocity;
 				// Depth speed is random and not scaled by force, so chunks spread a little in z.
 				// Each chunk gets a Rigidbody and a tk2dSprite from its prefab, with no null
 				// check.
-				vector.z = UnityEngine.Random.Range(-1f, 1f);
-				component.velocity = vector;
+				velocity.z = UnityEngine.Random.Range(-1f, 1f);
+				body.velocity = velocity;
 				// The spin is always between 900 and 2160 degrees per second in one direction,
 				// never slower.
-				component.angularVelocity = new Vector3(0f, 0f, (UnityEngine.Random.value >= 0.5f) ? UnityEngine.Random.Range(900f, 2160f) : UnityEngine.Random.Range(-2160f, -900f));
-				tk2dSprite componentInChildren = gameObject2.GetComponentInChildren<tk2dSprite>();
-				float num = UnityEngine.Random.Range(1f, 2.5f);
-				Vector3 scale = componentInChildren.scale;
-				scale.x *= num;
-				scale.y *= num;
-				componentInChildren.scale = scale;
+				body.angularVelocity = new Vector3(0f, 0f, (UnityEngine.Random.value >= 0.5f) ? UnityEngine.Random.Range(900f, 2160f) : UnityEngine.Random.Range(-2160f, -900f));
+				tk2dSprite sprite = chunk.GetComponentInChildren<tk2dSprite>();
+				float scaleFactor = UnityEngine.Random.Range(1f, 2.5f);
+				Vector3 scale = sprite.scale;
+				scale.x *= scaleFactor;
+				scale.y *= scaleFactor;
+				sprite.scale = scale;
 			}
 		}
 	}
@@ -79,10 +79,10 @@ public class Dummy : MonoBehaviour
 		HeroBrain heroBrain = (!(source == null)) ? source.GetComponent<HeroBrain>() : null;
 		if (heroBrain != null)
 		{
-			string arg = (!string.IsNullOrEmpty(damageData.sourceAttackTag)) ? damageData.sourceAttackTag : heroBrain.CurrentAttackTag;
+			string attackTag = (!string.IsNullOrEmpty(damageData.sourceAttackTag)) ? damageData.sourceAttackTag : heroBrain.CurrentAttackTag;
 			if (this.OnAttacked != null)
 			{
-				this.OnAttacked(this, heroBrain, arg, false);
+				this.OnAttacked(this, heroBrain, attackTag, false);
 			}
 		}
 		if (this.colorFlashes.Length > 0)
