@@ -103,9 +103,9 @@ public class TribalCourierBrain : EnemyBrain
 			}
 			// Distance is checked per axis and height is ignored, so the courier counts as arrived
 			// anywhere inside a square of half-width destinationFudgeDistance around targetDest.
-			float num = Mathf.Abs(this.targetDest.x - base.transform.position.x);
-			float num2 = Mathf.Abs(this.targetDest.z - base.transform.position.z);
-			if (num > this.destinationFudgeDistance || num2 > this.destinationFudgeDistance)
+			float distanceX = Mathf.Abs(this.targetDest.x - base.transform.position.x);
+			float distanceZ = Mathf.Abs(this.targetDest.z - base.transform.position.z);
+			if (distanceX > this.destinationFudgeDistance || distanceZ > this.destinationFudgeDistance)
 			{
 				this.travelUpdateTime = 0f;
 				this.MoveToward();
