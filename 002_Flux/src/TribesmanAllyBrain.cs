@@ -45,13 +45,13 @@ public class TribesmanAllyBrain : TribesmanDaggerBrain
 		base.Awake();
 		if ((Object)healthBarPrefab != (Object)null)
 		{
-			GameObject gameObject = Object.Instantiate(healthBarPrefab, base.transform);
-			gameObject.SetLayer(LayerMask.NameToLayer("Battlefield"));
-			healthController = gameObject.GetComponent<EnemyHUDController>();
+			GameObject healthBar = Object.Instantiate(healthBarPrefab, base.transform);
+			healthBar.SetLayer(LayerMask.NameToLayer("Battlefield"));
+			healthController = healthBar.GetComponent<EnemyHUDController>();
 			// The bar reads this unit's vitals; it starts hidden and only appears once health
 			// drops below max.
 			healthController.vitals = vitals;
-			gameObject.SetActive(false);
+			healthBar.SetActive(false);
 		}
 		AIBlackboard.Instance.AddAlly(base.gameObject);
 	}
@@ -101,18 +101,18 @@ public class TribesmanAllyBrain : TribesmanDaggerBrain
 			}
 			if ((Object)cachedTargetEnemyBrain != (Object)null)
 			{
-				bool flag = false;
+				bool hasEnabledZone = false;
 				for (int i = 0; i < cachedTargetEnemyBrain.damageZones.Length; i++)
 				{
 					if (((Behaviour)cachedTargetEnemyBrain.damageZones[i]).enabled)
 					{
-						flag = true;
+						hasEnabledZone = true;
 						break;
 					}
 				}
 				// No enabled damage zone means the target cannot be hit, so it is swapped out the
 				// same way.
-				if (!flag)
+				if (!hasEnabledZone)
 				{
 					SelectTarget(targetingType);
 					return;
@@ -168,8 +168,8 @@ public class TribesmanAllyBrain : TribesmanDaggerBrain
 		{
 			currentActions[i].OnAttackSuccess(source);
 		}
-		ShieldBlock component = source.GetComponent<ShieldBlock>();
-		if ((Object)component != (Object)null && component.isBlocking && component.IsFacing(base.transform))
+		ShieldBlock targetShield = source.GetComponent<ShieldBlock>();
+		if (targetShield != null && targetShield.isBlocking && targetShield.IsFacing(base.transform))
 		{
 			// A blocked hit freezes the animation briefly and shakes the model instead of playing
 			// hit effects.
