@@ -50,8 +50,8 @@ public class OverheadProjectilePickup : Pickup
 			// Blinks the renderers for two seconds, toggling on the sign of sin(20t) (period about
 			// 0.31s), then despawns or destroys itself.
 			despawnTime += TimeUtils.GetDeltaTime();
-			float num = Mathf.Sin(despawnTime * 20f);
-			if (num < 0f && !deadBlink)
+			float blinkWave = Mathf.Sin(despawnTime * 20f);
+			if (blinkWave < 0f && !deadBlink)
 			{
 				deadBlink = true;
 				for (int i = 0; i < pickupRenderers.Length; i++)
@@ -59,7 +59,7 @@ public class OverheadProjectilePickup : Pickup
 					pickupRenderers[i].enabled = false;
 				}
 			}
-			else if (num >= 0f && deadBlink)
+			else if (blinkWave >= 0f && deadBlink)
 			{
 				deadBlink = false;
 				for (int j = 0; j < pickupRenderers.Length; j++)
@@ -98,12 +98,12 @@ public class OverheadProjectilePickup : Pickup
 		{
 			// Only a non-null hero gets the spawned weapon; the prompt, effect and sound still run
 			// either way.
-			GameObject gameObject = (GameObject)Object.Instantiate(spawnPrefab, base.transform.position, base.transform.rotation);
-			OverheadProjectile component = gameObject.GetComponent<OverheadProjectile>();
-			if (component != null)
+			GameObject spawned = Object.Instantiate(spawnPrefab, base.transform.position, base.transform.rotation);
+			OverheadProjectile overheadProjectile = spawned.GetComponent<OverheadProjectile>();
+			if (overheadProjectile != null)
 			{
 				// The thrown copy lands intact while throws remain; at zero it breaks on impact.
-				component.landOnGround = throwsToBreak > 0;
+				overheadProjectile.landOnGround = throwsToBreak > 0;
 			}
 			for (int i = 0; i < disableOnPickup.Length; i++)
 			{
@@ -114,17 +114,17 @@ public class OverheadProjectilePickup : Pickup
 			}
 			if (inheritScale)
 			{
-				gameObject.transform.localScale = base.transform.localScale;
+				spawned.transform.localScale = base.transform.localScale;
 			}
 			// OnWeaponSpawned positions the copy and copies this prop's look, and needs this
 			// object passed as its source.
-			gameObject.SendMessage("OnWeaponSpawned", base.gameObject, SendMessageOptions.DontRequireReceiver);
+			spawned.SendMessage("OnWeaponSpawned", base.gameObject, SendMessageOptions.DontRequireReceiver);
 			for (int j = 0; j < pickupRenderers.Length; j++)
 			{
 				pickupRenderers[j].enabled = false;
 			}
 			// The hero is given the weapon one frame later instead of in this call.
-			StartCoroutine(DelayedPickupWeapon(gameObject, source));
+			StartCoroutine(DelayedPickupWeapon(spawned, source));
 		}
 		if (!string.IsNullOrEmpty(pickupId))
 		{
