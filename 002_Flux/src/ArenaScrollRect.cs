@@ -42,17 +42,17 @@ public class ArenaScrollRect : MonoBehaviour
 	/// </summary>
 	private void CalculateSpacing()
 	{
-		RectTransform component = base.transform.root.GetComponent<RectTransform>();
-		float x = component.sizeDelta.x;
+		RectTransform rootRect = base.transform.root.GetComponent<RectTransform>();
+		float x = rootRect.sizeDelta.x;
 		Debug.Log(x);
-		float num = 0f;
+		float arenaWidth = 0f;
 		if (arenas.Length > 0)
 		{
-			num = arenas[0].sizeDelta.x;
+			arenaWidth = arenas[0].sizeDelta.x;
 		}
 		// This logs the old padding value, because it runs before the new value is assigned.
 		Debug.Log("Padding: " + padding);
-		padding = (x - num) / 2f;
+		padding = (x - arenaWidth) / 2f;
 	}
 
 	public void UpdateIndex(int newIndex, bool force = false)

@@ -24,11 +24,11 @@ public class AspectScaler : MonoBehaviour
 		// Skipped in the editor unless runInEditor is set.
 		if (runInEditor || (Application.platform != RuntimePlatform.OSXEditor && Application.platform != RuntimePlatform.WindowsEditor))
 		{
-			float num = (float)Screen.width / (float)Screen.height;
+			float aspect = (float)Screen.width / Screen.height;
 			Vector3 localScale = sprite.transform.localScale;
 			// For example, a 16:9 screen (1.778) with origRatio 1.6 gives a Y scale of origScale.y
 			// times about 1.111.
-			localScale.y = origScale.y * num / origRatio;
+			localScale.y = origScale.y * aspect / origRatio;
 			sprite.transform.localScale = localScale;
 		}
 	}

@@ -47,9 +47,9 @@ public class MenuMusicManager : SingletonResource<MenuMusicManager>
 		{
 			// Real-time fade of 1 volume unit per second. A volume of 0.6 reaches zero in 0.6 s,
 			// after which the object destroys itself.
-			float num = Time.realtimeSinceStartup - lastRealTime;
+			float elapsed = Time.realtimeSinceStartup - lastRealTime;
 			lastRealTime = Time.realtimeSinceStartup;
-			source.volume -= num;
+			source.volume -= elapsed;
 			if (source.volume <= 0f)
 			{
 				Destroy();
