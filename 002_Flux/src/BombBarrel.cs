@@ -243,13 +243,13 @@ public class BombBarrel : MonoBehaviour {
             if (Mathf.Abs(colliders[i].transform.position.z - transform.position.z) <= explosionRadiusZ && damageZone != null && damageZone.enabled == true) {
                 // hitDamageZones prevents a zone with several colliders being hit twice.
                 if (damageZone.source != null && damageZone.source != transform && !hitDamageZones.Contains(damageZone)) {
-                    bool flag = false;
+                    bool hasTag = false;
                     for( int j = 0; j < tags.Length; j++ ) {
                         if (damageZone.source.CompareTag(tags[j])) {
-                            flag = true;
+                            hasTag = true;
                         }
                     }
-                    if (flag) {
+                    if (hasTag) {
                         if (damageZone.source.CompareTag("Enemy")) {
                             numHitEnemies++;
                         }

@@ -171,8 +171,8 @@ public class Hazard : MonoBehaviour
 			{
 				// The buffer holds four colliders, so overlaps past four in one sphere are not
 				// reported.
-				int num = Physics.OverlapSphereNonAlloc(curPos, curDepth, hitColliders, layerMask);
-				for (int j = 0; j < num; j++)
+				int hitCount = Physics.OverlapSphereNonAlloc(curPos, curDepth, hitColliders, layerMask);
+				for (int j = 0; j < hitCount; j++)
 				{
 					Collider col = hitColliders[j];
 					DamageZone dz = null;
