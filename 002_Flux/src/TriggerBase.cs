@@ -39,23 +39,22 @@ public class TriggerBase : MonoBehaviour
 		// firing.
 		if ((force || !fireOnce || !hasFired) && (force || canTrigger))
 		{
-			GameObject gameObject = triggeringObject;
+			GameObject instigator = triggeringObject;
 			// A hit from a DamageZone is credited to its source object, so filters and listeners
 			// see the attacker.
-			if (gameObject != null)
+			if (instigator != null)
 			{
-				DamageZone component = gameObject.GetComponent<DamageZone>();
-				if (component != null && component.source != null)
+				DamageZone damageZone = instigator.GetComponent<DamageZone>();
+				if (damageZone != null && damageZone.source != null)
 				{
-					gameObject = component.source.gameObject;
+					instigator = damageZone.source.gameObject;
 				}
 			}
 			if (!force && filters != null)
 			{
-				TriggerFilter[] array = filters;
-				foreach (TriggerFilter triggerFilter in array)
+				foreach (TriggerFilter triggerFilter in filters)
 				{
-					if (!triggerFilter.ShouldFire(this, gameObject, args))
+					if (!triggerFilter.ShouldFire(this, instigator, args))
 					{
 						return;
 					}
@@ -67,11 +66,11 @@ public class TriggerBase : MonoBehaviour
 				if (delay > 0f)
 				{
 					delayFiring = true;
-					StartCoroutine(DelayedTrigger(gameObject, args));
+					StartCoroutine(DelayedTrigger(instigator, args));
 				}
 				else
 				{
-					FireTrigger(gameObject, args);
+					FireTrigger(instigator, args);
 				}
 			}
 		}
