@@ -27,9 +27,9 @@ public class SlamWeaponProc: MonoBehaviour
     {
         // A hidden helper transform owned by this component; effects spawn on it so they can sit
         // on the ground point and facing.
-        GameObject obj = new GameObject("SlamEffectTarget");
-        obj.hideFlags = HideFlags.HideInHierarchy;
- 		effectTarget = obj.transform;
+        GameObject effectTargetObject = new GameObject("SlamEffectTarget");
+        effectTargetObject.hideFlags = HideFlags.HideInHierarchy;
+ 		effectTarget = effectTargetObject.transform;
         // Set once here; Slam overwrites only damage, hit-stop, knockup, flags and force, so the
         // rest keep these values.
         extraDamage.canParryProjectiles = false;
