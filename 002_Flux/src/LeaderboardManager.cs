@@ -73,19 +73,19 @@ public class LeaderboardManager {
   }
 
   public Leaderboard GetLeaderboard(string id) {
-    Leaderboard list = null;
+    Leaderboard leaderboard = null;
     // Returns null for an unknown ID.
-    leaderboards.TryGetValue(id, out list);
-    return list;
+    leaderboards.TryGetValue(id, out leaderboard);
+    return leaderboard;
   }
 
   public List<string> GetLeaderboardIds() {
-    List<string> lst = new List<string>();
+    List<string> ids = new List<string>();
 
-    foreach(string s in leaderboards.Keys) {
-      lst.Add(s);
+    foreach(string id in leaderboards.Keys) {
+      ids.Add(id);
     }
-    return lst;
+    return ids;
   }
 }
 
