@@ -183,10 +183,10 @@ public class AchievementManager {
 			// Pushes the new text into achievements already copied for existing profiles, pairing
 			// the template index with each manager's count.
 			foreach (var inst in instances) {
-				Dictionary<string, Achievement> list = inst.Value.achievements;
-				for (int i = 0; i < list.Count; i++) {
+				Dictionary<string, Achievement> profileAchievements = inst.Value.achievements;
+				for (int i = 0; i < profileAchievements.Count; i++) {
 					Achievement template = achievementTemplates[i];
-					Achievement a = list[template.id];
+					Achievement a = profileAchievements[template.id];
 					a.title = template.title;
 					a.description = template.description;
 				}
