@@ -1102,8 +1102,8 @@ public class AssassinLeaderBrain : EnemyBrain
             {
                 soldierState = SoldierState.Resting;
                 restTime = Random.Range(restMinCountdown, restMaxCountdown);
-                var assassinAnimation2 = (AssassinSpineAnimationController)enemyAnimation;
-                assassinAnimation2.spinning = false;
+                var assassinAnimation = (AssassinSpineAnimationController)enemyAnimation;
+                assassinAnimation.spinning = false;
 
                 if(!string.IsNullOrEmpty(spinLoopSoundName))
                 {
@@ -1130,8 +1130,8 @@ public class AssassinLeaderBrain : EnemyBrain
 
     protected override void NotifyKnockdownRecover()
 	{
-        var assassinAnimation2 = (AssassinSpineAnimationController)enemyAnimation;
-        assassinAnimation2.spinning = false;
+        var assassinAnimation = (AssassinSpineAnimationController)enemyAnimation;
+        assassinAnimation.spinning = false;
 
 		stunTime = 0f;
 		currentStatus = ActionStatus.Navigating;
