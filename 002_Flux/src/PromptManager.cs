@@ -396,10 +396,10 @@ public class PromptManager : SingletonResource<PromptManager> {
 		prompt.isPooled = true;
 		prompt.phraseId = phraseId;
 
-		SpeechCaptionPrompt promtpController = prompt.obj.GetComponent<SpeechCaptionPrompt>();
-		if (promtpController != null) {
-			promtpController.SpeechText = text;
-			promtpController.phraseId = phraseId;
+		SpeechCaptionPrompt promptController = prompt.obj.GetComponent<SpeechCaptionPrompt>();
+		if (promptController != null) {
+			promptController.SpeechText = text;
+			promptController.phraseId = phraseId;
 		}
 		
 		prompts.Add(prompt);
