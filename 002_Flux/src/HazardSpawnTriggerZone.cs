@@ -78,10 +78,10 @@ public class HazardSpawnTriggerZone : MonoBehaviour
                 return;
             }
         }
-        TriggerObject o = new TriggerObject();
-        o.transform = t;
-        o.time = 0f;
-        triggers.Add(o);
+        TriggerObject triggerObject = new TriggerObject();
+        triggerObject.transform = t;
+        triggerObject.time = 0f;
+        triggers.Add(triggerObject);
     }
 
     private void RemoveTriggerObject(Transform t)
@@ -111,9 +111,9 @@ public class HazardSpawnTriggerZone : MonoBehaviour
                 continue;
             }
 
-            TriggerObject o = triggers[i];
-            o.time += Time.unscaledDeltaTime;
-            triggers[i] = o;
+            TriggerObject triggerObject = triggers[i];
+            triggerObject.time += Time.unscaledDeltaTime;
+            triggers[i] = triggerObject;
             i++;
         }
     }
@@ -148,16 +148,16 @@ public class HazardSpawnTriggerZone : MonoBehaviour
                 if (currentTime >= spawnCooldown)
                 {
                     Transform t = triggers[Random.Range(0, triggers.Count)].transform;
-                    Vector3 p = Vector3.zero;
+                    Vector3 groundPoint = Vector3.zero;
                     // An attempt places a hazard with spawnChance, and only when the downward cast
                     // from 1 above to 5 below the target hits.
-                    if (Random.value < spawnChance && NavUtils.Cast(t.position + Vector3.up, t.position - Vector3.up * 5f, int.MaxValue, 1f, out p))
+                    if (Random.value < spawnChance && NavUtils.Cast(t.position + Vector3.up, t.position - Vector3.up * 5f, int.MaxValue, 1f, out groundPoint))
                     {
                         if (showDangerPrompt)
                         {
-                            StartCoroutine(DelayedShowDangerPrompt(p + dangerPromptOffset));
+                            StartCoroutine(DelayedShowDangerPrompt(groundPoint + dangerPromptOffset));
                         }
-                        GameObject hazard = (GameObject)Instantiate(hazardPrefab, p, Quaternion.identity);
+                        GameObject hazard = (GameObject)Instantiate(hazardPrefab, groundPoint, Quaternion.identity);
 
                         Hazard hz = hazard.GetComponent<Hazard>();
                         if (hz != null)
