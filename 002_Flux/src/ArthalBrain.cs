@@ -871,7 +871,7 @@ public class ArthalBrain : EnemyBrain
         int checkDir = (source.transform.position.x > transform.position.x) ? 1 : -1;
         bool hitFromBehind = checkDir != Direction;
 
-        bool blockable = true;
+        bool interruptible = true;
 
         if (currentAttackData != null && enemyAnimation.IsPlaying(currentAttackData.animName))
         {
@@ -881,7 +881,7 @@ public class ArthalBrain : EnemyBrain
             {
                 if (currentAttackData.chargeTime < 0f)
                 {
-                    blockable = false;
+                    interruptible = false;
                 }
             }
 
@@ -889,23 +889,23 @@ public class ArthalBrain : EnemyBrain
             {
                 if (damageData.Knockdown && hitFromBehind)
                 {
-                    blockable = true;
+                    interruptible = true;
                 }
             }
 
-            // Past this point blockable is true only for a knockdown hit from behind, or on Low
+            // Past this point interruptible is true only for a knockdown hit from behind, or on Low
             // difficulty; anything else is absorbed without a stagger.
-            if (blockable)
+            if (interruptible)
             {
                 if (!hitFromBehind || !damageData.Knockdown)
                 {
-                    blockable = false;
+                    interruptible = false;
                 }
             }
 
             if (GlobalVariables.Difficulty == GameOption.Low)
             {
-                blockable = true;
+                interruptible = true;
             }
         }
 
@@ -914,7 +914,7 @@ public class ArthalBrain : EnemyBrain
         // path, so killing blows still reach the base handler.
         if (source != gameObject && source.CompareTag("Player") && vitals.Health - damageData.baseDamage > 0f && currentStatus == ActionStatus.None)
         {
-            if (!blockable || soldierState == SoldierState.Dazed || soldierState == SoldierState.DazeRecover ||
+            if (!interruptible || soldierState == SoldierState.Dazed || soldierState == SoldierState.DazeRecover ||
                 soldierState == SoldierState.Countering || soldierState == SoldierState.Taunting || soldierState == SoldierState.Charging)
             {
                 // The pounce action is skipped so a hit cannot cancel a pounce already in motion.
