@@ -48,7 +48,7 @@ public class SheerSprite : MonoBehaviour {
             verts = _sprite.MeshVertices;
         } else if(shouldOverwriteVerts) {
             Vector3[] currentVerts = _sprite.MeshVertices;
-            if(!MatchesLastSkew(currentVerts)) {
+            if(!SameVerts(currentVerts, newVerts)) {
                 verts = currentVerts;
             }
         }
@@ -82,12 +82,12 @@ public class SheerSprite : MonoBehaviour {
         _sprite.MeshVertices = newVerts;
     }
 
-    private bool MatchesLastSkew(Vector3[] currentVerts) {
-        if(newVerts == null || currentVerts == null || currentVerts.Length != newVerts.Length) {
+    public static bool SameVerts(Vector3[] a, Vector3[] b) {
+        if(a == null || b == null || a.Length != b.Length) {
             return false;
         }
-        for (int i = 0; i < currentVerts.Length; i++) {
-            if(currentVerts[i] != newVerts[i]) {
+        for (int i = 0; i < a.Length; i++) {
+            if(a[i] != b[i]) {
                 return false;
             }
         }

@@ -41,7 +41,7 @@ public class SheerSpriteSimpleY : MonoBehaviour {
         if (verts == null || verts.Length == 0 || shouldOverwriteVerts) {
             Vector3[] current = _sprite.MeshVertices;
             //Only take the sprite's verts as the base when they are not the ones skewed here last time
-            if (verts == null || verts.Length == 0 || !SameVerts(current, newVerts)) {
+            if (verts == null || verts.Length == 0 || !SheerSprite.SameVerts(current, newVerts)) {
                 verts = (Vector3[])current.Clone();
             }
         }
@@ -69,17 +69,5 @@ public class SheerSpriteSimpleY : MonoBehaviour {
             }
             _sprite.MeshVertices = newVerts;
         }
-    }
-
-    private static bool SameVerts(Vector3[] a, Vector3[] b) {
-        if (a == null || b == null || a.Length != b.Length) {
-            return false;
-        }
-        for (int i = 0; i < a.Length; i++) {
-            if (a[i] != b[i]) {
-                return false;
-            }
-        }
-        return true;
     }
 }
