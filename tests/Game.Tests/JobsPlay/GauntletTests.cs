@@ -36,8 +36,8 @@ namespace Game.Tests.JobsPlay
 			return new GauntletController.GauntletArea { areaParent = parent, minWave = minWave, startPoints = new[] { start, start }, spawnPoints = new[] { start, start }, spawnPrefabs = new[] { enemy, enemy } };
 		}
 
-		[Fact]
-		public void ClearingAnAreaOpensTheNextOne()
+		// An arena session in the gauntlet scene with one hero; returns the (inactive) enemy prefab its areas spawn.
+		static GameObject StartGauntletLevel()
 		{
 			ArenaSession session = ArenaSession.Create();
 			session.Init(UserProfilesManager.Instance.GetProfile(0));
@@ -50,6 +50,13 @@ namespace Game.Tests.JobsPlay
 			enemy.SetActive(false);
 			enemy.AddComponent<Vitals>().maxHealth = 10;
 			enemy.AddComponent<EnemyBrain>();
+			return enemy;
+		}
+
+		[Fact]
+		public void ClearingAnAreaOpensTheNextOne()
+		{
+			GameObject enemy = StartGauntletLevel();
 			Vitals dummy = new GameObject("KillToStart").AddComponent<Vitals>();
 			GauntletController.GauntletArea forest = Area("Forest", -1, enemy);
 			GauntletController.GauntletArea ruins = Area("Ruins", 1, enemy);
@@ -86,16 +93,7 @@ namespace Game.Tests.JobsPlay
 		[Fact]
 		public void AGauntletWithNoStartingEnemyStartsAtOnce()
 		{
-			ArenaSession session = ArenaSession.Create();
-			session.Init(UserProfilesManager.Instance.GetProfile(0));
-			GlobalVariables.gameSession = session;
-			GlobalVariables.CurrentLevelInfo = null;
-			SceneBuilder.Manifest(new List<LevelManifest.LevelInfo>(), new List<LevelManifest.ArenaInfo> { new LevelManifest.ArenaInfo { arenaName = "Gauntlet", sceneName = "Arena 2", introVideos = new string[0], outroVideos = new string[0] } });
-			SceneBuilder.StartLevel("Arena 2", true).AddPlayer(0, PlayerCharacter.Caradoc);
-			GameObject enemy = new GameObject("Enemy-Tribesman");
-			enemy.SetActive(false);
-			enemy.AddComponent<Vitals>().maxHealth = 10;
-			enemy.AddComponent<EnemyBrain>();
+			GameObject enemy = StartGauntletLevel();
 			GauntletController gauntlet = SceneBuilder.Add<GauntletController>("Gauntlet", g =>
 			{
 				g.startingVitals = new Vitals[0];
