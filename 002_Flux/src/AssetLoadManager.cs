@@ -54,8 +54,9 @@ public class AssetLoadManager : SingletonResource<AssetLoadManager> {
                     yield return null;
                 }
                 while ( !systemOp.IsDone() );
+
+                tk2dSystem.RefreshInstance( systemOp.GetAsset<tk2dSystem>() );
             }
-            tk2dSystem.RefreshInstance( systemOp.GetAsset<tk2dSystem>() );
         }
 
         // This stage reads tk2dSystem.inst, so it must follow the stage that creates the system
