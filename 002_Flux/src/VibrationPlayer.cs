@@ -93,9 +93,9 @@ public class VibrationPlayer {
 	}
 
 	public void SetActiveTimeline ( VibrationTimeline t ) {
-		// Null or empty timelines are ignored, so they cannot stop a pattern that is already
-		// playing.
-		if ( t == null || !t.HasValuesAt( 0 ) ) {
+		// Empty timelines are ignored, so they cannot stop a pattern that is already playing; null
+		// stops it.
+		if ( t != null && !t.HasValuesAt( 0 ) ) {
 			return;
 		}
 

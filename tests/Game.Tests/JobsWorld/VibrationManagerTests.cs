@@ -36,5 +36,25 @@ namespace Game.Tests.JobsWorld
 			PlayerLoop.RunFrames(5);
 			Assert.Single(samples);
 		}
+
+		[Fact]
+		public void SwitchingVibrationOffStopsAPatternThatIsPlaying()
+		{
+			VibrationManager manager = Singleton<VibrationManager>.Instance;
+			VibrationPlayer pad = new VibrationPlayer();
+			List<VibrationValueContainer> samples = new List<VibrationValueContainer>();
+			pad.OnVibrate += v => samples.Add(v);
+			manager.RegisterVibratableSensor(0, pad);
+			pad.SetActiveTimeline(new VibrationSegment { duration = 30, amplitude = 0.8f, lowHighPan = 1f });
+			pad.Vibrate(1);
+			pad.Vibrate(1);
+			Assert.Equal(0.8f, samples[1].highFreqAmplitude);
+
+			manager.SetVibrationEnabled(false);
+			Assert.Equal(3, samples.Count);
+			Assert.Equal(0f, samples[2].lowFreqAmplitude);
+			Assert.Equal(0f, samples[2].highFreqAmplitude);
+			Assert.False(pad.HasNextFrame());
+		}
 	}
 }
