@@ -290,8 +290,14 @@ public class SteamLeaderboard : Leaderboard
 
     private void OnScoreUploaded(LeaderboardScoreUploaded_t pCallback, bool bIOFailure)
     {
-        // Success is only logged. The memento is completed the same way on failure, using whatever
-        // rank and score the callback holds.
+        // A failed upload sets the memento's error, as a failed download does.
+        if(bIOFailure || pCallback.m_bSuccess == 0)
+        {
+            scoreUploadMemento._SetError("SteamLeaderboard.SetScore: score upload failed");
+            scoreUploadMemento = null;
+            return;
+        }
+
         if(pCallback.m_bSuccess > 0)
         {
             Debug.Log("Score upload succeeded");            
