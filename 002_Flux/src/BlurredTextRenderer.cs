@@ -43,7 +43,8 @@ public class BlurredTextRenderer : MonoBehaviour {
 
 	public void RenderText(string str) {
 		if (text1RTT == null) {
-			// Textures come from the pool and go back to it once blurring finishes or on destroy.
+			// Textures come from the pool; the scratch one goes back to it once blurring finishes,
+			// the result on destroy.
 			text1RTT = rttPool.GetRenderTexture(textureSize, textureSize, 0, RenderTextureFormat.Default);
 			text1RTT.useMipMap = false;
 		}
@@ -111,10 +112,8 @@ public class BlurredTextRenderer : MonoBehaviour {
 			}
 			if (currentBlur >= blurSteps) {
 				currentState = RenderState.Finished;
-				// Both textures go back to the pool here, so the result is read from the camera's
-				// target.
-				rttPool.PushRenderTexture(text1RTT);
-				text1RTT = null;
+				// The scratch texture goes back to the pool here; text1RTT holds the result as the
+				// camera's target and goes back on destroy.
 				rttPool.PushRenderTexture(text2RTT);
 				text2RTT = null;
 			}
