@@ -121,9 +121,8 @@ public class ScoreLeaderboardPanel : MonoBehaviour
 		}
 		profileButton.SetActive(false);
 
-		// The leaderboard is used here before the null check below, so a null board fails on this
-		// line.
-		if (!leaderboard.CanShowFriendScores)
+		// A null board has no friend scores either, and shows no scores below.
+		if (leaderboard == null || !leaderboard.CanShowFriendScores)
 		{
 			friendsButton.gameObject.SetActive(false);
 		}

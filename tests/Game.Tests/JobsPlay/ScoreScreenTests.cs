@@ -161,5 +161,17 @@ namespace Game.Tests.JobsPlay
 			PlayerLoop.RunFrames(30);
 			Assert.Equal("91.", panel.listParent.GetComponentInChildren<ScoreScreenLeaderboardItem>().rankText.text);
 		}
+
+		// Shown without a board, the panel sets up with the friends button hidden and no rows.
+		[Fact]
+		public void ShowingNoLeaderboardHidesTheFriendsButton()
+		{
+			StartLevel();
+			ScoreLeaderboardPanel panel = SceneBuilder.Add<ScoreLeaderboardPanel>("Leaderboard");
+			panel.Show(null, -1, -1);
+			PlayerLoop.RunFrames(30);
+			Assert.False(panel.friendsButton.activeSelf);
+			Assert.Null(panel.listParent.GetComponentInChildren<ScoreScreenLeaderboardItem>());
+		}
 	}
 }
