@@ -574,7 +574,7 @@ public class PauseMenu : SceneManagerAssetBundle<PauseMenu>
 			}
 		}
 
-		if( LevelController.Instance.isArena )
+		if( LevelController.Instance != null && LevelController.Instance.isArena )
 		{
 			levelNumberTitleTxt.text = String.Empty;
 		}

@@ -160,5 +160,15 @@ namespace Game.Tests.JobsPlay
 			Assert.True(PlayerLoop.RunUntil(() => !cutscene.IsPlaying, 60));
 			Assert.False(gate.activeSelf);
 		}
+
+		// Shown with no level controller in the scene, the menu still opens with the level's number
+		// (no phrase for it here: the fallback, marked as untranslated).
+		[Fact]
+		public void ShowingTheMenuWithNoLevelControllerShowsTheLevelNumber()
+		{
+			typeof(LevelController).GetField("inst", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			PauseMenu.Instance.Show();
+			Assert.Equal("*Level 1", PauseMenu.Instance.transform.Find("levelNumberTitleTxt").GetComponent<Text>().text);
+		}
 	}
 }
