@@ -30,7 +30,8 @@ public class PlayerSpineTrackMixSequenceEvent : PlayerTargetSequenceEvent
 	/// </summary>
 	public override void FireEvent()
 	{
-		SkeletonAnimation skeletonAnimation = AffectedObject.GetComponent<SkeletonAnimation>();
+		GameObject target = GetTarget();
+		SkeletonAnimation skeletonAnimation = target != null ? target.GetComponentInChildren<SkeletonAnimation>() : null;
 		if(skeletonAnimation != null)
 		{
 			if (skeletonAnimation.state == null) {
@@ -69,7 +70,8 @@ public class PlayerSpineTrackMixSequenceEvent : PlayerTargetSequenceEvent
 	{
 		if(trackEntry != null)
 		{
-			SkeletonAnimation skeletonAnimation = AffectedObject.GetComponent<SkeletonAnimation>();
+			GameObject target = GetTarget();
+			SkeletonAnimation skeletonAnimation = target != null ? target.GetComponentInChildren<SkeletonAnimation>() : null;
 			if(skeletonAnimation != null)
 			{
 				int i = 0;

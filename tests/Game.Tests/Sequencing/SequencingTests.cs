@@ -1,8 +1,10 @@
 // Cutscene events played by their sequencers, and a tween run by a game script, on the stand-in clock.
 using System.Reflection;
 using Flux;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.StandIn;
+using WellFired;
 using Xunit;
 
 public class SequencingTests
@@ -65,5 +67,36 @@ public class SequencingTests
 		// At x = 0 the completion callback put it back at the spawn point and set off again.
 		Assert.InRange(repeat.obj.transform.localPosition.x, 9f, 10f);
 		Assert.Equal(0f, mover.transform.localPosition.x);
+	}
+
+	// "Player Spine Track Mix" mixes and clears the track of the target it is set to (a reference
+	// whose skeleton sits on a child and plays a base track, as a hero's does), not of the
+	// timeline's own object.
+	[Fact]
+	public void SpineTrackMixActsOnTheChosenTarget()
+	{
+		GameObject hero = new GameObject("Hero");
+		SkeletonAnimation skeleton = AddChild<SkeletonAnimation>(hero, "Animated");
+		skeleton.skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+		skeleton.Reset();
+		skeleton.state.SetAnimation(0, "Idle", true);
+		Spine.TrackEntry point = skeleton.state.SetAnimation(1, "Point", true);
+		USSequencer sequencer = new GameObject("Sequence").AddComponent<USSequencer>();
+		sequencer.Duration = 2f;
+		USTimelineContainer timeline = AddChild<USTimelineContainer>(sequencer.gameObject, "Timeline");
+		timeline.AffectedObject = new GameObject("Stage").transform;
+		PlayerSpineTrackMixSequenceEvent mix = AddChild<PlayerSpineTrackMixSequenceEvent>(timeline.gameObject, "Mix");
+		mix.targetType = PlayerTargetSequenceEvent.TargetType.Reference;
+		mix.referenceObj = hero;
+		mix.trackIndex = 1;
+		mix.animationName = "Point";
+		mix.mixCurve = AnimationCurve.Linear(0f, 1f, 1f, 0f);
+		mix.Duration = 1f;
+
+		sequencer.Play();
+		PlayerLoop.RunFrames(30);
+		Assert.InRange(point.Mix, 0.4f, 0.6f);
+		sequencer.Stop();
+		Assert.Null(skeleton.state.GetCurrent(1));
 	}
 }
