@@ -219,8 +219,8 @@ public class WaveSpawnController : SpawnController
                             Destroy(pooledSpawns[i]);
                         }
                         pooledSpawns.Clear();
-                        pooledSpawns = null;
                     }
+                    pooledSpawns = null;
                     spawnWave.hasSpawned = true;
                     // -1 marks the pool as still being built. Group 0 is released only after
                     // GenerateSpawnPool assigns pooledSpawns.

@@ -111,6 +111,41 @@ namespace Game.Tests.JobsPlay
 			Assert.True(PlayerLoop.RunUntil(() => arena.Spawned.Count == 2, 600));
 		}
 
+		// A wave picked after the last one used up its whole pool waits for its own pool, so each of
+		// its groups brings in that group's enemies.
+		[Fact]
+		public void AWaveAfterAUsedUpPoolBringsInEachGroupsOwnEnemies()
+		{
+			StartArena();
+			GameObject spearman = new GameObject("Enemy-Spearman");
+			spearman.SetActive(false);
+			spearman.AddComponent<Vitals>().maxHealth = 10;
+			GameObject archer = new GameObject("Enemy-Archer");
+			archer.SetActive(false);
+			archer.AddComponent<Vitals>().maxHealth = 10;
+			WaveSpawnController.SpawnWave later = Wave("later", 1, -1, spearman);
+			WaveSpawnController.SpawnGroup archers = Wave("archers", 1, -1, archer).groups[0];
+			archers.trigger = WaveSpawnController.SpawnTrigger.AllDead;
+			later.groups = new[] { later.groups[0], archers };
+			ArenaSpawnController arena = SceneBuilder.Add<ArenaSpawnController>("ArenaSpawner", a =>
+			{
+				a.startingVitals = new Vitals[0];
+				a.waveNumberObject = null;
+				a.spawnPoints = new[] { new GameObject("SpawnLeft").transform };
+				a.waves = new[] { Wave("first", -1, 0, spearman), later };
+			});
+
+			Assert.True(PlayerLoop.RunUntil(() => arena.Spawned.Count == 2, 600));
+			foreach (Vitals spawned in arena.Spawned)
+				UnityEngine.Object.Destroy(spawned.gameObject);
+			Assert.True(PlayerLoop.RunUntil(() => arena.CurrentWave == 1 && arena.Spawned.Count == 2, 900));
+			PlayerLoop.RunFrames(60);
+			foreach (Vitals spawned in arena.Spawned)
+				UnityEngine.Object.Destroy(spawned.gameObject);
+			Assert.True(PlayerLoop.RunUntil(() => arena.CurrentSpawnGroup == 1, 60));
+			Assert.All(arena.Spawned, v => Assert.Equal("Enemy-Archer(Clone)", v.name));
+		}
+
 		// A boss wave's event holds the arena's enemies still while the boss's intro plays, and lets
 		// them go once it is over.
 		[Fact]
