@@ -51,6 +51,7 @@ public class Destructible : MonoBehaviour
 
 	// === Protected properties ===
 		protected List<GameObject> chunkPrefabs;
+		protected List<GameObject> damagedChunkPrefabs;
 		protected List<GameObject> presistChunkPrefabs;
 		protected int currentHit;
 		protected int scorePickupTypeMask;
@@ -79,6 +80,8 @@ public class Destructible : MonoBehaviour
 
 		if (destroyedChunkType != ChunkType.None)
 			chunkPrefabs = GlobalUtils.LoadChunkPrefabs(destroyedChunkType);
+		if (damagedChunkType != ChunkType.None)
+			damagedChunkPrefabs = GlobalUtils.LoadChunkPrefabs(damagedChunkType);
 
 		// Wooden breaks also load persistent wood chunks, which Break spawns on top of the regular
 		// ones.
@@ -610,7 +613,7 @@ public class Destructible : MonoBehaviour
 
 			// chunks are always spawned
 			if (damagedChunkType != ChunkType.None)
-				SpawnChunks(6f, 10f, GlobalUtils.GetChunkCount(damagedChunkType), chunkPrefabs);
+				SpawnChunks(6f, 10f, GlobalUtils.GetChunkCount(damagedChunkType), damagedChunkPrefabs);
 
 			if (!string.IsNullOrEmpty(damagedSoundName) && Time.realtimeSinceStartup - lastSoundPlayTime > 0.1f)
 			{

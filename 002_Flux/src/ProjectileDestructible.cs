@@ -38,7 +38,7 @@ public class ProjectileDestructible : Destructible
 
         if (damagedChunkType != ChunkType.None)
         {
-            SpawnChunks(6, 10, GlobalUtils.GetChunkCount(damagedChunkType), chunkPrefabs);
+            SpawnChunks(6, 10, GlobalUtils.GetChunkCount(damagedChunkType), damagedChunkPrefabs);
         }
         if (!string.IsNullOrEmpty(damagedSoundName))
         {

@@ -154,6 +154,27 @@ namespace Game.Tests.JobsWorld
 			Assert.True(all.HasFired);
 		}
 
+		// A crate set to shed chunks when hit, and none when broken, sheds its damaged chunks on a hit
+		// that leaves it standing.
+		[Fact]
+		public void ACrateShedsItsDamagedChunksOnAHitThatLeavesItStanding()
+		{
+			GameObject splinter = WorldBuilder.Inactive("Splinter");
+			splinter.AddComponent<Rigidbody>();
+			splinter.AddComponent<tk2dSprite>();
+			AssetFiles.AddPrefab("Chunks/WoodChunk1", splinter);
+			new GameObject("Dismembers").AddComponent<SpawnPool>();
+			Destructible crate = Inactive<Destructible>("Crate");
+			Heroes.Body(crate.transform).gameObject.SetActive(true);
+			crate.damagedChunkType = ChunkType.WoodLight;
+			crate.gameObject.SetActive(true);
+			GameObject hero = new GameObject("Hero");
+			hero.tag = "Player";
+
+			crate.GetComponentInChildren<DamageZone>().NotifyDamage(hero, new DamageData { damageEffectFlags = (int)DamageEffectFlags.HitDestructible });
+			Assert.Equal(1, Clones("Splinter"));
+		}
+
 		[Fact]
 		public void AnIndestructiblePlaysItsOnceSequencesOnce()
 		{
