@@ -85,6 +85,10 @@ public partial class EnemyBrain : MonoBehaviour
             }
         }
 
+        // Health before this hit (and before a block's chip damage), used later to decide whether
+        // the enemy was alive and whether the damaged sound plays.
+        float origHealth = vitals.Health;
+
         if(blocked)
         {
             // Block reduction is subtracted flat. Example: base 10 with reduction 4 deals 6; base
@@ -138,15 +142,12 @@ public partial class EnemyBrain : MonoBehaviour
         pauseTime = damageData.hitStopDuration;
         rallyTarget = null; // Clear rally target, and possibly the target too??
 
-        // Health before this hit, used later to decide whether the damaged sound plays.
-        float origHealth = vitals.Health;
-
-        bool wasAlive = vitals != null && vitals.Health > 0f;
+        bool wasAlive = vitals != null && origHealth > 0f;
         bool wasJuggling = currentStatus == ActionStatus.Tweening || currentStatus == ActionStatus.Tweening2;
-        bool wasAliveAndOnGround = vitals != null && vitals.Health > 0f;
+        bool wasAliveAndOnGround = vitals != null && origHealth > 0f;
         // Captured before any status change. Death slowdown later requires the enemy to have been
         // alive, not grappling and not in a paused game.
-        bool isAliveAndNotSpecial = vitals != null && vitals.Health > 0f && currentStatus != ActionStatus.Grappling && currentStatus != ActionStatus.GrapplingGround && !TimeUtils.Paused;
+        bool isAliveAndNotSpecial = vitals != null && origHealth > 0f && currentStatus != ActionStatus.Grappling && currentStatus != ActionStatus.GrapplingGround && !TimeUtils.Paused;
 
         bool knockdown = damageData.Knockdown;
 

@@ -532,5 +532,28 @@ namespace Game.Tests.JobsWorld
 			Assert.Equal(RomanLegionnaireCenturionBrain.SoldierState.Blocking, centurion.CurrentState);
 			Assert.True(PlayerLoop.RunUntil(() => centurion.CurrentState != RomanLegionnaireCenturionBrain.SoldierState.Blocking, 20));
 		}
+
+		// A blocked hit whose chip damage (the hit less the block's reduction) takes the enemy's
+		// last health kills it as any killing hit does.
+		[Fact]
+		public void ABlockedHitWhoseChipTakesTheLastHealthKills()
+		{
+			StartLevel();
+			ShieldBlock shield = null;
+			EnemyBrain enemy = MakeEnemy<EnemyBrain>(NameType.Fixed, e =>
+			{
+				e.transform.position = new Vector3(2f, 0f, 0f);
+				shield = WorldBuilder.Add<ShieldBlock>(e.gameObject);
+			});
+			shield.isBlocking = true;
+			shield.blockingDirection = -1;
+			enemy.Vitals.Health = 5f;
+			EnemyBrain killed = null;
+			enemy.OnKilled += e => killed = e;
+
+			enemy.OnDamaged(hero.gameObject, new DamageData { baseDamage = 20f, source = hero.gameObject });
+			Assert.True(enemy.Vitals.IsDead);
+			Assert.Same(enemy, killed);
+		}
 	}
 }
