@@ -1401,7 +1401,7 @@ public class TribalArcherChampionBrain : EnemyBrain
 		if (checkDistances)
 		{
 			Vector3 dodgeDir = Vector3.zero;
-			dodgeDir.x = ((dodgeAnim == dodgeBackAnimName) ? (-Direction) : Direction);
+			dodgeDir.x = ((dodgeAnim == rollBackAnimName) ? (-Direction) : Direction);
 			Vector3 pos = base.transform.position + dodgeDir * dodgeLungeSpeed * dodgeLungeTime;
 			Vector3 result = Vector3.zero;
 			// When the straight path is blocked before half the lunge length the roll goes the

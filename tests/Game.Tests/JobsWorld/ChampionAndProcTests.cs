@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Game.Tests.JobsPlay;
 using Spine;
 using Spine.Unity;
@@ -236,6 +237,24 @@ namespace Game.Tests.JobsWorld
 			PlayerLoop.RunFrames(30);
 			Assert.Equal(100f, enemies[0].Health);
 			Assert.Equal(90f, enemies[1].Health);
+		}
+
+		// Facing the hero at the floor's left end, the archer champion's checked roll away from it
+		// probes behind, where the back roll would go, finds the end and rolls forward instead.
+		[Fact]
+		public void TheArcherChampionsRollAwayFromTheFloorsEndGoesForward()
+		{
+			StartLevel();
+			TribalArcherChampionBrain archer = Champion<TribalArcherChampionBrain>(new Vector3(-49.6f, 0f, 0f), a =>
+			{
+				a.rollBackAnimName = "rollback";
+				a.rollForwardAnimName = "rollforward";
+				a.dodgeBackAnimName = "dodgeback";
+			});
+			archer.ForceDirection(1);
+
+			typeof(TribalArcherChampionBrain).GetMethod("DodgeAway", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(archer, new object[] { true });
+			Assert.True(archer.enemyAnimation.IsPlaying("rollforward"));
 		}
 	}
 }
