@@ -49,14 +49,13 @@ public class SpriteAnimationController : MonoBehaviour
         if(currentAction != ActionType.None)
         {
             actionTime -= Time.deltaTime;
-            // The finish is reported with the Attack phase value, the same one Attack sends on
-            // start.
+            // The finish is reported with the None phase; Attack sends the Attack phase on start.
             if(actionTime <= 0)
             {
                 currentAction = ActionType.None;
                 // Send message for finnish attack.
                 if(OnAttackPhaseChanged != null)
-                    OnAttackPhaseChanged(HeroBrain.AttackPhase.Attack);
+                    OnAttackPhaseChanged(HeroBrain.AttackPhase.None);
             }
         }
         else

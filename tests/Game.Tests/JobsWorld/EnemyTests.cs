@@ -555,5 +555,24 @@ namespace Game.Tests.JobsWorld
 			Assert.True(enemy.Vitals.IsDead);
 			Assert.Same(enemy, killed);
 		}
+
+		// A sprite character's attack reports its Attack phase on start and, once its time has
+		// run, the None phase.
+		[Fact]
+		public void ASpriteAttackReportsItsEndAsTheNonePhase()
+		{
+			GameObject go = WorldBuilder.Inactive("SpriteCharacter");
+			go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Sprites/Default"));
+			SpriteAnimationController sprite = WorldBuilder.Add<SpriteAnimationController>(go);
+			sprite.characterController = WorldBuilder.Add<RaycastCharacterController>(go);
+			go.SetActive(true);
+			List<HeroBrain.AttackPhase> phases = new List<HeroBrain.AttackPhase>();
+			sprite.OnAttackPhaseChanged += p => phases.Add(p);
+			PlayerLoop.Step();
+
+			sprite.Attack();
+			Assert.True(PlayerLoop.RunUntil(() => sprite.ActionFinished, 30));
+			Assert.Equal(new[] { HeroBrain.AttackPhase.Attack, HeroBrain.AttackPhase.None }, phases);
+		}
 	}
 }
