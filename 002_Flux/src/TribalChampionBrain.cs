@@ -470,7 +470,7 @@ public class TribalChampionBrain : EnemyBrain
 								this.attackTime = 0f;
 								this.currentActions.Add(new ForceComboAction(this, true, true));
 								this.soldierState = TribalChampionBrain.SoldierState.Attack;
-								this.comboCount++;
+								this.comboCount = 1;
 							}
 						}
 						else if (distanceZ <= this.maxAttackDistanceZ * 1.5f && distanceX <= this.MaxAttackDistanceX * 3f && this.DodgeTarget())

@@ -256,5 +256,27 @@ namespace Game.Tests.JobsWorld
 			typeof(TribalArcherChampionBrain).GetMethod("DodgeAway", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(archer, new object[] { true });
 			Assert.True(archer.enemyAnimation.IsPlaying("rollforward"));
 		}
+
+		// A champion knocked down to its last life in the middle of an attack run still chains a
+		// second combo on its first run after.
+		[Fact]
+		public void AChampionKnockedToItsLastLifeMidRunChainsItsNextRun()
+		{
+			HeroBrain hero = StartLevel();
+			TribalChampionBrain champion = TribalChampion(c =>
+			{
+				c.restMinCountdown = c.restMaxCountdown = 2f;
+				c.startingLives = 2;
+			});
+			List<float> swings = new List<float>();
+			champion.enemyAnimation.OnAnimationStart += n => { if (n == "attack1") swings.Add(Time.time); };
+			GlobalVariables.pauseMenuActive = false;
+			Assert.True(PlayerLoop.RunUntil(() => swings.Count == 1, 600));
+			champion.OnDamaged(hero.gameObject, new DamageData { baseDamage = 1000f, source = hero.gameObject });
+			Assert.Equal(1, champion.Vitals.Lives);
+
+			Assert.True(PlayerLoop.RunUntil(() => swings.Count == 3, 1800));
+			Assert.InRange(swings[2] - swings[1], 0f, 1.5f);
+		}
 	}
 }
