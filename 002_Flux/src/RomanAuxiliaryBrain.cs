@@ -234,6 +234,8 @@ public class RomanAuxiliaryBrain : EnemyBrain
         // divide by that speed.
         isRunning = soldierState == SoldierState.Traveling || soldierState == SoldierState.Attack;
 
+        kickTime += TimeUtils.GetDeltaTime(currentTimeScaleType);
+
         // Only ever grows. Nothing here reads or resets it.
         circleCheckTime += TimeUtils.GetDeltaTime(currentTimeScaleType);
 
@@ -842,8 +844,8 @@ public class RomanAuxiliaryBrain : EnemyBrain
             float distZ = Mathf.Abs(target.position.z - transform.position.z);
 
             int targetDirection = target.position.x > transform.position.x ? 1 : -1;
-            // The kick is rolled only when the soldier turns away from a nearby target. Note that
-            // kickTime is never increased in this class.
+            // The kick is rolled only when the soldier turns away from a nearby target, once
+            // kickTime has run up to the kick cooldown.
             if (targetDirection != newDirection && distX <= MaxAttackDistanceX && distZ <= maxAttackDistanceZ && 
                 kickActionData != null && Random.value < kickAttackChance && kickTime >= kickAttackCooldown) {
                 if (shieldBlock != null && shieldBlock.isBlocking) {

@@ -574,5 +574,29 @@ namespace Game.Tests.JobsWorld
 			Assert.True(PlayerLoop.RunUntil(() => sprite.ActionFinished, 30));
 			Assert.Equal(new[] { HeroBrain.AttackPhase.Attack, HeroBrain.AttackPhase.None }, phases);
 		}
+
+		// The Roman auxiliaries' timers: the kick's cooldown, the circling limit and the rush.
+
+		// An auxiliary whose kick has cooled down counters with it when the hero slips behind it
+		// within reach.
+		[Fact]
+		public void TheAuxiliaryKicksAtAHeroSlippingBehindOnceItsKickHasCooled()
+		{
+			StartLevel();
+			EnemyBrain.AttackActionData kick = null;
+			RomanAuxiliaryBrain auxiliary = Boss<RomanAuxiliaryBrain>(1f, c =>
+			{
+				kick = new EnemyBrain.AttackActionData { name = "kick", animName = "kick", attackZone = c.attackActionData[0].attackZone };
+				c.kickActionData = kick;
+				c.kickAttackChance = 1f;
+				c.kickAttackCooldown = 0.5f;
+				c.encroachReactionChance = 0f;
+				c.restMinCountdown = c.restMaxCountdown = 100f;
+			});
+			PlayerLoop.RunFrames(60);
+
+			hero.transform.position = new Vector3(2f, 0f, 0f);
+			Assert.True(PlayerLoop.RunUntil(() => auxiliary.CurrentAttackData == kick, 60));
+		}
 	}
 }
