@@ -393,6 +393,7 @@ public class RomanAuxiliaryBrain : EnemyBrain
                                 Vector3 newDestination = Vector3.zero;
                                 if (NavUtils.FindStraightPathPosition (transform.position, position, int.MaxValue, 0.5f, out newDestination)) {
                                     SetWaypoint(newDestination);
+                                    circleTime = 0f;
                                     soldierState = SoldierState.Circling;
                                     
                                     // break out of this if-else mess to Circling

@@ -598,5 +598,26 @@ namespace Game.Tests.JobsWorld
 			hero.transform.position = new Vector3(2f, 0f, 0f);
 			Assert.True(PlayerLoop.RunUntil(() => auxiliary.CurrentAttackData == kick, 60));
 		}
+
+		// An auxiliary behind its parent, farther from the hero, circles round it; standing still
+		// it gives up after 5 s, and the next round it circles gets its own 5 s.
+		[Fact]
+		public void EachCircleOfTheAuxiliaryGetsItsOwnFiveSeconds()
+		{
+			StartLevel();
+			GameObject parent = Legionary();
+			parent.transform.position = new Vector3(2f, 0f, 0f);
+			RomanAuxiliaryBrain auxiliary = Boss<RomanAuxiliaryBrain>(4f, c =>
+			{
+				c.kickActionData.attackZone = c.attackActionData[0].attackZone;
+				c.parentBrain = parent.GetComponent<EnemyBrain>();
+				c.encroachReactionChance = 0f;
+			});
+			Assert.True(PlayerLoop.RunUntil(() => auxiliary.CurrentState == RomanAuxiliaryBrain.SoldierState.Circling, 60));
+			Assert.True(PlayerLoop.RunUntil(() => auxiliary.CurrentState != RomanAuxiliaryBrain.SoldierState.Circling, 320));
+			Assert.True(PlayerLoop.RunUntil(() => auxiliary.CurrentState == RomanAuxiliaryBrain.SoldierState.Circling, 60));
+
+			Assert.False(PlayerLoop.RunUntil(() => auxiliary.CurrentState != RomanAuxiliaryBrain.SoldierState.Circling, 60));
+		}
 	}
 }
