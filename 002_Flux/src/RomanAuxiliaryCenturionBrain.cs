@@ -313,6 +313,7 @@ public class RomanAuxiliaryCenturionBrain : EnemyBrain {
     reinforcementTime += dt;
     skidTime += dt;
     rushTime += dt;
+    kickTime += dt;
 
     base.Update();
     

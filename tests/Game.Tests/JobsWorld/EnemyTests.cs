@@ -619,5 +619,28 @@ namespace Game.Tests.JobsWorld
 
 			Assert.False(PlayerLoop.RunUntil(() => auxiliary.CurrentState != RomanAuxiliaryBrain.SoldierState.Circling, 60));
 		}
+
+		// So does the auxiliary centurion, its kick cooled down, at a hero slipping behind it.
+		[Fact]
+		public void TheAuxiliaryCenturionKicksAtAHeroSlippingBehindOnceItsKickHasCooled()
+		{
+			StartLevel();
+			EnemyBrain.AttackActionData kick = null;
+			RomanAuxiliaryCenturionBrain centurion = Boss<RomanAuxiliaryCenturionBrain>(1f, c =>
+			{
+				WorldBuilder.Add<ShieldBlock>(c.gameObject);
+				kick = new EnemyBrain.AttackActionData { name = "kick", animName = "kick", attackZone = c.attackActionData[0].attackZone };
+				c.attackActionData = new[] { c.attackActionData[0], kick };
+				c.pounceAttackName = c.rushAttackName = "attack1";
+				c.kickAttackChance = 1f;
+				c.kickAttackCooldown = 0.5f;
+				c.rushCooldown = c.reinforcementCooldown = 1000f;
+				c.restMinCountdown = c.restMaxCountdown = 100f;
+			});
+			PlayerLoop.RunFrames(60);
+
+			hero.transform.position = new Vector3(2f, 0f, 0f);
+			Assert.True(PlayerLoop.RunUntil(() => centurion.CurrentAttackData == kick, 60));
+		}
 	}
 }
