@@ -837,9 +837,11 @@ public class RomanAuxiliaryCenturionBrain : EnemyBrain {
                   0.0f, 0.6f, 1.5f));
               soldierState = SoldierState.Rushing;
             } else {
+              rushTime = 0f;
               AIBlackboard.Instance.UpdateCooldown(AICooldownType.Pounce);
               FaceTarget();
               currentActions.Add(new PounceAction(this, pounceActionData, pounceDistance, true));
+              soldierState = SoldierState.Attack;
             }
           }
           else if (targetDangerTime > 3f && targetWaitStillTime >= 1f) {

@@ -642,5 +642,25 @@ namespace Game.Tests.JobsWorld
 			hero.transform.position = new Vector3(2f, 0f, 0f);
 			Assert.True(PlayerLoop.RunUntil(() => centurion.CurrentAttackData == kick, 60));
 		}
+
+		// Guarding with its rush cooled down and the hero within 4, the auxiliary centurion pounces
+		// once: the shared pounce cooldown then runs from that one pounce.
+		[Fact]
+		public void TheGuardingAuxiliaryCenturionPouncesOnce()
+		{
+			StartLevel();
+			RomanAuxiliaryCenturionBrain centurion = Boss<RomanAuxiliaryCenturionBrain>(3f, c =>
+			{
+				WorldBuilder.Add<ShieldBlock>(c.gameObject);
+				c.attackActionData[0].animName = "attack1";
+				c.pounceAttackName = c.rushAttackName = "attack1";
+				c.rushCooldown = 0f;
+				c.reinforcementCooldown = 1000f;
+			});
+			Assert.True(PlayerLoop.RunUntil(() => centurion.CurrentState == RomanAuxiliaryCenturionBrain.SoldierState.Blocking, 120));
+
+			PlayerLoop.RunFrames(30);
+			Assert.True(AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) >= 0.4f);
+		}
 	}
 }
