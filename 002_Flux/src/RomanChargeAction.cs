@@ -92,6 +92,13 @@ public class RomanChargeAction : QueuedAction
         
         if (currentState == State.Moving)
         {
+            // A lost target (the hero is down and no other is there) ends the approach.
+            if (brain.Target == null)
+            {
+                complete = true;
+                return;
+            }
+
             float dz = Mathf.Abs(brain.transform.position.z - this.brain.Target.position.z);
 
             float dx = Mathf.Abs(brain.transform.position.x - this.brain.Target.position.x);

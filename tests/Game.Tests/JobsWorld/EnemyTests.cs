@@ -662,5 +662,24 @@ namespace Game.Tests.JobsWorld
 			PlayerLoop.RunFrames(30);
 			Assert.True(AIBlackboard.Instance.GetCooldownElapsedTime(AICooldownType.Pounce) >= 0.4f);
 		}
+
+		// A legionnaire's charge still closing in when its target is lost (the hero it went for
+		// is down and no other is there) gives up the charge.
+		[Fact]
+		public void ALegionnairesChargeClosingInOnALostTargetEnds()
+		{
+			StartLevel();
+			RomanLegionnaireBrain legionnaire = Boss<RomanLegionnaireBrain>(4f, c =>
+			{
+				WorldBuilder.Add<ShieldBlock>(c.gameObject);
+				c.hasPilum = false;
+			});
+			PlayerLoop.RunFrames(2);
+			RomanChargeAction charge = new RomanChargeAction(legionnaire);
+			legionnaire.Target = null;
+
+			charge.Tick(0f);
+			Assert.True(charge.IsComplete());
+		}
 	}
 }
