@@ -37,8 +37,8 @@ public class RomanChargeAction : QueuedAction
     }
 	
 	/// <summary>
-	/// maxTime only limits the Moving phase; after the wind-up starts the action runs until the
-	/// charge point is reached.
+	/// maxTime limits the Moving phase, and the charge itself once it has begun; the wind-up runs
+	/// until its animation ends.
 	/// </summary>
 	public RomanChargeAction(RomanLegionnaireBrain parent, float maxTime = 5)
 	{
