@@ -306,9 +306,8 @@ public class DialogSystem : SceneManagerResource<DialogSystem> {
 	public void Init(string loadedScene) {
 		Debug.Log("DialogSystem: loading dialogs for scene \"" + loadedScene + "\"");
 		if (_levelDialog.Count > 0) {
-			for (int i = 0; i < _levelDialog.Count; ++i) {
-				Resources.UnloadAsset(_levelDialog[i].gameObject);
-			}
+			// Dialog prefabs cannot be unloaded one by one (UnloadAsset rejects GameObjects);
+			// dropping them here leaves them to Resources.UnloadUnusedAssets.
 			_levelDialog.Clear();
 		}
 
