@@ -92,8 +92,9 @@ public class NavUtils
         for (int iteration = 0; iteration < numSamples; iteration++)
         {
             int newMask = GetLayerMask(startPos + dir*sampleDist*iteration, maxDist);
-            // A sample that misses returns -1, which sets every bit of the combined mask.
-            mask |= newMask;
+            // A sample that misses returns -1 and adds no area.
+            if (newMask != -1)
+                mask |= newMask;
         }
 
         return mask;

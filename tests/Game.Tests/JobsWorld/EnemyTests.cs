@@ -681,5 +681,28 @@ namespace Game.Tests.JobsWorld
 			charge.Tick(0f);
 			Assert.True(charge.IsComplete());
 		}
+
+		// A tribesman retreating from the hero across a crack in the floor (no footing within reach
+		// of its middle) still goes: the crack is no hazard on its way.
+		[Fact]
+		public void ATribesmanRetreatsAcrossACrackInTheFloor()
+		{
+			StartLevel();
+			BoxCollider near = new GameObject("Near").AddComponent<BoxCollider>();
+			near.transform.position = new Vector3(-23.2f, -0.5f, 0f);
+			near.size = new Vector3(53.6f, 1f, 20f);
+			BoxCollider far = new GameObject("Far").AddComponent<BoxCollider>();
+			far.transform.position = new Vector3(27.2f, -0.5f, 0f);
+			far.size = new Vector3(45.6f, 1f, 20f);
+			TribesmanDaggerBrain tribesman = MakeEnemy<TribesmanDaggerBrain>(NameType.Fixed, t =>
+			{
+				t.transform.position = new Vector3(3f, 0f, 0f);
+				t.pounceActionData.attackZone = t.attackActionData[0].attackZone;
+			});
+			tribesman.Target = hero.transform;
+
+			typeof(TribesmanDaggerBrain).GetMethod("MoveAway", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tribesman, new object[] { false });
+			Assert.Equal(5f, tribesman.Destination.x, 3);
+		}
 	}
 }
