@@ -373,9 +373,9 @@ public class WaveSpawnController : SpawnController
 		{
 			if ((waves[i].minWave < 0 || waves[i].minWave <= index) && (waves[i].maxWave < 0 || waves[i].maxWave >= index))
 			{
-				// Here a once-only wave is excluded only while it sits in the preload queue.
-				// hasSpawned is not checked.
-				if (!HasPreloadedWave(waves[i]) || !waves[i].canOnlySpawnOnce)
+				// A once-only wave is excluded while it sits in the preload queue and once it
+				// has spawned.
+				if ((!HasPreloadedWave(waves[i]) && !waves[i].hasSpawned) || !waves[i].canOnlySpawnOnce)
 				{
 					totalPriority += waves[i].priority;
 				}
@@ -388,7 +388,7 @@ public class WaveSpawnController : SpawnController
 		{
 			if ((waves[i].minWave < 0 || waves[i].minWave <= index) && (waves[i].maxWave < 0 || waves[i].maxWave >= index))
 			{
-				if (!HasPreloadedWave(waves[i]) || !waves[i].canOnlySpawnOnce)
+				if ((!HasPreloadedWave(waves[i]) && !waves[i].hasSpawned) || !waves[i].canOnlySpawnOnce)
 				{
 					currentPriority += waves[i].priority;
 					if (currentPriority > chosenPriority)

@@ -111,6 +111,29 @@ namespace Game.Tests.JobsPlay
 			Assert.True(PlayerLoop.RunUntil(() => arena.Spawned.Count == 2, 600));
 		}
 
+		// A once-only wave that has spawned is not preloaded again for a later wave number it is
+		// allowed for.
+		[Fact]
+		public void AOnceOnlyWaveThatHasSpawnedIsNotPreloadedAgain()
+		{
+			StartArena();
+			GameObject enemy = new GameObject("Enemy-Spearman");
+			enemy.SetActive(false);
+			enemy.AddComponent<Vitals>().maxHealth = 10;
+			WaveSpawnController.SpawnWave once = Wave("once", -1, -1, enemy);
+			once.canOnlySpawnOnce = true;
+			ArenaSpawnController arena = SceneBuilder.Add<ArenaSpawnController>("ArenaSpawner", a =>
+			{
+				a.startingVitals = new Vitals[0];
+				a.waveNumberObject = null;
+				a.spawnPoints = new[] { new GameObject("SpawnLeft").transform };
+				a.waves = new[] { once };
+			});
+
+			Assert.True(PlayerLoop.RunUntil(() => arena.Spawned.Count == 2, 600));
+			Assert.Null(arena.PreloadWave(1));
+		}
+
 		// A wave picked after the last one used up its whole pool waits for its own pool, so each of
 		// its groups brings in that group's enemies.
 		[Fact]
