@@ -863,9 +863,7 @@ public class RomanAuxiliaryBrain : EnemyBrain
 
     protected override void NotifyCounterAttack ()
     {
-        // This reads shieldBlock.isBlocking before the null check further down, so it needs a
-        // ShieldBlock component to be present.
-        if (target != null && currentStatus == ActionStatus.None && !shieldBlock.isBlocking && rank > 1 && usesShield && hasShield && GlobalVariables.Difficulty != GameOption.Low) {
+        if (target != null && currentStatus == ActionStatus.None && (shieldBlock == null || !shieldBlock.isBlocking) && rank > 1 && usesShield && hasShield && GlobalVariables.Difficulty != GameOption.Low) {
             FaceTarget();
             enemyAnimation.blocking = true;
             blockTime = blockingDuration;

@@ -704,5 +704,25 @@ namespace Game.Tests.JobsWorld
 			typeof(TribesmanDaggerBrain).GetMethod("MoveAway", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tribesman, new object[] { false });
 			Assert.Equal(5f, tribesman.Destination.x, 3);
 		}
+
+		// An auxiliary of rank 2 without a ShieldBlock, hit hard enough to counter while it waits
+		// on the hero, takes the hit and raises its guard.
+		[Fact]
+		public void AnAuxiliaryWithoutAShieldBlockGuardsOnACounter()
+		{
+			StartLevel();
+			RomanAuxiliaryBrain auxiliary = Boss<RomanAuxiliaryBrain>(2f, c =>
+			{
+				c.kickActionData.attackZone = c.attackActionData[0].attackZone;
+				c.rank = 2;
+				c.canCounterAttack = true;
+				c.counterAttackDamageThreshold = 1f;
+				c.encroachReactionChance = 0f;
+			});
+			PlayerLoop.RunFrames(2);
+
+			auxiliary.OnDamaged(hero.gameObject, new DamageData { baseDamage = 5f, source = hero.gameObject });
+			Assert.True(auxiliary.enemyAnimation.blocking);
+		}
 	}
 }
